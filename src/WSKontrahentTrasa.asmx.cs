@@ -3,8 +3,6 @@ using System.Web;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using SelroTro.MotoDB;
-using SelroTro.MotoCls;
-using SelroTro.MotoDB.SVTransport;
 
 namespace SelroTro.ProfiBiznesWS
 {

@@ -2,11 +2,8 @@ using System.Web;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using System.Xml.Serialization;
-using MotoDB;
-using MotoCls;
 using System.Data.SqlClient;
 using System.Transactions;
-using Ogolne;
 using SelroTro.MotoDB;
 
 

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SelroTro.MotoDB.Cls;
+using SelroTro.MotoDB.Utilities.ConnectionHandler;
+
+namespace SelroTro.MotoDB
+{
+    /// <summary>
+    /// Log błędów (log_bledow) i log zapytań web serwisów (ws_log).
+    /// </summary>
+    public class SVLog
+    {
+        private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
+
+        /// <summary>
+        /// Zapisz blad w Logu
+        /// </summary>
+        public void ZapiszBlad(string funkcja, string opis, Exception ex)
+        {
+            ZapiszBlad(funkcja, opis, ex?.Message, ex?.ToString());
+        }
+
+        public void ZapiszBlad(string funkcja, string opis, string message, string stackTrace)
+        {
+            _polaczenie.WykonajPolecenie(
+                "insert into log_bledow (funkcja, opis, komunikat, stos) values (@p0, @p1, @p2, @p3)",
+                funkcja, opis, message, stackTrace);
+        }
+
+        /// <summary>
+        /// Zapisuje pytanie do web serwisu; przy liście zamówienia pytaniem są jej wiersze, a numer
+        /// wpisu trafia do każdej pozycji, żeby ZapiszOdpowiedzWsLog dopisał do niego odpowiedź.
+        /// </summary>
+        public void ZapiszPytanieWsLog(List<CLZamowienie> lista_zam, string pytanie, string odpowiedz, string metoda, int kontr_id, string adres_ip, string nr_przekierowanego, string guid, string uwagi, string zrodlo = "")
+        {
+            if (lista_zam != null)
+                pytanie = string.Join("\n", lista_zam.Select(z => z.WierszPytanie));
+            int log_id = Zapisz(pytanie, odpowiedz, metoda, kontr_id, adres_ip, nr_przekierowanego, guid, uwagi, zrodlo);
+            if (lista_zam != null)
+                lista_zam.ForEach(z => z.LogId = log_id);
+        }
+
+        public void ZapiszOdpowiedzWsLog(List<CLZamowienie> lista_zam)
+        {
+            if (lista_zam == null || lista_zam.Count == 0)
+                return;
+            _polaczenie.WykonajPolecenie(
+                "update ws_log set odpowiedz = @p0, data_odpowiedzi = now() where log_id = @p1",
+                string.Join("\n", lista_zam.Select(z => z.WierszOdpowiedz)), lista_zam[0].LogId);
+        }
+
+        public void ZapiszPytOdpWsLog(List<string> pytanie, List<string> odpowiedz, string metoda, int kontr_id, string adres_ip, string nr_przekierowanego, string guid, string uwagi)
+        {
+            Zapisz(string.Join("\n", pytanie ?? new List<string>()), string.Join("\n", odpowiedz ?? new List<string>()),
+                metoda, kontr_id, adres_ip, nr_przekierowanego, guid, uwagi, "");
+        }
+
+        private int Zapisz(string pytanie, string odpowiedz, string metoda, int kontr_id, string adres_ip, string nr_przekierowanego, string guid, string uwagi, string zrodlo)
+        {
+            return Convert.ToInt32(_polaczenie.ZwrocWartosc(
+                "insert into ws_log (pytanie, odpowiedz, metoda, kontr_id, adres_ip, nr_przekierowanego, guid, uwagi, zrodlo) " +
+                "values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8) returning log_id",
+                pytanie, odpowiedz, metoda, kontr_id, adres_ip, nr_przekierowanego, guid, uwagi, zrodlo));
+        }
+    }
+}

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSKontrahentTrasa.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSKontrahentTrasa" %>

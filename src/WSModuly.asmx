@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSModuly.cs" Class="SelroTro.ProfiBiznesWS.WSModuly" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSPotwierdzanie.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSPotwierdzanie" %>

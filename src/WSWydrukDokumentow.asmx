@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSWydrukDokumentow.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSWydrukDokumentow" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSZwroty.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSZwroty" %>

@@ -1,0 +1,53 @@
+#!/usr/bin/env bash
+# Builds ProfiBiznesWS, prepares PostgreSQL (cluster up, role and database, db/schema.sql) and
+# serves src/ with fastcgi-mono-server4 behind nginx on 127.0.0.1:$PORT (default 8080).
+set -euo pipefail
+cd "$(dirname "$0")"
+PORT=${PORT:-8080}
+FCGI_PORT=${FCGI_PORT:-$((PORT + 1))}
+SRC=$PWD/src
+RUN=/tmp/pbws-$PORT
+
+dotnet build src/ProfiBiznesWS.csproj -nologo -v q
+
+read -r ver cluster _ <<< "$(pg_lsclusters -h | head -n 1)"
+pg_ctlcluster "$ver" "$cluster" start 2>/dev/null || true
+as_postgres() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -qtA "$@"; }
+[ "$(as_postgres -c "select 1 from pg_roles where rolname = 'pbws'")" = 1 ] || as_postgres -c "create role pbws login password 'pbws'"
+[ "$(as_postgres -c "select 1 from pg_database where datname = 'pbws'")" = 1 ] || as_postgres -c "create database pbws owner pbws"
+PGPASSWORD=pbws psql -h 127.0.0.1 -U pbws -d pbws -v ON_ERROR_STOP=1 -q -f db/schema.sql
+
+rm -rf "$RUN" && mkdir -p "$RUN" && chmod 777 "$RUN"
+cat > "$RUN/nginx.conf" <<CONF
+daemon off;
+pid $RUN/nginx.pid;
+error_log $RUN/nginx-error.log;
+events {}
+http {
+    access_log off;
+    client_body_temp_path $RUN/body;
+    fastcgi_temp_path $RUN/fastcgi;
+    proxy_temp_path $RUN/proxy;
+    uwsgi_temp_path $RUN/uwsgi;
+    scgi_temp_path $RUN/scgi;
+    client_max_body_size 100m;
+    server {
+        listen 127.0.0.1:$PORT;
+        root $SRC;
+        location / {
+            include /etc/nginx/fastcgi_params;
+            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+            fastcgi_param PATH_INFO "";
+            fastcgi_pass 127.0.0.1:$FCGI_PORT;
+        }
+    }
+}
+CONF
+nginx -c "$RUN/nginx.conf" -p "$RUN" &
+NGINX=$!
+MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$SRC" /socket=tcp:127.0.0.1:"$FCGI_PORT" /logfile="$RUN/fastcgi.log" &
+FCGI=$!
+trap 'kill $NGINX $FCGI 2>/dev/null' EXIT
+trap 'exit 0' INT TERM
+echo "ProfiBiznesWS on http://127.0.0.1:$PORT/"
+wait $FCGI

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using System.Xml.Linq;
+
+namespace ProfiBiznesWS.Tests;
+
+/// <summary>
+/// SOAP 1.1 client for the running service (PBWS_URL, default http://127.0.0.1:8090) with the auth cookie.
+/// </summary>
+public static class Soap
+{
+    public static readonly string Url = Environment.GetEnvironmentVariable("PBWS_URL") ?? "http://127.0.0.1:8090";
+    public static readonly string Src = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../src"));
+    static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromMinutes(2) };
+
+    /// <summary>The auth cookie for the given client time: HH Ax#N mm C#yO ss, DES, Base64.</summary>
+    public static string Cookie(DateTime time)
+    {
+        using var des = DES.Create();
+        des.Key = des.IV = Encoding.ASCII.GetBytes("KEY1KEY2");
+        var plain = Encoding.UTF8.GetBytes($"{time:HH}Ax#N{time:mm}C#yO{time:ss}");
+        return Convert.ToBase64String(des.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length));
+    }
+
+    public static string Envelope(string ns, string method, string body) =>
+        $"<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><{method} xmlns=\"{ns}\">{body}</{method}></soap:Body></soap:Envelope>";
+
+    public static HttpResponseMessage Post(string path, string ns, string method, string envelope, string cookie)
+    {
+        var request = new HttpRequestMessage(HttpMethod.Post, $"{Url}/{path}") { Content = new StringContent(envelope, Encoding.UTF8, "text/xml") };
+        request.Headers.Add("SOAPAction", $"\"{ns}{method}\"");
+        if (cookie != null)
+            request.Headers.Add("Cookie", "auth=" + cookie);
+        return Http.Send(request);
+    }
+
+    /// <summary>Calls a method with a fresh cookie (or the given one) and returns its result element, null when absent.</summary>
+    public static XElement Call(string service, string ns, string method, string body = "", string cookie = "")
+    {
+        var response = Post(service + ".asmx", ns, method, Envelope(ns, method, body), cookie == "" ? Cookie(DateTime.Now) : cookie);
+        var xml = XDocument.Parse(response.Content.ReadAsStringAsync().Result);
+        var fault = xml.Descendants().FirstOrDefault(e => e.Name.LocalName == "Fault");
+        if (fault != null)
+            throw new Exception(fault.ToString());
+        return xml.Descendants(XName.Get(method + "Result", ns)).FirstOrDefault();
+    }
+
+    public static string[] Strings(XElement result) => result.Elements().Select(e => e.Value).ToArray();
+}
