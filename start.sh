@@ -15,7 +15,7 @@ pg_ctlcluster "$ver" "$cluster" start 2>/dev/null || true
 as_postgres() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -qtA "$@"; }
 [ "$(as_postgres -c "select 1 from pg_roles where rolname = 'pbws'")" = 1 ] || as_postgres -c "create role pbws login password 'pbws'"
 [ "$(as_postgres -c "select 1 from pg_database where datname = 'pbws'")" = 1 ] || as_postgres -c "create database pbws owner pbws"
-PGPASSWORD=pbws psql -h 127.0.0.1 -U pbws -d pbws -v ON_ERROR_STOP=1 -q -f db/schema.sql
+PGOPTIONS=--client-min-messages=warning PGPASSWORD=pbws psql -h 127.0.0.1 -U pbws -d pbws -v ON_ERROR_STOP=1 -q -f db/schema.sql
 
 rm -rf "$RUN" && mkdir -p "$RUN" && chmod 777 "$RUN"
 cat > "$RUN/nginx.conf" <<CONF

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Linq;
+using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
@@ -39,15 +42,42 @@ public static class Soap
     }
 
     /// <summary>Calls a method with a fresh cookie (or the given one) and returns its result element, null when absent.</summary>
-    public static XElement Call(string service, string ns, string method, string body = "", string cookie = "")
+    public static XElement Call(string service, string ns, string method, string body = "", string cookie = "") =>
+        Respond(service, ns, method, body, cookie)?.Element(XName.Get(method + "Result", ns));
+
+    /// <summary>The method's whole response element (result and out parameters).</summary>
+    public static XElement Respond(string service, string ns, string method, string body = "", string cookie = "")
     {
         var response = Post(service + ".asmx", ns, method, Envelope(ns, method, body), cookie == "" ? Cookie(DateTime.Now) : cookie);
         var xml = XDocument.Parse(response.Content.ReadAsStringAsync().Result);
         var fault = xml.Descendants().FirstOrDefault(e => e.Name.LocalName == "Fault");
         if (fault != null)
             throw new Exception(fault.ToString());
-        return xml.Descendants(XName.Get(method + "Result", ns)).FirstOrDefault();
+        return xml.Descendants(XName.Get(method + "Response", ns)).FirstOrDefault();
     }
 
     public static string[] Strings(XElement result) => result.Elements().Select(e => e.Value).ToArray();
+
+    /// <summary>The rows of a DataTable result (its diffgram), each as column name to value.</summary>
+    public static Dictionary<string, string>[] Rows(XElement result) =>
+        result.Descendants().Where(e => e.Name.LocalName == "diffgram").Elements().Elements()
+            .Select(r => r.Elements().ToDictionary(c => c.Name.LocalName, c => c.Value)).ToArray();
+
+    /// <summary>XML elements of a string array parameter.</summary>
+    public static string Array(string name, params object[] items) =>
+        $"<{name}>{string.Concat(items.Select(i => $"<string>{i}</string>"))}</{name}>";
+
+    /// <summary>Runs SQL in the service's database through psql and returns the first column of the first row.</summary>
+    public static string Sql(string sql)
+    {
+        var psql = new ProcessStartInfo("psql", new[] { "-h", "127.0.0.1", "-U", "pbws", "-d", "pbws", "-tAq", "-v", "ON_ERROR_STOP=1", "-c", sql }) { RedirectStandardOutput = true };
+        psql.Environment["PGPASSWORD"] = "pbws";
+        using var process = Process.Start(psql);
+        var output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        Assert.Equal(0, process.ExitCode);
+        return output.Split('\n')[0];
+    }
+
+    public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using SelroTro.MotoDB.Cls;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
@@ -54,6 +55,31 @@ namespace SelroTro.MotoDB
         {
             Zapisz(string.Join("\n", pytanie ?? new List<string>()), string.Join("\n", odpowiedz ?? new List<string>()),
                 metoda, kontr_id, adres_ip, nr_przekierowanego, guid, uwagi, "");
+        }
+
+        /// <summary>
+        /// Zapisuje zalogowanie do programu i zwraca numer wpisu, który zamyka ZapiszWylogowanieZPB.
+        /// </summary>
+        public int ZapiszZalogowanieDoPB(int idUzytk, string Uzytkownik, string Wersja, string NazwaKomp, string systemOperacyjny)
+        {
+            return Convert.ToInt32(_polaczenie.ZwrocWartosc(
+                "insert into log_pb (uzyt_id, uzytkownik, wersja, nazwa_komp, system_operacyjny) values (@p0, @p1, @p2, @p3, @p4) returning log_id",
+                idUzytk, Uzytkownik, Wersja, NazwaKomp, systemOperacyjny));
+        }
+
+        public void ZapiszWylogowanieZPB(int log_id)
+        {
+            _polaczenie.WykonajPolecenie("update log_pb set data_wylogowania = now() where log_id = @p0", log_id);
+        }
+
+        /// <summary>
+        /// Zalogowania użytkownika od dnia data_od do dnia data_do włącznie.
+        /// </summary>
+        public DataTable ZwrocListeLogowaniaDoPB(int uzyt_id, DateTime data_od, DateTime data_do)
+        {
+            return _polaczenie.ZwrocTabele(
+                "select * from log_pb where uzyt_id = @p0 and data_zalogowania::date between @p1::date and @p2::date order by log_id",
+                uzyt_id, data_od, data_do);
         }
 
         private int Zapisz(string pytanie, string odpowiedz, string metoda, int kontr_id, string adres_ip, string nr_przekierowanego, string guid, string uwagi, string zrodlo)

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSUzytkownik.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSUzytkownik" %>
