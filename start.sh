@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds ProfiBiznesWS, prepares PostgreSQL (cluster up, role and database, db/schema.sql) and
 # serves src/ with fastcgi-mono-server4 behind nginx on 127.0.0.1:$PORT (default 8080).
+# PBWS_FRESH_DB=1 drops the database first, so that it is created anew from db/schema.sql.
 set -euo pipefail
 cd "$(dirname "$0")"
 PORT=${PORT:-8080}
@@ -11,9 +12,10 @@ RUN=/tmp/pbws-$PORT
 dotnet build src/ProfiBiznesWS.csproj -nologo -v q
 
 read -r ver cluster _ <<< "$(pg_lsclusters -h | head -n 1)"
-pg_ctlcluster "$ver" "$cluster" start 2>/dev/null || true
+pg_ctlcluster "$ver" "$cluster" start > /dev/null 2>&1 || true
 as_postgres() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -qtA "$@"; }
 [ "$(as_postgres -c "select 1 from pg_roles where rolname = 'pbws'")" = 1 ] || as_postgres -c "create role pbws login password 'pbws'"
+[ -z "${PBWS_FRESH_DB:-}" ] || as_postgres -c "drop database if exists pbws with (force)"
 [ "$(as_postgres -c "select 1 from pg_database where datname = 'pbws'")" = 1 ] || as_postgres -c "create database pbws owner pbws"
 PGOPTIONS=--client-min-messages=warning PGPASSWORD=pbws psql -h 127.0.0.1 -U pbws -d pbws -v ON_ERROR_STOP=1 -q -f db/schema.sql
 

@@ -1,16 +1,28 @@
 #!/usr/bin/env bash
-# Builds, prepares the database and starts the service on its own port (start.sh), runs the
-# tests against it over SOAP, and stops what it started.
+# Builds, prepares a fresh database and starts the service on its own port (start.sh), starts
+# RabbitMQ and the enova stand-in (stubs/Enova) for the FIKS request, runs the tests against the
+# service over SOAP, and stops what it started.
 set -euo pipefail
 cd "$(dirname "$0")"
 export PORT=${TEST_PORT:-8090}
-export PBWS_URL=http://127.0.0.1:$PORT
+export PBWS_URL=http://127.0.0.1:$PORT PBWS_FRESH_DB=1 PBWS_ENOVA_QUEUE=pbws.test.getFiks
+started=()
+stop() { for pid in "${started[@]}"; do kill -- "$pid" 2>/dev/null || true; done; [ -z "${RABBIT:-}" ] || rabbitmqctl stop > /dev/null 2>&1 || true; }
+trap stop EXIT
+
+if ! rabbitmqctl status > /dev/null 2>&1; then
+    rabbitmq-server > /tmp/pbws-test-rabbitmq.log 2>&1 &
+    RABBIT=1
+fi
+dotnet build stubs/Enova -nologo -v q > /dev/null
 setsid ./start.sh > /tmp/pbws-test-start.log 2>&1 &
-SERVICE=$!
-trap 'kill -- -$SERVICE 2>/dev/null || true' EXIT
+started+=(-$!)
+rabbitmqctl await_startup --timeout 120 > /dev/null
+dotnet stubs/Enova/bin/Debug/net10.0/EnovaStandIn.dll "$PBWS_ENOVA_QUEUE" > /tmp/pbws-test-enova.log 2>&1 &
+started+=($!)
 for _ in $(seq 1 180); do
     curl -s -o /dev/null -w '%{http_code}' "$PBWS_URL/WSZwroty.asmx?WSDL" 2>/dev/null | grep -q 200 && break
-    kill -0 $SERVICE 2>/dev/null || { cat /tmp/pbws-test-start.log; exit 1; }
+    kill -0 -- "${started[0]}" 2>/dev/null || { cat /tmp/pbws-test-start.log; exit 1; }
     sleep 1
 done
 dotnet test tests --nologo

@@ -7,13 +7,36 @@ create table if not exists ustawienia (
 
 create table if not exists kontrahent (
     kontr_id serial primary key,
+    skrot varchar(40) unique,
+    nazwa varchar(200),
+    ulica varchar(100),
+    ulica_nr varchar(20),
+    droga_instalacji varchar(100),
+    miejscowosc varchar(100),
+    kod varchar(10),
+    panstwo varchar(3) not null default 'PL',
+    nip varchar(20),
+    podatnik char(1) not null default 'T',
+    regon varchar(20),
+    nr_klienta varchar(20),
+    uwagi text,
     fiks varchar(20),
     nr_motonet varchar(20),
-    nazwa varchar(200),
     aktywny char(1) not null default 'T',
     motoprofit char(1) not null default 'N',
     pin varchar(20),
-    pobieranie_faktur char(1) not null default 'N'
+    pobieranie_faktur char(1) not null default 'N',
+    rodzaj char(1) not null default 'O',
+    filia_id int,
+    nr_waluty int not null default 1,
+    obsluga_id int,
+    sposob_plat_id int,
+    faktor varchar(50),
+    status_spolki int not null default 0,
+    blokada char(1) not null default 'N',
+    kontr_mpf int,
+    kontr_centrala int references kontrahent on delete set null,
+    nr_profilu int
 );
 
 create table if not exists log_bledow (
@@ -112,3 +135,193 @@ create table if not exists log_pb (
     data_zalogowania timestamp not null default now(),
     data_wylogowania timestamp
 );
+
+create table if not exists kontrahent_hist (
+    hist_id serial primary key,
+    kontr_id int not null references kontrahent on delete cascade,
+    data timestamp not null default now(),
+    uzyt_id int,
+    kolumna varchar(50) not null,
+    wartosc_stara text,
+    wartosc_nowa text
+);
+
+create table if not exists kontrahent_odbiorca (
+    kontr_id int primary key references kontrahent on delete cascade,
+    nazwa varchar(200),
+    ulica varchar(100),
+    kod varchar(10),
+    miejscowosc varchar(100),
+    panstwo varchar(3)
+);
+
+create table if not exists kontrahent_pesel (
+    kontr_id int not null references kontrahent on delete cascade,
+    pesel varchar(11) not null,
+    uzyt_id int,
+    data timestamp not null default now()
+);
+
+create table if not exists blokada_kontrahenta (
+    kontr_id int primary key references kontrahent on delete cascade,
+    uzyt_id int,
+    data timestamp not null default now()
+);
+
+create table if not exists baza_rabatowa (
+    baza int primary key,
+    nazwa varchar(100)
+);
+
+create table if not exists kontrahent_rabat (
+    id serial primary key,
+    kontr_id int not null references kontrahent on delete cascade,
+    baza int not null,
+    rabat numeric(9,2),
+    priorytet int not null default 0,
+    bezpiecznik char(1) not null default 'T',
+    min_marza numeric(9,2),
+    zeruj char(1) not null default 'N',
+    czas timestamp not null default now(),
+    offer_date date,
+    data_od date,
+    data_do date,
+    kurs numeric(12,4),
+    s_indeks varchar(50),
+    indeks_oryg varchar(50),
+    unique (kontr_id, baza)
+);
+
+create table if not exists motoprofit (
+    id serial primary key,
+    nip varchar(20) not null,
+    data_od date not null,
+    segment varchar(20),
+    mnoznik numeric(9,4)
+);
+
+create table if not exists sposob_platnosci (
+    sposob_plat_id int primary key,
+    nazwa varchar(100) not null,
+    dni int not null default 0
+);
+insert into sposob_platnosci values (1, 'Gotówka', 0), (2, 'Przelew 14 dni', 14), (3, 'Przelew 30 dni', 30) on conflict do nothing;
+
+create table if not exists obsluga (
+    obsluga_id int primary key,
+    nazwa varchar(100) not null
+);
+insert into obsluga values (1, 'Obsługa centralna'), (2, 'Obsługa terenowa') on conflict do nothing;
+
+create table if not exists faktor (
+    nazwa varchar(50) primary key
+);
+insert into faktor values ('Brak'), ('Faktor krajowy'), ('Faktor eksportowy') on conflict do nothing;
+
+create table if not exists status_spolki (
+    nr int primary key,
+    nazwa varchar(50) not null
+);
+insert into status_spolki values (0, 'nie jest'), (1, 'jest') on conflict do nothing;
+
+create table if not exists waluta (
+    nr_waluty int primary key,
+    symbol varchar(3) not null,
+    kurs numeric(12,4) not null
+);
+insert into waluta values (1, 'PLN', 1), (2, 'EUR', 4.25), (3, 'USD', 3.95) on conflict do nothing;
+
+create table if not exists wierzytelnosc (
+    wierz_id serial primary key,
+    kontr_id int not null references kontrahent on delete cascade,
+    filia_id int,
+    nr_dokumentu varchar(50),
+    kwota numeric(12,2) not null,
+    zaplacono numeric(12,2) not null default 0,
+    termin_platnosci date not null,
+    sposob_plat_id int,
+    wz char(1) not null default 'N'
+);
+
+create table if not exists dokument (
+    dok_id serial primary key,
+    kontr_id int references kontrahent on delete set null,
+    nr_dokumentu varchar(50),
+    data date not null default current_date
+);
+
+create table if not exists pozycja_oczekujaca (
+    poz_id serial primary key,
+    kontr_id int not null references kontrahent on delete cascade,
+    indeks varchar(50) not null,
+    ilosc numeric(12,3) not null,
+    cena numeric(12,2),
+    nr_waluty int not null default 1,
+    uzyt_id int
+);
+
+create table if not exists rezerwacja (
+    rez_id serial primary key,
+    kontr_id int not null references kontrahent on delete cascade,
+    indeks varchar(50) not null,
+    ilosc_blokady numeric(12,3) not null default 0,
+    ilosc_zlecenia numeric(12,3) not null default 0,
+    ilosc_specyfikacji numeric(12,3) not null default 0,
+    termin date not null
+);
+
+create table if not exists edi_kontrahent (
+    id serial primary key,
+    kontr_id int not null unique references kontrahent on delete cascade,
+    skrot varchar(40),
+    nazwa varchar(200),
+    edi_id varchar(50),
+    edi_id_type varchar(10),
+    miejscowosc varchar(100),
+    kod varchar(10),
+    ulica_nr varchar(100),
+    panstwo varchar(3),
+    nip varchar(20),
+    aktywny char(1) not null default 'T',
+    edi_id_nasze varchar(50),
+    edi_id_type_nasze varchar(10),
+    dodatkowe_dane text,
+    wymiana_typ varchar(20),
+    login varchar(100),
+    haslo varchar(100),
+    api_id varchar(100),
+    kod_umowy varchar(100),
+    host varchar(200)
+);
+
+create table if not exists edi_transmisja (
+    transmisja_id serial primary key,
+    unb_0020 varchar(14),
+    dialekt varchar(20),
+    data_utworzenia timestamp,
+    data_transmisji timestamp,
+    nadawca_id int,
+    odbiorca_id int,
+    kontekst varchar(20),
+    transmisja text,
+    status varchar(20),
+    powiazana int,
+    dok_id int,
+    uzyt_id int
+);
+
+create table if not exists edi_jednostka (
+    kontr_id int not null references kontrahent on delete cascade,
+    id_jednostki int not null,
+    nazwa varchar(20),
+    primary key (kontr_id, id_jednostki)
+);
+
+create table if not exists pna (
+    kod varchar(6) not null,
+    miejscowosc varchar(100) not null,
+    gmina varchar(100),
+    powiat varchar(100),
+    wojewodztwo varchar(50)
+);
+insert into baza_rabatowa values (1, 'Części silnikowe'), (2, 'Hamulce'), (3, 'Oleje') on conflict do nothing;

@@ -9,6 +9,8 @@ using System.Text;
 using System.Xml.Linq;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ProfiBiznesWS.Tests;
 
 /// <summary>

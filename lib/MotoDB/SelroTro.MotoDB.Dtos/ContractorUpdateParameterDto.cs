@@ -1,0 +1,9 @@
+namespace SelroTro.MotoDB.Dtos
+{
+    /// <summary>
+    /// Zmieniane pole kontrahenta (pole_id, wartosc).
+    /// </summary>
+    public class ContractorUpdateParameterDto : ContractorInsertParameterDto
+    {
+    }
+}

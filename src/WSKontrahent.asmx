@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSKontrahent.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSKontrahent" %>
