@@ -11,6 +11,7 @@ RUN=/tmp/pbws-$PORT
 
 dotnet build src/ProfiBiznesWS.csproj -nologo -v q
 
+[ -n "$(pg_lsclusters -h)" ] || pg_createcluster "$(ls /usr/lib/postgresql | sort -V | tail -n 1)" main > /dev/null
 read -r ver cluster _ <<< "$(pg_lsclusters -h | head -n 1)"
 pg_ctlcluster "$ver" "$cluster" start > /dev/null 2>&1 || true
 as_postgres() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -qtA "$@"; }
