@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using SelroTro.MotoDB;
+using SelroTro.MotoCls;
 
 namespace SelroTro.ProfiBiznesWS
 {

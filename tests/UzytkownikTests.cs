@@ -168,6 +168,8 @@ public class UzytkownikTests
         Assert.Equal(new[] { (f1.ToString(), "N"), (f2.ToString(), "T") }, filie.Select(r => (r["filia_id"], r["domyslna"])));
         Assert.True(bool.Parse(Call("ZapiszFilieDlaUzytkownika", Soap.Array("lista", f1) + $"<uzyt_id>{uzyt}</uzyt_id><domyslna_id>{f1}</domyslna_id>").Value));
         Assert.Single(Soap.Rows(Call("ZwrocFilieDlaUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id><admin>false</admin>")));
+        Assert.ThrowsAny<Exception>(() => Call("ZapiszFilieDlaUzytkownika", Soap.Array("lista", f2, -1) + $"<uzyt_id>{uzyt}</uzyt_id><domyslna_id>{f2}</domyslna_id>"));
+        Assert.Equal(f1.ToString(), Soap.Rows(Call("ZwrocFilieDlaUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id><admin>false</admin>")).Single()["filia_id"]);
         Assert.Equal(Soap.Sql("select count(*) from filia"), Soap.Rows(Call("ZwrocFilieDlaUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id><admin>true</admin>")).Length.ToString());
     }
 
