@@ -207,7 +207,7 @@ namespace SelroTro.MotoDB
 
         public DataTable ZwrocWszystkieFilie()
         {
-            return _polaczenie.ZwrocTabele("select * from filia order by filia_id");
+            return _polaczenie.ZwrocTabele(new Queries().ZwrocFilie);
         }
 
         public char ZapiszFilie(List<string> lista_insert, string skrot)
