@@ -325,3 +325,60 @@ create table if not exists pna (
     wojewodztwo varchar(50)
 );
 insert into baza_rabatowa values (1, 'Części silnikowe'), (2, 'Hamulce'), (3, 'Oleje') on conflict do nothing;
+
+-- WSSlowniki: discount groups (baza_rabatowa), discount profiles and the price-shaping dictionary
+alter table baza_rabatowa add column if not exists prawo_edycji char(1) not null default 'T';
+alter table baza_rabatowa add column if not exists min_marza numeric(9,2);
+alter table baza_rabatowa add column if not exists nowa char(1) not null default 'N';
+
+create table if not exists profil_rabatowy (
+    nr_prof serial primary key,
+    nazwa varchar(100) not null unique,
+    znacznik varchar(20)
+);
+
+create table if not exists slow_rab (
+    nr_grupy_rabatowej int not null references baza_rabatowa on delete cascade,
+    nr_profilu int not null references profil_rabatowy on delete cascade,
+    wartosc numeric(9,2) not null default 0,
+    primary key (nr_grupy_rabatowej, nr_profilu)
+);
+
+create table if not exists podgrupa_rabatowa (
+    id serial primary key,
+    nazwa varchar(100) not null
+);
+
+create table if not exists rotacja (
+    id serial primary key,
+    nazwa varchar(100) not null
+);
+
+create table if not exists przedzial_cenowy (
+    id serial primary key,
+    nazwa varchar(100) not null
+);
+
+create table if not exists slowniki_grupy_rabatowe (
+    nr_grupy int not null references baza_rabatowa on delete cascade,
+    id_podgrupy int not null default 0,
+    id_rotacji int not null default 0,
+    id_przedzialu int not null default 0,
+    nr_profilu int not null references profil_rabatowy on delete cascade,
+    wartosc numeric(9,2) not null default 0,
+    min_marza numeric(9,2),
+    primary key (nr_grupy, id_podgrupy, id_rotacji, id_przedzialu, nr_profilu)
+);
+
+create table if not exists kontrahent_grupa_rabatowa (
+    kontr_id int not null references kontrahent on delete cascade,
+    nr_grupy int not null references baza_rabatowa on delete cascade,
+    id_podgrupy int not null default 0,
+    id_rotacji int not null default 0,
+    id_przedzialu int not null default 0,
+    wartosc numeric(9,2),
+    min_marza numeric(9,2),
+    dla_wszystkich char(1) not null default 'N',
+    nr_profilu int,
+    primary key (kontr_id, nr_grupy, id_podgrupy, id_rotacji, id_przedzialu)
+);

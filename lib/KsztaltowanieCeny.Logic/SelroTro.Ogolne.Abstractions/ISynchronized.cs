@@ -1,0 +1,9 @@
+namespace SelroTro.Ogolne.Abstractions
+{
+    public interface ISynchronized
+    {
+        bool IsSynchronized();
+
+        void Synchronize();
+    }
+}

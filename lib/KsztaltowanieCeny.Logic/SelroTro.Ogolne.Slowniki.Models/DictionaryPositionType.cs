@@ -1,0 +1,13 @@
+namespace SelroTro.Ogolne.Slowniki.Models
+{
+    /// <summary>
+    /// Poziom pozycji w drzewie kształtowania cen.
+    /// </summary>
+    public enum DictionaryPositionType
+    {
+        ParentGroup,
+        SubGroup,
+        Rotation,
+        PriceInterval
+    }
+}
