@@ -325,3 +325,72 @@ create table if not exists pna (
     wojewodztwo varchar(50)
 );
 insert into baza_rabatowa values (1, 'Części silnikowe'), (2, 'Hamulce'), (3, 'Oleje') on conflict do nothing;
+
+-- WSSlowniki: contractor attributes, GTU codes, extra VAT procedures, colour markers
+create table if not exists atrybut_kontrahenta (
+    atrybut_id serial primary key,
+    nazwa varchar(100) not null unique
+);
+
+create table if not exists kontrahent_atrybut (
+    kontr_id int not null references kontrahent on delete cascade,
+    atrybut_id int not null references atrybut_kontrahenta on delete cascade,
+    primary key (kontr_id, atrybut_id)
+);
+
+-- rodzaj: A artykuł, S dokument sprzedaży, Z dokument zakupu
+create table if not exists gtu_definicja (
+    rodzaj char(1) not null,
+    kod varchar(20) not null,
+    opis varchar(300),
+    uzyt_id_dodal int,
+    data_dodania timestamp not null default now(),
+    uzyt_id_usunal int,
+    data_usuniecia timestamp,
+    primary key (rodzaj, kod)
+);
+
+create table if not exists gtu_dokument (
+    dok_id int not null,
+    doc_type varchar(20) not null,
+    kod varchar(20) not null,
+    uzyt_id int,
+    czas timestamp not null default now(),
+    primary key (dok_id, doc_type, kod)
+);
+
+create table if not exists procedury_vat_kontrahent (
+    kontr_id int primary key references kontrahent on delete cascade,
+    tp boolean not null,
+    sw boolean not null,
+    ee boolean not null,
+    mpp boolean not null
+);
+
+create table if not exists procedury_vat_artykul (
+    art_id int primary key,
+    ee boolean not null,
+    mr_t boolean not null,
+    mr_uz boolean not null
+);
+
+create table if not exists procedury_vat_dokument_zak (
+    dokmag_id int primary key,
+    imp boolean not null,
+    mpp boolean not null,
+    uzyt_id int,
+    czas timestamp not null default now()
+);
+
+-- rodzaj: A artykuł, K kontrahent
+create table if not exists znacznik_koloru (
+    rodzaj char(1) not null,
+    id_color int not null,
+    kolor varchar(9) not null,
+    opis varchar(100),
+    primary key (rodzaj, id_color)
+);
+insert into znacznik_koloru values
+    ('A', 1, '#FF0000', 'Czerwony'), ('A', 2, '#00B050', 'Zielony'), ('A', 3, '#0070C0', 'Niebieski'), ('A', 4, '#FFC000', 'Pomarańczowy'), ('A', 5, '#7030A0', 'Fioletowy'),
+    ('K', 1, '#FF0000', 'Czerwony'), ('K', 2, '#00B050', 'Zielony'), ('K', 3, '#0070C0', 'Niebieski'), ('K', 4, '#FFC000', 'Pomarańczowy'), ('K', 5, '#7030A0', 'Fioletowy')
+on conflict do nothing;
