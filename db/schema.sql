@@ -325,3 +325,75 @@ create table if not exists pna (
     wojewodztwo varchar(50)
 );
 insert into baza_rabatowa values (1, 'Części silnikowe'), (2, 'Hamulce'), (3, 'Oleje') on conflict do nothing;
+
+-- WSSlowniki: waluty, tabele kursów, stawki VAT, przeliczniki prefiksów, jednostki miary, faktorzy, adnotacje
+alter table waluta add column if not exists panstwo varchar(50);
+alter table waluta add column if not exists aktywna char(1) not null default 'T';
+alter table waluta add column if not exists domyslna char(1) not null default 'N';
+alter table waluta alter column kurs set default 1;
+create unique index if not exists waluta_symbol on waluta (symbol);
+update waluta set domyslna = 'T' where nr_waluty = 1 and not exists (select 1 from waluta where domyslna = 'T');
+alter table dokument add column if not exists nr_waluty int not null default 1;
+
+create table if not exists tabela_kursow (
+    id_tabeli serial primary key,
+    rodzaj char(1) not null,
+    numer varchar(50) not null,
+    data_obowiazywania date not null,
+    data_publikacji date not null,
+    unique (rodzaj, numer)
+);
+
+create table if not exists kurs_waluty (
+    id_tabeli int not null references tabela_kursow on delete cascade,
+    nr_waluty int not null references waluta on delete cascade,
+    kurs numeric(12,4) not null,
+    primary key (id_tabeli, nr_waluty)
+);
+
+create table if not exists stawka_vat (
+    nr_stawki int primary key,
+    procent int not null,
+    aktywna char(1) not null default 'T',
+    zwrotna char(1) not null default 'N'
+);
+insert into stawka_vat values (0, 0, 'T', 'T'), (1, 23, 'T', 'N'), (2, 5, 'T', 'N'), (3, 8, 'T', 'N'), (4, 0, 'T', 'N') on conflict do nothing;
+
+create table if not exists prefiks (
+    prefiks varchar(20) primary key,
+    przelicznik numeric not null default 1
+);
+
+create table if not exists jednostka_miary (
+    nr_jm serial primary key,
+    jm varchar(20) not null unique,
+    domyslna char(1) not null default 'N',
+    aktywna char(1) not null default 'T'
+);
+insert into jednostka_miary (jm, domyslna) values ('szt', 'T'), ('kpl', 'N') on conflict do nothing;
+
+alter table faktor add column if not exists nr_faktora serial;
+alter table faktor add column if not exists uwagi text;
+alter table faktor add column if not exists aktywny char(1) not null default 'T';
+alter table faktor add column if not exists zewnetrzny char(1) not null default 'N';
+
+create table if not exists adnotacja (
+    adn_id serial primary key,
+    aktywna char(1) not null default 'T',
+    nazwa varchar(100) not null,
+    tekst text,
+    na_fv char(1) not null default 'N',
+    na_wz char(1) not null default 'N',
+    na_faex char(1) not null default 'N',
+    na_fp char(1) not null default 'N',
+    nr_waluty int,
+    skonterm varchar(50),
+    kontr_id int,
+    uzyt_id int,
+    przedprocesowe char(1) not null default 'N',
+    przypomnienie char(1) not null default 'N',
+    taxfree_stopka char(1) not null default 'N',
+    split_payment_value numeric(12,2) not null default 0,
+    split_payment_currency boolean not null default false,
+    split_payment_pln boolean not null default false
+);
