@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSSlowniki.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSSlowniki" %>
