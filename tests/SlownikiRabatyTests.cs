@@ -107,10 +107,9 @@ public class SlownikiRabatyTests
         string Jednostka(int p, int wartosc) => $"<Position><DiscoutGroup>{g}</DiscoutGroup><SubGroup>{sg}</SubGroup><Rotation>0</Rotation><PriceInterval>0</PriceInterval></Position><ProfileNo>{p}</ProfileNo><Value>{wartosc}</Value><MinMargin>5</MinMargin>";
         Assert.Equal("true", Value("EdytujWartoscRabatu_ksztaltowanieCeny", $"<unit>{Jednostka(p1, 15)}</unit>"));
         Call("ZapiszRabatyDoProfilu_ksztaltowanieCeny", $"<lista><DiscoutGroupsUnit>{Jednostka(p2, 25)}</DiscoutGroupsUnit></lista>");
-        decimal Wartosc(string method, int p) => Json(method, $"<{(method == "GetAllContractorProfilesValues" ? "profileNo" : "profileId")}>{p}</>".Replace("</>", method == "GetAllContractorProfilesValues" ? "</profileNo>" : "</profileId>"))
-            .EnumerateArray().Single(u => u.GetProperty("Name").GetString() == pod).GetProperty("Value").GetDecimal();
-        Assert.Equal(15m, Wartosc("GetValuesFrom_slowniki_grupy_rabatowe", p1));
-        Assert.Equal(25m, Wartosc("GetAllContractorProfilesValues", p2));
+        decimal Wartosc(string method, string profil) => Json(method, profil).EnumerateArray().Single(u => u.GetProperty("Name").GetString() == pod).GetProperty("Value").GetDecimal();
+        Assert.Equal(15m, Wartosc("GetValuesFrom_slowniki_grupy_rabatowe", $"<profileId>{p1}</profileId>"));
+        Assert.Equal(25m, Wartosc("GetAllContractorProfilesValues", $"<profileNo>{p2}</profileNo>"));
         Assert.Equal(4, Json("DiscoutGroupsUnit").EnumerateArray().Count(u => u.GetProperty("Position").GetProperty("DiscoutGroup").GetInt32() == g));
 
         Call("RemoveDiscoutGroupFromDictionary", $"<positionId>{Pos(g, sg)}</positionId><positionType>SubGroup</positionType>");

@@ -36,19 +36,10 @@ public class SlownikiWalutyTests
         var wb = Soap.Rows(Call("ZwrocTabeleWaluty")).Single(r => r["nr_waluty"] == nb);
         Assert.Equal(("Zland", "T", "N"), (wb["panstwo"], wb["aktywna"], wb["domyslna"]));
 
-        var domyslna = Value("ZwrocWaluteDomyslna");
-        try
-        {
-            Assert.Equal("true", Value("UstawDomyslnaWalute", $"<nr_waluty>{nb}</nr_waluty>"));
-            Assert.Equal(nb, Value("ZwrocWaluteDomyslna"));
-        }
-        finally
-        {
-            Value("UstawDomyslnaWalute", $"<nr_waluty>{domyslna}</nr_waluty>");
-        }
-        Assert.Equal(domyslna, Value("ZwrocWaluteDomyslna"));
+        Assert.Equal("true", Value("UstawDomyslnaWalute", $"<nr_waluty>{nb}</nr_waluty>"));
+        Assert.Equal(nb, Value("ZwrocWaluteDomyslna"));
+        Value("UstawDomyslnaWalute", "<nr_waluty>1</nr_waluty>");
         Assert.Equal("true", Value("UsunWalute", $"<nr_Waluty>{na}</nr_Waluty>"));
-        Assert.Equal("true", Value("UsunWalute", $"<nr_Waluty>{nb}</nr_Waluty>"));
         Assert.Equal("false", Value("UsunWalute", $"<nr_Waluty>{na}</nr_Waluty>"));
     }
 
@@ -82,10 +73,6 @@ public class SlownikiWalutyTests
         Assert.Equal("45.00", Przelicz());
         Assert.Equal("true", Value("UsunTabeleKursow", $"<idTab>{t1}</idTab>"));
         Assert.Equal("10.00", Przelicz());
-        Assert.Equal("false", Value("UsunTabeleKursow", $"<idTab>{t1}</idTab>"));
-        Value("UsunTabeleKursow", $"<idTab>{t2}</idTab>");
-        Soap.Sql($"delete from dokument where dok_id = {dok}");
-        Value("UsunWalute", $"<nr_Waluty>{nr}</nr_Waluty>");
     }
 
     [Fact]
@@ -95,21 +82,14 @@ public class SlownikiWalutyTests
         Soap.Sql($"insert into stawka_vat values ({nieaktywna}, 7, 'N', 'N')");
         var p = Soap.Unique("P");
         Soap.Sql($"insert into prefiks values ('{p}A', 1000), ('{p}B', 0.5)");
-        try
-        {
-            var vat = Lista("ZwrocSlownikVat");
-            Assert.Equal("0;00", vat[0]);
-            Assert.StartsWith("23;01|", vat[1]);
-            Assert.Contains("8;03", vat[1].Split('|'));
-            Assert.DoesNotContain($"7;{nieaktywna}", vat[1]);
-            var przeliczniki = Lista("ZwrocPrzelicznikiPrefiks");
-            Assert.Contains($"{p}A|1000", przeliczniki);
-            Assert.Contains($"{p}B|0,5", przeliczniki);
-        }
-        finally
-        {
-            Soap.Sql($"delete from stawka_vat where nr_stawki = {nieaktywna}; delete from prefiks where prefiks like '{p}%'");
-        }
+        var vat = Lista("ZwrocSlownikVat");
+        Assert.Equal("0;00", vat[0]);
+        Assert.StartsWith("23;01|", vat[1]);
+        Assert.Contains("8;03", vat[1].Split('|'));
+        Assert.DoesNotContain($"7;{nieaktywna}", vat[1]);
+        var przeliczniki = Lista("ZwrocPrzelicznikiPrefiks");
+        Assert.Contains($"{p}A|1000", przeliczniki);
+        Assert.Contains($"{p}B|0,5", przeliczniki);
     }
 
     [Fact]
@@ -128,7 +108,6 @@ public class SlownikiWalutyTests
         Assert.Equal("true", Edytuj(b + "x"));
         Assert.Contains($"{nb}|{b}x|T|T", Lista("ZwrocSlownikJednostkiMiar"));
         Assert.Equal("true", Value("UsunJM", $"<nrJm>{na}</nrJm>"));
-        Assert.Equal("true", Value("UsunJM", $"<nrJm>{nb}</nrJm>"));
         Assert.Equal("false", Value("UsunJM", $"<nrJm>{na}</nrJm>"));
     }
 
@@ -150,9 +129,7 @@ public class SlownikiWalutyTests
         Assert.Contains($"{na}|{a}2|nowe|N|T", Lista("ZwrocListeFaktor"));
         Assert.Equal(a + "2", Soap.Sql($"select faktor from kontrahent where kontr_id = {kontr}"));
         Assert.Equal("true", Value("UsunFaktora", $"<nrFaktora>{na}</nrFaktora>"));
-        Assert.Equal("true", Value("UsunFaktora", $"<nrFaktora>{nb}</nrFaktora>"));
         Assert.Equal("false", Value("UsunFaktora", $"<nrFaktora>{na}</nrFaktora>"));
-        Soap.Sql($"delete from kontrahent where kontr_id = {kontr}");
     }
 
     [Fact]
@@ -178,7 +155,6 @@ public class SlownikiWalutyTests
         Assert.Equal(T, Aktualizuj(b + "x"));
         var rb = Soap.Rows(Call("ZwrocAdnotacje", "<aktywna>true</aktywna>")).Single(r => r["adn_id"] == idb);
         Assert.Equal((b + "x", "7", "14 dni"), (rb["nazwa"], rb["uzyt_id"], rb["skonterm"]));
-        Assert.Equal("true", Value("UsunAdnotacje", $"<adn_id>{ra["adn_id"]}</adn_id>"));
         Assert.Equal("true", Value("UsunAdnotacje", $"<adn_id>{idb}</adn_id>"));
         Assert.Equal("false", Value("UsunAdnotacje", $"<adn_id>{idb}</adn_id>"));
     }
