@@ -350,7 +350,7 @@ create table if not exists podgrupa_rabatowa (
 );
 
 create table if not exists rotacja (
-    id serial primary key,
+    rot_id serial primary key,
     nazwa varchar(100) not null
 );
 
@@ -489,6 +489,7 @@ create table if not exists prefiks (
     prefiks varchar(20) primary key,
     przelicznik numeric not null default 1
 );
+alter table prefiks add column if not exists pref_id serial unique;
 
 create table if not exists jednostka_miary (
     nr_jm serial primary key,
@@ -522,4 +523,64 @@ create table if not exists adnotacja (
     split_payment_value numeric(12,2) not null default 0,
     split_payment_currency boolean not null default false,
     split_payment_pln boolean not null default false
+);
+
+-- WSArtykul: articles and what every service reads of them (stock, MP stock, barcodes, supplier symbols, special prices)
+create table if not exists artykul (
+    art_id serial primary key,
+    prefiks varchar(20) not null,
+    indeks varchar(50) not null,
+    nazwa varchar(200),
+    nr_jm int,
+    nr_stawki int not null default 1,
+    cena_zbytu numeric(12,2) not null default 0,
+    nr_waluty_zbytu int not null default 1,
+    cena_zakupu numeric(12,2) not null default 0,
+    taryfa_celna varchar(20),
+    kod_kraju varchar(3),
+    manager_id int,
+    aktywny char(1) not null default 'T',
+    rot_id int,
+    uzyt_id int,
+    data_utworzenia timestamp not null default now(),
+    nowy char(1) not null default 'T',
+    nr_grupy int,
+    id_podgrupy int not null default 0,
+    id_rotacji int not null default 0,
+    id_przedzialu int not null default 0,
+    unique (prefiks, indeks)
+);
+
+create table if not exists stan_magazynowy (
+    art_id int not null references artykul on delete cascade,
+    nr_mag int not null,
+    stan numeric(12,3) not null default 0,
+    primary key (art_id, nr_mag)
+);
+
+create table if not exists stan_mp (
+    art_id int primary key references artykul on delete cascade,
+    stan int not null default 0
+);
+
+create table if not exists kod_kreskowy (
+    kod varchar(50) primary key,
+    art_id int not null references artykul on delete cascade,
+    typ varchar(10)
+);
+
+create table if not exists artykul_dostawca (
+    art_id int not null references artykul on delete cascade,
+    kontr_id int not null references kontrahent on delete cascade,
+    symbol varchar(50) not null,
+    primary key (art_id, kontr_id, symbol)
+);
+
+create table if not exists cena_specjalna (
+    art_id int not null references artykul on delete cascade,
+    kontr_id int not null references kontrahent on delete cascade,
+    cena numeric(12,2) not null,
+    data_od date not null,
+    data_do date not null,
+    primary key (art_id, kontr_id)
 );

@@ -45,7 +45,7 @@ namespace SelroTro.MotoDB.Slowniki.GrupyRabatowe
         /// </summary>
         internal static string Nazwa(string alias)
         {
-            return $"coalesce((select nazwa from przedzial_cenowy where id = {alias}.id_przedzialu), (select nazwa from rotacja where id = {alias}.id_rotacji), " +
+            return $"coalesce((select nazwa from przedzial_cenowy where id = {alias}.id_przedzialu), (select nazwa from rotacja where rot_id = {alias}.id_rotacji), " +
                 $"(select nazwa from podgrupa_rabatowa where id = {alias}.id_podgrupy), (select nazwa from baza_rabatowa where baza = {alias}.nr_grupy)) as nazwa";
         }
 

@@ -124,7 +124,7 @@ namespace SelroTro.MotoDB
                 "select concat((select 'parametry_profili;' where exists (select 1 from slow_rab where nr_grupy_rabatowej = @p0 and wartosc <> 0)), " +
                 "(select 'kontrahenci:' || string_agg(k.skrot, ',' order by k.skrot) || ';' from kontrahent_rabat r join kontrahent k on k.kontr_id = r.kontr_id where r.baza = @p0), " +
                 "(select 'KC:' || string_agg(distinct coalesce(pc.nazwa, r.nazwa, p.nazwa, b.nazwa), ',') || ';' from slowniki_grupy_rabatowe s join baza_rabatowa b on b.baza = s.nr_grupy " +
-                "left join podgrupa_rabatowa p on p.id = s.id_podgrupy left join rotacja r on r.id = s.id_rotacji left join przedzial_cenowy pc on pc.id = s.id_przedzialu where s.nr_grupy = @p0), " +
+                "left join podgrupa_rabatowa p on p.id = s.id_podgrupy left join rotacja r on r.rot_id = s.id_rotacji left join przedzial_cenowy pc on pc.id = s.id_przedzialu where s.nr_grupy = @p0), " +
                 "(select 'FMM:' || string_agg(distinct k.skrot, ',') || ';' from kontrahent_grupa_rabatowa g join kontrahent k on k.kontr_id = g.kontr_id where g.nr_grupy = @p0 and g.min_marza is not null))",
                 nrGrupy);
         }
@@ -172,7 +172,7 @@ namespace SelroTro.MotoDB
 
         public DataTable ZwrocRotacjeKsztaltowanieCeny()
         {
-            return _polaczenie.ZwrocTabele("select id, nazwa from rotacja order by id");
+            return _polaczenie.ZwrocTabele("select rot_id, nazwa from rotacja order by rot_id");
         }
 
         #endregion
