@@ -356,7 +356,9 @@ create table if not exists rotacja (
 
 create table if not exists przedzial_cenowy (
     id serial primary key,
-    nazwa varchar(100) not null
+    nazwa varchar(100) not null,
+    cena_od numeric(12,2),
+    cena_do numeric(12,2)
 );
 
 create table if not exists slowniki_grupy_rabatowe (
