@@ -584,3 +584,49 @@ create table if not exists cena_specjalna (
     data_do date not null,
     primary key (art_id, kontr_id)
 );
+
+-- WSArtykul: prefixes, rotation classes, kits, substitutes, regenerated articles, extra and supplier numbers
+alter table prefiks add column if not exists nazwa varchar(100);
+alter table prefiks add column if not exists manager_id int;
+alter table prefiks add column if not exists oferowany char(1) not null default 'N';
+alter table prefiks add column if not exists uzyt_id int;
+alter table rotacja add column if not exists opis text;
+alter table rotacja add column if not exists dni_od int;
+alter table rotacja add column if not exists dni_do int;
+alter table rotacja add column if not exists uzyt_id int;
+alter table artykul add column if not exists zestaw char(1) not null default 'N';
+alter table artykul add column if not exists regeneracja char(1) not null default 'N';
+
+create table if not exists zestaw (
+    zest_id int not null references artykul on delete cascade,
+    art_id int not null references artykul on delete cascade,
+    ilosc numeric(12,3) not null default 1,
+    primary key (zest_id, art_id)
+);
+
+create table if not exists zamiennik (
+    art_id int not null references artykul on delete cascade,
+    zam_id int not null references artykul on delete cascade,
+    typ int not null default 0,
+    primary key (art_id, zam_id)
+);
+create index if not exists zamiennik_zam_id on zamiennik (zam_id);
+
+create table if not exists regeneracja (
+    reg_id int primary key references artykul on delete cascade,
+    artzr_id int not null references artykul on delete cascade,
+    opis text,
+    tylko_fa char(1) not null default 'N'
+);
+
+create table if not exists regeneracja_mapowanie (
+    art_id int not null references artykul on delete cascade,
+    reg_id int not null references regeneracja on delete cascade,
+    primary key (art_id, reg_id)
+);
+
+create table if not exists artykul_numer (
+    art_id int not null references artykul on delete cascade,
+    numer varchar(50) not null,
+    primary key (art_id, numer)
+);

@@ -22,6 +22,302 @@ namespace SelroTro.MotoDB
                 .Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
         }
 
+        #region Prefiksy, rotacje, zestawy, zamienniki, regeneracja i numery
+
+        /// <summary>
+        /// Kolejne pola ListaInsert / ListaUpdate prefiksu i rotacji (po dwukropku typ, na który rzutowany jest tekst).
+        /// </summary>
+        private static readonly string[] PolaPrefiksu = { "nazwa", "manager_id:int", "oferowany", "przelicznik:numeric" },
+            PolaRotacji = { "opis", "dni_od:int", "dni_do:int" };
+
+        /// <summary>
+        /// Zamienniki (zam_id, typ) artykułu @p2, z @p4 także zamienniki jego zamienników (typ bliższego powiązania), z @p3 tylko
+        /// priorytetowe (typ 1).
+        /// </summary>
+        private const string Zamienniki =
+            "select distinct on (zam_id) zam_id, typ from (select zam_id, typ, 1 as poziom from zamiennik where art_id = @p2 union all " +
+            "select z2.zam_id, z2.typ, 2 from zamiennik z join zamiennik z2 on z2.art_id = z.zam_id where @p4 and z.art_id = @p2 and z2.zam_id <> @p2) z " +
+            "where not @p3 or typ = 1 order by zam_id, poziom";
+
+        /// <summary>
+        /// Prefiksy menedżera (&lt;= 0 - wszystkie).
+        /// </summary>
+        public string[] ZwrocPrefiksy(int menager_id)
+        {
+            return ZwrocPrefiksyOfer(menager_id, null);
+        }
+
+        /// <summary>
+        /// Prefiksy menedżera (&lt;= 0 - wszystkie) o znaczniku oferowany ('T'/'N'; null - każdym).
+        /// </summary>
+        public string[] ZwrocPrefiksyOfer(int menager_id, string oferowany)
+        {
+            return _polaczenie.ZwrocTabele("select prefiks from prefiks where (@p0 <= 0 or manager_id = @p0) and oferowany = coalesce(@p1, oferowany) order by prefiks",
+                menager_id, oferowany).Rows.Cast<DataRow>().Select(w => (string)w[0]).ToArray();
+        }
+
+        public DataTable ZwrocTabelePrefiks()
+        {
+            return _polaczenie.ZwrocTabele("select * from prefiks order by prefiks");
+        }
+
+        /// <summary>
+        /// Nowy prefiks z polami PolaPrefiksu; 'N' gdy prefiks już jest.
+        /// </summary>
+        public char ZapiszPrefiks(List<string> ListaInsert, string prefiks, int uzyt_id)
+        {
+            return Zapisz("prefiks", "prefiks", PolaPrefiksu, ListaInsert, prefiks, uzyt_id);
+        }
+
+        /// <summary>
+        /// Zmienia prefiks pref_id (także jego tekst); 'N' gdy nie ma go albo tekst ma inny prefiks.
+        /// </summary>
+        public char AktualizujPrefiks(List<string> ListaUpdate, string prefiks, int uzyt_id, int pref_id)
+        {
+            return Aktualizuj("prefiks", "prefiks", "pref_id", PolaPrefiksu, ListaUpdate, prefiks, uzyt_id, pref_id);
+        }
+
+        /// <summary>
+        /// Usuwa prefiks, którego nie ma żaden artykuł.
+        /// </summary>
+        public bool UsunPrefiks(string pref)
+        {
+            return _polaczenie.WykonajPolecenie("delete from prefiks where prefiks = @p0 and not exists (select 1 from artykul where prefiks = @p0)", pref) > 0;
+        }
+
+        public DataTable ZwrocTabeleRotacja()
+        {
+            return _polaczenie.ZwrocTabele("select * from rotacja order by rot_id");
+        }
+
+        /// <summary>
+        /// Nowa klasa rotacji z polami PolaRotacji; 'N' gdy nazwa zajęta.
+        /// </summary>
+        public char ZapiszRotacje(List<string> ListaInsert, string nazwaRotacji, int uzyt_id)
+        {
+            return Zapisz("rotacja", "nazwa", PolaRotacji, ListaInsert, nazwaRotacji, uzyt_id);
+        }
+
+        public char AktualizujRotacje(List<string> ListaUpdate, string nazwaRotacji, int uzyt_id, int rot_id)
+        {
+            return Aktualizuj("rotacja", "nazwa", "rot_id", PolaRotacji, ListaUpdate, nazwaRotacji, uzyt_id, rot_id);
+        }
+
+        public bool UsunRotacje(int rot_id)
+        {
+            return _polaczenie.WykonajPolecenie("delete from rotacja where rot_id = @p0", rot_id) > 0;
+        }
+
+        /// <summary>
+        /// Wiersze składowych zestawu (ceny bez kontrahenta) z dopisaną ilością: "…|ilosc".
+        /// </summary>
+        public string[] ZwrocListeSkladowychZestawu(int zestaw_id, int waluta, int waluta_domyslna, int nrMag, Dictionary<string, decimal> przeliczniki,
+            Dictionary<decimal, decimal> kursyExportowe, Dictionary<decimal, decimal> kursyDetaliczne, bool zwrocStanMP)
+        {
+            return Dopisz(Wiersze("where a.art_id in (select art_id from zestaw where zest_id = @p2) order by a.prefiks, a.indeks", 0, 'N', waluta, waluta_domyslna, nrMag,
+                true, zwrocStanMP, przeliczniki, kursyExportowe, kursyDetaliczne, zestaw_id), "select art_id, ilosc::text from zestaw where zest_id = @p0", zestaw_id);
+        }
+
+        /// <summary>
+        /// Zapisuje składowe "art_id|ilosc" zestawu i oznacza artykuł jako zestaw; znacznik 1 - zastępuje składowe, inny - dopisuje
+        /// (ilość istniejącej składowej zmienia). false gdy nie ma artykułu zestawu.
+        /// </summary>
+        public bool ZapiszZestaw(int zest_id, int znacznik, string[] listaInsert)
+        {
+            return _polaczenie.WykonajWTransakcji(p =>
+            {
+                if (p.WykonajPolecenie("update artykul set zestaw = @p1 where art_id = @p0", zest_id, znacznik != 1 || listaInsert.Length > 0 ? "T" : "N") == 0)
+                    return false;
+                if (znacznik == 1)
+                    p.WykonajPolecenie("delete from zestaw where zest_id = @p0", zest_id);
+                foreach (string[] s in listaInsert.Select(s => s.Split('|')))
+                    p.WykonajPolecenie("insert into zestaw values (@p0, @p1::int, replace(@p2, ',', '.')::numeric) on conflict (zest_id, art_id) do update set ilosc = excluded.ilosc",
+                        zest_id, s[0], s[1]);
+                return true;
+            });
+        }
+
+        /// <summary>
+        /// Dodaje zamiennik zam_id artykułu art_id (typ 1 - priorytetowy); false gdy już jest.
+        /// </summary>
+        public bool ZapiszZamiennik(int art_id, int zam_id, int typ_zamiennika)
+        {
+            return _polaczenie.WykonajPolecenie("insert into zamiennik values (@p0, @p1, @p2) on conflict do nothing", art_id, zam_id, typ_zamiennika) > 0;
+        }
+
+        public bool EdytujZamiennik(int art_id, int zam_id, int typ)
+        {
+            return _polaczenie.WykonajPolecenie("update zamiennik set typ = @p2 where art_id = @p0 and zam_id = @p1", art_id, zam_id, typ) > 0;
+        }
+
+        public bool UsunZamiennik(int art_id, int zam_id, int typ_zamiennika)
+        {
+            return _polaczenie.WykonajPolecenie("delete from zamiennik where art_id = @p0 and zam_id = @p1 and typ = @p2", art_id, zam_id, typ_zamiennika) > 0;
+        }
+
+        /// <summary>
+        /// Wiersze zamienników (patrz Zamienniki) z dopisanym typem: "…|typ".
+        /// </summary>
+        public string[] ZwrocListeZamiennikow(int art_id, int kontrId, char ujemny_rabat, int waluta, int waluta_domyslna, bool zaladujCene, int nrMag,
+            Dictionary<string, decimal> przeliczniki, Dictionary<decimal, decimal> kursyExportowe, Dictionary<decimal, decimal> kursyDetaliczne, bool zwrocStanMP,
+            bool czyTylkoPriorytetowe, bool loadAll)
+        {
+            return Dopisz(Wiersze("where a.art_id in (select zam_id from (" + Zamienniki + ") z) order by a.prefiks, a.indeks", kontrId, ujemny_rabat, waluta, waluta_domyslna,
+                nrMag, zaladujCene, zwrocStanMP, przeliczniki, kursyExportowe, kursyDetaliczne, art_id, czyTylkoPriorytetowe, loadAll),
+                Zamienniki, kontrId, nrMag, art_id, czyTylkoPriorytetowe, loadAll);
+        }
+
+        /// <summary>
+        /// Zamienniki do raportu: "art_id|prefiks|indeks|nazwa|typ|stan" (stan w magazynie nrMag, &lt;= 0 - we wszystkich).
+        /// </summary>
+        public string[] ZwrocListeZamiennikow(int art_id, int nrMag)
+        {
+            return _polaczenie.ZwrocTabele("select a.art_id || '|' || a.prefiks || '|' || a.indeks || '|' || coalesce(a.nazwa, '') || '|' || z.typ || '|' || " +
+                "coalesce((select sum(s.stan) from stan_magazynowy s where s.art_id = a.art_id and (@p1 <= 0 or s.nr_mag = @p1)), 0) " +
+                "from zamiennik z join artykul a on a.art_id = z.zam_id where z.art_id = @p0 order by a.prefiks, a.indeks", art_id, nrMag)
+                .Rows.Cast<DataRow>().Select(w => (string)w[0]).ToArray();
+        }
+
+        public bool CzyArtykulMaZamiennikiPriorytetowe(int art_id)
+        {
+            return (bool)_polaczenie.ZwrocWartosc("select exists (select 1 from zamiennik where art_id = @p0 and typ = 1)", art_id);
+        }
+
+        /// <summary>
+        /// Artykuły, których zamiennikiem jest artId.
+        /// </summary>
+        public int[] ZwrocArtykulyZastepowane(int artId)
+        {
+            return _polaczenie.ZwrocTabele("select art_id from zamiennik where zam_id = @p0 order by art_id", artId).Rows.Cast<DataRow>().Select(w => (int)w[0]).ToArray();
+        }
+
+        /// <summary>
+        /// Tworzy artykuł regenerowany (regeneracja 'T', prefiks i indeks źródłowego z "-R", jego nazwa i grupa, własna cena, jm, VAT,
+        /// menedżer, aktywność) i jego rekord regeneracji; false gdy nie ma artykułu źródłowego albo ma już regenerację.
+        /// </summary>
+        public bool ZapiszArtykulRegeneracja(int artzr_id, decimal cenaZbytu, int nrWalZbytu, int nr_jm, int nrStavkiVat, int uzyt_id, int manager_id, string opis, string aktywny)
+        {
+            return _polaczenie.WykonajPolecenie(
+                "with a as (insert into artykul (prefiks, indeks, nazwa, nr_grupy, cena_zbytu, nr_waluty_zbytu, nr_jm, nr_stawki, uzyt_id, manager_id, aktywny, regeneracja) " +
+                "select prefiks, indeks || '-R', nazwa, nr_grupy, @p1, @p2, @p3, @p4, @p5, @p6, @p8, 'T' from artykul where art_id = @p0 on conflict do nothing returning art_id) " +
+                "insert into regeneracja (reg_id, artzr_id, opis) select art_id, @p0, @p7 from a",
+                artzr_id, cenaZbytu, nrWalZbytu, nr_jm, nrStavkiVat, uzyt_id, manager_id, opis, aktywny) > 0;
+        }
+
+        /// <summary>
+        /// Zmienia artykuł regenerowany regeneracja_id i jego rekord regeneracji (opis, tylko_fa - tylko na fakturach).
+        /// </summary>
+        public bool EdytujArtykulRegeneracja(int regeneracja_id, decimal cenaZbytu, int nrWalZbytu, int nrJM, int nrStawkiVat, int uzyt_id, int manager_id, string opis,
+            string aktywny, string tylko_fa)
+        {
+            return _polaczenie.WykonajPolecenie(
+                "with r as (update regeneracja set opis = @p6, tylko_fa = @p8 where reg_id = @p0 returning reg_id) update artykul set cena_zbytu = @p1, " +
+                "nr_waluty_zbytu = @p2, nr_jm = @p3, nr_stawki = @p4, manager_id = @p5, aktywny = @p7 where art_id in (select reg_id from r)",
+                regeneracja_id, cenaZbytu, nrWalZbytu, nrJM, nrStawkiVat, manager_id, opis, aktywny, tylko_fa) > 0;
+        }
+
+        /// <summary>
+        /// Wiersz artykułu regenerowanego idReg w walucie waluta.
+        /// </summary>
+        public string ZwrocArtykulRegenerowany(int idReg, int kontrId, int waluta, bool zaladujCeny, int nrMag, bool zwrocStanMP)
+        {
+            return Wiersze("where a.art_id = @p2 and a.regeneracja = 'T'", kontrId, 'N', waluta, new SVKursyWalut().ZwrocWaluteDomyslna(), nrMag, zaladujCeny, zwrocStanMP,
+                null, null, null, idReg).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Przypisuje artykuły regeneracjom ("art_id|reg_id"); false gdy któraś regeneracja nie istnieje (jej pary są pomijane).
+        /// </summary>
+        public bool ZapiszMapowanieRegeneracji(string[] lista_artid_regid)
+        {
+            return _polaczenie.WykonajWTransakcji(p => lista_artid_regid.Select(m => m.Split('|')).Count(m => p.WykonajPolecenie(
+                "insert into regeneracja_mapowanie select @p0::int, reg_id from regeneracja where reg_id = @p1::int on conflict (art_id, reg_id) do update set art_id = excluded.art_id",
+                m[0], m[1]) > 0) == lista_artid_regid.Length);
+        }
+
+        /// <summary>
+        /// Dodatkowe numery artykułu.
+        /// </summary>
+        public string[] WczytajNumeryArtykulu(int art_id)
+        {
+            return _polaczenie.ZwrocTabele("select numer from artykul_numer where art_id = @p0 order by numer", art_id).Rows.Cast<DataRow>().Select(w => (string)w[0]).ToArray();
+        }
+
+        /// <summary>
+        /// Zastępuje dodatkowe numery artykułu podanymi (powtórzone raz).
+        /// </summary>
+        public bool ZapiszDodatkoweNumeryArtykulu(int art_id, string[] numery)
+        {
+            return _polaczenie.WykonajWTransakcji(p =>
+            {
+                p.WykonajPolecenie("delete from artykul_numer where art_id = @p0", art_id);
+                p.WykonajPolecenie("insert into artykul_numer select @p0, unnest(@p1) on conflict do nothing", art_id, numery);
+                return true;
+            });
+        }
+
+        public List<SelroTro.Ogolne.Dto.Artykuly.ArtykulNumerDostawcyDto> ZwrocNumeryDostawcy(int artId)
+        {
+            return _polaczenie.ZwrocTabele("select d.kontr_id, k.skrot, d.symbol from artykul_dostawca d join kontrahent k on k.kontr_id = d.kontr_id " +
+                "where d.art_id = @p0 order by k.skrot, d.symbol", artId).Rows.Cast<DataRow>()
+                .Select(w => new SelroTro.Ogolne.Dto.Artykuly.ArtykulNumerDostawcyDto { KontrId = (int)w[0], SkrotKontrahenta = w[1] as string, Symbol = (string)w[2] }).ToList();
+        }
+
+        /// <summary>
+        /// Dopisuje symbole artykułu u dostawców; zwraca liczbę nowych.
+        /// </summary>
+        public int ZapiszNumeryPowiazane(int artId, SelroTro.Ogolne.Dto.Artykuly.ArtykulNumerDostawcyDto[] numery)
+        {
+            return _polaczenie.WykonajPolecenie("insert into artykul_dostawca select @p0, unnest(@p1), unnest(@p2) on conflict do nothing",
+                artId, numery.Select(n => n.KontrId).ToArray(), numery.Select(n => n.Symbol).ToArray());
+        }
+
+        public int UsunNumeryPowiazaneDostawcy(int artId, int kontrId)
+        {
+            return _polaczenie.WykonajPolecenie("delete from artykul_dostawca where art_id = @p0 and kontr_id = @p1", artId, kontrId);
+        }
+
+        /// <summary>
+        /// Wstawia rekord (klucz = @p0, uzyt_id = @p1, pola z listy od @p2), o ile klucza jeszcze nie ma.
+        /// </summary>
+        private char Zapisz(string tabela, string klucz, string[] pola, List<string> lista, string wartosc, int uzyt_id)
+        {
+            pola = pola.Take(lista.Count).ToArray();
+            return _polaczenie.WykonajPolecenie("insert into " + tabela + " (" + klucz + ", uzyt_id" + string.Concat(pola.Select(p => ", " + p.Split(':')[0])) + ") select @p0, @p1" +
+                string.Concat(pola.Select((p, i) => ", " + Pole(p, i + 2))) + " where not exists (select 1 from " + tabela + " where " + klucz + " = @p0)",
+                new object[] { wartosc, uzyt_id }.Concat(lista).ToArray()) > 0 ? 'T' : 'N';
+        }
+
+        /// <summary>
+        /// Zmienia rekord id = @p0 (klucz = @p1, uzyt_id = @p2, pola z listy od @p3), o ile klucza nie ma inny rekord.
+        /// </summary>
+        private char Aktualizuj(string tabela, string klucz, string id, string[] pola, List<string> lista, string wartosc, int uzyt_id, int nr)
+        {
+            return _polaczenie.WykonajPolecenie("update " + tabela + " set " + klucz + " = @p1, uzyt_id = @p2" +
+                string.Concat(pola.Take(lista.Count).Select((p, i) => ", " + p.Split(':')[0] + " = " + Pole(p, i + 3))) +
+                " where " + id + " = @p0 and not exists (select 1 from " + tabela + " where " + klucz + " = @p1 and " + id + " <> @p0)",
+                new object[] { nr, wartosc, uzyt_id }.Concat(lista).ToArray()) > 0 ? 'T' : 'N';
+        }
+
+        /// <summary>
+        /// Parametr pola listy rzutowany na typ po dwukropku (pusty tekst - null, przecinek dziesiętny - kropka).
+        /// </summary>
+        private static string Pole(string pole, int nr)
+        {
+            return pole.Contains(":") ? "replace(nullif(@p" + nr + ", ''), ',', '.')::" + pole.Split(':')[1] : "@p" + nr;
+        }
+
+        /// <summary>
+        /// Dopisuje do wierszy artykułów "art_id|…" drugą kolumnę zapytania (art_id, wartość) dla ich art_id.
+        /// </summary>
+        private string[] Dopisz(string[] wiersze, string sql, params object[] parametry)
+        {
+            Dictionary<string, string> wartosci = _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>().ToDictionary(w => w[0].ToString(), w => w[1].ToString());
+            return wiersze.Select(w => w + "|" + wartosci[w.Split('|')[0]]).ToArray();
+        }
+
+        #endregion
+
         #region Wiersze artykułów
 
         /// <summary>
