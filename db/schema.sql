@@ -584,3 +584,65 @@ create table if not exists cena_specjalna (
     data_do date not null,
     primary key (art_id, kontr_id)
 );
+
+-- WSArtykul: barcode counters, photo folders, article locations, MP stock, lost sales and the orders of an article
+alter table prefiks add column if not exists nr_kodu int not null default 0;
+alter table prefiks add column if not exists sciezka_zdjec varchar(500);
+alter table magazyn add column if not exists mp char(1) not null default 'N';
+
+create table if not exists lokalizacja (
+    lok_id serial primary key,
+    nr_mag int not null references magazyn on delete cascade,
+    nazwa varchar(50) not null,
+    unique (nr_mag, nazwa)
+);
+
+-- domyslna: the article's default location in the warehouse; komis_domyslna: its default consignment location
+create table if not exists artykul_lokalizacja (
+    art_id int not null references artykul on delete cascade,
+    lok_id int not null references lokalizacja on delete cascade,
+    stan numeric(12,3) not null default 0,
+    domyslna char(1) not null default 'N',
+    komis_domyslna char(1) not null default 'N',
+    primary key (art_id, lok_id)
+);
+
+-- operacja: U taken off the location, Z its stock zeroed; stan: the stock before
+create table if not exists lokalizacja_hist (
+    art_id int not null,
+    lok_id int not null,
+    stan numeric(12,3),
+    uzyt_id int,
+    operacja char(1) not null,
+    czas timestamp not null default now()
+);
+
+-- MP stock is the stock of the warehouses marked mp 'T'; articles without stock rows there keep the value set from outside
+create or replace function przelicz_stany_mp() returns int language sql as $$
+    insert into stan_mp (art_id, stan)
+    select s.art_id, round(sum(s.stan))::int from stan_magazynowy s join magazyn m on m.nr_mag = s.nr_mag where m.mp = 'T' group by s.art_id
+    on conflict (art_id) do update set stan = excluded.stan;
+    select 0;
+$$;
+
+create table if not exists utracona_sprzedaz (
+    art_id int not null references artykul on delete cascade,
+    data date not null default current_date,
+    ilosc numeric(12,3) not null,
+    kontr_id int,
+    uzyt_id int
+);
+
+create table if not exists zamowienie (
+    zam_id serial primary key,
+    filia_id int,
+    kontr_id int,
+    data timestamp not null default now(),
+    nr_zamowienia varchar(50)
+);
+
+create table if not exists zamowienie_pozycja (
+    zam_id int not null references zamowienie on delete cascade,
+    art_id int not null references artykul on delete cascade,
+    ilosc numeric(12,3) not null default 0
+);

@@ -2,7 +2,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
+using SelroTro.MotoDB.Dtos;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
+using SelroTro.Ogolne.Abstractions.Articles;
+using SelroTro.Ogolne.Dto.Artykuly;
+using SelroTro.Ogolne.Models;
 
 namespace SelroTro.MotoDB
 {
@@ -21,6 +25,267 @@ namespace SelroTro.MotoDB
             return _polaczenie.ZwrocTabele("select nr_jm || '|' || jm || '|' || domyslna || '|' || aktywna from jednostka_miary order by jm")
                 .Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
         }
+
+        #region Kody kreskowe, zdjęcia, lokalizacje, stany i historia
+
+        /// <summary>
+        /// Kolejny numer kodu kreskowego prefiksu z jego licznika; 0 - nie ma takiego prefiksu.
+        /// </summary>
+        public int ZwrocNumerKoduKreskowego(string prefiks)
+        {
+            return _polaczenie.ZwrocWartosc("update prefiks set nr_kodu = nr_kodu + 1 where prefiks = @p0 returning nr_kodu", prefiks) as int? ?? 0;
+        }
+
+        /// <summary>
+        /// zapisz: dopisuje kod artykułowi (false, gdy kod jest zajęty); inaczej zmienia typ kodu artykułu (false, gdy artykuł go nie ma).
+        /// </summary>
+        public bool ZapiszEdytujKodKreskowy(string kod, int art_id, bool zapisz, string typ)
+        {
+            return _polaczenie.WykonajPolecenie(zapisz ? "insert into kod_kreskowy (kod, art_id, typ) values (@p0, @p1, @p2) on conflict do nothing"
+                : "update kod_kreskowy set typ = @p2 where kod = @p0 and art_id = @p1", kod, art_id, typ) == 1;
+        }
+
+        /// <summary>
+        /// Dopisuje artykułowi kody "kod[|typ]" (kody innych artykułów pomija); czyNadpisacKodyKreskowe - zamiast jego dotychczasowych kodów.
+        /// </summary>
+        public void ZapiszKodKreskowyUniv(int art_id, string[] listaKodow, bool czyNadpisacKodyKreskowe)
+        {
+            _polaczenie.WykonajWTransakcji(p => p.WykonajPolecenie("delete from kod_kreskowy where art_id = @p0 and @p1", art_id, czyNadpisacKodyKreskowe) +
+                p.WykonajPolecenie("insert into kod_kreskowy (kod, art_id, typ) select split_part(k, '|', 1), @p0, nullif(split_part(k, '|', 2), '') " +
+                    "from unnest(@p1::text[]) k on conflict do nothing", art_id, listaKodow));
+        }
+
+        /// <summary>
+        /// Kody kreskowe artykułu: "kod|typ".
+        /// </summary>
+        public string[] ZwrocListeKodowKreskowych(int art_id)
+        {
+            return _polaczenie.ZwrocTabele("select kod || '|' || coalesce(typ, '') from kod_kreskowy where art_id = @p0 order by kod", art_id)
+                .Rows.Cast<DataRow>().Select(w => (string)w[0]).ToArray();
+        }
+
+        /// <summary>
+        /// Artykuły inne niż idArtykulu, do których należą podane kody (kody zajęte przez inne artykuły).
+        /// </summary>
+        public List<ArtykulDto> ZwrocArtykuluNaPodstawieKodow(List<KodKreskowyDto> kodyKreskowe, int idArtykulu)
+        {
+            return _polaczenie.ZwrocTabele("select k.kod, a.art_id, a.prefiks, a.indeks, a.nazwa from kod_kreskowy k join artykul a on a.art_id = k.art_id " +
+                "where k.kod = any(@p0) and a.art_id <> @p1 order by k.kod", kodyKreskowe.Select(k => k.Kod).ToArray(), idArtykulu).Rows.Cast<DataRow>()
+                .Select(w => new ArtykulDto { ArtId = (int)w["art_id"], Prefiks = (string)w["prefiks"], Indeks = (string)w["indeks"], Nazwa = w["nazwa"] as string, KodKreskowy = (string)w["kod"] })
+                .ToList();
+        }
+
+        /// <summary>
+        /// Te artykuły "prefiks.indeks" z listy, które nie mają kodu kreskowego (w kolejności listy).
+        /// </summary>
+        public string[] ZwrocListeArtykulowBezKoduImport(string[] listaArt)
+        {
+            return _polaczenie.ZwrocTabele("select x from unnest(@p0::text[]) with ordinality l(x, n) join artykul a on a.prefiks || '.' || a.indeks = x " +
+                "where not exists (select 1 from kod_kreskowy k where k.art_id = a.art_id) order by n", new object[] { listaArt }).Rows.Cast<DataRow>().Select(w => (string)w[0]).ToArray();
+        }
+
+        /// <summary>
+        /// Zapisuje kody z wierszy "prefiks.indeks|kod"; zwraca wiersze niezapisane (brak artykułu lub kodu, kod innego artykułu).
+        /// </summary>
+        public string[] ZapiszListeKodowImport(string[] listaKodow)
+        {
+            return listaKodow.Where(l => _polaczenie.WykonajPolecenie("insert into kod_kreskowy (kod, art_id) select split_part(@p0, '|', 2), art_id from artykul " +
+                "where prefiks || '.' || indeks = split_part(@p0, '|', 1) and split_part(@p0, '|', 2) <> '' " +
+                "on conflict (kod) do update set typ = kod_kreskowy.typ where kod_kreskowy.art_id = excluded.art_id", l) == 0).ToArray();
+        }
+
+        /// <summary>
+        /// Zapisuje ścieżkę zdjęć (ustawienie sciezka_zdjec) i każdemu z prefiksów "A;B;…" przypisuje katalog ścieżka/prefiks, zakładając go na dysku.
+        /// </summary>
+        public void ZapiszSciezkiISynchronizuj(string iSciezka, string iPrefiksy)
+        {
+            _polaczenie.WykonajPolecenie("insert into ustawienia values ('sciezka_zdjec', @p0) on conflict (nazwa) do update set wartosc = excluded.wartosc", iSciezka);
+            foreach (string prefiks in iPrefiksy.Split(';'))
+            {
+                string katalog = System.IO.Path.Combine(iSciezka, prefiks);
+                if (_polaczenie.WykonajPolecenie("update prefiks set sciezka_zdjec = @p1 where prefiks = @p0", prefiks, katalog) == 1)
+                    System.IO.Directory.CreateDirectory(katalog);
+            }
+        }
+
+        /// <summary>
+        /// Katalogi zdjęć prefiksów: "prefiks|sciezka".
+        /// </summary>
+        public string[] ZwrocSciezkiZdjecDoPrefiksow()
+        {
+            return _polaczenie.ZwrocTabele("select prefiks || '|' || sciezka_zdjec from prefiks where sciezka_zdjec is not null order by prefiks")
+                .Rows.Cast<DataRow>().Select(w => (string)w[0]).ToArray();
+        }
+
+        /// <summary>
+        /// Domyślne lokalizacje podanych artykułów w magazynie.
+        /// </summary>
+        public ArticleLocationDto[] ZwrocLokalizacjeArtykulow(int[] artykuly_id, int nr_magazynu)
+        {
+            return _polaczenie.ZwrocTabele("select al.art_id, l.nazwa from artykul_lokalizacja al join lokalizacja l on l.lok_id = al.lok_id " +
+                "where al.art_id = any(@p0) and l.nr_mag = @p1 and al.domyslna = 'T' order by al.art_id", artykuly_id, nr_magazynu).Rows.Cast<DataRow>()
+                .Select(w => new ArticleLocationDto { ArticleId = (int)w["art_id"], Location = (string)w["nazwa"] }).ToArray();
+        }
+
+        /// <summary>
+        /// Ustawia artykułom lokalizację o nazwie lokacja (zakładaną, gdy jej brak) jako domyślną w magazynie.
+        /// </summary>
+        public void UstawLokalizacjeArtykulow(string lokacja, int nr_magazynu, int[] artykuly_id)
+        {
+            _polaczenie.WykonajWTransakcji(p => p.WykonajPolecenie("insert into lokalizacja (nr_mag, nazwa) values (@p0, @p1) on conflict do nothing", nr_magazynu, lokacja) +
+                p.WykonajPolecenie("update artykul_lokalizacja al set domyslna = 'N' from lokalizacja l where l.lok_id = al.lok_id and l.nr_mag = @p0 and al.art_id = any(@p1)",
+                    nr_magazynu, artykuly_id) +
+                p.WykonajPolecenie("insert into artykul_lokalizacja (art_id, lok_id, domyslna) select unnest(@p2), lok_id, 'T' from lokalizacja where nr_mag = @p0 and nazwa = @p1 " +
+                    "on conflict (art_id, lok_id) do update set domyslna = 'T'", nr_magazynu, lokacja, artykuly_id));
+        }
+
+        /// <summary>
+        /// Artykuły lokalizacji ze stanem na niej i w jej magazynie.
+        /// </summary>
+        public List<Article> GetArticlesForLocationAndWareHouse(int locationID)
+        {
+            return ArtykulyNaLokalizacji("", locationID);
+        }
+
+        /// <summary>
+        /// Artykuły, dla których lokalizacja jest domyślna (także domyślna komisu).
+        /// </summary>
+        public List<Article> CheckIfLocationIsDefault(int locationID)
+        {
+            return ArtykulyNaLokalizacji(" and (al.domyslna = 'T' or al.komis_domyslna = 'T')", locationID);
+        }
+
+        private List<Article> ArtykulyNaLokalizacji(string warunek, int locationID)
+        {
+            return _polaczenie.ZwrocTabele("select a.art_id, a.prefiks, a.indeks, a.nazwa, al.stan, coalesce(s.stan, 0) as stan_mag from artykul_lokalizacja al " +
+                "join artykul a on a.art_id = al.art_id join lokalizacja l on l.lok_id = al.lok_id left join stan_magazynowy s on s.art_id = al.art_id and s.nr_mag = l.nr_mag " +
+                "where al.lok_id = @p0" + warunek + " order by a.prefiks, a.indeks", locationID).Rows.Cast<DataRow>()
+                .Select(w => new Article { Id = (int)w["art_id"], Prefix = (string)w["prefiks"], Index = (string)w["indeks"], Name = w["nazwa"] as string,
+                    LocationStock = (decimal)w["stan"], WareHouseStock = (decimal)w["stan_mag"] }).ToList();
+        }
+
+        /// <summary>
+        /// Zeruje niezerowe stany artykułów na lokalizacji (w historii użytkownika jako 'Z'); domyślne lokalizacje komisu tylko przy komis_domyslna.
+        /// </summary>
+        public bool ResetTotalState(int locationID, int userID, bool komis_domyslna)
+        {
+            return _polaczenie.WykonajPolecenie("with z as (update artykul_lokalizacja n set stan = 0 from artykul_lokalizacja s " +
+                "where s.art_id = n.art_id and s.lok_id = n.lok_id and n.lok_id = @p0 and s.stan <> 0 and (@p2 or s.komis_domyslna = 'N') returning n.art_id, n.lok_id, s.stan) " +
+                "insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, lok_id, stan, @p1, 'Z' from z", locationID, userID, komis_domyslna) > 0;
+        }
+
+        /// <summary>
+        /// Zdejmuje z lokalizacji wszystkie artykuły albo (onlyZeroAndNotDefaultLocations) tylko te z zerowym stanem, dla których nie jest domyślna.
+        /// </summary>
+        public bool RemoveArticlesFromLocation(int locationID, int userID, bool onlyZeroAndNotDefaultLocations)
+        {
+            return UsunZLokalizacji("lok_id = @p1 and (not @p2 or stan = 0 and domyslna = 'N' and komis_domyslna = 'N')", userID, locationID, onlyZeroAndNotDefaultLocations) > 0;
+        }
+
+        /// <summary>
+        /// Zdejmuje z lokalizacji artykuły z zerowym stanem, dla których nie jest domyślna (domyślnej komisu - tylko przy komis_domyslna).
+        /// </summary>
+        public bool RemoveArticlesWithZeroLocation(int locationID, int userID, bool komis_domyslna)
+        {
+            return UsunZLokalizacji("lok_id = @p1 and stan = 0 and domyslna = 'N' and (@p2 or komis_domyslna = 'N')", userID, locationID, komis_domyslna) > 0;
+        }
+
+        /// <summary>
+        /// Zdejmuje z każdej lokalizacji artykuły z zerowym stanem, dla których nie jest domyślna; komunikat dla każdej lokalizacji.
+        /// </summary>
+        public List<string> RemoveAllArticlesWithZeroLication(List<int> locationIDs, int userID)
+        {
+            return locationIDs.Select(l => _polaczenie.ZwrocWartosc("select nazwa from lokalizacja where lok_id = @p0", l) is string nazwa
+                ? $"Lokalizacja {nazwa}: zdjęte artykuły z zerowym stanem: {UsunZLokalizacji("lok_id = @p1 and stan = 0 and domyslna = 'N' and komis_domyslna = 'N'", userID, l)}"
+                : $"Brak lokalizacji {l}").ToList();
+        }
+
+        /// <summary>
+        /// Zdejmuje wszystkie artykuły ze wszystkich lokalizacji magazynu.
+        /// </summary>
+        public bool RemoveArticlesForWareHouse(int wareHouseID, int userID)
+        {
+            return UsunZLokalizacji("lok_id in (select lok_id from lokalizacja where nr_mag = @p1)", userID, wareHouseID) > 0;
+        }
+
+        public bool RemoveArticleFromLocalisation(Article article, int localisationId, int userId)
+        {
+            return UsunZLokalizacji("art_id = @p1 and lok_id = @p2", userId, article.Id, localisationId) > 0;
+        }
+
+        /// <summary>
+        /// Usuwa powiązania artykułów z lokalizacjami spełniające warunek (parametry od @p1), zapisując je w historii użytkownika jako 'U'; zwraca ich liczbę.
+        /// </summary>
+        private int UsunZLokalizacji(string warunek, int userID, params object[] parametry)
+        {
+            return _polaczenie.WykonajPolecenie("with u as (delete from artykul_lokalizacja where " + warunek + " returning art_id, lok_id, stan) " +
+                "insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, lok_id, stan, @p0, 'U' from u", new object[] { userID }.Concat(parametry).ToArray());
+        }
+
+        /// <summary>
+        /// Stany podanych artykułów w magazynach.
+        /// </summary>
+        public List<WarehouseStock> ReturnStockStatusForItem(List<int> artIds)
+        {
+            return _polaczenie.ZwrocTabele("select s.art_id, s.nr_mag, m.nazwa, s.stan from stan_magazynowy s left join magazyn m on m.nr_mag = s.nr_mag " +
+                "where s.art_id = any(@p0) order by s.art_id, s.nr_mag", artIds.ToArray()).Rows.Cast<DataRow>()
+                .Select(w => new WarehouseStock { ArticleId = (int)w["art_id"], WareHouseId = (int)w["nr_mag"], WareHouseName = w["nazwa"] as string, Stock = (decimal)w["stan"] }).ToList();
+        }
+
+        /// <summary>
+        /// Zapisuje stan MP artykułu.
+        /// </summary>
+        public void AktualizujStanMP(int art_id, int stan)
+        {
+            _polaczenie.WykonajPolecenie("insert into stan_mp (art_id, stan) select art_id, @p1 from artykul where art_id = @p0 " +
+                "on conflict (art_id) do update set stan = excluded.stan", art_id, stan);
+        }
+
+        /// <summary>
+        /// Przelicza stany MP procedurą przelicz_stany_mp: 0 - poprawnie, 1 - błąd.
+        /// </summary>
+        public int AktualizujStanyMP()
+        {
+            try
+            {
+                return (int)_polaczenie.ZwrocWartosc("select przelicz_stany_mp()");
+            }
+            catch (System.Exception)
+            {
+                return 1;
+            }
+        }
+
+        /// <summary>
+        /// Ilość sprzedaży utraconej na artykule w okresie (daty włącznie).
+        /// </summary>
+        public decimal UtraconaSprzedaz(int artId, System.DateTime dataOd, System.DateTime dataDo)
+        {
+            return (decimal)_polaczenie.ZwrocWartosc("select coalesce(sum(ilosc), 0) from utracona_sprzedaz where art_id = @p0 and data between @p1::date and @p2::date",
+                artId, dataOd, dataDo);
+        }
+
+        /// <summary>
+        /// Pozycje zamówień filii z artykułem od dnia dataOd (YYYY-MM-DD).
+        /// </summary>
+        public DataTable ZaladujZamowieniaDlaArtykulu(int art_id, int filia_id, string dataOd)
+        {
+            return _polaczenie.ZwrocTabele("select z.zam_id, z.nr_zamowienia, z.data, z.kontr_id, k.skrot, p.ilosc from zamowienie z join zamowienie_pozycja p on p.zam_id = z.zam_id " +
+                "left join kontrahent k on k.kontr_id = z.kontr_id where p.art_id = @p0 and z.filia_id = @p1 and z.data >= @p2::date order by z.data, z.zam_id", art_id, filia_id, dataOd);
+        }
+
+        public int CountNewArticles()
+        {
+            return (int)_polaczenie.ZwrocWartosc("select count(*)::int from artykul where nowy = 'T'");
+        }
+
+        public bool SetNewArticlesAsHandled()
+        {
+            _polaczenie.WykonajPolecenie("update artykul set nowy = 'N' where nowy = 'T'");
+            return true;
+        }
+
+        #endregion
 
         #region Wiersze artykułów
 
