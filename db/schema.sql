@@ -631,6 +631,7 @@ create table if not exists artykul_numer (
     art_id int not null references artykul on delete cascade,
     numer varchar(50) not null,
     primary key (art_id, numer)
+);
 
 -- WSArtykul: barcode counters, photo folders, article locations, MP stock, lost sales and the orders of an article
 alter table prefiks add column if not exists nr_kodu int not null default 0;
