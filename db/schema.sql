@@ -584,3 +584,9 @@ create table if not exists cena_specjalna (
     data_do date not null,
     primary key (art_id, kontr_id)
 );
+
+-- WSArtykul: article lists, lookup and maintenance (regeneration flag, last changer, record version, prefix.index lookups)
+alter table artykul add column if not exists regeneracja char(1) not null default 'N';
+alter table artykul add column if not exists zmienil int;
+alter table artykul add column if not exists record_update int not null default 0;
+create index if not exists artykul_prefiks_indeks on artykul ((prefiks || '.' || indeks));
