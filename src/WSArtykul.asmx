@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSArtykul.cs" Class="SelroTro.ProfiBiznesWS.WSArtykul" %>
