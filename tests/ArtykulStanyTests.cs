@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Xml;
 using System.Xml.Linq;
 using Xunit;
 
@@ -103,21 +102,13 @@ public class ArtykulStanyTests
         Assert.Equal(new[] { p + "/2", p + "/3" }, zamowienia.Select(r => r["nr_zamowienia"]));
     }
 
-    /// <summary>Calls an operation by its MessageName: SOAPAction with the spaces, element names XML-encoded (_x0020_).</summary>
-    static string Operacja(string messageName)
-    {
-        var element = XmlConvert.EncodeLocalName(messageName);
-        var response = Soap.Post(Service + ".asmx", Ns, messageName, Soap.Envelope(Ns, element, ""), Soap.Cookie(DateTime.Now));
-        return XDocument.Parse(response.Content.ReadAsStringAsync().Result).Descendants(XName.Get(element + "Result", Ns)).Single().Value;
-    }
-
     [Fact]
     public void NewArticlesAreCountedAndMarkedHandled()
     {
         var p = Soap.Unique("N");
         int a = Art(p, "1"), b = Art(p, "2");
-        Assert.True(int.Parse(Operacja("Count new articles")) >= 2);
-        Assert.Equal("true", Operacja("Set all new articles as handled"));
+        Assert.True(int.Parse(Value("Count new articles")) >= 2);
+        Assert.Equal("true", Value("Set all new articles as handled"));
         Assert.Equal("NN", Soap.Sql($"select string_agg(nowy, '') from artykul where art_id in ({a}, {b})"));
         Assert.Contains("did not recognize", Assert.Throws<Exception>(() => Call("CountNewArticles")).Message);
     }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
+using System.Xml;
 using System.Xml.Linq;
 using Xunit;
 
@@ -45,17 +46,19 @@ public static class Soap
 
     /// <summary>Calls a method with a fresh cookie (or the given one) and returns its result element, null when absent.</summary>
     public static XElement Call(string service, string ns, string method, string body = "", string cookie = "") =>
-        Respond(service, ns, method, body, cookie)?.Element(XName.Get(method + "Result", ns));
+        Respond(service, ns, method, body, cookie)?.Element(XName.Get(XmlConvert.EncodeLocalName(method) + "Result", ns));
 
-    /// <summary>The method's whole response element (result and out parameters).</summary>
+    /// <summary>The method's whole response element (result and out parameters); a MessageName with spaces travels as
+    /// such in the SOAPAction and XML-encoded (_x0020_) in the element names.</summary>
     public static XElement Respond(string service, string ns, string method, string body = "", string cookie = "")
     {
-        var response = Post(service + ".asmx", ns, method, Envelope(ns, method, body), cookie == "" ? Cookie(DateTime.Now) : cookie);
+        var element = XmlConvert.EncodeLocalName(method);
+        var response = Post(service + ".asmx", ns, method, Envelope(ns, element, body), cookie == "" ? Cookie(DateTime.Now) : cookie);
         var xml = XDocument.Parse(response.Content.ReadAsStringAsync().Result);
         var fault = xml.Descendants().FirstOrDefault(e => e.Name.LocalName == "Fault");
         if (fault != null)
             throw new Exception(fault.ToString());
-        return xml.Descendants(XName.Get(method + "Response", ns)).FirstOrDefault();
+        return xml.Descendants(XName.Get(element + "Response", ns)).FirstOrDefault();
     }
 
     public static string[] Strings(XElement result) => result.Elements().Select(e => e.Value).ToArray();

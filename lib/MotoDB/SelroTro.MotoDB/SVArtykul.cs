@@ -924,6 +924,23 @@ namespace SelroTro.MotoDB
             return tabela.Rows.Count > 0 ? tabela.Rows[0] : tabela.NewRow();
         }
 
+        /// <summary>
+        /// Prefiks i indeks artykułu; null gdy go nie ma.
+        /// </summary>
+        public NumerMotonetDto ZwrocPrefiksIndeks(int artId)
+        {
+            return _polaczenie.ZwrocTabele("select prefiks, indeks from artykul where art_id = @p0", artId).Rows.Cast<DataRow>()
+                .Select(w => new NumerMotonetDto { Prefiks = (string)w["prefiks"], Indeks = (string)w["indeks"] }).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// "prefiks.indeks" artykułu o kodzie kreskowym; null gdy kodu nie ma.
+        /// </summary>
+        public string ZwrocPrefiksIndeksKodKreskowy(string kod)
+        {
+            return (string)_polaczenie.ZwrocWartosc("select a.prefiks || '.' || a.indeks from kod_kreskowy k join artykul a on a.art_id = k.art_id where k.kod = @p0", kod);
+        }
+
         private Dtos.SimpleArticleDto ProstyArtykul(string warunek, params object[] parametry)
         {
             return _polaczenie.ZwrocTabele("select a.art_id, a.prefiks, a.indeks, a.nazwa from artykul a " + warunek + " order by a.art_id limit 1", parametry)
