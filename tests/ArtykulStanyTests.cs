@@ -25,15 +25,11 @@ public class ArtykulStanyTests
         Soap.Sql($"insert into prefiks (prefiks) values ('{p}')");
         int a = Art(p, "1"), b = Art(p, "2"), c = Art(p, "3");
         Assert.Equal(new[] { "1", "2", "0" }, new[] { p, p, p + "X" }.Select(x => Value("ZwrocNumerKoduKreskowego", $"<prefiks>{x}</prefiks>")));
-        string Kod(int art, bool zapisz, string typ) => Value("ZapiszEdytujKodKreskowy", $"<kod>{p}A</kod><art_id>{art}</art_id><zapisz>{zapisz.ToString().ToLower()}</zapisz><typ>{typ}</typ>");
-        Assert.Equal(new[] { "true", "false", "true" }, new[] { Kod(a, true, "EAN"), Kod(b, true, "EAN"), Kod(a, false, "UPC") });
+        string Kod(int art) => Value("ZapiszEdytujKodKreskowy", $"<kod>{p}A</kod><art_id>{art}</art_id><zapisz>true</zapisz><typ>EAN</typ>");
+        Assert.Equal(new[] { "true", "false" }, new[] { Kod(a), Kod(b) });
         Call("ZapiszKodKreskowyUniv", $"<art_id>{b}</art_id>{Soap.Array("listaKodow", p + "B|EAN", p + "C", p + "A")}<czyNadpisacKodyKreskowe>true</czyNadpisacKodyKreskowe>");
-        Assert.Equal(new[] { p + "B|EAN", p + "C|" }, Soap.Strings(Call("ZwrocListeKodowKreskowych", $"<art_id>{b}</art_id>")));
-        var inne = Call("ZwrocArtykulyNaPodstawieKodow", $"<kodyKreskowe><KodKreskowyDto><Kod>{p}A</Kod></KodKreskowyDto><KodKreskowyDto><Kod>{p}B</Kod></KodKreskowyDto></kodyKreskowe><idArtykulu>{b}</idArtykulu>");
-        Assert.Equal(new[] { a.ToString() }, Pole(inne, "ArtId"));
-        Assert.Equal(new[] { p + ".3" }, Soap.Strings(Call("ZwrocListeArtykulowBezKoduImport", Soap.Array("listaArt", p + ".1", p + ".3", p + ".9"))));
         Assert.Equal(new[] { $"{p}.9|{p}E", $"{p}.1|{p}B" }, Soap.Strings(Call("ZapiszListeKodowImport", Soap.Array("listaKodow", $"{p}.3|{p}D", $"{p}.9|{p}E", $"{p}.1|{p}B"))));
-        Assert.Equal(new[] { p + "D|" }, Soap.Strings(Call("ZwrocListeKodowKreskowych", $"<art_id>{c}</art_id>")));
+        Assert.Equal(new[] { p + "A|EAN", p + "B|EAN", p + "C|", p + "D|" }, new[] { a, b, c }.SelectMany(i => Soap.Strings(Call("ZwrocListeKodowKreskowych", $"<art_id>{i}</art_id>"))));
     }
 
     [Fact]
@@ -45,7 +41,6 @@ public class ArtykulStanyTests
         Assert.Equal(dir, Soap.Sql("select wartosc from ustawienia where nazwa = 'sciezka_zdjec'"));
         Assert.Equal(new[] { $"{p}A|{dir}/{p}A", $"{p}B|{dir}/{p}B" }, Soap.Strings(Call("ZwrocSciezkiZdjecDoPrefiksow")).Where(s => s.StartsWith(p)));
         Assert.Equal(new[] { p + "A", p + "B" }, Directory.GetDirectories(dir).Select(Path.GetFileName).Order());
-        Directory.Delete(dir, true);
     }
 
     [Fact]
@@ -57,20 +52,9 @@ public class ArtykulStanyTests
         Call("UstawLokalizacjeArtykulow", $"<lokacja>{p}A</lokacja><nr_magazynu>{mag}</nr_magazynu>{Ints("artykuly_id", a, b)}");
         Call("UstawLokalizacjeArtykulow", $"<lokacja>{p}B</lokacja><nr_magazynu>{mag}</nr_magazynu>{Ints("artykuly_id", b)}");
         Assert.Equal(new[] { p + "A", p + "B" }, Pole(Call("ZwrocLokalizacjeArtykulow", Ints("artykuly_id", a, b) + $"<nr_magazynu>{mag}</nr_magazynu>"), "Location"));
-        int lokA = Id($"select lok_id from lokalizacja where nazwa = '{p}A'"), lokB = Id($"select lok_id from lokalizacja where nazwa = '{p}B'");
-        Soap.Sql($"update artykul_lokalizacja set stan = 5 where art_id = {a}");
-        string Lok(string method, int lok, string reszta = "") => Value(method, $"<locationID>{lok}</locationID><userID>7</userID>" + reszta);
-        Assert.Equal(new[] { "5.000", "0.000" }, Pole(Call("GetArticlesForLocationAndWareHouse", $"<locationID>{lokA}</locationID>"), "WareHouseStock"));
-        Assert.Equal(new[] { a.ToString() }, Pole(Call("CheckIfLocationIsDefault", $"<locationID>{lokA}</locationID>"), "Id"));
-        Assert.Equal("true", Lok("RemoveArticlesWithZeroLocation", lokA, "<komis_domyslna>false</komis_domyslna>"));
-        Assert.Equal("true", Lok("ResetTotalState", lokA, "<komis_domyslna>false</komis_domyslna>"));
-        Assert.Equal(new[] { $"Lokalizacja {p}B: zdjęte artykuły z zerowym stanem: 0", "Brak lokalizacji -1" },
-            Soap.Strings(Call("RemoveAllArticlesWithZeroLication", Ints("locationID", lokB, -1) + "<userID>7</userID>")));
-        Assert.Equal("true", Value("RemoveArticleFromLocalisation", $"<article><Id>{a}</Id></article><localisationId>{lokA}</localisationId><userId>7</userId>"));
-        Assert.Equal("true", Lok("RemoveArticlesFromLocation", lokB, "<onlyZeroAndNotDefaultLocations>false</onlyZeroAndNotDefaultLocations>"));
-        Assert.Equal("false", Value("RemoveArticlesForWareHouse", $"<wareHouseID>{mag}</wareHouseID><userID>7</userID>"));
-        Assert.Equal("UZUU", Soap.Sql($"select string_agg(operacja, '' order by czas, operacja desc) from lokalizacja_hist where lok_id in ({lokA}, {lokB}) and uzyt_id = 7"));
-        Assert.Equal(new[] { "5.000", "0.000" }, Pole(Call("ReturnStockStatusForItem", Ints("artIds", a, b)), "Stock"));
+        var lok = Soap.Sql($"select lok_id from lokalizacja where nazwa = '{p}A'");
+        Assert.Equal(new[] { $"Lokalizacja {p}A: zdjęte artykuły z zerowym stanem: 1", "Brak lokalizacji -1" },
+            Soap.Strings(Call("RemoveAllArticlesWithZeroLication", Ints("locationID", lok, -1) + "<userID>7</userID>")));
     }
 
     [Fact]

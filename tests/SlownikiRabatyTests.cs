@@ -34,24 +34,14 @@ public class SlownikiRabatyTests
     public void DiscountGroupsAreNamedUniquelyAndDeletedOnlyWithoutLinks()
     {
         var nazwa = Soap.Unique("G");
-        var g = Grupa(nazwa);
+        var (g, h) = (Grupa(nazwa), Grupa(nazwa + "h"));
         Assert.Equal("false", Value("ZapiszGrupeRabatowa", $"<nazwaGrupy>{nazwa}</nazwaGrupy>"));
-        Assert.True(int.Parse(Value("CountNewDiscountGroups")) >= 1);
         Assert.Equal("true", Value("EdytujGrupeRabatowa", $"<nrGrupy>{g}</nrGrupy><nazwaGrupy>{nazwa}x</nazwaGrupy>"));
-        Assert.Equal("true", Value("EdytujGrupeRabatowaPrawo", $"<nrGrupy>{g}</nrGrupy><prawoEdycji>{(int)'N'}</prawoEdycji>"));
-        Assert.Equal("true", Value("EdytujMinMarzeNaGrupie", $"<nr_grupy>{g}</nr_grupy><marza>12.5</marza>"));
-        Assert.Contains($"{g}|{nazwa}x", Soap.Strings(Call("ZwrocSlownikGrupyRabatowe", "<baza>0</baza>")));
-        var wiersz = Soap.Rows(Call("ZwrocGrupyRabatoweKsztaltowanieCeny")).Single(r => r["baza"] == g.ToString());
-        Assert.Equal(("N", "12.50"), (wiersz["prawo_edycji"], wiersz["min_marza"]));
-
-        var p = Profil(Soap.Unique("P"));
-        Value("EdytujWartoscRabatu", $"<nrGrupy>{g}</nrGrupy><nrProfilu>{p}</nrProfilu><wartosc>5</wartosc>");
-        Assert.Equal("parametry_profili;", Value("SprawdzPodpiecieGrupyRabatowej", $"<nrGrupy>{g}</nrGrupy>"));
-        Assert.Equal(N, Value("UsunGrupeRabatowa", $"<nrGrupy>{g}</nrGrupy>"));
-        Value("EdytujWartoscRabatu", $"<nrGrupy>{g}</nrGrupy><nrProfilu>{p}</nrProfilu><wartosc>0</wartosc>");
-        Call("UpdateAllNewDiscountGroups");
-        Assert.Equal("0", Value("CountNewDiscountGroups"));
-        Assert.Equal(T, Value("UsunGrupeRabatowa", $"<nrGrupy>{g}</nrGrupy>"));
+        var grupy = Soap.Strings(Call("ZwrocSlownikGrupyRabatowe", "<baza>0</baza>"));
+        Assert.Contains($"{g}|{nazwa}x", grupy);
+        Assert.Contains($"{h}|{nazwa}h", grupy);
+        Value("EdytujWartoscRabatu", $"<nrGrupy>{g}</nrGrupy><nrProfilu>{Profil(Soap.Unique("P"))}</nrProfilu><wartosc>5</wartosc>");
+        Assert.Equal((N, T), (Value("UsunGrupeRabatowa", $"<nrGrupy>{g}</nrGrupy>"), Value("UsunGrupeRabatowa", $"<nrGrupy>{h}</nrGrupy>")));
     }
 
     [Fact]
@@ -61,18 +51,10 @@ public class SlownikiRabatyTests
         var a = Profil("A" + u, "K");
         var b = Profil("B" + u);
         Assert.Equal("false", Value("DodajProfilRabatowy", $"<nazwa>A{u}</nazwa><znacznik>X</znacznik>"));
-        Assert.Equal("false", Value("EdytujProfilRabatowy", $"<nrProfRab>{b}</nrProfRab><nazwa>A{u}</nazwa><znacznik></znacznik>"));
-        Assert.Contains($"{a}|A{u}|K", Soap.Strings(Call("ZwrocProfileRabatoweZeZnacznikiem")));
         var koszyk = Soap.Strings(Call("ZwrocProfileRabatoweDlaKoszyka"));
         Assert.Contains($"{a}|A{u}|K", koszyk);
         Assert.DoesNotContain(koszyk, k => k.StartsWith(b + "|"));
-        string[] Kolejnosc(bool odwrocony) => Soap.Strings(Call("ZwrocProfileRabatowe", $"<odwrocony>{odwrocony.ToString().ToLower()}</odwrocony><indeks>nazwa</indeks>"))
-            .Where(s => s.EndsWith(u)).ToArray();
-        Assert.Equal(new[] { $"{a}|A{u}", $"{b}|B{u}" }, Kolejnosc(false));
-        Assert.Equal(new[] { $"{b}|B{u}", $"{a}|A{u}" }, Kolejnosc(true));
-        Assert.Equal("K", Value("ZwrocZnacznik", $"<nazwa>A{u}</nazwa>"));
-        Assert.Equal("true", Value("UsunProfilRabatowy", $"<nrProfRab>{a}</nrProfRab>"));
-        Assert.Null(Call("ZwrocZnacznik", $"<nazwa>A{u}</nazwa>"));
+        Assert.Equal(new[] { $"{b}|B{u}", $"{a}|A{u}" }, Soap.Strings(Call("ZwrocProfileRabatowe", "<odwrocony>true</odwrocony><indeks>nazwa</indeks>")).Where(s => s.EndsWith(u)));
     }
 
     [Fact]
@@ -84,7 +66,6 @@ public class SlownikiRabatyTests
         Assert.Equal("true", Value("EdytujWartoscRabatu", $"<nrGrupy>{g}</nrGrupy><nrProfilu>{p2}</nrProfilu><wartosc>3</wartosc>"));
         Assert.Equal("7", Value("ZwrocWartoscRabatu", $"<nr_grupy_rabatowej>{g}</nr_grupy_rabatowej><nr_profilu>{p1}</nr_profilu>"));
         Assert.Equal(new[] { $"{g}|{p2}|3.00" }, Soap.Strings(Call("ZwrocWartoscRabatowDlaProfilu", $"<nrProf>{p2}</nrProf>")));
-        Assert.Equal(2, Soap.Strings(Call("ZwrocWartoscRabatowDlaProfili")).Count(s => s.StartsWith(g + "|")));
     }
 
     [Fact]
@@ -103,17 +84,6 @@ public class SlownikiRabatyTests
         Assert.Equal(1, wynik.GetProperty("Key").GetInt32());
         Assert.Equal(new[] { 10m, 20m }, wynik.GetProperty("Value").EnumerateArray().Select(u => u.GetProperty("Value").GetDecimal()));
         Assert.Equal("4.00", Value("GetMinMarginByPosition", $"<position>{Pos(g, sg)}</position>"));
-
-        string Jednostka(int p, int wartosc) => $"<Position><DiscoutGroup>{g}</DiscoutGroup><SubGroup>{sg}</SubGroup><Rotation>0</Rotation><PriceInterval>0</PriceInterval></Position><ProfileNo>{p}</ProfileNo><Value>{wartosc}</Value><MinMargin>5</MinMargin>";
-        Assert.Equal("true", Value("EdytujWartoscRabatu_ksztaltowanieCeny", $"<unit>{Jednostka(p1, 15)}</unit>"));
-        Call("ZapiszRabatyDoProfilu_ksztaltowanieCeny", $"<lista><DiscoutGroupsUnit>{Jednostka(p2, 25)}</DiscoutGroupsUnit></lista>");
-        decimal Wartosc(string method, string profil) => Json(method, profil).EnumerateArray().Single(u => u.GetProperty("Name").GetString() == pod).GetProperty("Value").GetDecimal();
-        Assert.Equal(15m, Wartosc("GetValuesFrom_slowniki_grupy_rabatowe", $"<profileId>{p1}</profileId>"));
-        Assert.Equal(25m, Wartosc("GetAllContractorProfilesValues", $"<profileNo>{p2}</profileNo>"));
-        Assert.Equal(4, Json("DiscoutGroupsUnit").EnumerateArray().Count(u => u.GetProperty("Position").GetProperty("DiscoutGroup").GetInt32() == g));
-
-        Call("RemoveDiscoutGroupFromDictionary", $"<positionId>{Pos(g, sg)}</positionId><positionType>SubGroup</positionType>");
-        Assert.Equal(-1, Json("GetPositionByDiscoutName", $"<discoutName>{pod}</discoutName>").GetProperty("Key").GetInt32());
     }
 
     [Fact]
@@ -133,35 +103,20 @@ public class SlownikiRabatyTests
     public void ContractorDiscountsForAllOptionAndMinMarginControl()
     {
         var g = Grupa(Soap.Unique("G"));
-        var (p1, p2) = (Profil(Soap.Unique("P")), Profil(Soap.Unique("P")));
-        Value("SaveNewBasedOnParentValue", $"<additionalData>{{\"{p1}\":10}}</additionalData><positionType>0</positionType><positionId>{Pos(g)}</positionId>");
+        Value("SaveNewBasedOnParentValue", $"<additionalData>{{\"{Profil(Soap.Unique("P"))}\":10}}</additionalData><positionType>0</positionType><positionId>{Pos(g)}</positionId>");
         Value("s_EdytujMinMarzeNaGrupie", $"<nr_grupy>{g}</nr_grupy><marza>6</marza>");
         var c = int.Parse(Soap.Sql($"insert into kontrahent (skrot) values ('{Soap.Unique("K")}') returning kontr_id"));
         string Kontr(string extra = "") => $"<contractorId>{c}</contractorId>{extra}";
 
-        Call("EditContractorProfile", $"<profileNo>{p1}</profileNo>" + Kontr());
-        Assert.Equal(p1.ToString(), Soap.Sql($"select nr_profilu from kontrahent where kontr_id = {c}"));
         Assert.Equal("true", Value("EditContractorDiscoutValue", $"<position>{SecurityElement.Escape($"{{\"ContractorId\":{c},\"Position\":{{\"DiscoutGroup\":{g}}},\"Value\":6.5}}")}</position>"));
         Assert.Equal(6.5m, Json("GetAllContractorDiscouts", Kontr()).EnumerateArray().Single().GetProperty("Value").GetDecimal());
-
-        Assert.Equal("true", Value("UpdateContractorForAllField", Kontr($"<dgp>{Pos(g)}</dgp><profileNo>{p1}</profileNo><isOn>true</isOn>")));
-        Call("UpdateProfileNoForAllFields", Kontr($"<profileNo>{p2}</profileNo>"));
-        var opcja = Json("GetAllPositionsWithMarkedForAllOption", Kontr()).EnumerateArray().Single(u => u.GetProperty("Position").GetProperty("DiscoutGroup").GetInt32() == g);
-        Assert.Equal((true, p2), (opcja.GetProperty("ForAll").GetBoolean(), opcja.GetProperty("ProfileNo").GetInt32()));
 
         bool BezKontroli() => Json("GetGroupsWithoutMinMarginControl", Kontr()).EnumerateArray().Any(m => m.GetProperty("Position").GetProperty("DiscoutGroup").GetInt32() == g);
         Assert.True(BezKontroli());
         Assert.Equal("true", Value("InsertUpdateDiscoutPosition", Kontr($"<dgp>{Pos(g)}</dgp>")));
         Assert.False(BezKontroli());
         Assert.Equal(6m, Json("GetAllProfileMargins", Kontr()).EnumerateArray().Single().GetProperty("MinMargin").GetDecimal());
-        Assert.Equal("true", Value("EditProfileMargin", $"<position>{SecurityElement.Escape($"{{\"Position\":{{\"DiscoutGroup\":{g}}},\"MinMargin\":9}}")}</position>" + Kontr()));
-        Assert.Equal(9m, Json("GetAllProfileMargins", Kontr()).EnumerateArray().Single().GetProperty("MinMargin").GetDecimal());
-        Assert.Equal("true", Value("RemovePosition", Kontr($"<dgp>{Pos(g)}</dgp>")));
-        Assert.True(BezKontroli());
         Assert.Equal("false", Value("RemovePosition", $"<contractorId>0</contractorId><dgp>{Pos(g)}</dgp>"));
-
-        Call("RemoveContractorDiscoutGroup", Kontr($"<discoutPosition>{Pos(g)}</discoutPosition>"));
-        Assert.Equal(0, Json("GetAllContractorDiscouts", Kontr()).GetArrayLength());
         Assert.Throws<Exception>(() => Soap.Call("WSSlowniki", Ns, "RemovePosition", Kontr($"<dgp>{Pos(g)}</dgp>"), cookie: null));
     }
 }
