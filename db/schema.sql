@@ -700,3 +700,40 @@ alter table artykul add column if not exists regeneracja char(1) not null defaul
 alter table artykul add column if not exists zmienil int;
 alter table artykul add column if not exists record_update int not null default 0;
 create index if not exists artykul_prefiks_indeks on artykul ((prefiks || '.' || indeks));
+
+-- Documents: sales documents (dokument, doksp_id = dok_id) and warehouse documents (dokument_magazynowy), with positions
+alter table dokument add column if not exists typ varchar(5) not null default 'FV';
+alter table dokument add column if not exists filia_id int;
+alter table dokument add column if not exists nr_mag int;
+alter table dokument add column if not exists uzyt_id int;
+alter table dokument add column if not exists dok_id_korygowany int references dokument on delete set null;
+
+create table if not exists dokument_pozycja (
+    poz_id serial primary key,
+    dok_id int not null references dokument on delete cascade,
+    art_id int not null references artykul,
+    ilosc numeric(12,3) not null,
+    cena numeric(12,2) not null default 0,
+    nr_stawki int not null default 1
+);
+
+create table if not exists dokument_magazynowy (
+    dokmag_id serial primary key,
+    rodzaj varchar(5) not null,
+    numer varchar(50),
+    data date not null default current_date,
+    filia_id int,
+    nr_mag int,
+    kontr_id int references kontrahent on delete set null,
+    doksp_id int references dokument on delete set null,
+    status char(1) not null default 'N',
+    uzyt_id int
+);
+
+create table if not exists dokmag_pozycja (
+    pozmag_id serial primary key,
+    dokmag_id int not null references dokument_magazynowy on delete cascade,
+    art_id int not null references artykul,
+    ilosc numeric(12,3) not null,
+    cena numeric(12,2) not null default 0
+);
