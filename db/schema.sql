@@ -700,3 +700,40 @@ alter table artykul add column if not exists regeneracja char(1) not null defaul
 alter table artykul add column if not exists zmienil int;
 alter table artykul add column if not exists record_update int not null default 0;
 create index if not exists artykul_prefiks_indeks on artykul ((prefiks || '.' || indeks));
+
+-- WSUprawnienia: permission dictionary, permission profiles, brand-prefix permissions, change history
+create table if not exists uprawnienie (
+    numer int primary key,
+    kod varchar(50) not null unique,
+    nazwa varchar(200)
+);
+insert into uprawnienie (numer, kod, nazwa) values
+    (1, 'ADMIN', 'Administracja systemem'), (2, 'UZYTKOWNICY', 'Użytkownicy i uprawnienia'),
+    (3, 'ARTYKULY', 'Edycja artykułów'), (4, 'CENY', 'Zmiana cen'), (5, 'RABATY', 'Rabaty kontrahentów'),
+    (6, 'KONTRAHENCI', 'Edycja kontrahentów'), (7, 'SPRZEDAZ', 'Dokumenty sprzedaży'),
+    (8, 'ZAKUP', 'Dokumenty zakupu'), (9, 'MAGAZYN', 'Operacje magazynowe'), (10, 'RAPORTY', 'Raporty')
+    on conflict do nothing;
+create table if not exists profil_uprawnien (
+    nr_profilu serial primary key,
+    nazwa varchar(100) not null unique,
+    zmienil int,
+    data_zmiany timestamp
+);
+create table if not exists profil_uprawnien_kod (
+    nr_profilu int not null references profil_uprawnien on delete cascade,
+    kod varchar(50) not null,
+    primary key (nr_profilu, kod)
+);
+create table if not exists uprawnienie_prefiks (
+    uzyt_id int not null references uzytkownik on delete cascade,
+    prefiks varchar(20) not null references prefiks on delete cascade,
+    primary key (uzyt_id, prefiks)
+);
+create table if not exists uprawnienie_hist (
+    hist_id serial primary key,
+    uzyt_id int,
+    nr_profilu int,
+    zapisujacy_id int,
+    zmiana text,
+    data timestamp not null default now()
+);

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSUprawnienia.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSUprawnienia" %>
