@@ -700,3 +700,59 @@ alter table artykul add column if not exists regeneracja char(1) not null defaul
 alter table artykul add column if not exists zmienil int;
 alter table artykul add column if not exists record_update int not null default 0;
 create index if not exists artykul_prefiks_indeks on artykul ((prefiks || '.' || indeks));
+
+-- WSKontrolaWydruku: the print queue every print job writes into (one row per request) and the users' changes to it
+-- status: N new (waiting), W printed, B not printed (the print program's error), P printer error; rodzaj: the document
+-- kind (FA, WZ, KP, …) that the rights string PrawoDoDok lists; blad: the error text the print program records
+create table if not exists kolejka_wydruku (
+    druk_id serial primary key,
+    dok_id int,
+    rodzaj varchar(20),
+    stacja varchar(100),
+    filia_id int,
+    drukarka varchar(200),
+    status char(1) not null default 'N',
+    kopie int not null default 1,
+    pdf char(1) not null default 'N',
+    uzyt_id int,
+    czas timestamp not null default now(),
+    czas_wydruku timestamp,
+    blad text
+);
+create index if not exists kolejka_wydruku_czas on kolejka_wydruku (czas);
+
+-- operacja: P printed again (opis: status and printer), U removed from the queue, S SQL run by PrzeniesDoDruku (opis: the SQL)
+create table if not exists kolejka_wydruku_zmiana (
+    druk_id int,
+    uzyt_id int,
+    operacja char(1) not null,
+    opis text,
+    czas timestamp not null default now()
+);
+
+-- WSHistoria: the audited tables (a history table holds <klucz>, data, uzyt_id, kolumna, wartosc_stara, wartosc_nowa) and stock changes
+create table if not exists historia_tabela (
+    nr_tabeli int primary key,
+    nazwa varchar(100) not null,
+    h_tabela varchar(100) not null,
+    klucz varchar(50) not null
+);
+insert into historia_tabela values (1, 'kontrahent', 'kontrahent_hist', 'kontr_id') on conflict do nothing;
+
+create table if not exists stan_magazynowy_hist (
+    hist_id serial primary key,
+    art_id int not null,
+    nr_mag int not null,
+    stan_przed numeric(12,3) not null,
+    stan_po numeric(12,3) not null,
+    czas timestamp not null default now()
+);
+
+create or replace function zapisz_zmiane_stanu() returns trigger language plpgsql as $$
+begin
+    if old.stan is distinct from new.stan then
+        insert into stan_magazynowy_hist (art_id, nr_mag, stan_przed, stan_po) values (new.art_id, new.nr_mag, coalesce(old.stan, 0), new.stan);
+    end if;
+    return null;
+end $$;
+create or replace trigger stan_magazynowy_hist after insert or update on stan_magazynowy for each row execute function zapisz_zmiane_stanu();

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSHistoria.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSHistoria" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSKontrolaWydruku.cs" Class="SelroTro.ProfiBiznesWS.WSKontrolaWydruku" %>
