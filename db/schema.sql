@@ -737,3 +737,16 @@ create table if not exists dokmag_pozycja (
     ilosc numeric(12,3) not null,
     cena numeric(12,2) not null default 0
 );
+
+-- WSCeny, WSRotacja, WSMCOnlineCennik: VAT rate labels and fiscal codes, warehouse purchase prices, clearance flag, partner currency numbers
+alter table stawka_vat add column if not exists domyslna char(1) not null default 'N';
+alter table stawka_vat add column if not exists oznaczenie varchar(20);
+alter table stawka_vat add column if not exists fisk_char varchar(10);
+alter table stawka_vat add column if not exists fisk_int varchar(10);
+create unique index if not exists stawka_vat_oznaczenie on stawka_vat (oznaczenie);
+update stawka_vat set domyslna = 'T' where nr_stawki = 1 and not exists (select 1 from stawka_vat where domyslna = 'T');
+alter table stan_magazynowy add column if not exists cena_zak_fifo numeric(12,2);
+alter table stan_magazynowy add column if not exists cena_zak_ostatnia numeric(12,2);
+alter table stan_magazynowy add column if not exists cena_zak_srednia numeric(12,2);
+alter table artykul add column if not exists wyprzedaz char(1) not null default 'N';
+alter table waluta add column if not exists nr_waluty_mp int;

@@ -2,9 +2,6 @@ using System.Web;
 using System.Web.Services;
 using SelroTro.MotoCls;
 using SelroTro.MotoDB;
-using SelroTro.RemanentRynek.Services;
-using SelroTro.Ogolne.Models.Inventory;
-using SelroTro.MotoDB.Remanent.Services;
 
 namespace SelroTro.ProfiBiznesWS
 {

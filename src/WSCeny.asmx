@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSCeny.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSCeny" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSMCOnlineCennik.cs" Class="SelroTro.ProfiBiznesWS.WSMCOnlineCennik" %>

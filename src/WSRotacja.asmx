@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSRotacja.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSRotacja" %>
