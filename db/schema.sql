@@ -830,3 +830,12 @@ begin
     return null;
 end $$;
 create or replace trigger stan_magazynowy_hist after insert or update on stan_magazynowy for each row execute function zapisz_zmiane_stanu();
+
+-- WSMagazyn: location dictionary, articles on locations and location consistency
+-- mag_id: the article's record in a warehouse; lada: the counter, zwroty: returns, komis: consignment, komis_temp: the temporary
+-- consignment location, zwrot_tymcz: temporary returns. lokalizacja_hist.operacja also D (put on; stan: the stock put) and S (stock set; stan: before)
+alter table stan_magazynowy add column if not exists mag_id serial unique;
+alter table lokalizacja add column if not exists kolejnosc int not null default 0, add column if not exists opis varchar(200),
+    add column if not exists kod_kreskowy varchar(50), add column if not exists komis char(1) not null default 'N',
+    add column if not exists lada char(1) not null default 'N', add column if not exists zwroty char(1) not null default 'N',
+    add column if not exists komis_temp char(1) not null default 'N', add column if not exists zwrot_tymcz char(1) not null default 'N';
