@@ -843,3 +843,12 @@ alter table stan_magazynowy add column if not exists cena_zak_ostatnia numeric(1
 alter table stan_magazynowy add column if not exists cena_zak_srednia numeric(12,2);
 alter table artykul add column if not exists wyprzedaz char(1) not null default 'N';
 alter table waluta add column if not exists nr_waluty_mp int;
+
+-- WSMagazyn: location dictionary, articles on locations and location consistency
+-- mag_id: the article's record in a warehouse; lada: the counter, zwroty: returns, komis: consignment, komis_temp: the temporary
+-- consignment location, zwrot_tymcz: temporary returns. lokalizacja_hist.operacja also D (put on; stan: the stock put) and S (stock set; stan: before)
+alter table stan_magazynowy add column if not exists mag_id serial unique;
+alter table lokalizacja add column if not exists kolejnosc int not null default 0, add column if not exists opis varchar(200),
+    add column if not exists kod_kreskowy varchar(50), add column if not exists komis char(1) not null default 'N',
+    add column if not exists lada char(1) not null default 'N', add column if not exists zwroty char(1) not null default 'N',
+    add column if not exists komis_temp char(1) not null default 'N', add column if not exists zwrot_tymcz char(1) not null default 'N';
