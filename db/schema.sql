@@ -830,3 +830,44 @@ begin
     return null;
 end $$;
 create or replace trigger stan_magazynowy_hist after insert or update on stan_magazynowy for each row execute function zapisz_zmiane_stanu();
+
+-- WSMagazyn: goods issue, issue shortages, issue/receipt printing, receipts and cancelled warehouse documents
+-- wydanie: the issue of a WZ; status 0 to issue, 1 being picked, 2 issued (czas_statusu: the last status change)
+create table if not exists wydanie (
+    wydanie_id serial primary key,
+    dokmag_id int not null unique references dokument_magazynowy on delete cascade,
+    status int not null default 0,
+    priorytet int not null default 0,
+    uzyt_id int,
+    weryfikowal int,
+    czas timestamp not null default now(),
+    czas_statusu timestamp
+);
+-- uwzgledniony 'T': the WZ position was already reduced by the shortage (UwzglednnijBrakiWZ)
+create table if not exists wydanie_brak (
+    brak_id serial primary key,
+    wydanie_id int not null references wydanie on delete cascade,
+    pozmag_id int not null references dokmag_pozycja on delete cascade,
+    ilosc numeric(12,3) not null,
+    uwzgledniony char(1) not null default 'N',
+    uzyt_id int,
+    czas timestamp not null default now()
+);
+-- rodzaj_dok: 1 WZ, 2 PZ; dokument_magazynowy.status: N new, Z approved (a PZ received onto stock), A cancelled
+create table if not exists dokument_anulowany (
+    rodzaj_dok int not null,
+    dok_id int not null,
+    uzyt_id int,
+    uwagi text,
+    czas timestamp not null default now(),
+    primary key (rodzaj_dok, dok_id)
+);
+alter table dokument_magazynowy add column if not exists nr_waluty int not null default 1;
+alter table dokument_magazynowy add column if not exists status_przyjecia int;
+alter table dokument_magazynowy add column if not exists zatwierdzil int;
+alter table dokument_magazynowy add column if not exists czas_zatwierdzenia timestamp;
+-- parametry: print options for the print program (CMR: rodzaj_wydruku|stan_przed|stan_po|znacznik)
+alter table kolejka_wydruku add column if not exists priorytet int not null default 0;
+alter table kolejka_wydruku add column if not exists parametry text;
+-- zwroty 'T': the warehouse's returns location
+alter table lokalizacja add column if not exists zwroty char(1) not null default 'N';
