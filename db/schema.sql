@@ -830,3 +830,40 @@ begin
     return null;
 end $$;
 create or replace trigger stan_magazynowy_hist after insert or update on stan_magazynowy for each row execute function zapisz_zmiane_stanu();
+
+-- WSMagazyn: warehouses (main, terminal and active flags), article stock data, terminal-app versions, terminal locks of documents
+alter table magazyn add column if not exists skrot varchar(20);
+alter table magazyn add column if not exists glowny char(1) not null default 'N';
+alter table magazyn add column if not exists terminal char(1) not null default 'N';
+alter table magazyn add column if not exists aktywny char(1) not null default 'T';
+alter table stan_magazynowy add column if not exists mag_id serial unique;
+alter table stan_magazynowy add column if not exists cena_zak_fifo numeric(12,2);
+alter table stan_magazynowy add column if not exists cena_zak_ostatnia numeric(12,2);
+alter table stan_magazynowy add column if not exists cena_zak_srednia numeric(12,2);
+alter table stan_magazynowy add column if not exists stan_rezerwacji numeric(12,3) not null default 0;
+alter table stan_magazynowy add column if not exists stan_wz numeric(12,3) not null default 0;
+alter table stan_magazynowy add column if not exists stan_max numeric(12,3) not null default 0;
+alter table stan_magazynowy add column if not exists stan_min numeric(12,3) not null default 0;
+alter table stan_magazynowy add column if not exists lokalizacja text;
+alter table stan_magazynowy add column if not exists uzyt_id int;
+alter table dokument_magazynowy add column if not exists blokada_terminal char(1) not null default 'N';
+
+-- sciezka: the local folder that WSTerminal serves the version's files from
+create table if not exists terminal_wersja (
+    wersja_id serial primary key,
+    aplikacja varchar(100) not null,
+    nr_wersji varchar(50) not null,
+    sciezka varchar(500),
+    data_wersji date,
+    zaktualizowano text,
+    unique (aplikacja, nr_wersji)
+);
+
+-- a terminal's report of its update to a version
+create table if not exists terminal_aktualizacja (
+    wersja_id int not null references terminal_wersja on delete cascade,
+    ip varchar(50),
+    pc varchar(100),
+    zaktualizowano text,
+    data timestamp not null default now()
+);
