@@ -702,7 +702,7 @@ alter table artykul add column if not exists record_update int not null default 
 create index if not exists artykul_prefiks_indeks on artykul ((prefiks || '.' || indeks));
 
 -- Documents: sales documents (dokument, doksp_id = dok_id) and warehouse documents (dokument_magazynowy), with positions
-alter table dokument add column if not exists typ varchar(5) not null default 'FV';
+alter table dokument add column if not exists typ varchar(5) not null default 'FA';
 alter table dokument add column if not exists filia_id int;
 alter table dokument add column if not exists nr_mag int;
 alter table dokument add column if not exists uzyt_id int;
