@@ -1,4 +1,4 @@
-namespace SelroTro.Ogolne.Models
+namespace SelroTro.MotoCls
 {
     /// <summary>
     /// Artykuł przyjęty z powrotem podczas sprawdzania (jego brak usunięto) i lokalizacja zwrotów magazynu, na którą trafia.
