@@ -830,3 +830,57 @@ begin
     return null;
 end $$;
 create or replace trigger stan_magazynowy_hist after insert or update on stan_magazynowy for each row execute function zapisz_zmiane_stanu();
+
+-- WSMagazyn: return protocols (zwrot, status: 0 open, then as UstawStatusProtokoluZwrotu sets it) with positions;
+-- a position may be linked to a correction position (pozkor_id, ilosc_kor, mag_sp 'T' booked on the sales warehouse)
+-- and has a status 'N' open / 'T' settled; waybills (LP, rodzaj 'L') of a route (tr_id) with their corrections
+-- (rodzaj 'K', doklp_id_zrodlo); a position carries the WZ taken (wydanie_id = dokmag_id) and its sales document
+create table if not exists zwrot (
+    zwrot_id serial primary key,
+    kontr_id int not null references kontrahent on delete cascade,
+    filia_id int,
+    uzyt_id int,
+    status int not null default 0,
+    data timestamp not null default now()
+);
+create table if not exists zwrot_pozycja (
+    pozzwr_id serial primary key,
+    zwrot_id int not null references zwrot on delete cascade,
+    art_id int not null references artykul,
+    ilosc numeric(12,3) not null,
+    pozkor_id int,
+    ilosc_kor numeric(12,3),
+    mag_sp char(1),
+    status char(1) not null default 'N'
+);
+-- what the contractor bought of the article in the branch (corrections left out) less what is on its return protocols there
+create or replace function ilosc_do_zwrotu(a int, k int, f int) returns numeric language sql stable as $$
+    select coalesce((select sum(p.ilosc) from dokument_pozycja p join dokument d using (dok_id)
+        where p.art_id = a and d.kontr_id = k and d.filia_id = f and d.dok_id_korygowany is null), 0)
+      - coalesce((select sum(z.ilosc) from zwrot_pozycja z join zwrot r using (zwrot_id)
+        where z.art_id = a and r.kontr_id = k and r.filia_id = f), 0)
+$$;
+-- the route (tr_id) and delivery (dost_id) a WZ travels by; skanowany 'T' once its picking scan is finished
+alter table dokument_magazynowy add column if not exists tr_id int;
+alter table dokument_magazynowy add column if not exists dost_id int;
+alter table dokument_magazynowy add column if not exists skanowany char(1) not null default 'N';
+create table if not exists lista_przewozowa (
+    doklp_id serial primary key,
+    rodzaj char(1) not null default 'L',
+    doklp_id_zrodlo int references lista_przewozowa on delete cascade,
+    tr_id int,
+    filia_id int,
+    uzyt_id int,
+    pc varchar(100),
+    uwagi text,
+    data timestamp not null default now()
+);
+create table if not exists lista_przewozowa_pozycja (
+    pozlp_id serial primary key,
+    doklp_id int not null references lista_przewozowa on delete cascade,
+    wydanie_id int,
+    doksp_id int references dokument on delete set null,
+    do_zaplaty numeric(12,2) not null default 0,
+    do_zaplaty_przed numeric(12,2),
+    pozlp_id_zrodlo int references lista_przewozowa_pozycja on delete cascade
+);
