@@ -15,7 +15,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using System.Web.UI.WebControls;
 using System.Web.UI;
-using Ogolne.DB.MotoDB;
 using SelroTro.MotoCls;
 
 namespace SelroTro.ProfiBiznesWS

@@ -87,29 +87,32 @@ public class MagazynWydanieTests
     public void IssueReceiptAndCmrPrintsAreQueued()
     {
         var d = Dokument("WZ", 1);
-        int w = Wydanie(d.Id), pz = Dokument("PZ", 1).Id;
+        int w = Wydanie(d.Id), zw = int.Parse(Soap.Sql($"insert into zwrot (kontr_id, filia_id) values ({d.Kontr}, {d.Filia}) returning zwrot_id"));
         string Wydania(int id) => Call("WydrukujDokumentyWydania", X("wydanie_id", id, "dok_id", 0, "uzyt_id", 4, "filia_id", d.Filia, "pc_id", "PC1", "kopia_kierowcy", "true", "rodzaj", "WZ")).Value;
         string Przyjecia(int id) => Call("WydrukujDokumentyPrzyjecia", X("zwrot_id", id, "uzyt_id", 4, "filia_id", d.Filia, "kopia", "false", "pc", "PC3")).Value;
         Assert.Equal("true false", $"{Wydania(w)} {Wydania(-1)}");
         Call("WydrukujPonownieDokumentWydania", X("dokmag_id", d.Id, "priorytet", 9, "rodzaj_wz", "WZK", "filia_id", d.Filia, "pc_id", "PC2", "uzyt_id", 4));
-        Assert.Equal("true false", $"{Przyjecia(pz)} {Przyjecia(d.Id)}");
+        Assert.Equal("true false", $"{Przyjecia(zw)} {Przyjecia(-1)}");
         Call("DrukujDokumentCMR", X("dok_id", d.Id, "rodzaj", "WZ", "stacja", "PC4", "stan_przed", "A", "stan_po", "B", "uzyt_id", 4, "rodzaj_wydruku", "CMR", "znacznik", "X", "filia_wydruk", d.Filia));
-        Assert.Equal($"{d.Id}:WZ:PC1:2:0:,{d.Id}:WZK:PC2:1:9:,{pz}:PZ:PC3:1:0:,{d.Id}:WZ:PC4:1:0:CMR|A|B|X", Soap.Sql("select string_agg(concat_ws(':', dok_id, rodzaj, " +
+        Assert.Equal($"{d.Id}:WZ:PC1:2:0:,{d.Id}:WZK:PC2:1:9:,{zw}:ZW:PC3:1:0:,{d.Id}:WZ:PC4:1:0:CMR|A|B|X", Soap.Sql("select string_agg(concat_ws(':', dok_id, rodzaj, " +
             $"stacja, kopie, priorytet, coalesce(parametry, '')), ',' order by druk_id) from kolejka_wydruku where filia_id = {d.Filia} and status = 'N'"));
     }
 
     [Fact]
-    public void ReceivedPzRaisesStockOnceAndItsCancellationTakesItBack()
+    public void ReceivedReturnRaisesStockOnceAndACancelledReceivedPzTakesItBack()
     {
         var pz = Dokument("PZ", 4, 2);
         Soap.Sql($"insert into stan_magazynowy values ({pz.Art[0]}, {pz.Mag}, 1)");
+        var zw = Soap.Sql($"with z as (insert into zwrot (kontr_id, filia_id) values ({pz.Kontr}, {pz.Filia}) returning zwrot_id) " +
+            $"insert into zwrot_pozycja (zwrot_id, art_id, ilosc) select zwrot_id, art_id, ilosc from z, dokmag_pozycja where dokmag_id = {pz.Id} returning zwrot_id");
         var filia = X("filia_id", pz.Filia);
-        Assert.Equal(new[] { $"{pz.Id}" }, Pole(Call("ZwrocDokumentyPrzyjecia", filia), "dokmag_id"));
-        string[] Przyjmij() => Soap.Strings(Call("PrzyjmijTowarNaMagazyn", X("zwrot_id", pz.Id, "status", 1, "uzyt_id", 4)));
+        Assert.Equal(new[] { zw }, Pole(Call("ZwrocDokumentyPrzyjecia", filia), "zwrot_id"));
+        string[] Przyjmij() => Soap.Strings(Call("PrzyjmijTowarNaMagazyn", X("zwrot_id", zw, "status", 1, "uzyt_id", 4)));
         Assert.Equal(new[] { $"{pz.Art[0]}|{pz.P}.0|5.000", $"{pz.Art[1]}|{pz.P}.1|2.000" }, Przyjmij());
         Assert.Empty(Przyjmij());
         Assert.Empty(Soap.Rows(Call("ZwrocDokumentyPrzyjecia", filia)));
         Assert.Equal(new[] { "1" }, Pole(Call("ZwrocZatwierdzonePrzyjecia", Dzis + filia), "status_przyjecia"));
+        Soap.Sql($"update dokument_magazynowy set status = 'Z' where dokmag_id = {pz.Id}");
         string Anuluj(int rodzaj) => Call("AnulujDokumentMagazynowy", X("rodzaj_dok", rodzaj, "dok_id", pz.Id, "uzyt_id", 4, "uwagi", "pomyłka")).Value;
         Assert.Equal("false true false", $"{Anuluj(1)} {Anuluj(2)} {Anuluj(2)}");
         Assert.Equal("1.000,0.000", Soap.Sql($"select string_agg(stan::text, ',' order by art_id) from stan_magazynowy where nr_mag = {pz.Mag}"));

@@ -326,7 +326,8 @@ namespace SelroTro.MotoDB
         /// </summary>
         private const string Lista = "(select split_part(r, '|', 1)::int as id, replace(split_part(r, '|', 2), ',', '.')::numeric as ilosc from unnest(@p0::text[]) r) b";
 
-        private const string Przyjecia = "select d.*, k.skrot from dokument_magazynowy d left join kontrahent k on k.kontr_id = d.kontr_id where d.rodzaj = 'PZ' and ";
+        private const string Przyjecia = "select z.*, k.skrot, (select count(*) from zwrot_pozycja p where p.zwrot_id = z.zwrot_id) as pozycji " +
+            "from zwrot z left join kontrahent k on k.kontr_id = z.kontr_id where ";
 
         private const string DoKolejki = "insert into kolejka_wydruku (dok_id, rodzaj, stacja, filia_id, kopie, uzyt_id, priorytet, parametry) select ";
 
@@ -499,12 +500,12 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Zlecenie wydruku dokumentu przyjęcia PZ (zwrot_id to jego dokmag_id); z kopią dwa egzemplarze.
+        /// Zlecenie wydruku przyjęcia towaru z protokołu zwrotu (rodzaj 'ZW'); z kopią dwa egzemplarze.
         /// </summary>
         public bool WydrukujDokumentyPrzyjecia(int zwrot_id, int uzyt_id, int filia_id, bool kopia, string pc)
         {
-            return _polaczenie.WykonajPolecenie(DoKolejki + "dokmag_id, 'PZ', @p4, @p2, case when @p3 then 2 else 1 end, @p1, 0, null " +
-                "from dokument_magazynowy where dokmag_id = @p0 and rodzaj = 'PZ'", zwrot_id, uzyt_id, filia_id, kopia, pc) > 0;
+            return _polaczenie.WykonajPolecenie(DoKolejki + "zwrot_id, 'ZW', @p4, @p2, case when @p3 then 2 else 1 end, @p1, 0, null " +
+                "from zwrot where zwrot_id = @p0", zwrot_id, uzyt_id, filia_id, kopia, pc) > 0;
         }
 
         /// <summary>
@@ -517,31 +518,31 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Nieprzyjęte (status 'N') dokumenty PZ filii.
+        /// Protokoły zwrotu filii, z których towaru jeszcze nie przyjęto, z liczbą pozycji.
         /// </summary>
         public DataSet ZwrocDokumentyPrzyjecia(int filia_id)
         {
-            return Zestaw(_polaczenie.ZwrocTabele(Przyjecia + "d.filia_id = @p0 and d.status = 'N' order by d.dokmag_id", filia_id));
+            return Zestaw(_polaczenie.ZwrocTabele(Przyjecia + "z.filia_id = @p0 and z.czas_zatwierdzenia is null order by z.zwrot_id", filia_id));
         }
 
         /// <summary>
-        /// Przyjmuje PZ (zwrot_id to jej dokmag_id) ze statusem przyjęcia: zatwierdza ją i zwiększa stany magazynu o pozycje.
-        /// Zwraca nowe stany "art_id|prefiks.indeks|stan"; pusto, gdy PZ nie czekała na przyjęcie.
+        /// Przyjmuje towar z protokołu zwrotu ze statusem przyjęcia: zatwierdza przyjęcie i zwiększa o pozycje stany głównego
+        /// magazynu filii protokołu. Zwraca nowe stany "art_id|prefiks.indeks|stan"; pusto, gdy protokół był już przyjęty.
         /// </summary>
         public string[] PrzyjmijTowarNaMagazyn(int zwrot_id, int status, int uzyt_id)
         {
-            return Wiersze("with d as (update dokument_magazynowy set status = 'Z', status_przyjecia = @p1, zatwierdzil = @p2, czas_zatwierdzenia = now() " +
-                "where dokmag_id = @p0 and rodzaj = 'PZ' and status = 'N' returning dokmag_id, nr_mag), " +
-                "s as (insert into stan_magazynowy (art_id, nr_mag, stan) select p.art_id, d.nr_mag, sum(p.ilosc) from dokmag_pozycja p join d on d.dokmag_id = p.dokmag_id " +
-                "group by p.art_id, d.nr_mag on conflict (art_id, nr_mag) do update set stan = stan_magazynowy.stan + excluded.stan returning art_id, stan) " +
+            return Wiersze("with z as (update zwrot set status_przyjecia = @p1, zatwierdzil = @p2, czas_zatwierdzenia = now() where zwrot_id = @p0 and czas_zatwierdzenia is null " +
+                "returning zwrot_id, (select m.nr_mag from magazyn m where m.filia_id = zwrot.filia_id order by m.glowny desc, m.nr_mag limit 1) as nr_mag), " +
+                "s as (insert into stan_magazynowy (art_id, nr_mag, stan) select p.art_id, z.nr_mag, sum(p.ilosc) from zwrot_pozycja p join z on z.zwrot_id = p.zwrot_id " +
+                "group by p.art_id, z.nr_mag on conflict (art_id, nr_mag) do update set stan = stan_magazynowy.stan + excluded.stan returning art_id, stan) " +
                 "select s.art_id || '|' || a.prefiks || '.' || a.indeks || '|' || s.stan from s join artykul a on a.art_id = s.art_id order by s.art_id",
                 zwrot_id, status, uzyt_id);
         }
 
         public DataSet ZwrocZatwierdzonePrzyjecia(DateTime dataOd, DateTime dataDo, int filia_id)
         {
-            return Zestaw(_polaczenie.ZwrocTabele(Przyjecia + "d.filia_id = @p2 and d.status = 'Z' and d.czas_zatwierdzenia::date between @p0::date and @p1::date " +
-                "order by d.czas_zatwierdzenia", dataOd, dataDo, filia_id));
+            return Zestaw(_polaczenie.ZwrocTabele(Przyjecia + "z.filia_id = @p2 and z.czas_zatwierdzenia::date between @p0::date and @p1::date " +
+                "order by z.czas_zatwierdzenia", dataOd, dataDo, filia_id));
         }
 
         /// <summary>
@@ -732,6 +733,100 @@ namespace SelroTro.MotoDB
         public int OdblokujWZNaTerminal(int dokmagId)
         {
             return _polaczenie.WykonajPolecenie("update dokument_magazynowy set blokada_terminal = 'N' where dokmag_id = @p0 and blokada_terminal = 'T'", dokmagId);
+        }
+
+        #endregion
+
+        #region Protokoły zwrotu
+
+        /// <summary>
+        /// Ile artykułu kontrahent może jeszcze zwrócić w filii: kupione na dokumentach sprzedaży (bez korekt) minus ilości
+        /// z jego protokołów zwrotu (funkcja ilosc_do_zwrotu).
+        /// </summary>
+        public decimal ZwrocIloscMozliwaDoZwrotu(int art_id, int kontr_id, int filia_id)
+        {
+            return (decimal)_polaczenie.ZwrocWartosc("select ilosc_do_zwrotu(@p0, @p1, @p2)", art_id, kontr_id, filia_id);
+        }
+
+        public int UtworzProtokulZwrotu(int kontr_id, int uzyt_id, int filia_id)
+        {
+            return (int)_polaczenie.ZwrocWartosc("insert into zwrot (kontr_id, uzyt_id, filia_id) values (@p0, @p1, @p2) returning zwrot_id",
+                kontr_id, uzyt_id, filia_id);
+        }
+
+        /// <summary>
+        /// Nowa pozycja protokołu; -1, gdy ilość przekracza to, co kontrahent może jeszcze zwrócić.
+        /// </summary>
+        public int DodajPozycjeDoZwrotu(int art_id, int zwrot_id, decimal ilosc)
+        {
+            return (int?)_polaczenie.ZwrocWartosc("insert into zwrot_pozycja (zwrot_id, art_id, ilosc) select zwrot_id, @p0, @p2 from zwrot " +
+                "where zwrot_id = @p1 and @p2 <= ilosc_do_zwrotu(@p0, kontr_id, filia_id) returning pozzwr_id", art_id, zwrot_id, ilosc) ?? -1;
+        }
+
+        public bool UsunProtokulZwrotu(int zwrot_id)
+        {
+            return _polaczenie.WykonajPolecenie("delete from zwrot where zwrot_id = @p0", zwrot_id) > 0;
+        }
+
+        public bool UstawStatusProtokoluZwrotu(int status, int zwrot_id)
+        {
+            return _polaczenie.WykonajPolecenie("update zwrot set status = @p0 where zwrot_id = @p1", status, zwrot_id) > 0;
+        }
+
+        /// <summary>
+        /// Nowa ilość pozycji; false, gdy zwiększenie przekracza to, co kontrahent może jeszcze zwrócić.
+        /// </summary>
+        public bool EdytujPozycjeZwrotu(int pozzwr_id, decimal ilosc)
+        {
+            return _polaczenie.WykonajPolecenie("update zwrot_pozycja z set ilosc = @p1 from zwrot r where z.pozzwr_id = @p0 " +
+                "and r.zwrot_id = z.zwrot_id and @p1 - z.ilosc <= ilosc_do_zwrotu(z.art_id, r.kontr_id, r.filia_id)", pozzwr_id, ilosc) > 0;
+        }
+
+        public bool UsunPozycjeZwrotu(int pozzwr_id)
+        {
+            return _polaczenie.WykonajPolecenie("delete from zwrot_pozycja where pozzwr_id = @p0", pozzwr_id) > 0;
+        }
+
+        /// <summary>
+        /// Nagłówek protokołu filii z kontrahentem.
+        /// </summary>
+        public DataTable ZwrocSzczegolyProtokoluZwrotu(int zwrot_id, int filiaId)
+        {
+            return _polaczenie.ZwrocTabele("select r.*, k.skrot, k.nazwa, k.nip from zwrot r join kontrahent k using (kontr_id) " +
+                "where r.zwrot_id = @p0 and r.filia_id = @p1", zwrot_id, filiaId);
+        }
+
+        public DataTable ZwrocPozycjieProtokoluZwrotu(int zwrot_id)
+        {
+            return _polaczenie.ZwrocTabele("select z.*, a.prefiks, a.indeks, a.nazwa from zwrot_pozycja z join artykul a using (art_id) " +
+                "where z.zwrot_id = @p0 order by z.pozzwr_id", zwrot_id);
+        }
+
+        /// <summary>
+        /// Pozycje artykułu na dokumentach sprzedaży kontrahenta, z korektami (dok_id_korygowany), od najnowszych.
+        /// </summary>
+        public DataTable ZwrocDokumentyPozycjiDoZwrotu(int art_id, int kontr_id)
+        {
+            return _polaczenie.ZwrocTabele("select d.dok_id, d.nr_dokumentu, d.typ, d.data, d.filia_id, d.dok_id_korygowany, p.poz_id, p.ilosc, p.cena " +
+                "from dokument d join dokument_pozycja p using (dok_id) where p.art_id = @p0 and d.kontr_id = @p1 order by d.data desc, p.poz_id desc",
+                art_id, kontr_id);
+        }
+
+        /// <summary>
+        /// Wiąże pozycję zwrotu z pozycją korekty (ilość korekty, mag_sp: korekta na magazynie sprzedaży).
+        /// </summary>
+        public void PrzypiszKorekteDoZwrotu(int pozzwr_id, int pozkor_id, decimal ilosc, bool mag_sp)
+        {
+            _polaczenie.WykonajPolecenie("update zwrot_pozycja set pozkor_id = @p1, ilosc_kor = @p2, mag_sp = case when @p3 then 'T' else 'N' end " +
+                "where pozzwr_id = @p0", pozzwr_id, pozkor_id, ilosc, mag_sp);
+        }
+
+        /// <summary>
+        /// Przełącza status pozycji: 'N' otwarta ↔ 'T' rozliczona.
+        /// </summary>
+        public void ZmienStatusPozycjiZwrotu(int pozzwr_id)
+        {
+            _polaczenie.WykonajPolecenie("update zwrot_pozycja set status = case status when 'T' then 'N' else 'T' end where pozzwr_id = @p0", pozzwr_id);
         }
 
         #endregion

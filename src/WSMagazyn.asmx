@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSMagazyn.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSMagazyn" %>
