@@ -984,3 +984,49 @@ create table if not exists lista_przewozowa_pozycja (
     do_zaplaty_przed numeric(12,2),
     pozlp_id_zrodlo int references lista_przewozowa_pozycja on delete cascade
 );
+
+-- WSDokument: Tax Free, Xpertis reconciliation, KSeF and split payment
+-- Tax Free documents for receipts (doksp_id, dokument typ 'PG') issued to travellers (passport data); a receipt position is on
+-- one Tax Free document at most; rozliczony 'T' settled (then it can't be removed); a traveller with documents is only deactivated
+create table if not exists taxfree_kontrahent (
+    tf_kontr_id serial primary key,
+    nazwisko varchar(100),
+    imie varchar(100),
+    panstwo varchar(100),
+    kod varchar(20),
+    miasto varchar(100),
+    ulica varchar(200),
+    nr_paszportu varchar(50),
+    uzyt_id int,
+    aktywny char(1) not null default 'T'
+);
+create table if not exists taxfree (
+    tf_id serial primary key,
+    filia_id int,
+    numer varchar(50),
+    doksp_id int not null references dokument on delete cascade,
+    data_wystawienia date not null default current_date,
+    tf_kontr_id int references taxfree_kontrahent,
+    uzyt_id int,
+    rozliczony char(1) not null default 'N',
+    wydrukow int not null default 0,
+    uzyt_id_wydruku int,
+    data_wydruku timestamp
+);
+create table if not exists taxfree_pozycja (
+    tf_id int not null references taxfree on delete cascade,
+    poz_id int not null references dokument_pozycja on delete cascade,
+    ilosc numeric(12,3) not null
+);
+-- the documents booked in the Xpertis accounting system, as its import leaves them (kwota: net value)
+create table if not exists xpertis_dokument (
+    numer varchar(50) not null,
+    typ varchar(5) not null,
+    data date not null,
+    kwota numeric(12,2) not null,
+    import timestamp not null default now()
+);
+-- KSeF number of a sales document, or the sending error; mpp 'T': split payment
+alter table dokument add column if not exists ksef_numer varchar(50);
+alter table dokument add column if not exists ksef_blad text;
+alter table dokument add column if not exists mpp char(1) not null default 'N';

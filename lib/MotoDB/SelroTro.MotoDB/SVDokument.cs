@@ -60,5 +60,51 @@ namespace SelroTro.MotoDB
                 a.Przedprocesowe, a.Przypomnienie, a.TaxfreeStopka, a.SplitPaymentValue, a.SplitPaymentCurrency, a.SplitPaymentPLN
             };
         }
+
+        #region KSeF i podzielona płatność
+
+        /// <summary>
+        /// Adres faktury w KSeF: ustawienie ksef_link z numerem KSeF dokumentu; "" bez numeru.
+        /// </summary>
+        public string ZwrocUrlFaKsef(int dokspId)
+        {
+            return (string)_polaczenie.ZwrocWartosc("select u.wartosc || d.ksef_numer from dokument d, ustawienia u where u.nazwa = 'ksef_link' and d.dok_id = @p0", dokspId) ?? "";
+        }
+
+        /// <summary>
+        /// Liczba dokumentów z błędem KSeF.
+        /// </summary>
+        public int ZliczBledyKsef()
+        {
+            return System.Convert.ToInt32(_polaczenie.ZwrocWartosc("select count(*) from dokument where ksef_blad is not null"));
+        }
+
+        /// <summary>
+        /// Numer KSeF (NIP-RRRRMMDD-12 znaków hex-2 znaki hex) zapisuje w ksef_numer i kasuje błąd; każdy inny tekst to błąd wysyłki (ksef_blad).
+        /// </summary>
+        public void ZapiszNumerKsefNaDoksp(int doksp_id, string numerKsef)
+        {
+            bool numer = System.Text.RegularExpressions.Regex.IsMatch(numerKsef ?? "", "^[0-9]{10}-[0-9]{8}-[0-9A-F]{12}-[0-9A-F]{2}$");
+            _polaczenie.WykonajPolecenie("update dokument set ksef_numer = coalesce(@p1, ksef_numer), ksef_blad = @p2 where dok_id = @p0",
+                doksp_id, numer ? numerKsef : null, numer ? null : numerKsef);
+        }
+
+        /// <summary>
+        /// Czy dokument sprzedaży ma mechanizm podzielonej płatności (mpp 'T').
+        /// </summary>
+        public bool CheckDocumentWithMpp(int id)
+        {
+            return _polaczenie.ZwrocWartosc("select mpp = 'T' from dokument where dok_id = @p0", id) as bool? ?? false;
+        }
+
+        /// <summary>
+        /// Znacznik "MPP" dokumentu z podzieloną płatnością, inaczej "".
+        /// </summary>
+        public string GetMppSPtagFromDocument(int dokId)
+        {
+            return CheckDocumentWithMpp(dokId) ? "MPP" : "";
+        }
+
+        #endregion
     }
 }
