@@ -984,3 +984,14 @@ create table if not exists lista_przewozowa_pozycja (
     do_zaplaty_przed numeric(12,2),
     pozlp_id_zrodlo int references lista_przewozowa_pozycja on delete cascade
 );
+
+-- WSDokument: receipts and invoices, proformas (typ 'PF'), corrections (FK; in preparation until issued) and collective
+-- corrections (FKZ), MM transfers (typ 'MM': from filia_id/nr_mag to filia_docel_id/nr_mag_docel, issued with a WZ at the
+-- source and a PZ at the target). w_przygotowaniu 'T': not issued yet; dok_id_zrodlowy: the receipt an invoice was made for;
+-- dok_id_zbiorczy: the FKZ of a correction; wartosc_kasy: the cash paid with an FKZ; wydrukow: prints of the document
+alter table dokument add column if not exists w_przygotowaniu char(1) not null default 'N',
+    add column if not exists fiskalny char(1) not null default 'N', add column if not exists uwagi text,
+    add column if not exists drukowanie_uwag char(1) not null default 'N', add column if not exists skonto numeric(12,2) not null default 0,
+    add column if not exists sposob_plat_id int, add column if not exists wartosc_kasy numeric(12,2),
+    add column if not exists wydrukow int not null default 0, add column if not exists dok_id_zrodlowy int,
+    add column if not exists dok_id_zbiorczy int, add column if not exists filia_docel_id int, add column if not exists nr_mag_docel int;
