@@ -984,3 +984,63 @@ create table if not exists lista_przewozowa_pozycja (
     do_zaplaty_przed numeric(12,2),
     pozlp_id_zrodlo int references lista_przewozowa_pozycja on delete cascade
 );
+
+-- WSDokument: numbering, printing, header editing and WZ priorities
+-- numeracja: registers num_id, each with one numbering per kind (F invoice, P receipt, R reservation, T basket, A invoice
+-- correction; other kinds such as WZ get one on first use); format: {N} number, {RRRR}/{RR} year, {MM} month, {F} branch;
+-- zerowanie: R yearly, M monthly, N never; numer: the last number given (on okres); domyslny 'T': the kind's default register.
+-- A branch numbers in its register filia.num_id, else in the kind's default one (else register 1).
+create table if not exists numeracja (
+    num_id int not null,
+    rodzaj varchar(5) not null,
+    format varchar(50) not null,
+    zerowanie char(1) not null default 'R',
+    numer int not null default 0,
+    okres date not null default current_date,
+    domyslny char(1) not null default 'N',
+    primary key (num_id, rodzaj)
+);
+alter table filia add column if not exists num_id int;
+create or replace function nastepny_numer(r text, f int) returns text language sql as $$
+    insert into numeracja as n (num_id, rodzaj, format, numer)
+    values (coalesce((select num_id from filia where filia_id = f), (select num_id from numeracja where rodzaj = r and domyslny = 'T' limit 1), 1), r, r || '/{N}/{RRRR}', 1)
+    on conflict (num_id, rodzaj) do update set okres = current_date, numer = case when n.zerowanie = 'N' or
+        to_char(n.okres, case n.zerowanie when 'M' then 'YYYYMM' else 'YYYY' end) = to_char(current_date, case n.zerowanie when 'M' then 'YYYYMM' else 'YYYY' end)
+        then n.numer + 1 else 1 end
+    returning replace(replace(replace(replace(replace(n.format, '{N}', n.numer::text), '{RRRR}', to_char(n.okres, 'YYYY')), '{RR}', to_char(n.okres, 'YY')),
+        '{MM}', to_char(n.okres, 'MM')), '{F}', coalesce((select skrot from filia where filia_id = f), ''))
+$$;
+-- header fields of sales (dokument) and warehouse documents; wydrukow: printed copies; zmienil: the last editor;
+-- dod_sposob_plat_id/dod_wartosc: the additional payment method of a sales document and its amount
+alter table dokument add column if not exists skonto numeric(12,2) not null default 0, add column if not exists sposob_plat_id int,
+    add column if not exists termin_platnosci date, add column if not exists uwagi text, add column if not exists drukowanie_uwag char(1) not null default 'N',
+    add column if not exists nr_faktora int, add column if not exists tytul_korekty_id int, add column if not exists tytul_korekty text,
+    add column if not exists pochodzenie_korekty text, add column if not exists nr_fak_dostawcy varchar(50), add column if not exists data_transakcji date,
+    add column if not exists pomijany_rotacja char(1) not null default 'N', add column if not exists wydrukow int not null default 0,
+    add column if not exists zmienil int, add column if not exists dod_sposob_plat_id int, add column if not exists dod_wartosc numeric(12,2);
+-- komisowa: consignment WZ; zbiorcze_wydanie 'T': part of a multi-issue; odbior_osobisty 'T': collected by the customer
+alter table dokument_magazynowy add column if not exists sposob_plat_id int, add column if not exists termin_platnosci date,
+    add column if not exists uwagi text, add column if not exists drukowanie_uwag char(1) not null default 'N', add column if not exists nr_fak_dostawcy varchar(50),
+    add column if not exists data_transakcji date, add column if not exists docelowo varchar(10), add column if not exists zbiorcze_wydanie char(1) not null default 'N',
+    add column if not exists auto_fa varchar(10), add column if not exists komisowa char(1) not null default 'N', add column if not exists odbior_osobisty char(1) not null default 'N',
+    add column if not exists specjalna char(1) not null default 'N', add column if not exists trasa_odbior varchar(100), add column if not exists numer_przewozowy varchar(100),
+    add column if not exists priorytet_id int, add column if not exists wydrukow int not null default 0, add column if not exists zmienil int;
+create table if not exists priorytet_wz (
+    priorytet_id serial primary key,
+    kolejnosc int not null default 0,
+    nazwa varchar(50) not null unique,
+    opis text
+);
+-- deliveries (dzien: ISO weekday 1-7, 0 every day) and the contractors' deliveries on routes (tr_id)
+create table if not exists dostawa (
+    dost_id serial primary key,
+    nazwa varchar(100),
+    godzina time not null,
+    dzien int not null default 0
+);
+create table if not exists kontrahent_dostawa (
+    kontr_id int not null references kontrahent on delete cascade,
+    tr_id int,
+    dost_id int not null references dostawa on delete cascade,
+    primary key (kontr_id, dost_id)
+);

@@ -60,5 +60,302 @@ namespace SelroTro.MotoDB
                 a.Przedprocesowe, a.Przypomnienie, a.TaxfreeStopka, a.SplitPaymentValue, a.SplitPaymentCurrency, a.SplitPaymentPLN
             };
         }
+
+        #region Numeracja, wydruki, edycja nagłówków i priorytety WZ
+
+        /// <summary>
+        /// Numeracje wszystkich rejestrów: num_id, rodzaj, format, zerowanie, numer (ostatni nadany), okres, domyslny.
+        /// </summary>
+        public DataTable ZwrocNumeracjeDokumenty()
+        {
+            return _polaczenie.ZwrocTabele("select * from numeracja order by num_id, rodzaj");
+        }
+
+        /// <summary>
+        /// Zmienia numerację rodzaju w rejestrze num_id; format musi zawierać {N}. Z domyslny rejestr staje się domyślnym dla rodzaju.
+        /// </summary>
+        public bool EdytujNumeracjeDokumentu(char rodzaj, string format, char zerowanie, int numer, bool domyslny, int num_id)
+        {
+            return (long)_polaczenie.ZwrocWartosc("with n as (update numeracja set format = @p1, zerowanie = @p2, numer = @p3, okres = current_date, " +
+                "domyslny = case when @p4 then 'T' else 'N' end where num_id = @p5 and rodzaj = @p0 and @p1 like '%{N}%' returning rodzaj), " +
+                "d as (update numeracja set domyslny = 'N' where @p4 and num_id <> @p5 and rodzaj in (select rodzaj from n)) select count(*) from n",
+                rodzaj.ToString(), format, zerowanie.ToString(), numer, domyslny, num_id) > 0;
+        }
+
+        /// <summary>
+        /// Nowy rejestr z numeracjami F, P, R, T, A (format "rodzaj/{N}/{RRRR}", zerowanie roczne); domyślny dla rodzajów bez domyślnego.
+        /// </summary>
+        public int UtworzNowyRejestrNumeracji()
+        {
+            return (int)_polaczenie.ZwrocWartosc("insert into numeracja (num_id, rodzaj, format, domyslny) select n, r, r || '/{N}/{RRRR}', " +
+                "case when exists (select 1 from numeracja where rodzaj = r and domyslny = 'T') then 'N' else 'T' end " +
+                "from (select coalesce(max(num_id), 0) + 1 as n from numeracja) m, unnest('{F,P,R,T,A}'::text[]) r returning num_id");
+        }
+
+        /// <summary>
+        /// Usuwa rejestr, którego nie używa żadna filia.
+        /// </summary>
+        public bool UsunRejestrNumeracji(int num_id)
+        {
+            return _polaczenie.WykonajPolecenie("delete from numeracja where num_id = @p0 and not exists (select 1 from filia where num_id = @p0)", num_id) > 0;
+        }
+
+        public int[] ZwrocDostepneRejestryNumeracji()
+        {
+            return _polaczenie.ZwrocTabele("select distinct num_id from numeracja order by 1").Rows.Cast<DataRow>().Select(w => (int)w[0]).ToArray();
+        }
+
+        /// <summary>
+        /// Kolejny numer dokumentu rodzaju (F, P, R, T, A, WZ, …) w rejestrze filii (funkcja bazy nastepny_numer).
+        /// </summary>
+        public string NastepnyNumer(string rodzaj, int filia_id)
+        {
+            return (string)_polaczenie.ZwrocWartosc("select nastepny_numer(@p0, @p1)", rodzaj, filia_id);
+        }
+
+        private const string DoDruku = "insert into kolejka_wydruku (dok_id, rodzaj, stacja, filia_id, uzyt_id, pdf, parametry) ";
+
+        /// <summary>
+        /// Przy wydruk_niewydruk zlecenie wydruku dokumentu (magazynowego przy mag_sp, inaczej sprzedaży; rodzaj zlecenia rodzaj_wz
+        /// albo rodzaj dokumentu, parametry wydruk_zf, drukPdf "T" do PDF) i kolejny egzemplarz w wydrukow, inaczej wydrukow = 0.
+        /// Zwraca numer dokumentu, null gdy go nie ma.
+        /// </summary>
+        public string ZmienStanWydrukuDok(int dok_id, bool mag_sp, bool wydruk_niewydruk, int uzyt_id, string stacja, string wydruk_zf, string rodzaj_wz, int filia_id, string drukPdf = "N")
+        {
+            return (string)_polaczenie.ZwrocWartosc("with d as (update dokument_magazynowy set wydrukow = case when @p2 then wydrukow + 1 else 0 end " +
+                "where @p1 and dokmag_id = @p0 returning dokmag_id, numer, coalesce(nullif(@p6, ''), rodzaj)), " +
+                "s as (update dokument set wydrukow = case when @p2 then wydrukow + 1 else 0 end where not @p1 and dok_id = @p0 returning dok_id, nr_dokumentu, typ), " +
+                "u (id, numer, rodzaj) as (select * from d union all select * from s), " +
+                "k as (" + DoDruku + "select id, rodzaj, @p4, @p7, @p3, case when @p8 = 'T' then 'T' else 'N' end, @p5 from u where @p2) select numer from u",
+                dok_id, mag_sp, wydruk_niewydruk, uzyt_id, stacja, wydruk_zf, rodzaj_wz, filia_id, drukPdf);
+        }
+
+        /// <summary>
+        /// Zlecenie wydruku oryginału dokumentu rodzaju rodzaj (dla WZ rodzaj_wz, o ile podany); parametry "ORYGINAL|znacz".
+        /// </summary>
+        public void WydrukujOryginal(int dok_id, string stacja, int filia_id, int znacz, string rodzaj, string rodzaj_wz, int uzyt_id, string drukPDF)
+        {
+            _polaczenie.WykonajPolecenie(DoDruku + "values (@p0, case when @p4 = 'WZ' and @p5 <> '' then @p5 else @p4 end, @p1, @p2, @p6, " +
+                "case when @p7 = 'T' then 'T' else 'N' end, 'ORYGINAL|' || @p3)", dok_id, stacja, filia_id, znacz, rodzaj, rodzaj_wz, uzyt_id, drukPDF);
+        }
+
+        /// <summary>
+        /// WZ do wydruku: z otwartego dokumentu innego rodzaju (np. RZ) nowa WZ z jego pozycjami i numerem z rejestru (dokument
+        /// dostaje status 'Z'), WZ bez zmian. Z drukuj_fizycznie_wz zlecenie wydruku (rodzaj_wydruku, domyślnie WZ) i egzemplarz
+        /// w wydrukow. Zwraca pozycje "prefiks.indeks|nazwa|ilosc|cena" w wierszach; bez WZ null i dokmag_new = -1.
+        /// </summary>
+        public string WydrukujUtworzWZ(int dokmag_id, int uzyt_id, string stacja, int filia_id, bool drukuj_fizycznie_wz, string rodzaj_wydruku, int sposob_podsumowania, out int dokmag_new)
+        {
+            DataRow w = _polaczenie.ZwrocTabele("with s as (select * from dokument_magazynowy where dokmag_id = @p0), " +
+                "n as (insert into dokument_magazynowy (rodzaj, numer, filia_id, nr_mag, kontr_id, doksp_id, uzyt_id, nr_waluty, uwagi, wydrukow) " +
+                "select 'WZ', nastepny_numer('WZ', filia_id), filia_id, nr_mag, kontr_id, doksp_id, @p1, nr_waluty, uwagi, case when @p4 then 1 else 0 end " +
+                "from s where rodzaj <> 'WZ' and status = 'N' returning dokmag_id), " +
+                "p as (insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) select n.dokmag_id, p.art_id, p.ilosc, p.cena from n, dokmag_pozycja p where p.dokmag_id = @p0), " +
+                "w as (select dokmag_id from n union all select dokmag_id from s where rodzaj = 'WZ'), " +
+                "z as (update dokument_magazynowy set status = case when rodzaj = 'WZ' then status else 'Z' end, " +
+                "wydrukow = wydrukow + case when @p4 and rodzaj = 'WZ' then 1 else 0 end where dokmag_id = @p0 and exists (select 1 from w)), " +
+                "k as (" + DoDruku + "select dokmag_id, coalesce(nullif(@p5, ''), 'WZ'), @p2, @p3, @p1, 'N', null from w where @p4) " +
+                "select dokmag_id, (select string_agg(concat_ws('|', a.prefiks || '.' || a.indeks, a.nazwa, p.ilosc, p.cena), chr(10) order by p.pozmag_id) " +
+                "from dokmag_pozycja p join artykul a on a.art_id = p.art_id where p.dokmag_id = @p0) from w",
+                dokmag_id, uzyt_id, stacja, filia_id, drukuj_fizycznie_wz, rodzaj_wydruku).Rows.Cast<DataRow>().FirstOrDefault();
+            dokmag_new = w == null ? -1 : (int)w[0];
+            return w?[1] as string;
+        }
+
+        /// <summary>
+        /// Dane etykiety WZ o numerze (najnowszej z takim numerem); null gdy jej nie ma.
+        /// </summary>
+        public SelroTro.Ogolne.Dto.Dokument.WydrukDataDto ZwrocDaneDlaEtykietyWz(string numerWz)
+        {
+            return _polaczenie.ZwrocTabele("select m.numer, m.data, m.numer_przewozowy, k.skrot, k.nazwa, concat_ws(' ', k.ulica, k.ulica_nr), k.kod, k.miejscowosc, " +
+                "(select count(*) from dokmag_pozycja p where p.dokmag_id = m.dokmag_id)::int from dokument_magazynowy m left join kontrahent k on k.kontr_id = m.kontr_id " +
+                "where m.numer = @p0 and m.rodzaj = 'WZ' order by m.dokmag_id desc limit 1", numerWz).Rows.Cast<DataRow>()
+                .Select(w => new SelroTro.Ogolne.Dto.Dokument.WydrukDataDto
+                {
+                    Numer = w[0] as string, Data = (System.DateTime)w[1], NumerPrzewozowy = w[2] as string, Skrot = w[3] as string, Nazwa = w[4] as string,
+                    Ulica = w[5] as string, KodPocztowy = w[6] as string, Miejscowosc = w[7] as string, Pozycji = (int)w[8]
+                }).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Nagłówek dokumentu sprzedaży; poza pominRozliczenia także termin i sposób płatności jego wierzytelności, z usun_splaty
+        /// bez dotychczasowych spłat. 1 - zapisano, -1 - nie ma dokumentu.
+        /// </summary>
+        public int EdytujDokumentSp(int doksp_id, decimal skonto, int nr_sposobu_platnosci, System.DateTime termin_platnosci, string uwagi, char drukowanie_uwag, int uzyt_id,
+            int nr_faktora, int tytul_korekty_id, string nr_fak_dostawcy, System.DateTime data_transakcji, int sposob_podsumowania, char pomijany_rotacja,
+            string tytul_korekty, string pochodzenie_korekty, bool usun_splaty, bool pominRozliczenia)
+        {
+            return (long)_polaczenie.ZwrocWartosc("with d as (update dokument set skonto = @p1, sposob_plat_id = @p2, termin_platnosci = @p3, uwagi = @p4, " +
+                "drukowanie_uwag = @p5, zmienil = @p6, nr_faktora = @p7, tytul_korekty_id = @p8, nr_fak_dostawcy = @p9, data_transakcji = @p10, " +
+                "pomijany_rotacja = @p11, tytul_korekty = @p12, pochodzenie_korekty = @p13 where dok_id = @p0 returning kontr_id, nr_dokumentu), " +
+                "w as (update wierzytelnosc w set termin_platnosci = @p3, sposob_plat_id = @p2, zaplacono = case when @p14 then 0 else zaplacono end " +
+                "from d where not @p15 and w.kontr_id = d.kontr_id and w.nr_dokumentu = d.nr_dokumentu) select count(*) from d",
+                doksp_id, skonto, nr_sposobu_platnosci, termin_platnosci, uwagi, drukowanie_uwag.ToString(), uzyt_id, nr_faktora, tytul_korekty_id, nr_fak_dostawcy,
+                data_transakcji, pomijany_rotacja.ToString(), tytul_korekty, pochodzenie_korekty, usun_splaty, pominRozliczenia) > 0 ? 1 : -1;
+        }
+
+        /// <summary>
+        /// 1 - zmieniono sposób płatności, -1 - nie ma dokumentu albo sposobu płatności.
+        /// </summary>
+        public int EdytujSposobPlatnosciWDokumentSp(int doksp_id, int nr_sposobu_platnosci)
+        {
+            return _polaczenie.WykonajPolecenie("update dokument set sposob_plat_id = @p1 where dok_id = @p0 " +
+                "and exists (select 1 from sposob_platnosci where sposob_plat_id = @p1)", doksp_id, nr_sposobu_platnosci) > 0 ? 1 : -1;
+        }
+
+        public bool ZapiszUwagi(int doksp_id, string uwagi)
+        {
+            return _polaczenie.WykonajPolecenie("update dokument set uwagi = @p1 where dok_id = @p0", doksp_id, uwagi) > 0;
+        }
+
+        /// <summary>
+        /// Termin płatności dokumentu magazynowego (mag_sp) albo sprzedaży razem z jego wierzytelnością.
+        /// </summary>
+        public bool AktualizujTerminPlatnosci(int dok_id, bool mag_sp, System.DateTime termin_platnosci, int uzyt_id)
+        {
+            return (long)_polaczenie.ZwrocWartosc("with m as (update dokument_magazynowy set termin_platnosci = @p2, zmienil = @p3 where @p1 and dokmag_id = @p0 returning 1), " +
+                "s as (update dokument set termin_platnosci = @p2, zmienil = @p3 where not @p1 and dok_id = @p0 returning kontr_id, nr_dokumentu), " +
+                "w as (update wierzytelnosc w set termin_platnosci = @p2 from s where w.kontr_id = s.kontr_id and w.nr_dokumentu = s.nr_dokumentu) " +
+                "select (select count(*) from m) + (select count(*) from s)", dok_id, mag_sp, termin_platnosci, uzyt_id) > 0;
+        }
+
+        /// <summary>
+        /// Dodatkowa forma płatności dokumentu "nr_sposobu|nazwa|wartosc"; null gdy jej nie ma.
+        /// </summary>
+        public string ZwrocDodatkowaSposobPlatnosci(int dokspId)
+        {
+            return (string)_polaczenie.ZwrocWartosc("select d.dod_sposob_plat_id || '|' || s.nazwa || '|' || d.dod_wartosc from dokument d " +
+                "join sposob_platnosci s on s.sposob_plat_id = d.dod_sposob_plat_id where d.dok_id = @p0", dokspId);
+        }
+
+        /// <summary>
+        /// Zapisuje dodatkową formę płatności dokumentu; nrSposobuPlatnosci 0 ją usuwa.
+        /// </summary>
+        public void ZapiszDodatkowaFormePlatnosci(int dokspId, int nrSposobuPlatnosci, decimal wartosc)
+        {
+            _polaczenie.WykonajPolecenie("update dokument set dod_sposob_plat_id = nullif(@p1, 0), dod_wartosc = @p2 where dok_id = @p0", dokspId, nrSposobuPlatnosci, wartosc);
+        }
+
+        public bool EdytujDokumentPZ(int dokpz_id, int nr_sposobu_platnosci, System.DateTime termin_platnosci, string uwagi, char drukowanie_uwag, string nr_fak_dostawcy,
+            System.DateTime data_transakcji, int uzyt_id)
+        {
+            return _polaczenie.WykonajPolecenie("update dokument_magazynowy set sposob_plat_id = @p1, termin_platnosci = @p2, uwagi = @p3, drukowanie_uwag = @p4, " +
+                "nr_fak_dostawcy = @p5, data_transakcji = @p6, zmienil = @p7 where dokmag_id = @p0 and rodzaj = 'PZ'", dokpz_id, nr_sposobu_platnosci, termin_platnosci,
+                uwagi, drukowanie_uwag.ToString(), nr_fak_dostawcy, data_transakcji, uzyt_id) > 0;
+        }
+
+        /// <summary>
+        /// Nagłówek WZ; czy_wz_komisowa "B" zostawia znacznik komisu bez zmian.
+        /// </summary>
+        public bool EdytujDokumentWZ(int dokmag_id, string uwagi, char drukowanie_uwag, int uzyt_id, string docelowo, char zbiorcze_wydanie, string autoFA, string czy_wz_komisowa, int priorytetId)
+        {
+            return EdytujWZ(dokmag_id, uwagi, drukowanie_uwag, uzyt_id, docelowo, zbiorcze_wydanie, autoFA, czy_wz_komisowa, priorytetId, "", false, null, 0, 0, false);
+        }
+
+        public bool EdytujDokumentWZ(int dokmag_id, string uwagi, char drukowanie_uwag, int uzyt_id, string docelowo, char zbiorcze_wydanie, string autoFA, bool czyOdbiorOsobisty,
+            string czy_wz_komisowa, int priorytetId)
+        {
+            return EdytujWZ(dokmag_id, uwagi, drukowanie_uwag, uzyt_id, docelowo, zbiorcze_wydanie, autoFA, czy_wz_komisowa, priorytetId, czyOdbiorOsobisty ? "T" : "N", false, null, 0, 0, false);
+        }
+
+        /// <summary>
+        /// Nagłówek WZ w koszyku, także dokument specjalny, trasa odbioru, dostawa i trasa (0 - brak).
+        /// </summary>
+        public bool EdytujDokumentMagazynowyWKoszyku(int dokmag_id, string uwagi, char drukowanie_uwag, int uzyt_id, string docelowo, bool specjalna, char zbiorcze_wydanie,
+            string autoFA, bool czyOdbiorOsobisty, string czy_wz_komisowa, int priorytetId, string trasaOdbior, int dostawaId, int trasaId)
+        {
+            return EdytujWZ(dokmag_id, uwagi, drukowanie_uwag, uzyt_id, docelowo, zbiorcze_wydanie, autoFA, czy_wz_komisowa, priorytetId, czyOdbiorOsobisty ? "T" : "N",
+                specjalna, trasaOdbior, dostawaId, trasaId, true);
+        }
+
+        /// <summary>
+        /// Nagłówek nieanulowanego dokumentu magazynowego; odbior "" i bez koszyk pola koszyka zostają bez zmian, nieznany priorytet to brak.
+        /// </summary>
+        private bool EdytujWZ(int dokmag_id, string uwagi, char drukowanie_uwag, int uzyt_id, string docelowo, char zbiorcze_wydanie, string autoFA, string komisowa,
+            int priorytetId, string odbior, bool specjalna, string trasaOdbior, int dost_id, int tr_id, bool koszyk)
+        {
+            return _polaczenie.WykonajPolecenie("update dokument_magazynowy set uwagi = @p1, drukowanie_uwag = @p2, zmienil = @p3, docelowo = @p4, zbiorcze_wydanie = @p5, " +
+                "auto_fa = @p6, komisowa = coalesce(nullif(@p7, 'B'), komisowa), priorytet_id = (select priorytet_id from priorytet_wz where priorytet_id = @p8), " +
+                "odbior_osobisty = coalesce(nullif(@p9, ''), odbior_osobisty), specjalna = case when @p14 then @p10 else specjalna end, " +
+                "trasa_odbior = case when @p14 then @p11 else trasa_odbior end, dost_id = case when @p14 then nullif(@p12, 0) else dost_id end, " +
+                "tr_id = case when @p14 then nullif(@p13, 0) else tr_id end where dokmag_id = @p0 and status <> 'A'",
+                dokmag_id, uwagi, drukowanie_uwag.ToString(), uzyt_id, docelowo, zbiorcze_wydanie.ToString(), autoFA, komisowa, priorytetId, odbior,
+                specjalna ? "T" : "N", trasaOdbior, dost_id, tr_id, koszyk) > 0;
+        }
+
+        public bool AktualizujNumerPrzewozowy(int dok_id, string numer_przewozowy)
+        {
+            return _polaczenie.WykonajPolecenie("update dokument_magazynowy set numer_przewozowy = @p1 where dokmag_id = @p0", dok_id, numer_przewozowy) > 0;
+        }
+
+        /// <summary>
+        /// Odbiór osobisty bez trasy i dostawy, inaczej najbliższa (od teraz) dostawa kontrahenta z jej trasą.
+        /// </summary>
+        public void UstawNajblizszaTrase(int kontrahentId, int dokumentMagazynowyId, bool odbiorOsobisty)
+        {
+            _polaczenie.WykonajPolecenie("update dokument_magazynowy set odbior_osobisty = case when @p2 then 'T' else 'N' end, (tr_id, dost_id) = " +
+                "(select k.tr_id, k.dost_id from kontrahent_dostawa k join dostawa d on d.dost_id = k.dost_id where k.kontr_id = @p0 and not @p2 " +
+                "order by (select min(t) from generate_series(0, 7) i, lateral (select current_date + i + d.godzina as t) x " +
+                "where t > localtimestamp and d.dzien in (0, extract(isodow from t))) limit 1) where dokmag_id = @p1", kontrahentId, dokumentMagazynowyId, odbiorOsobisty);
+        }
+
+        /// <summary>
+        /// Status wydania WZ (0 do wydania, 1 w kompletacji, 2 wydana); zakłada wydanie, gdy go nie ma.
+        /// </summary>
+        public void UstawStatusMagazynowyWz(int dokmagId, int status)
+        {
+            _polaczenie.WykonajPolecenie("insert into wydanie (dokmag_id, status, czas_statusu) select dokmag_id, @p1, now() from dokument_magazynowy where dokmag_id = @p0 " +
+                "on conflict (dokmag_id) do update set status = excluded.status, czas_statusu = now()", dokmagId, status);
+        }
+
+        public SelroTro.MotoCls.PriorytetyWz.DcPriorytetWz[] ZwrocPriorytetyWz()
+        {
+            return _polaczenie.ZwrocTabele("select * from priorytet_wz order by kolejnosc, priorytet_id").Rows.Cast<DataRow>()
+                .Select(w => new SelroTro.MotoCls.PriorytetyWz.DcPriorytetWz { PriorytetId = (int)w["priorytet_id"], Kolejnosc = (int)w["kolejnosc"], Nazwa = (string)w["nazwa"], Opis = w["opis"] as string })
+                .ToArray();
+        }
+
+        /// <summary>
+        /// false gdy nie ma priorytetu albo nazwa jest zajęta.
+        /// </summary>
+        public bool AktualizujPriorytetWz(int priorytetId, int kolejnosc, string nazwa, string opis)
+        {
+            return _polaczenie.WykonajPolecenie("update priorytet_wz set kolejnosc = @p1, nazwa = @p2, opis = @p3 where priorytet_id = @p0 " +
+                "and not exists (select 1 from priorytet_wz where nazwa = @p2 and priorytet_id <> @p0)", priorytetId, kolejnosc, nazwa, opis) > 0;
+        }
+
+        /// <summary>
+        /// Numer nowego priorytetu; -1 gdy nazwa jest zajęta.
+        /// </summary>
+        public int ZapiszPriorytet(int kolejnosc, string nazwa, string opis)
+        {
+            return (int?)_polaczenie.ZwrocWartosc("insert into priorytet_wz (kolejnosc, nazwa, opis) values (@p0, @p1, @p2) on conflict (nazwa) do nothing returning priorytet_id",
+                kolejnosc, nazwa, opis) ?? -1;
+        }
+
+        public bool SprawdzCzyPriorytetUzywany(int priorytetId)
+        {
+            return (bool)_polaczenie.ZwrocWartosc("select exists (select 1 from dokument_magazynowy where priorytet_id = @p0)", priorytetId);
+        }
+
+        /// <summary>
+        /// Usuwa priorytet, którego nie ma żaden dokument.
+        /// </summary>
+        public bool UsunPriorytetWz(int priorytetId)
+        {
+            return _polaczenie.WykonajPolecenie("delete from priorytet_wz where priorytet_id = @p0 " +
+                "and not exists (select 1 from dokument_magazynowy where priorytet_id = @p0)", priorytetId) > 0;
+        }
+
+        /// <summary>
+        /// Priorytet WZ; nieznany (np. 0) usuwa priorytet.
+        /// </summary>
+        public void AktualizujPrioryrtetIdWz(int dokmagId, int priorytetId)
+        {
+            _polaczenie.WykonajPolecenie("update dokument_magazynowy set priorytet_id = (select priorytet_id from priorytet_wz where priorytet_id = @p1) where dokmag_id = @p0",
+                dokmagId, priorytetId);
+        }
+
+        #endregion
     }
 }

@@ -1,0 +1,124 @@
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using Xunit;
+
+namespace ProfiBiznesWS.Tests;
+
+public class DokumentEdycjaTests
+{
+    const string Service = "WSDokument", Ns = "http://selrotro.example/", D0 = "2030-01-31T00:00:00";
+
+    static string X(object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
+    static XElement Call(string m, params object[] p) => Soap.Call(Service, Ns, m, X(p));
+    static string V(string m, params object[] p) => Call(m, p)?.Value;
+    static string C(char c) => ((int)c).ToString();
+
+    /// <summary>A new branch and contractor with a warehouse document of the kind holding two new articles (A 2 × 1.50, B 3 × 2.00).</summary>
+    static (string F, string K, string D, string P) Dok(string rodzaj)
+    {
+        var p = Soap.Unique("E");
+        var r = Soap.Sql($"with f as (insert into filia (skrot) values ('{p}') returning filia_id), k as (insert into kontrahent (skrot) values ('{p}') returning kontr_id), " +
+            $"d as (insert into dokument_magazynowy (rodzaj, filia_id, kontr_id) select '{rodzaj}', filia_id, kontr_id from f, k returning *), " +
+            $"a as (insert into artykul (prefiks, indeks, nazwa) values ('{p}', '0', 'A'), ('{p}', '1', 'B') returning art_id, indeks::int i), " +
+            "x as (insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) select dokmag_id, art_id, 2 + i, 1.5 + i * 0.5 from d, a) " +
+            "select concat_ws('|', filia_id, kontr_id, dokmag_id) from d").Split('|');
+        return (r[0], r[1], r[2], p);
+    }
+
+    [Fact]
+    public void NumberingRegistersGiveBranchesNumbersInTheirFormat()
+    {
+        var n = V("UtworzNowyRejestrNumeracji");
+        string Edytuj(string format) => V("EdytujNumeracjeDokumentu", "rodzaj", C('F'), "format", format, "zerowanie", C('R'), "numer", 41, "domyslny", "false", "num_id", n);
+        Assert.Equal("false|true", Edytuj("FV") + "|" + Edytuj("FV/{N}/{F}"));
+        Assert.Contains(Soap.Rows(Call("ZwrocNumeracjeDokumenty")), r => r["num_id"] == n && r["format"] == "FV/{N}/{F}");
+        var p = Soap.Unique("N");
+        var f = Soap.Sql($"insert into filia (skrot, num_id) values ('{p}', {n}) returning filia_id");
+        Assert.Equal($"FV/42/{p}|P/1/{DateTime.Today.Year}", Soap.Sql($"select nastepny_numer('F', {f}) || '|' || nastepny_numer('P', {f})"));
+        string Usun() => V("UsunRejestrNumeracji", "num_id", n);
+        Assert.Equal("false|true", Usun() + "|" + Soap.Sql($"delete from filia where filia_id = {f}") + Usun());
+        Assert.DoesNotContain(n, Soap.Strings(Call("ZwrocDostepneRejestryNumeracji")));
+    }
+
+    [Fact]
+    public void PrintingTurnsAReservationIntoAWzQueuesRequestsAndCountsCopies()
+    {
+        var d = Dok("RZ");
+        string Utworz() => Soap.Respond(Service, Ns, "WydrukujUtworzWZ", X(new object[] { "dokmag_id", d.D, "filia_id", d.F, "drukuj_fizycznie_wz", "true", "rodzaj_wydruku", "WZC" }))
+            .Elements().Aggregate("", (s, e) => s + e.Value + ";");
+        var r = Utworz().Split(';');
+        Assert.Equal($"{d.P}.0|A|2.000|1.50\n{d.P}.1|B|3.000|2.00", r[0]);
+        Assert.Equal("-1;", Utworz());
+        var fa = Soap.Sql($"insert into dokument (nr_dokumentu) values ('{d.P}') returning dok_id");
+        string Stan(object id, bool mag, bool wydruk, char pdf = 'N') => V("ZmienStanWydrukuDokDrukPdf", "dok_id", id, "mag_sp", mag ? "true" : "false",
+            "wydruk_niewydruk", wydruk ? "true" : "false", "filia_id", d.F, "drukPdf", pdf);
+        var numer = Stan(r[1], true, true);
+        Assert.Equal(d.P, Stan(fa, false, true, 'T'));
+        Call("WydrukujOryginal", "dok_id", fa, "filia_id", d.F, "rodzaj", "FA");
+        Stan(fa, false, false);
+        Assert.Equal($"{numer}|2|0|WZCN,WZN,FAT,FAN", Soap.Sql($"select concat_ws('|', numer, wydrukow, (select wydrukow from dokument where dok_id = {fa}), (select string_agg(" +
+            $"rodzaj || pdf, ',' order by druk_id) from kolejka_wydruku where filia_id = {d.F})) from dokument_magazynowy where dokmag_id = {r[1]} and numer like 'WZ/%'"));
+        Assert.Equal("2", Call("ZwrocDaneDlaEtykietyWz", "numerWz", numer).Element(XName.Get("Pozycji", Ns)).Value);
+    }
+
+    [Fact]
+    public void SalesAndPzHeadersAndPaymentsAreSavedWithTheReceivable()
+    {
+        var d = Dok("PZ");
+        var fa = Soap.Sql($"with w as (insert into wierzytelnosc (kontr_id, nr_dokumentu, kwota, zaplacono, termin_platnosci) values ({d.K}, '{d.P}', 9, 4, now())) " +
+            $"insert into dokument (kontr_id, nr_dokumentu) values ({d.K}, '{d.P}') returning dok_id");
+        Assert.Equal("1", V("EdytujDokumentSp", "doksp_id", fa, "skonto", "2.5", "nr_sposobu_platnosci", 3, "termin_platnosci", D0, "drukowanie_uwag", C('T'),
+            "data_transakcji", D0, "pomijany_rotacja", C('N'), "usun_splaty", "true"));
+        Assert.Equal("1", V("EdytujSposobPlatnosciWDokumentSp", "doksp_id", fa, "nr_sposobu_platnosci", 2));
+        Assert.Equal("true", V("ZapiszUwagi", "doksp_id", fa, "uwagi", "Nowe"));
+        Call("ZapiszDodatkowaFormePlatnosci", "dokspId", fa, "nrSposobuPlatnosci", 1, "wartosc", 5);
+        Assert.Equal("1|Gotówka|5.00", V("ZwrocDodatkowaSposobPlatnosci", "dokspId", fa));
+        Assert.Equal("2.50|2|Nowe|2030-01-31|3|0.00", Soap.Sql("select concat_ws('|', skonto, d.sposob_plat_id, uwagi, w.termin_platnosci, w.sposob_plat_id, zaplacono) " +
+            $"from dokument d join wierzytelnosc w using (kontr_id, nr_dokumentu) where dok_id = {fa}"));
+        string Pz(object id) => V("EdytujDokumentPZ", "dokpz_id", id, "nr_sposobu_platnosci", 2, "termin_platnosci", D0, "drukowanie_uwag", C('N'),
+            "nr_fak_dostawcy", "FV/9", "data_transakcji", D0);
+        Assert.Equal("true|false", Pz(d.D) + "|" + Pz(-1));
+        Assert.Equal("true", V("AktualizujTerminPlatnosci", "dok_id", d.D, "mag_sp", "true", "termin_platnosci", "2030-03-01T00:00:00", "uzyt_id", 8));
+        Assert.Equal("2|2030-03-01|FV/9|8", Soap.Sql($"select concat_ws('|', sposob_plat_id, termin_platnosci, nr_fak_dostawcy, zmienil) from dokument_magazynowy where dokmag_id = {d.D}"));
+    }
+
+    [Fact]
+    public void WzHeaderEditsKeepWhatTheirVariantDoesNotCarry()
+    {
+        var d = Dok("WZ");
+        var pr = V("ZapiszPriorytet", "kolejnosc", 1, "nazwa", d.P, "opis", "");
+        string Wz(string m, params object[] p) => V(m, new object[] { "dokmag_id", d.D, "uwagi", "U", "drukowanie_uwag", C('T'), "uzyt_id", 5,
+            "zbiorcze_wydanie", C('N') }.Concat(p).ToArray());
+        Assert.Equal("true", Wz("EdytujDokumentWZ", "czy_wz_komisowa", "T", "priorytetId", pr));
+        Assert.Equal("true", Wz("EdytujDokumentWZRynek", "czyOdbiorOsobisty", "true", "priorytetId", pr));
+        var dost = Soap.Sql("with d as (insert into dostawa (godzina, dzien) values ('12:00', extract(isodow from now() + '1 day')), ('12:00', extract(isodow from now() + '2 day')) " +
+            $"returning dost_id) insert into kontrahent_dostawa select {d.K}, dost_id, dost_id from d returning dost_id");
+        Call("UstawNajblizszaDostawe", "kontrahentId", d.K, "dokumentMagazynowyId", d.D, "odbiorOsobisty", "false");
+        V("AktualizujNumerPrzewozowy", "dok_id", d.D, "numer_przewozowy", "LP1");
+        Call("UstawStatusMagazynowyWz", "dokmagId", d.D, "status", 1);
+        string Stan() => Soap.Sql("select concat_ws('|', komisowa, odbior_osobisty, specjalna, priorytet_id, dost_id, numer_przewozowy, trasa_odbior, w.status) " +
+            $"from dokument_magazynowy join wydanie w using (dokmag_id) where dokmag_id = {d.D}");
+        Assert.Equal($"T|N|N|{pr}|{dost}|LP1|1", Stan());
+        Assert.Equal("true", Wz("EdytujDokumentMagazynowyWKoszyku", "specjalna", "true", "czyOdbiorOsobisty", "true", "czy_wz_komisowa", "B", "trasaOdbior", "R1"));
+        Assert.Equal("T|T|T|LP1|R1|1", Stan());
+        Soap.Sql($"update dokument_magazynowy set status = 'A' where dokmag_id = {d.D}");
+        Assert.Equal("false", Wz("EdytujDokumentWZ"));
+    }
+
+    [Fact]
+    public void WzPrioritiesStayUniqueAndThoseInUseCannotBeRemoved()
+    {
+        var d = Dok("WZ");
+        string Zapisz(int k, string n) => V("ZapiszPriorytet", "kolejnosc", k, "nazwa", d.P + n, "opis", "");
+        string a = Zapisz(2, "A"), b = Zapisz(1, "B");
+        string Zmien(string n) => V("AktualizujPriorytetWz", "priorytetId", b, "kolejnosc", 3, "nazwa", d.P + n, "opis", "");
+        Assert.Equal("-1|false|true", Zapisz(3, "A") + "|" + Zmien("A") + "|" + Zmien("C"));
+        Assert.Equal(new[] { d.P + "A", d.P + "C" }, Call("ZwrocPriorytetyWz").Elements().Select(e => e.Element(XName.Get("Nazwa", Ns)).Value).Where(n => n.StartsWith(d.P)));
+        Call("AktualizujPrioryrtetIdWz", "dokmagId", d.D, "priorytetId", a);
+        string Uzywany(string id) => V("SprawdzCzyPriorytetUzywany", "priorytetId", id);
+        Assert.Equal("true|false", Uzywany(a) + "|" + Uzywany(b));
+        Assert.Equal("false|true", V("UsunPriorytetWz", "priorytetId", a) + "|" + V("UsunPriorytetWz", "priorytetId", b));
+        Assert.Equal(a, Soap.Sql($"select priorytet_id from dokument_magazynowy where dokmag_id = {d.D}"));
+    }
+}
