@@ -984,3 +984,15 @@ create table if not exists lista_przewozowa_pozycja (
     do_zaplaty_przed numeric(12,2),
     pozlp_id_zrodlo int references lista_przewozowa_pozycja on delete cascade
 );
+
+-- WSDokument: article turnover, document browser, customer's documents and WZ reports
+-- uwagi: the remarks; wydrukow: copies printed (0: not printed yet); skonto: the early-payment discount (%); docelowo: where a WZ
+-- goes; external_id: the web shop's id (an RZ with one is an internet reservation); rezerwacja.reklamowa 'T': a complaint reservation
+alter table dokument add column if not exists uwagi text;
+alter table dokument add column if not exists wydrukow int not null default 0;
+alter table dokument add column if not exists skonto numeric(12,2) not null default 0;
+alter table dokument_magazynowy add column if not exists uwagi text;
+alter table dokument_magazynowy add column if not exists wydrukow int not null default 0;
+alter table dokument_magazynowy add column if not exists docelowo varchar(10);
+alter table dokument_magazynowy add column if not exists external_id varchar(100);
+alter table rezerwacja add column if not exists reklamowa char(1) not null default 'N';
