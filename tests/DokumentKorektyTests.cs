@@ -25,11 +25,12 @@ public class DokumentKorektyTests
         Poz(pg, Art(), 2); Poz(pg, Art(), 3);
         string Sp(string m, int d, string r = "") => V(m, $"<doksp_id>{d}</doksp_id>{r}<uzyt_id>0</uzyt_id>");
         string Faktura() => V("UtworzFaktureDlaParagonu", X("doksp_id_par uzyt_id stacja kopia", pg, 0, "S", "true"));
-        string nr = Faktura(), fv = nr[3..];
+        string nr = Faktura(), fv = S($"select dok_id from dokument where dok_id_zrodlowy = {pg}");
+        Assert.Equal(nr, S($"select nr_dokumentu from dokument where dok_id = {fv}"));
         Assert.Equal(("", "5.000 2"), (Faktura(), S($"select sum(ilosc) || ' ' || (select kopie from kolejka_wydruku where dok_id = {fv}) from dokument_pozycja where dok_id = {fv}")));
         Assert.Equal(("true", "true"), (V("ZmienDokumentFakturaParagon", X("doksp_id_old doksp_id_new rodzaj_new sposob_podsumowania uzyt_id", fv, fa, "PG", 0, 0)),
             Sp("ZapiszProforme", pf, X("uwagi drukowanie_uwag skonto filia_id kontr_id sposob_podsumowania", "pilne", "T", "2.5", 0, k, 0))));
-        Assert.Equal($"PG/{fa} 5.000 0 PF/{pf} pilne 2.50", S($"select concat_ws(' ', (select nr_dokumentu from dokument where dok_id = {fa}), (select sum(ilosc) from dokument_pozycja where dok_id = {fa}), " +
+        Assert.Matches($"^P/.+ 5.000 0 PF/{pf} pilne 2.50$", S($"select concat_ws(' ', (select nr_dokumentu from dokument where dok_id = {fa}), (select sum(ilosc) from dokument_pozycja where dok_id = {fa}), " +
             $"(select count(*) from dokument where dok_id = {fv}), nr_dokumentu, uwagi, skonto) from dokument where dok_id = {pf}"));
         Assert.Equal(("true", "false", "true", "false"), (Sp("DefiskalizujDokument", pg), Sp("DefiskalizujDokument", pg), Sp("SkasujProformePlus", pf), Sp("SkasujProformePlus", pg)));
     }
@@ -51,7 +52,7 @@ public class DokumentKorektyTests
             .Elements().Select(e => string.Join(" ", e.Descendants().Where(d => !d.HasElements).Select(d => d.Value).DefaultIfEmpty(e.Value))).ToArray();
         var g = Generuj();
         string Druk(string m, string r = "") => V(m, X("zbiorcza_id stacja uzyt_id drukPdf", g[3], "S", 0, "N") + r);
-        Assert.Equal(new[] { "true", $"{a} 3.000 {lok} ZWROTY", "-20.00", g[3], $"FKZ/{g[3]}" }, g);
+        Assert.Equal(new[] { "true", $"{a} 3.000 {lok} ZWROTY", "-20.00", g[3], S($"select nr_dokumentu from dokument where dok_id = {g[3]}") }, g);
         Assert.Equal(("false", 3, "true"), (Generuj()[0], Soap.Rows(Call("ZaladujPozycjeKorektyZbiorczej", $"<dok_id>{g[3]}</dok_id>")).Length,
             V("EdytujDokumentKorektaZbiorcza", X("zbiorcza_id uwagi drukowanie_uwag uzyt_id", g[3], "u", 84, 0))));
         Assert.Equal((g[4], "", g[4], "ORYGINAL,KOPIA"), (Druk("WydrukujKorekteZbiorcza"), Druk("WydrukujKorekteZbiorcza"), Druk("DodrukujKorekteZbiorcza", "<czyOryginal>false</czyOryginal>"),
@@ -72,7 +73,7 @@ public class DokumentKorektyTests
             .Descendants().Where(d => !d.HasElements).Select(d => d.Value).ToArray();
         string Stany() => S($"select string_agg(stan::int::text, ',' order by art_id, nr_mag <> {m1}) from stan_magazynowy where art_id in ({a}, {b})");
         string[] d = Zapisz(m2);
-        Assert.Equal(("true", $"{mm} MM/{mm}", "7,3,8,2", $"{m2}"), (Zapisz(m1)[0], $"{d[0]} {d[1]}", Stany(), V("ZwrocMagazynDocelowyPwM", $"<pwmId>{d[3]}</pwmId>")));
+        Assert.Equal(("true", $"{mm} {S($"select nr_dokumentu from dokument where dok_id = {mm} and nr_dokumentu like 'MM/%'")}", "7,3,8,2", $"{m2}"), (Zapisz(m1)[0], $"{d[0]} {d[1]}", Stany(), V("ZwrocMagazynDocelowyPwM", $"<pwmId>{d[3]}</pwmId>")));
         Assert.Equal(new[] { d[3], d[2] }, Soap.Rows(Call("ZwrocDokumentyPzMWz_DlaMM", $"<doksp_id>{mm}</doksp_id>")).Select(r => r["dokmag_id"]).ToArray());
         Assert.Equal("1", S($"select count(*) from wydanie w, kolejka_wydruku k where w.dokmag_id = {d[2]} and k.dok_id = {d[2]} and k.rodzaj = 'WZ'"));
         foreach (int x in new[] { mm, mm2 })

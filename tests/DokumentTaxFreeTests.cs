@@ -33,7 +33,7 @@ public class DokumentTaxFreeTests
         V("Drukuj_TaxFree", $"<tf_id>{tf}</tf_id><stacja>PC1</stacja><filia_id>{f}</filia_id>");
         R("UstawDaneWydruku", $"<tfId>{tf}</tfId>");
         R("ZmienStatusRozliczeniaTaxFree", $"<taxfreeId>{tf}</taxfreeId><CzyRozliczone>true</CzyRozliczone>");
-        Assert.Equal($"{tf}|TF/{tf}|{DateTime.Today:yyyy-MM-dd}|{nrPg}|Kim Li|{pasz}|40.00|T",
+        Assert.Equal($"{tf}|{Soap.Sql($"select numer from taxfree where tf_id = {tf} and numer like 'TF/%'")}|{DateTime.Today:yyyy-MM-dd}|{nrPg}|Kim Li|{pasz}|40.00|T",
             L("ZwrocDokumentyTaxFree", $"<dataOd>{dzis}</dataOd><dataDo>{dzis}</dataDo><filia_id>{f}</filia_id><czyRozliczone>true</czyRozliczone>").Single());
         Assert.Equal(("false", $"{tf} PC1", "1", "0"), (V("UsunTaxFree", $"<tf_id>{tf}</tf_id>"), Soap.Sql($"select dok_id || ' ' || stacja from kolejka_wydruku where filia_id = {f} and rodzaj = 'TF'"),
             V("ZwrocWybranyDokumentTaxFree", $"<tf_id>{tf}</tf_id>").Split('|')[8], V("UsunKontrahent", $"<tf_kontr_id>{k}</tf_kontr_id>")));

@@ -9,7 +9,7 @@ namespace SelroTro.MotoDB.MaterialMovment
     /// <summary>
     /// Przesunięcia międzymagazynowe MM: dokument (rodzaj "MM") z pozycjami przenosi towar z magazynu nr_mag (filia_id)
     /// do nr_mag_docel (filia_docel_id). Do wystawienia jest w przygotowaniu (w_przygotowaniu 'T'); wystawiony dostaje numer
-    /// "MM/id", przenosi stany i ma dokumenty magazynowe (doksp_id): PZ w magazynie docelowym, WZ w źródłowym.
+    /// z rejestru "MM", przenosi stany i ma dokumenty magazynowe (doksp_id): PZ w magazynie docelowym, WZ w źródłowym.
     /// </summary>
     public class MaterialMovmentBase
     {
@@ -33,7 +33,7 @@ namespace SelroTro.MotoDB.MaterialMovment
                     DokspId = dokMM_id_old,
                     Numer = p.ZwrocWartosc("update dokument set kontr_id = @p1, nr_waluty = @p2, uwagi = @p3, drukowanie_uwag = @p4, uzyt_id = @p5, nr_mag = @p6, " +
                         "nr_mag_docel = @p7, filia_id = @p8, filia_docel_id = @p9, w_przygotowaniu = case when @p10 then 'T' else 'N' end, " +
-                        "nr_dokumentu = case when @p10 then nr_dokumentu else 'MM/' || dok_id end where dok_id = @p0 and typ = 'MM' and w_przygotowaniu = 'T' " +
+                        "nr_dokumentu = case when @p10 then nr_dokumentu else nastepny_numer('MM', @p8) end where dok_id = @p0 and typ = 'MM' and w_przygotowaniu = 'T' " +
                         "returning coalesce(nr_dokumentu, '')", dokMM_id_old, kontr_id, nr_waluty, uwagi, drukowanie_uwag.ToString(), uzyt_id, nr_magazynu_zrodlo,
                         nr_magazynu_docel, filia_zr_id, filia_docel_id, w_przygotowaniu) as string ?? throw new ArgumentException("Nie ma takiego MM w przygotowaniu")
                 };
@@ -90,7 +90,7 @@ namespace SelroTro.MotoDB.MaterialMovment
         {
             return (int)p.ZwrocWartosc("with n as (select nextval(pg_get_serial_sequence('dokument_magazynowy', 'dokmag_id'))::int as id), " +
                 "d as (insert into dokument_magazynowy (dokmag_id, rodzaj, numer, filia_id, nr_mag, kontr_id, doksp_id, status, uzyt_id, nr_waluty) " +
-                "select n.id, @p1, @p1 || '/' || n.id, case when @p1 = 'PZ' then filia_docel_id else filia_id end, case when @p1 = 'PZ' then nr_mag_docel else nr_mag end, " +
+                "select n.id, @p1, nastepny_numer(@p1, case when @p1 = 'PZ' then filia_docel_id else filia_id end), case when @p1 = 'PZ' then filia_docel_id else filia_id end, case when @p1 = 'PZ' then nr_mag_docel else nr_mag end, " +
                 "kontr_id, dok_id, 'Z', uzyt_id, nr_waluty from n, dokument where dok_id = @p0 returning dokmag_id), " +
                 "x as (insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) select d.dokmag_id, art_id, ilosc, cena from d, dokument_pozycja where dok_id = @p0) " +
                 "select dokmag_id from d", mm, rodzaj);

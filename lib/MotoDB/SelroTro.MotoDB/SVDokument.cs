@@ -112,7 +112,7 @@ namespace SelroTro.MotoDB
         #region Paragony i faktury, proformy, korekty i MM
 
         /// <summary>
-        /// Faktura (numer "FA/id") z pozycjami paragonu doksp_id_par i zlecenie jej wydruku (z kopią dwa egzemplarze);
+        /// Faktura (numer z rejestru 'F') z pozycjami paragonu doksp_id_par i zlecenie jej wydruku (z kopią dwa egzemplarze);
         /// zwraca numer faktury, "" gdy to nie paragon albo ma już fakturę.
         /// </summary>
         public string UtworzFaktureDlaParagonu(int doksp_id_par, int uzyt_id, string stacja, bool kopia)
@@ -120,20 +120,20 @@ namespace SelroTro.MotoDB
             return _polaczenie.ZwrocWartosc("with r as (select * from dokument where dok_id = @p0 and typ = 'PG' and not exists " +
                 "(select 1 from dokument where dok_id_zrodlowy = @p0)), n as (select nextval(pg_get_serial_sequence('dokument', 'dok_id'))::int as id from r), " +
                 "f as (insert into dokument (dok_id, kontr_id, nr_dokumentu, typ, nr_waluty, filia_id, nr_mag, uzyt_id, dok_id_zrodlowy) " +
-                "select n.id, kontr_id, 'FA/' || n.id, 'FA', nr_waluty, filia_id, nr_mag, @p1, dok_id from r, n returning dok_id, nr_dokumentu, filia_id), " +
+                "select n.id, kontr_id, nastepny_numer('F', filia_id), 'FA', nr_waluty, filia_id, nr_mag, @p1, dok_id from r, n returning dok_id, nr_dokumentu, filia_id), " +
                 "p as (insert into dokument_pozycja (dok_id, art_id, ilosc, cena, nr_stawki) select f.dok_id, art_id, ilosc, cena, nr_stawki from f, dokument_pozycja p where p.dok_id = @p0), " +
                 "k as (insert into kolejka_wydruku (dok_id, rodzaj, stacja, filia_id, kopie, uzyt_id) select dok_id, 'FA', @p2, filia_id, case when @p3 then 2 else 1 end, @p1 from f) " +
                 "select nr_dokumentu from f", doksp_id_par, uzyt_id, stacja, kopia) as string ?? "";
         }
 
         /// <summary>
-        /// Zamiana faktury na paragon lub odwrotnie: dokument doksp_id_new dostaje rodzaj rodzaj_new ("FA"/"PG", numer "rodzaj/id"),
+        /// Zamiana faktury na paragon lub odwrotnie: dokument doksp_id_new dostaje rodzaj rodzaj_new ("FA"/"PG", numer z rejestru 'F' albo 'P'),
         /// pozycje i dokumenty magazynowe dokumentu doksp_id_old, który znika. False, gdy stary nie jest drugiego z tych rodzajów.
         /// </summary>
         public bool ZmienDokumentFakturaParagon(int doksp_id_old, int doksp_id_new, string rodzaj_new, int sposob_podsumowania, int uzyt_id)
         {
             return (long)_polaczenie.ZwrocWartosc("with o as (select dok_id from dokument where dok_id = @p0 and dok_id <> @p1 and typ in ('FA', 'PG') and typ <> @p2 and @p2 in ('FA', 'PG')), " +
-                "n as (update dokument set typ = @p2, nr_dokumentu = @p2 || '/' || dok_id where dok_id = @p1 and exists (select 1 from o) returning dok_id), " +
+                "n as (update dokument set typ = @p2, nr_dokumentu = nastepny_numer(case @p2 when 'FA' then 'F' else 'P' end, filia_id) where dok_id = @p1 and exists (select 1 from o) returning dok_id), " +
                 "p as (update dokument_pozycja set dok_id = n.dok_id from n where dokument_pozycja.dok_id = @p0), " +
                 "m as (update dokument_magazynowy set doksp_id = n.dok_id from n where doksp_id = @p0), " +
                 "d as (delete from dokument where dok_id in (select dok_id from o) and exists (select 1 from n)) select count(*) from n",
@@ -208,18 +208,18 @@ namespace SelroTro.MotoDB
 
         /// <summary>
         /// Wystawia przygotowane korekty lista_kor kontrahenta (numery "FK/id") i, przy korektyZbiorcze, łączy je w korektę zbiorczą
-        /// "FKZ/id" z formą płatności i kwotą kasy. Podaje wartość korekt w PLN (po kursie waluty nr_waluty) oraz zwrócone artykuły
+        /// numerem z rejestru 'A' (jak wystawione korekty) z formą płatności i kwotą kasy. Podaje wartość korekt w PLN (po kursie waluty nr_waluty) oraz zwrócone artykuły
         /// z lokalizacją zwrotów magazynu korekty. False, gdy któraś z listy nie jest przygotowaną korektą kontrahenta.
         /// </summary>
         public bool GenerujZbiorczaRynek(int kontr_id, int sposob_podsumowania, int uzyt_id, int filia_id, int nr_waluty, int[] lista_kor, int nrSposobuPlatnosci,
             decimal wartoscKasy, bool korektyZbiorcze, out MotoCls.LokalizacjaZwroty[] listaLokalizacjaZwroty, out decimal wartoscPln, out int dokspIdFkz, out string numerFkz)
         {
             DataRow w = _polaczenie.ZwrocTabele("with n as (select nextval(pg_get_serial_sequence('dokument', 'dok_id'))::int as id), " +
-                "k as (update dokument set w_przygotowaniu = 'N', nr_dokumentu = 'FK/' || dok_id, dok_id_zbiorczy = case when @p6 then n.id end from n " +
+                "k as (update dokument set w_przygotowaniu = 'N', nr_dokumentu = nastepny_numer('A', filia_id), dok_id_zbiorczy = case when @p6 then n.id end from n " +
                 "where dok_id = any(@p0) and kontr_id = @p1 and dok_id_korygowany is not null and w_przygotowaniu = 'T' and (select count(*) from dokument where dok_id = any(@p0) " +
                 "and kontr_id = @p1 and dok_id_korygowany is not null and w_przygotowaniu = 'T') = (select count(distinct x) from unnest(@p0) x) returning dok_id), " +
                 "f as (insert into dokument (dok_id, kontr_id, nr_dokumentu, typ, nr_waluty, filia_id, uzyt_id, sposob_plat_id, wartosc_kasy) " +
-                "select id, @p1, 'FKZ/' || id, 'FKZ', @p4, @p3, @p2, @p5, @p7 from n where @p6 and exists (select 1 from k) returning dok_id, nr_dokumentu) " +
+                "select id, @p1, nastepny_numer('A', @p3), 'FKZ', @p4, @p3, @p2, @p5, @p7 from n where @p6 and exists (select 1 from k) returning dok_id, nr_dokumentu) " +
                 "select (select count(*) from k) as n, coalesce((select dok_id from f), 0) as dok_id, coalesce((select nr_dokumentu from f), '') as numer, " +
                 "round(coalesce((select sum(ilosc * cena) from dokument_pozycja where dok_id in (select dok_id from k)), 0) * (select kurs from waluta where nr_waluty = @p4), 2) as pln",
                 lista_kor, kontr_id, uzyt_id, filia_id, nr_waluty, nrSposobuPlatnosci, korektyZbiorcze, wartoscKasy).Rows[0];

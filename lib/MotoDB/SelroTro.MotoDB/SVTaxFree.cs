@@ -108,7 +108,7 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Zapisuje dokument (tf_id &lt;= 0: nowy, numer pusty: "TF/tf_id") z pozycjami paragonu doksp_id "poz_id|ilosc" (inne pozycje pomija);
+        /// Zapisuje dokument (tf_id &lt;= 0: nowy, numer pusty: kolejny z rejestru "TF") z pozycjami paragonu doksp_id "poz_id|ilosc" (inne pozycje pomija);
         /// zwraca tf_id, a 0, gdy nie ma dokumentu tf_id albo pozycje są już na innym dokumencie Tax Free (pozycjeUzyte, nic nie zapisuje).
         /// </summary>
         public int AktualizujTaxFree(int tf_id, int filia_id, string numer, int doksp_id, DateTime data_wystawienia, int tf_kontr_id, string[] pozycje,
@@ -122,7 +122,7 @@ namespace SelroTro.MotoDB
                 return 0;
             return Convert.ToInt32(_polaczenie.ZwrocWartosc(
                 "with n as (insert into taxfree (tf_id, filia_id, numer, doksp_id, data_wystawienia, tf_kontr_id, uzyt_id) " +
-                "select i, @p1, coalesce(nullif(@p2, ''), 'TF/' || i), @p3, @p4, @p5, @p6 from nextval('taxfree_tf_id_seq') i where @p0 <= 0 returning tf_id), " +
+                "select i, @p1, coalesce(nullif(@p2, ''), nastepny_numer('TF', @p1)), @p3, @p4, @p5, @p6 from nextval('taxfree_tf_id_seq') i where @p0 <= 0 returning tf_id), " +
                 "u as (update taxfree set (filia_id, numer, doksp_id, data_wystawienia, tf_kontr_id, uzyt_id) = (@p1, coalesce(nullif(@p2, ''), numer), @p3, @p4, @p5, @p6) " +
                 "where tf_id = @p0 returning tf_id), t as (select * from n union all select * from u), " +
                 "d as (delete from taxfree_pozycja where tf_id in (select * from t)), " +
