@@ -984,3 +984,19 @@ create table if not exists lista_przewozowa_pozycja (
     do_zaplaty_przed numeric(12,2),
     pozlp_id_zrodlo int references lista_przewozowa_pozycja on delete cascade
 );
+
+-- WSDokument: WZ scan check, WZ invoicing and splitting, change of contractor, sources of supplier returns
+-- skanowanie_wz: the quantities scanned on WZ positions (a row per scan); skanowal: who finished the WZ scan; kurs: the
+-- currency rate; kontr_skrot, fiks: the supplier as the PZ names it; zmienil: the last changer; pozmag_id_zrodlo: the PZ
+-- position that a supplier-return (ZD) or PZ-correction (PZK, ilosc: the change) position refers to
+alter table dokument_magazynowy add column if not exists skanowal int, add column if not exists kurs numeric(12,4) not null default 1,
+    add column if not exists docelowo varchar(10), add column if not exists kontr_skrot varchar(40), add column if not exists fiks varchar(20),
+    add column if not exists zmienil int;
+alter table dokument add column if not exists zmienil int;
+alter table dokmag_pozycja add column if not exists pozmag_id_zrodlo int references dokmag_pozycja on delete set null;
+create table if not exists skanowanie_wz (
+    pozmag_id int not null references dokmag_pozycja on delete cascade,
+    ilosc numeric(12,3) not null,
+    uzyt_id int,
+    czas timestamp not null default now()
+);
