@@ -984,3 +984,43 @@ create table if not exists lista_przewozowa_pozycja (
     do_zaplaty_przed numeric(12,2),
     pozlp_id_zrodlo int references lista_przewozowa_pozycja on delete cascade
 );
+
+-- WSDokument: opening documents, lookups, edit locks and the WSAPI download log (the header columns read here, skonto,
+-- sposob_plat_id, data_transakcji, dok_id_zbiorczy, docelowo, external_id, come with the other WSDokument parts)
+-- automatyczny 'T': a WZD made automatically; dokmag_id_zrodlowy: the document this one was made from (a ZD from a PZ)
+alter table dokument_magazynowy add column if not exists automatyczny char(1) not null default 'N',
+    add column if not exists dokmag_id_zrodlowy int references dokument_magazynowy on delete set null;
+-- a document's annotations (mag: of a warehouse document): from the dictionary (adn_id, its text copied) or free text (no adn_id)
+create table if not exists dokument_adnotacja (
+    dokadn_id serial primary key,
+    dok_id int not null,
+    mag boolean not null,
+    adn_id int references adnotacja on delete set null,
+    tekst text
+);
+-- edit locks (rodzaj: the client's document kind, upper-case) and the released ones that were to be logged
+create table if not exists blokada_dokumentu (
+    dok_id int not null,
+    rodzaj varchar(10) not null,
+    uzyt_id int,
+    data timestamp not null default now(),
+    primary key (dok_id, rodzaj)
+);
+create table if not exists blokada_dokumentu_hist (
+    dok_id int not null,
+    rodzaj varchar(10) not null,
+    uzyt_id int,
+    data timestamp,
+    zwolnil int,
+    data_zwolnienia timestamp not null default now()
+);
+-- documents downloaded by WSAPI clients (rodzaj: the type the client names); zakonczone 'T': the client confirmed the download
+create table if not exists pobranie_dokumentu (
+    pobranie_id serial primary key,
+    dok_id int not null,
+    rodzaj varchar(20) not null,
+    kontr_id int,
+    ip varchar(50),
+    data timestamp not null default now(),
+    zakonczone char(1) not null default 'N'
+);
