@@ -63,8 +63,7 @@ public class SlownikiWalutyTests
     [Fact]
     public void VatDictionaryAndPrefixFactorsComeFromTheirTables()
     {
-        var nieaktywna = Random.Shared.Next(50, 100);
-        Soap.Sql($"insert into stawka_vat values ({nieaktywna}, 7, 'N', 'N')");
+        var nieaktywna = Soap.Sql("insert into stawka_vat (nr_stawki, procent, aktywna, zwrotna) select max(nr_stawki) + 1, 7, 'N', 'N' from stawka_vat returning nr_stawki");
         var p = Soap.Unique("P");
         Soap.Sql($"insert into prefiks values ('{p}A', 1000), ('{p}B', 0.5)");
         var vat = Lista("ZwrocSlownikVat");

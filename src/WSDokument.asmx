@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSDokument.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSDokument" %>
