@@ -1129,3 +1129,47 @@ create table if not exists skanowanie_wz (
     uzyt_id int,
     czas timestamp not null default now()
 );
+
+-- WSPozycje: sale↔delivery source links and margin, article programmes and contests, PH returns and return protocols
+-- pozmag_id_dost: the PZ position a sales position was sold from; marza: its price less that purchase price (else the
+-- article's cena_zakupu); zmienil: the last changer; motoprofit_segment/_mnoznik: the customer's MotoProfit data on a
+-- MotoProfit article's position. artykul.motoprofit, ekoprofit, nzw 'T': the article is in that programme
+alter table dokument_pozycja add column if not exists pozmag_id_dost int references dokmag_pozycja on delete set null,
+    add column if not exists marza numeric(12,2), add column if not exists zmienil int,
+    add column if not exists motoprofit_segment varchar(20), add column if not exists motoprofit_mnoznik numeric(9,4);
+alter table artykul add column if not exists motoprofit char(1) not null default 'N',
+    add column if not exists ekoprofit char(1) not null default 'N', add column if not exists nzw char(1) not null default 'N';
+-- contests on the articles of some prefixes in a period; a mark per sales position that counts in a contest
+create table if not exists konkurs (
+    konkurs_id serial primary key,
+    nazwa varchar(100) not null,
+    data_od date not null,
+    data_do date not null,
+    prefiksy varchar(20)[] not null default '{}'
+);
+create table if not exists konkurs_znacznik (
+    konkurs_id int not null references konkurs on delete cascade,
+    poz_id int not null references dokument_pozycja on delete cascade,
+    ilosc numeric(12,3) not null,
+    wartosc numeric(12,2) not null,
+    czas timestamp not null default now(),
+    primary key (konkurs_id, poz_id)
+);
+-- returns collected by sales reps (PH) on a WZD's positions (status: the client's codes) and their protocols
+create table if not exists protokol_zwrotu_ph (
+    protokol_id serial primary key,
+    kontr_id int not null references kontrahent on delete cascade,
+    uzyt_id int,
+    data timestamp not null default now(),
+    rozliczony char(1) not null default 'N'
+);
+create table if not exists zwrot_ph (
+    zwrot_ph_id serial primary key,
+    wzd_id int not null references dokument_magazynowy on delete cascade,
+    pozmag_id int not null references dokmag_pozycja on delete cascade,
+    kontr_id int not null references kontrahent on delete cascade,
+    art_id int not null references artykul,
+    ilosc numeric(12,3) not null default 0,
+    status int not null default 0,
+    protokol_id int references protokol_zwrotu_ph on delete set null
+);

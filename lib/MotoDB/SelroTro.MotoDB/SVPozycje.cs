@@ -1,0 +1,284 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using SelroTro.MotoCls.Pozycje;
+using SelroTro.MotoDB.Utilities.ConnectionHandler;
+using SelroTro.Ogolne.Dto;
+using SelroTro.Ogolne.Dto.Pozycja;
+using SelroTro.Ogolne.Dto.ZwrotyPH;
+
+namespace SelroTro.MotoDB
+{
+    /// <summary>
+    /// Pozycje dokumentów sprzedaży, magazynowych i rezerwacji.
+    /// </summary>
+    public class SVPozycje
+    {
+        private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
+
+        #region Źródła sprzedaży, programy artykułów i zwroty PH
+
+        private const string ZrodlaPozycji = "select p.poz_id, z.pozmag_id, z.dokmag_id, m.numer, m.data, k.skrot as dostawca, z.ilosc, z.cena " +
+            "from dokument_pozycja p join dokument d using (dok_id) join dokmag_pozycja z on z.pozmag_id = p.pozmag_id_dost " +
+            "join dokument_magazynowy m on m.dokmag_id = z.dokmag_id left join kontrahent k on k.kontr_id = m.kontr_id where ";
+
+        /// <summary>
+        /// Pozycje dokumentów sprzedaży kontrahenta danego typu w filii, z pozycją dostawy (pozmag_id_dost) i marżą.
+        /// </summary>
+        public DataTable ZaladujWszystkiePozycjeKontrahenta(int kontr_id, string rodzaj, int filia_id)
+        {
+            return _polaczenie.ZwrocTabele(
+                "select p.poz_id, p.dok_id, d.nr_dokumentu, d.data, p.art_id, a.prefiks, a.indeks, a.nazwa, p.ilosc, p.cena, p.pozmag_id_dost, p.marza " +
+                "from dokument_pozycja p join dokument d using (dok_id) join artykul a using (art_id) " +
+                "where d.kontr_id = @p0 and d.typ = @p1 and d.filia_id = @p2 order by d.data, p.poz_id", kontr_id, rodzaj, filia_id);
+        }
+
+        /// <summary>
+        /// Pozycje PZ, z których sprzedano pozycje dokumentów kontrahenta danego typu w filii.
+        /// </summary>
+        public DataTable ZaladujZrodlaWszystkichPozycjiKontrahenta(int kontr_id, string rodzaj, int filia_id)
+        {
+            return _polaczenie.ZwrocTabele(ZrodlaPozycji + "d.kontr_id = @p0 and d.typ = @p1 and d.filia_id = @p2 order by p.poz_id", kontr_id, rodzaj, filia_id);
+        }
+
+        /// <summary>
+        /// Pozycje PZ, z których sprzedano pozycje dokumentu sprzedaży danego WZ.
+        /// </summary>
+        public DataTable ZaladujZrodlaPozycjiDokumentu(int dokmag_id)
+        {
+            return _polaczenie.ZwrocTabele(ZrodlaPozycji + "d.dok_id = (select doksp_id from dokument_magazynowy where dokmag_id = @p0) order by p.poz_id", dokmag_id);
+        }
+
+        /// <summary>
+        /// PZ dostawcy w filii z wartością towaru, którego nie przypisano jeszcze do pozycji sprzedaży.
+        /// </summary>
+        public DataTable WartoscNieprzypisanychPozycji(int kontr_id, int filia_id)
+        {
+            return _polaczenie.ZwrocTabele(
+                "select m.dokmag_id, m.numer, m.data, round(sum((z.ilosc - coalesce(s.ilosc, 0)) * z.cena), 2) as wartosc from dokument_magazynowy m join dokmag_pozycja z using (dokmag_id) " +
+                "left join lateral (select sum(ilosc) as ilosc from dokument_pozycja where pozmag_id_dost = z.pozmag_id) s on true " +
+                "where m.rodzaj = 'PZ' and m.status <> 'A' and m.kontr_id = @p0 and m.filia_id = @p1 and z.ilosc > coalesce(s.ilosc, 0) " +
+                "group by m.dokmag_id order by m.data, m.dokmag_id", kontr_id, filia_id);
+        }
+
+        /// <summary>
+        /// Odpina pozycje sprzedaży od ich pozycji dostawy (marża kasowana); false, gdy żadna nie była przypięta.
+        /// </summary>
+        public bool OdepnijPozycjeOdDokSp(int[] lista_poz, int sposob_podsumowania, int uzyt_id)
+        {
+            return _polaczenie.WykonajPolecenie("update dokument_pozycja set pozmag_id_dost = null, marza = null, zmienil = @p1 " +
+                "where poz_id = any(@p0) and pozmag_id_dost is not null", lista_poz, uzyt_id) > 0;
+        }
+
+        /// <summary>
+        /// Możliwe źródła sprzedaży pozycji: pozycje PZ (nieanulowanych) tego artykułu z dnia sprzedaży lub wcześniejsze, najnowsze najpierw.
+        /// </summary>
+        public DtoZrodloSprzedazy[] ZnajdzZrodloSprzedazy(int poz_id)
+        {
+            return _polaczenie.ZwrocTabele(
+                "select z.pozmag_id, z.dokmag_id, m.numer, m.data, k.skrot, z.ilosc, z.cena from dokument_pozycja p join dokument d using (dok_id) " +
+                "join dokmag_pozycja z on z.art_id = p.art_id join dokument_magazynowy m on m.dokmag_id = z.dokmag_id left join kontrahent k on k.kontr_id = m.kontr_id " +
+                "where p.poz_id = @p0 and m.rodzaj = 'PZ' and m.status <> 'A' and m.data <= d.data order by m.data desc, z.pozmag_id desc", poz_id)
+                .Rows.Cast<DataRow>().Select(w => new DtoZrodloSprzedazy
+                {
+                    PozmagId = (int)w[0], DokmagId = (int)w[1], Numer = w[2] as string, Data = (DateTime)w[3], Dostawca = w[4] as string,
+                    Ilosc = (decimal)w[5], Cena = (decimal)w[6]
+                }).ToArray();
+        }
+
+        /// <summary>
+        /// Pozycje dokumentu sprzedaży z przypisanymi pozycjami dostawy.
+        /// </summary>
+        public List<PositionSourceDto> SprawdzPrzypisanieZrodla(int dokspId)
+        {
+            return PozycjeZrodel("select poz_id, dok_id, art_id, pozmag_id_dost from dokument_pozycja where dok_id = @p0 order by poz_id", dokspId);
+        }
+
+        /// <summary>
+        /// Proponuje pozycjom (PositionId) źródło: najnowsze z ZnajdzZrodloSprzedazy; nic nie zapisuje.
+        /// </summary>
+        public List<PositionSourceDto> ZnajdzPrzypisanieZrodla(List<PositionSourceDto> pozycje)
+        {
+            foreach (PositionSourceDto pozycja in pozycje)
+                pozycja.DeliveryPositionId = ZnajdzZrodloSprzedazy(pozycja.PositionId).FirstOrDefault()?.PozmagId;
+            return pozycje;
+        }
+
+        /// <summary>
+        /// Pozycje wystawionych dokumentów sprzedaży (bez korekt) bez przypisanej pozycji dostawy.
+        /// </summary>
+        public List<PositionSourceDto> ZnajdzPozycjeNieprzypisaneDoZrodla()
+        {
+            return PozycjeZrodel("select p.poz_id, p.dok_id, p.art_id, p.pozmag_id_dost from dokument_pozycja p join dokument d using (dok_id) " +
+                "where p.pozmag_id_dost is null and d.w_przygotowaniu = 'N' and d.dok_id_korygowany is null order by p.poz_id");
+        }
+
+        private List<PositionSourceDto> PozycjeZrodel(string sql, params object[] parametry)
+        {
+            return _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>()
+                .Select(w => new PositionSourceDto { PositionId = (int)w[0], DocumentId = (int)w[1], ArticleId = (int)w[2], DeliveryPositionId = w[3] as int? }).ToList();
+        }
+
+        /// <summary>
+        /// Pozycja dostawy, z której sprzedano pozycję; 0 gdy brak.
+        /// </summary>
+        public int OdczytajPowiazanieZDostawa(int poz_id)
+        {
+            return Convert.ToInt32(_polaczenie.ZwrocWartosc("select pozmag_id_dost from dokument_pozycja where poz_id = @p0", poz_id));
+        }
+
+        public void AktualizujPowiazaniePozycjiZDostawa(int pozycjaId, int? pozycjaDostawyId, int userId)
+        {
+            _polaczenie.WykonajPolecenie("update dokument_pozycja set pozmag_id_dost = @p1, zmienil = @p2 where poz_id = @p0", pozycjaId, pozycjaDostawyId, userId);
+        }
+
+        /// <summary>
+        /// Marża pozycji: cena sprzedaży minus cena pozycji dostawy, a bez niej cena zakupu artykułu.
+        /// </summary>
+        public void AktualizujMarze(int pozycjaId, int? pozycjaDostawyId)
+        {
+            _polaczenie.WykonajPolecenie("update dokument_pozycja p set marza = p.cena - coalesce((select cena from dokmag_pozycja where pozmag_id = @p1), a.cena_zakupu) " +
+                "from artykul a where a.art_id = p.art_id and p.poz_id = @p0", pozycjaId, pozycjaDostawyId);
+        }
+
+        /// <summary>
+        /// Przypina pozycję do pozycji dostawy (null: odpina) i liczy marżę; błąd, gdy pozycji nie ma albo dostawa jest innego artykułu.
+        /// </summary>
+        public Result AktualizujPowiazaniePozycjiZDostawaIAktualizujMarze(int pozycjaId, int? pozycjaDostawyId, int userId)
+        {
+            bool zapisano = _polaczenie.WykonajPolecenie(
+                "update dokument_pozycja p set pozmag_id_dost = z.pozmag_id, marza = p.cena - coalesce(z.cena, a.cena_zakupu), zmienil = @p2 " +
+                "from artykul a left join dokmag_pozycja z on z.pozmag_id = @p1 where a.art_id = p.art_id and p.poz_id = @p0 and (@p1 is null or z.art_id = p.art_id)",
+                pozycjaId, pozycjaDostawyId, userId) > 0;
+            return zapisano ? new Result() : new Result { HasError = true, Error = "Nie ma pozycji albo pozycji dostawy tego artykułu." };
+        }
+
+        public string ZwrocNumerDokumentuZrodlaSprzedazyPozycji(int idPozycji)
+        {
+            return _polaczenie.ZwrocWartosc("select m.numer from dokument_pozycja p join dokmag_pozycja z on z.pozmag_id = p.pozmag_id_dost " +
+                "join dokument_magazynowy m using (dokmag_id) where p.poz_id = @p0", idPozycji) as string;
+        }
+
+        /// <summary>
+        /// Cena zakupu pozycji sprzedaży: z pozycji dostawy, a bez niej z artykułu.
+        /// </summary>
+        public decimal QueryEntryPurchasePrice(int entryId)
+        {
+            return Convert.ToDecimal(_polaczenie.ZwrocWartosc("select coalesce(z.cena, a.cena_zakupu) from dokument_pozycja p join artykul a using (art_id) " +
+                "left join dokmag_pozycja z on z.pozmag_id = p.pozmag_id_dost where p.poz_id = @p0", entryId));
+        }
+
+        public decimal QueryGoodsReceiptEntryPurchasePrice(int goodsReceiptEntryId)
+        {
+            return Convert.ToDecimal(_polaczenie.ZwrocWartosc("select cena from dokmag_pozycja where pozmag_id = @p0", goodsReceiptEntryId));
+        }
+
+        public bool SprawdzCzyPozycjaJestArtykulemMotoProfitu(int idPozycji) => ArtykulProgramu("motoprofit", idPozycji);
+
+        public bool SprawdzCzyPozycjaJestArtykulemWyprzedazy(int idPozycji) => ArtykulProgramu("wyprzedaz", idPozycji);
+
+        public bool SprawdzCzyPozycjaJestArtykulemNZW(int idPozycji) => ArtykulProgramu("nzw", idPozycji);
+
+        public bool SprawdzCzyPozycjaJestArtykulemEkoProfitu(int idPozycji) => ArtykulProgramu("ekoprofit", idPozycji);
+
+        private bool ArtykulProgramu(string flaga, int idPozycji)
+        {
+            return _polaczenie.ZwrocWartosc("select a." + flaga + " from dokument_pozycja p join artykul a using (art_id) where p.poz_id = @p0", idPozycji) as string == "T";
+        }
+
+        /// <summary>
+        /// Zapisuje segment i mnożnik MotoProfit kontrahenta na pozycjach dokumentu z artykułami MotoProfit.
+        /// </summary>
+        public void UpdatePositionMotoProfit(int DokId, string kontrahentSegment, decimal? kontrahentMnoznik)
+        {
+            _polaczenie.WykonajPolecenie("update dokument_pozycja p set motoprofit_segment = @p1, motoprofit_mnoznik = @p2 from artykul a " +
+                "where a.art_id = p.art_id and a.motoprofit = 'T' and p.dok_id = @p0", DokId, kontrahentSegment, kontrahentMnoznik);
+        }
+
+        /// <summary>
+        /// Status najnowszego zwrotu PH pozycji WZD; null gdy go nie ma.
+        /// </summary>
+        public string PobierzStatusDlaPozycjiPHZwroty(int pozId)
+        {
+            return _polaczenie.ZwrocWartosc("select status::text from zwrot_ph where pozmag_id = @p0 order by zwrot_ph_id desc limit 1", pozId) as string;
+        }
+
+        public void InsertPositionReturnsPH(PositionReturnPHDto[] positions)
+        {
+            _polaczenie.WykonajWTransakcji(t => positions.Sum(p => t.WykonajPolecenie("insert into zwrot_ph (wzd_id, pozmag_id, kontr_id, art_id, ilosc, status, protokol_id) " +
+                "values (@p0, @p1, @p2, @p3, @p4, @p5, @p6)", p.WzdId, p.PositionId, p.ContractorId, p.ArticleId, p.Quantity, p.Status, p.ProtocolId)));
+        }
+
+        public void UpdatePositionReturnsPHStatus(PositionReturnPHDto[] positions)
+        {
+            _polaczenie.WykonajWTransakcji(t => positions.Sum(p => t.WykonajPolecenie("update zwrot_ph set status = @p1 where zwrot_ph_id = @p0", p.Id, p.Status)));
+        }
+
+        public void DeletePositionReturnsPH(int[] positionIds)
+        {
+            _polaczenie.WykonajPolecenie("delete from zwrot_ph where zwrot_ph_id = any(@p0)", positionIds);
+        }
+
+        public PositionReturnPHDto[] GetPositionReturnsPHByWzdId(int wzdId)
+        {
+            return ZwrotyPH(w => new PositionReturnPHDto(), "z.wzd_id = @p0", wzdId);
+        }
+
+        /// <summary>
+        /// Zwroty PH kontrahenta o statusach spoza badStatuses, z danymi artykułu.
+        /// </summary>
+        public PositionReturnPHDtoWithArticlePropertiesDto[] GetAllPositionReturnsPHWithCorrectStatuses(int[] badStatuses, int contractorId)
+        {
+            return ZwrotyPH(w => new PositionReturnPHDtoWithArticlePropertiesDto
+            {
+                ArticleIndex = (string)w[8], ArticleName = w[9] as string, IsRegeneration = (string)w[10] == "T"
+            }, "z.kontr_id = @p0 and z.status <> all(@p1)", contractorId, badStatuses ?? new int[0]);
+        }
+
+        private T[] ZwrotyPH<T>(Func<DataRow, T> nowy, string warunek, params object[] parametry) where T : PositionReturnPHDto
+        {
+            return _polaczenie.ZwrocTabele("select z.zwrot_ph_id, z.wzd_id, z.pozmag_id, z.kontr_id, z.art_id, z.ilosc, z.status, z.protokol_id, " +
+                "a.prefiks || '.' || a.indeks, a.nazwa, a.regeneracja from zwrot_ph z join artykul a using (art_id) where " + warunek + " order by z.zwrot_ph_id", parametry)
+                .Rows.Cast<DataRow>().Select(w =>
+                {
+                    T zwrot = nowy(w);
+                    zwrot.Id = (int)w[0];
+                    zwrot.WzdId = (int)w[1];
+                    zwrot.PositionId = (int)w[2];
+                    zwrot.ContractorId = (int)w[3];
+                    zwrot.ArticleId = (int)w[4];
+                    zwrot.Quantity = (decimal)w[5];
+                    zwrot.Status = (int)w[6];
+                    zwrot.ProtocolId = w[7] as int?;
+                    return zwrot;
+                }).ToArray();
+        }
+
+        public void InsertReturnProtocol(ProtocolReturnPHDto protocolReturnPhDto)
+        {
+            _polaczenie.WykonajPolecenie("insert into protokol_zwrotu_ph (kontr_id, uzyt_id, rozliczony) values (@p0, @p1, @p2)",
+                protocolReturnPhDto.ContractorId, protocolReturnPhDto.UserId, protocolReturnPhDto.IsSettled ? "T" : "N");
+        }
+
+        public void UpdatePositionReturnsPHProtocol(int[] regeneratedPositions, int protocolId)
+        {
+            _polaczenie.WykonajPolecenie("update zwrot_ph set protokol_id = @p1 where zwrot_ph_id = any(@p0)", regeneratedPositions, protocolId);
+        }
+
+        public ProtocolReturnPHDto[] GetAllReturnProtocols(int contractorId, bool isSettled)
+        {
+            return _polaczenie.ZwrocTabele("select protokol_id, uzyt_id, data from protokol_zwrotu_ph where kontr_id = @p0 and rozliczony = @p1 order by protokol_id",
+                contractorId, isSettled ? "T" : "N").Rows.Cast<DataRow>()
+                .Select(w => new ProtocolReturnPHDto { Id = (int)w[0], ContractorId = contractorId, UserId = w[1] as int? ?? 0, CreateDate = (DateTime)w[2], IsSettled = isSettled })
+                .ToArray();
+        }
+
+        public void UpdateSettledProtocols(int[] settledProtocolsIds)
+        {
+            _polaczenie.WykonajPolecenie("update protokol_zwrotu_ph set rozliczony = 'T' where protokol_id = any(@p0)", settledProtocolsIds);
+        }
+
+        #endregion
+    }
+}
