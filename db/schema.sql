@@ -1129,3 +1129,12 @@ create table if not exists skanowanie_wz (
     uzyt_id int,
     czas timestamp not null default now()
 );
+
+-- WSPozycje: pending delivery positions, return-document positions, MM positions
+-- pozycja_oczekujaca: an article (art_id) awaited from the supplier kontr_id in the branch filia_id; pozmag_id: the PZ position it
+-- was received on (null: still pending). A delivery is a PZD (the supplier's delivery document; komisowa 'T': consignment) whose
+-- positions are received on PZ positions (pozmag_id_zrodlo: the PZD position); a supplier-return WZD's positions point at the PZ
+-- positions the goods came from. dokmag_pozycja.docelowo: where a position's goods go; zmienil: its last editor
+alter table pozycja_oczekujaca add column if not exists filia_id int, add column if not exists art_id int references artykul on delete cascade,
+    add column if not exists pozmag_id int references dokmag_pozycja on delete set null;
+alter table dokmag_pozycja add column if not exists docelowo varchar(10), add column if not exists zmienil int;
