@@ -1129,3 +1129,50 @@ create table if not exists skanowanie_wz (
     uzyt_id int,
     czas timestamp not null default now()
 );
+
+-- WSPozycje: editing positions, corrections of positions, position history and deleted WZ positions
+-- dokmag_pozycja: rabat (%), nr_stawki (VAT), nazwa (the name printed), sztywna_cena 'T' (fixed price), docelowo, uwagi, specjalna,
+-- niezwracalny, lada 'T' (collected at the counter), kaucja 'T' (a deposit position), zmienil (the last editor; kept in the history)
+alter table dokmag_pozycja add column if not exists rabat numeric(9,2) not null default 0, add column if not exists nr_stawki int not null default 1,
+    add column if not exists nazwa varchar(200), add column if not exists sztywna_cena char(1) not null default 'N', add column if not exists docelowo varchar(10),
+    add column if not exists uwagi text, add column if not exists specjalna char(1) not null default 'N', add column if not exists niezwracalny char(1) not null default 'N',
+    add column if not exists lada char(1) not null default 'N', add column if not exists kaucja char(1) not null default 'N', add column if not exists zmienil int;
+-- poz_id_korygowana: the position that a correction position corrects; korekta 'I' (ilosc: the change of quantity, cena: the price)
+-- or 'C' (cena: the change of price, ilosc: the quantity after the correction)
+alter table dokument_pozycja add column if not exists rabat numeric(9,2) not null default 0, add column if not exists nazwa varchar(200),
+    add column if not exists sztywna_cena char(1) not null default 'N', add column if not exists korekta char(1),
+    add column if not exists poz_id_korygowana int references dokument_pozycja on delete cascade;
+-- changes of warehouse-document positions field by field (uzyt_id: zmienil), and WZ positions removed (zeskanowano: the quantity scanned)
+create table if not exists dokmag_pozycja_hist (
+    pozmag_id int not null,
+    data timestamp not null default now(),
+    uzyt_id int,
+    kolumna varchar(50) not null,
+    wartosc_stara text,
+    wartosc_nowa text
+);
+create index if not exists dokmag_pozycja_hist_poz on dokmag_pozycja_hist (pozmag_id);
+create table if not exists dokmag_pozycja_usunieta (
+    pozmag_id int primary key,
+    dokmag_id int not null,
+    art_id int not null,
+    ilosc numeric(12,3) not null,
+    cena numeric(12,2) not null,
+    zeskanowano numeric(12,3) not null,
+    uzyt_id int,
+    czas timestamp not null default now()
+);
+create or replace function zapisz_zmiane_pozycji() returns trigger language plpgsql as $$
+begin
+    if tg_op = 'DELETE' then
+        insert into dokmag_pozycja_usunieta (pozmag_id, dokmag_id, art_id, ilosc, cena, zeskanowano, uzyt_id)
+        select old.pozmag_id, old.dokmag_id, old.art_id, old.ilosc, old.cena, coalesce((select sum(ilosc) from skanowanie_wz where pozmag_id = old.pozmag_id), 0), old.zmienil
+        from dokument_magazynowy where dokmag_id = old.dokmag_id and rodzaj = 'WZ';
+        return old;
+    end if;
+    insert into dokmag_pozycja_hist (pozmag_id, uzyt_id, kolumna, wartosc_stara, wartosc_nowa)
+    select new.pozmag_id, new.zmienil, n.key, o.value, n.value from jsonb_each_text(to_jsonb(new)) n join jsonb_each_text(to_jsonb(old)) o using (key)
+    where n.value is distinct from o.value and n.key <> 'zmienil';
+    return new;
+end $$;
+create or replace trigger dokmag_pozycja_hist before update or delete on dokmag_pozycja for each row execute function zapisz_zmiane_pozycji();
