@@ -10,14 +10,11 @@ using SelroTro.MotoCls.Pozycje;
 using SelroTro.MotoCls.HistoriaPozycji;
 using SelroTro.MotoDB;
 using PBR.Contest.API;
-using PBR.Contest.Structures;
 using SelroTro.MotoDB.Dtos;
 using SelroTro.Ogolne.Dto;
 using SelroTro.Ogolne.Dto.Pozycja;
-using SelroTro.Ogolne.Dto.Sprzedaz;
 using SelroTro.Ogolne.Dto.ZwrotyPH;
 using SelroTro.Ogolne;
-using SelroTro.Ogolne.BonusPierwszegoZakupuBll;
 using SelroTro.ProfiBiznesWS;
 
 namespace SelroTro.ProfiBiznesWS

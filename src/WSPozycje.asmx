@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSPozycje.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSPozycje" %>
