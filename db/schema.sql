@@ -1169,3 +1169,27 @@ create table if not exists pobranie_dokumentu (
     data timestamp not null default now(),
     zakonczone char(1) not null default 'N'
 );
+
+-- WSSprzedaz: sales documents in preparation (WZ positions attached), WZ for invoicing, issuing and cancelling
+-- dokument: kurs, id_tabeli_kursu (currency rate), elektroniczny 'T' e-invoice, numer_przewozowy, data_sprzedazy (set on issue);
+-- dokument_pozycja: pozmag_id the WZ/RW position it invoices, promocja 'T', ze_stanu 'T' its quantity is taken off the stock of that
+-- document's warehouse (by trigger, given back when the position goes or ze_stanu turns 'N'); dokument_anulowany.rodzaj_dok 3: a
+-- cancelled sales document; the article USL.TRANSPORT is the transport-cost position
+alter table dokument add column if not exists kurs numeric(12,4) not null default 1, add column if not exists id_tabeli_kursu int,
+    add column if not exists elektroniczny char(1) not null default 'N', add column if not exists numer_przewozowy varchar(100),
+    add column if not exists data_sprzedazy date;
+alter table dokument_pozycja add column if not exists pozmag_id int references dokmag_pozycja on delete set null,
+    add column if not exists promocja char(1) not null default 'N', add column if not exists ze_stanu char(1) not null default 'N';
+create index if not exists dokument_pozycja_pozmag_id on dokument_pozycja (pozmag_id);
+insert into artykul (prefiks, indeks, nazwa) values ('USL', 'TRANSPORT', 'Koszt transportu') on conflict do nothing;
+create or replace function dokument_pozycja_stan() returns trigger language plpgsql as $$
+begin
+    insert into stan_magazynowy (art_id, nr_mag, stan) select z.art_id, m.nr_mag, sum(z.ilosc)
+    from (select old.pozmag_id, old.art_id, old.ilosc where tg_op <> 'INSERT' and old.ze_stanu = 'T'
+        union all select new.pozmag_id, new.art_id, -new.ilosc where tg_op <> 'DELETE' and new.ze_stanu = 'T') z (pozmag_id, art_id, ilosc)
+    join dokmag_pozycja p on p.pozmag_id = z.pozmag_id join dokument_magazynowy m on m.dokmag_id = p.dokmag_id where m.nr_mag is not null
+    group by z.art_id, m.nr_mag on conflict (art_id, nr_mag) do update set stan = stan_magazynowy.stan + excluded.stan;
+    return null;
+end $$;
+create or replace trigger dokument_pozycja_stan after insert or delete or update of ze_stanu on dokument_pozycja
+    for each row execute function dokument_pozycja_stan();
