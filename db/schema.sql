@@ -1169,3 +1169,20 @@ create table if not exists pobranie_dokumentu (
     data timestamp not null default now(),
     zakonczone char(1) not null default 'N'
 );
+
+-- WSSprzedaz: reservations (RZ; koszyk 'T': a basket, numbered in register kind T, else R), pending reservations (RZO, register kind
+-- RZO) holding only pending items, pending items and lost sales. An RZ line raises stan_magazynowy.stan_rezerwacji of the RZ's warehouse
+-- (a kit line, zest_id = art_id, that of the kit's components); a cancelled RZ/RZO has status 'A' and a dokument_anulowany row with rodzaj_dok 3
+alter table dokument_magazynowy add column if not exists koszyk char(1) not null default 'N', add column if not exists id_tabeli_kursu int,
+    add column if not exists wyslana_mailem char(1) not null default 'N';
+-- RZ lines: nazwa the changed name, cena_pln, cena_bez_wyp the price without clearance, cena_zakupu, drukuj_gtu 'T', poz_id_reg the linked regeneration line
+alter table dokmag_pozycja add column if not exists rabat numeric(9,2) not null default 0, add column if not exists nazwa varchar(200),
+    add column if not exists sztywna_cena char(1) not null default 'N', add column if not exists docelowo varchar(10), add column if not exists uwagi text,
+    add column if not exists lada char(1) not null default 'N', add column if not exists zmienil int, add column if not exists cena_pln numeric(12,2),
+    add column if not exists cena_bez_wyp numeric(12,2), add column if not exists cena_zakupu numeric(12,2), add column if not exists drukuj_gtu char(1) not null default 'N',
+    add column if not exists zest_id int, add column if not exists poz_id_reg int;
+-- pending items of a reservation (dokmag_id: RZ or RZO) in its warehouse; dostepna 'T': free stock covers it (AnalizujStatusOczekujacych)
+alter table pozycja_oczekujaca add column if not exists art_id int references artykul on delete cascade,
+    add column if not exists dokmag_id int references dokument_magazynowy on delete set null, add column if not exists nr_mag int, add column if not exists filia_id int,
+    add column if not exists uwagi text, add column if not exists specjalna char(1) not null default 'N', add column if not exists dostepna char(1) not null default 'N',
+    add column if not exists data timestamp not null default now();
