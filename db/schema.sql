@@ -1169,3 +1169,74 @@ create table if not exists pobranie_dokumentu (
     data timestamp not null default now(),
     zakonczone char(1) not null default 'N'
 );
+
+-- WSSprzedaz: proformas, deposit and credit notes, reports and deletion logs, stock-taking entries
+-- a proforma is a dokument of typ 'PF' numbered in the register kind 'PF'; kurs, id_tabeli: its currency rate and rate table;
+-- dokument_pozycja: rabat (%), nazwa (the name printed), sztywna_cena 'T' (fixed price)
+alter table dokument add column if not exists kurs numeric(12,4) not null default 1, add column if not exists id_tabeli int;
+alter table dokument_pozycja add column if not exists rabat numeric(9,2) not null default 0, add column if not exists nazwa varchar(200),
+    add column if not exists sztywna_cena char(1) not null default 'N';
+-- deposit notes: rodzaj 'NKO' charges the deposit of deposit articles sold (the issue of a sales document with deposit positions
+-- should write it); zwrocona 'T': the article came back; a credit note (rodzaj as the client names it, NKU) credits returned NKO
+-- positions (nota_poz_id_zrodlo), each once; nr_dostawcy: the supplier's number of the note
+create table if not exists nota (
+    nota_id serial primary key,
+    rodzaj varchar(5) not null,
+    numer varchar(50),
+    data date not null default current_date,
+    filia_id int,
+    kontr_id int references kontrahent on delete set null,
+    uzyt_id int,
+    sposob_plat_id int,
+    termin_platnosci date,
+    nr_dostawcy varchar(50),
+    wydrukow int not null default 0
+);
+create table if not exists nota_pozycja (
+    nota_poz_id serial primary key,
+    nota_id int not null references nota on delete cascade,
+    art_id int not null references artykul,
+    ilosc numeric(12,3) not null,
+    cena numeric(12,2) not null default 0,
+    zwrocona char(1) not null default 'N',
+    nota_poz_id_zrodlo int references nota_pozycja on delete set null
+);
+-- deletion logs: deleted warehouse documents (rodzaj 'RZ': SkasujRezerwacje should write it; 'PZD': WSDostawa's
+-- SkasujDokumentDostawy), uzyt_id: who deleted; deleted positions of prepared sales documents (UsunPozycjeZDokSp and
+-- SkasujDokumentSpPrzygotowanie should write it)
+create table if not exists dokmag_skasowany (
+    dokmag_id int not null,
+    rodzaj varchar(5) not null,
+    numer varchar(50),
+    data date,
+    kontr_id int,
+    filia_id int,
+    wartosc numeric(12,2) not null default 0,
+    uzyt_id int,
+    czas timestamp not null default now()
+);
+create table if not exists pozycja_przyg_skasowana (
+    poz_id int not null,
+    dok_id int not null,
+    kontr_id int,
+    filia_id int,
+    art_id int,
+    ilosc numeric(12,3),
+    cena numeric(12,2),
+    uzyt_id int,
+    czas timestamp not null default now()
+);
+-- stock-taking entries of a stock-taking document (a Minus R in dokument_magazynowy): ilosc is taken off the stock of nr_mag
+create table if not exists remanent_pozycja (
+    poz_id serial primary key,
+    dokmag_id int not null references dokument_magazynowy on delete cascade,
+    art_id int not null references artykul,
+    nr_mag int not null,
+    ilosc numeric(12,3) not null,
+    cena numeric(12,2) not null default 0,
+    nr_waluty int not null default 1,
+    sztywna_cena char(1) not null default 'N',
+    nazwa varchar(200),
+    uzyt_id int,
+    czas timestamp not null default now()
+);
