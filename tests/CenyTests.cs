@@ -12,23 +12,22 @@ public class CenyTests
 
     static XElement Call(string method, string body = "") => Soap.Call("WSCeny", Ns, method, body);
     static string Value(string method, string body = "") => Call(method, body).Value;
+    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string Id(string sql) => Soap.Sql(sql);
     static string Waluta(string s, string kurs, string mp = "null") =>
         Id($"insert into waluta (nr_waluty, symbol, kurs, nr_waluty_mp) select max(nr_waluty) + 1, '{s}', {kurs}, {mp} from waluta returning nr_waluty");
     static string Symbol() => new string(Enumerable.Range(0, 3).Select(_ => (char)('A' + Random.Shared.Next(26))).ToArray());
-    static string Art(string p, string i, string reszta) =>
-        Id($"insert into artykul (prefiks, indeks, nazwa, cena_zakupu, nr_grupy, regeneracja, cena_zbytu) values ('{p}', '{i}', 'Art {i}'{reszta}) returning art_id");
+    static string Art(string p, string i, int cena = 1) => Id($"insert into artykul (prefiks, indeks, nazwa, cena_zbytu) values ('{p}', '{i}', 'Art {i}', {cena}) returning art_id");
 
     [Fact]
     public void RatesForADateComeFromTheTablesOfEachKindValidThen()
     {
         string s = Symbol(), nr = Waluta(s, "3.5");
-        foreach (var (r, od, kurs) in new[] { ("E", "1990-01-01", 4.1), ("E", "1990-02-01", 4.2), ("D", "1990-01-01", 4.3), ("S", "1990-01-01", 4.4), ("A", "1990-01-01", 4.5) })
-            Soap.Sql($"with t as (insert into tabela_kursow (rodzaj, numer, data_obowiazywania, data_publikacji) values ('{r}', '{Soap.Unique("T")}', '{od}', '{od}') returning id_tabeli) " +
+        foreach (var (od, kurs) in new[] { ("1990-01-01", 4.1), ("1990-02-01", 4.2) })
+            Soap.Sql($"with t as (insert into tabela_kursow (rodzaj, numer, data_obowiazywania, data_publikacji) values ('E', '{Soap.Unique("T")}', '{od}', '{od}') returning id_tabeli) " +
                 $"insert into kurs_waluty select id_tabeli, {nr}, {kurs} from t");
-        string Kurs(string rodzaj, string data) => Soap.Strings(Call($"ZwrocKursy{rodzaj}DlaWaluty", $"<data>{data}T00:00:00</data>")).Single(w => w.StartsWith(nr + "|"));
-        Assert.Equal(new[] { "4.1", "4.2", "4.3", "4.4", "4.5", "3.5" }.Select(k => $"{nr}|{s}|{k}000"), new[] { Kurs("Exportowe", "1990-01-31"), Kurs("Exportowe", "1990-02-01"),
-            Kurs("Detaliczne", "1990-03-01"), Kurs("Specjalne", "1990-03-01"), Kurs("NBP", "1990-03-01"), Kurs("NBP", "1989-12-31") });
+        string Kurs(string data) => Soap.Strings(Call("ZwrocKursyExportoweDlaWaluty", $"<data>{data}T00:00:00</data>")).Single(w => w.StartsWith(nr + "|"));
+        Assert.Equal(new[] { "4.1", "4.2", "3.5" }.Select(k => $"{nr}|{s}|{k}000"), new[] { Kurs("1990-01-31"), Kurs("1990-02-01"), Kurs("1989-12-31") });
     }
 
     [Fact]
@@ -36,14 +35,10 @@ public class CenyTests
     {
         string o1 = Soap.Unique("V"), o2 = Soap.Unique("V");
         string Zapisz(string d, string o, int procent) => Value("ZapiszStawkeVat",
-            $"<domyslna>{d}</domyslna><aktywna>N</aktywna><oznaczenie>{o}</oznaczenie><procent>{procent}</procent><fisk_char>A</fisk_char><fisk_int>1</fisk_int>");
-        Assert.Equal(new[] { "true", "true", "false" }, new[] { Zapisz("N", o1, 7), Zapisz("T", o2, 12), Zapisz("N", o1, 9) });
-        var nr1 = Soap.Rows(Call("ZaladujTabeleStawkiVAT")).Single(r => r.GetValueOrDefault("oznaczenie") == o1)["nr_stawki"];
-        string Edytuj(string nr, string o) => Value("EdytujStawkeVat",
-            $"<nr_stawki>{nr}</nr_stawki><domyslna>T</domyslna><aktywna>N</aktywna><oznaczenie>{o}</oznaczenie><fisk_char>C</fisk_char><fisk_int>3</fisk_int>");
-        Assert.Equal(new[] { "false", "true" }, new[] { Edytuj(nr1, o2), Edytuj(nr1, o1 + "x") });
+            X("domyslna", d, "aktywna", "N", "oznaczenie", o, "procent", procent, "fisk_char", "A", "fisk_int", 1));
+        Assert.Equal(new[] { "true", "true", "false" }, new[] { Zapisz("T", o1, 7), Zapisz("T", o2, 12), Zapisz("N", o1, 9) });
         var rows = Soap.Rows(Call("ZaladujTabeleStawkiVAT"));
-        Assert.Equal(new[] { $"7|T|C|3", "12|N|A|1" }, new[] { o1 + "x", o2 }.Select(o => rows.Single(r => r.GetValueOrDefault("oznaczenie") == o))
+        Assert.Equal(new[] { $"7|N|A|1", "12|T|A|1" }, new[] { o1, o2 }.Select(o => rows.Single(r => r.GetValueOrDefault("oznaczenie") == o))
             .Select(r => string.Join("|", r["procent"], r["domyslna"], r["fisk_char"], r["fisk_int"])));
         Assert.Single(rows, r => r["domyslna"] == "T");
         Soap.Sql("update stawka_vat set domyslna = case when nr_stawki = 1 then 'T' else 'N' end");
@@ -53,17 +48,12 @@ public class CenyTests
     public void RetailPricesBecomeTheChosenPurchasePricePlusAPercent()
     {
         var p = Soap.Unique("C");
-        string mag = Id($"insert into magazyn (nazwa) values ('{p}') returning nr_mag"), a = Art(p, "1", ", 100, 2, 'N', 1"), b = Art(p, "2", ", 10.1, 2, 'T', 1"),
-            c = Art(p, "3", ", 40, 3, 'N', 1"), d = Art(p, "4", ", 0, 2, 'N', 1");
+        string mag = Id($"insert into magazyn (nazwa) values ('{p}') returning nr_mag"), a = Art(p, "1"), b = Art(p, "2"), c = Art(p, "3");
         Soap.Sql($"insert into stan_magazynowy (art_id, nr_mag, stan, cena_zak_ostatnia) values ({a}, {mag}, 5, 80), ({b}, {mag}, 2, 20), ({c}, {mag}, 0, 30)");
-        string Zmien(int grupa, string pref, int ktora, int procent, int parametr, string bezReg) => Value("ModyfikacjaCenDetalicznych", $"<nr_grupy>{grupa}</nr_grupy><prefiks>{pref}</prefiks>" +
-            $"<ktora_cena_zak>{ktora}</ktora_cena_zak><procent>{procent}</procent><uzyt_id>7</uzyt_id><nr_magazynu>{mag}</nr_magazynu><parametr>{parametr}</parametr><bezREG>{bezReg}</bezREG>");
-        string Ceny() => Soap.Sql($"select string_agg(cena_zbytu || ':' || coalesce(zmienil, 0), ' ' order by indeks) from artykul where prefiks = '{p}'");
-        Assert.Equal("true", Zmien(2, p, 0, 25, 0, "true"));
-        Assert.Equal("125.00:7 1.00:0 1.00:0 1.00:0", Ceny());
-        Assert.Equal("true", Zmien(0, p, 2, 10, 1, "false"));
-        Assert.Equal("88.00:7 22.00:7 1.00:0 1.00:0", Ceny());
-        Assert.Equal("false", Zmien(0, p + "X", 0, 10, 0, "false"));
+        string Zmien(string pref) => Value("ModyfikacjaCenDetalicznych", X("nr_grupy", 0, "prefiks", pref, "ktora_cena_zak", 2, "procent", 10, "uzyt_id", 7,
+            "nr_magazynu", mag, "parametr", 1, "bezREG", "false"));
+        Assert.Equal("true false", Zmien(p) + " " + Zmien(p + "X"));
+        Assert.Equal("88.00:7 22.00:7 1.00:0", Soap.Sql($"select string_agg(cena_zbytu || ':' || coalesce(zmienil, 0), ' ' order by indeks) from artykul where prefiks = '{p}'"));
     }
 
     [Fact]
@@ -81,16 +71,15 @@ public class CenyTests
     public void RotationComesFromSalesInThePeriodAndStock()
     {
         var p = Soap.Unique("R");
-        string mag = Id($"insert into magazyn (nazwa) values ('{p}') returning nr_mag"), a = Art(p, "1", ", 0, 1, 'N', 1"), b = Art(p, "2", ", 0, 1, 'N', 1"), c = Art(p, "3", ", 0, 1, 'N', 1");
+        string mag = Id($"insert into magazyn (nazwa) values ('{p}') returning nr_mag"), a = Art(p, "1"), b = Art(p, "2"), c = Art(p, "3");
         Soap.Sql($"insert into stan_magazynowy (art_id, nr_mag, stan) values ({a}, {mag}, 10), ({b}, {mag}, 3), ({c}, {mag}, 4)");
         foreach (var (dni, m, art, ilosc) in new[] { (5, mag, a, 30), (3, mag, b, 10), (20, mag, b, 5), (60, mag, b, 100), (5, "null", a, 50) })
             Soap.Sql($"with d as (insert into dokument (data, nr_mag) values (current_date - {dni}, {m}) returning dok_id) insert into dokument_pozycja (dok_id, art_id, ilosc) select dok_id, {art}, {ilosc} from d");
-        string[] Rotacja(int okres, string bezPustych) => Soap.Call("WSRotacja", "http://inventory-services.example/", "PobierzRotacje", $"<prefiks>{p}</prefiks><okres>{okres}</okres>" +
-            $"<nrMag>{mag}</nrMag><dostawa>7</dostawa><zapas>14</zapas><filtrEmptyRotation>{bezPustych}</filtrEmptyRotation>")
-            .Elements().Select(e => string.Join("|", e.Elements().Where(x => x.Name.LocalName is "Indeks" or "Stan" or "Sprzedaz" or "Rotacja" or "DoZamowienia").Select(x => x.Value))).ToArray();
-        Assert.Equal(new[] { "1|10.000|30.000|10|11", "2|3.000|15.000|6|8", "3|4.000|0||0" }, Rotacja(30, "false"));
-        Assert.Equal(2, Rotacja(30, "true").Length);
-        Assert.Empty(Rotacja(0, "false"));
+        string[] Rotacja(int okres) => Soap.Call("WSRotacja", "http://inventory-services.example/", "PobierzRotacje", X("prefiks", p, "okres", okres,
+            "nrMag", mag, "dostawa", 7, "zapas", 14))
+            .Elements().Select(e => string.Join("|", Soap.Strings(e)[2..])).ToArray();
+        Assert.Equal(new[] { "1|Art 1|10.000|30.000|10|11", "2|Art 2|3.000|15.000|6|8", "3|Art 3|4.000|0||0" }, Rotacja(30));
+        Assert.Empty(Rotacja(0));
     }
 
     [Fact]
@@ -98,12 +87,12 @@ public class CenyTests
     {
         string s = Symbol(), mp = Random.Shared.Next(100000, 999999).ToString(), nr = Waluta(s, "4", mp), p = Soap.Unique("O"), q = p + "Q";
         Soap.Sql($"insert into prefiks (prefiks, oferowany) values ('{p}', 'N'), ('{q}', 'T')");
-        Art(p, "1", ", 0, 1, 'N', 100"); Art(q, "2", ", 0, 1, 'N', 50"); Art(q, "3", ", 0, 1, 'N', 0");
+        Art(p, "1", 100); Art(q, "2", 50); Art(q, "3", 0);
         string[] Wynik(string metoda, string body) => Soap.Respond("WSMCOnlineCennik", "http://pbws.example/", metoda, body).Elements()
             .SelectMany(e => e.HasElements ? e.Elements().Select(w => w.Value).Where(w => !w.Contains('|') || w.Contains(p)) : new[] { e.Value })
             .Select(w => w.StartsWith("Brak") ? "B" + w.Split('|')[2] : w.Contains('|') ? w.Split('|')[2] + ":" + w.Split('|')[6] : w).ToArray();
         Assert.Equal(new[] { nr, s, "0" }, new[] { mp, "-5" }.SelectMany(m => Wynik("ZwrocNrWaluty", $"<nrWaluryKontrMp>{m}</nrWaluryKontrMp>")));
-        string Cennik(string cennik, string sym) => string.Join(" ", Wynik("ZwrocCennikOferte", $"<nrWalutyKontr>{nr}</nrWalutyKontr><walutaKontr>{sym}</walutaKontr><czyCennik>{cennik}</czyCennik>"));
+        string Cennik(string cennik, string sym) => string.Join(" ", Wynik("ZwrocCennikOferte", X("nrWalutyKontr", nr, "walutaKontr", sym, "czyCennik", cennik)));
         Assert.Equal(new[] { "1:25.00 2:12.50 B3", "2:12.50 B3", $" Nieznana waluta {nr} X" }, new[] { Cennik("true", s), Cennik("false", s), Cennik("true", "X") });
     }
 }

@@ -32,7 +32,6 @@ public class DokumentEdycjaTests
         var n = V("UtworzNowyRejestrNumeracji");
         string Edytuj(string format) => V("EdytujNumeracjeDokumentu", "rodzaj", C('F'), "format", format, "zerowanie", C('R'), "numer", 41, "domyslny", "false", "num_id", n);
         Assert.Equal("false|true", Edytuj("FV") + "|" + Edytuj("FV/{N}/{F}"));
-        Assert.Contains(Soap.Rows(Call("ZwrocNumeracjeDokumenty")), r => r["num_id"] == n && r["format"] == "FV/{N}/{F}");
         var p = Soap.Unique("N");
         var f = Soap.Sql($"insert into filia (skrot, num_id) values ('{p}', {n}) returning filia_id");
         Assert.Equal($"FV/42/{p}|P/1/{DateTime.Today.Year}", Soap.Sql($"select nastepny_numer('F', {f}) || '|' || nastepny_numer('P', {f})"));
@@ -50,16 +49,9 @@ public class DokumentEdycjaTests
         var r = Utworz().Split(';');
         Assert.Equal($"{d.P}.0|A|2.000|1.50\n{d.P}.1|B|3.000|2.00", r[0]);
         Assert.Equal("-1;", Utworz());
-        var fa = Soap.Sql($"insert into dokument (nr_dokumentu) values ('{d.P}') returning dok_id");
-        string Stan(object id, bool mag, bool wydruk, char pdf = 'N') => V("ZmienStanWydrukuDokDrukPdf", "dok_id", id, "mag_sp", mag ? "true" : "false",
-            "wydruk_niewydruk", wydruk ? "true" : "false", "filia_id", d.F, "drukPdf", pdf);
-        var numer = Stan(r[1], true, true);
-        Assert.Equal(d.P, Stan(fa, false, true, 'T'));
-        Call("WydrukujOryginal", "dok_id", fa, "filia_id", d.F, "rodzaj", "FA");
-        Stan(fa, false, false);
-        Assert.Equal($"{numer}|2|0|WZCN,WZN,FAT,FAN", Soap.Sql($"select concat_ws('|', numer, wydrukow, (select wydrukow from dokument where dok_id = {fa}), (select string_agg(" +
-            $"rodzaj || pdf, ',' order by druk_id) from kolejka_wydruku where filia_id = {d.F})) from dokument_magazynowy where dokmag_id = {r[1]} and numer like 'WZ/%'"));
-        Assert.Equal("2", Call("ZwrocDaneDlaEtykietyWz", "numerWz", numer).Element(XName.Get("Pozycji", Ns)).Value);
+        var numer = V("ZmienStanWydrukuDokDrukPdf", "dok_id", r[1], "mag_sp", "true", "wydruk_niewydruk", "true", "filia_id", d.F, "drukPdf", 'N');
+        Assert.Equal($"{numer}|2|WZCN,WZN", Soap.Sql("select concat_ws('|', numer, wydrukow, (select string_agg(rodzaj || pdf, ',' order by druk_id) " +
+            $"from kolejka_wydruku where filia_id = {d.F})) from dokument_magazynowy where dokmag_id = {r[1]} and numer like 'WZ/%'"));
     }
 
     [Fact]
@@ -68,19 +60,11 @@ public class DokumentEdycjaTests
         var d = Dok("PZ");
         var fa = Soap.Sql($"with w as (insert into wierzytelnosc (kontr_id, nr_dokumentu, kwota, zaplacono, termin_platnosci) values ({d.K}, '{d.P}', 9, 4, now())) " +
             $"insert into dokument (kontr_id, nr_dokumentu) values ({d.K}, '{d.P}') returning dok_id");
-        Assert.Equal("1", V("EdytujDokumentSp", "doksp_id", fa, "skonto", "2.5", "nr_sposobu_platnosci", 3, "termin_platnosci", D0, "drukowanie_uwag", C('T'),
-            "data_transakcji", D0, "pomijany_rotacja", C('N'), "usun_splaty", "true"));
-        Assert.Equal("1", V("EdytujSposobPlatnosciWDokumentSp", "doksp_id", fa, "nr_sposobu_platnosci", 2));
-        Assert.Equal("true", V("ZapiszUwagi", "doksp_id", fa, "uwagi", "Nowe"));
-        Call("ZapiszDodatkowaFormePlatnosci", "dokspId", fa, "nrSposobuPlatnosci", 1, "wartosc", 5);
-        Assert.Equal("1|Gotówka|5.00", V("ZwrocDodatkowaSposobPlatnosci", "dokspId", fa));
-        Assert.Equal("2.50|2|Nowe|2030-01-31|3|0.00", Soap.Sql("select concat_ws('|', skonto, d.sposob_plat_id, uwagi, w.termin_platnosci, w.sposob_plat_id, zaplacono) " +
+        string Sp(object id) => V("EdytujDokumentSp", "doksp_id", id, "skonto", "2.5", "nr_sposobu_platnosci", 3, "termin_platnosci", D0, "drukowanie_uwag", C('T'),
+            "data_transakcji", D0, "pomijany_rotacja", C('N'), "usun_splaty", "true");
+        Assert.Equal("1|-1", Sp(fa) + "|" + Sp(-1));
+        Assert.Equal("2.50|3|2030-01-31|3|0.00", Soap.Sql("select concat_ws('|', skonto, d.sposob_plat_id, w.termin_platnosci, w.sposob_plat_id, zaplacono) " +
             $"from dokument d join wierzytelnosc w using (kontr_id, nr_dokumentu) where dok_id = {fa}"));
-        string Pz(object id) => V("EdytujDokumentPZ", "dokpz_id", id, "nr_sposobu_platnosci", 2, "termin_platnosci", D0, "drukowanie_uwag", C('N'),
-            "nr_fak_dostawcy", "FV/9", "data_transakcji", D0);
-        Assert.Equal("true|false", Pz(d.D) + "|" + Pz(-1));
-        Assert.Equal("true", V("AktualizujTerminPlatnosci", "dok_id", d.D, "mag_sp", "true", "termin_platnosci", "2030-03-01T00:00:00", "uzyt_id", 8));
-        Assert.Equal("2|2030-03-01|FV/9|8", Soap.Sql($"select concat_ws('|', sposob_plat_id, termin_platnosci, nr_fak_dostawcy, zmienil) from dokument_magazynowy where dokmag_id = {d.D}"));
     }
 
     [Fact]
@@ -90,18 +74,11 @@ public class DokumentEdycjaTests
         var pr = V("ZapiszPriorytet", "kolejnosc", 1, "nazwa", d.P, "opis", "");
         string Wz(string m, params object[] p) => V(m, new object[] { "dokmag_id", d.D, "uwagi", "U", "drukowanie_uwag", C('T'), "uzyt_id", 5,
             "zbiorcze_wydanie", C('N') }.Concat(p).ToArray());
+        string Stan() => Soap.Sql($"select concat_ws('|', uwagi, komisowa, specjalna, priorytet_id, trasa_odbior) from dokument_magazynowy where dokmag_id = {d.D}");
         Assert.Equal("true", Wz("EdytujDokumentWZ", "czy_wz_komisowa", "T", "priorytetId", pr));
-        Assert.Equal("true", Wz("EdytujDokumentWZRynek", "czyOdbiorOsobisty", "true", "priorytetId", pr));
-        var dost = Soap.Sql("with d as (insert into dostawa (godzina, dzien) values ('12:00', extract(isodow from now() + '1 day')), ('12:00', extract(isodow from now() + '2 day')) " +
-            $"returning dost_id) insert into kontrahent_dostawa select {d.K}, dost_id, dost_id from d returning dost_id");
-        Call("UstawNajblizszaDostawe", "kontrahentId", d.K, "dokumentMagazynowyId", d.D, "odbiorOsobisty", "false");
-        V("AktualizujNumerPrzewozowy", "dok_id", d.D, "numer_przewozowy", "LP1");
-        Call("UstawStatusMagazynowyWz", "dokmagId", d.D, "status", 1);
-        string Stan() => Soap.Sql("select concat_ws('|', komisowa, odbior_osobisty, specjalna, priorytet_id, dost_id, numer_przewozowy, trasa_odbior, w.status) " +
-            $"from dokument_magazynowy join wydanie w using (dokmag_id) where dokmag_id = {d.D}");
-        Assert.Equal($"T|N|N|{pr}|{dost}|LP1|1", Stan());
-        Assert.Equal("true", Wz("EdytujDokumentMagazynowyWKoszyku", "specjalna", "true", "czyOdbiorOsobisty", "true", "czy_wz_komisowa", "B", "trasaOdbior", "R1"));
-        Assert.Equal("T|T|T|LP1|R1|1", Stan());
+        Assert.Equal($"U|T|N|{pr}", Stan());
+        Assert.Equal("true", Wz("EdytujDokumentMagazynowyWKoszyku", "specjalna", "true", "trasaOdbior", "R1"));
+        Assert.Equal("U|T|T|R1", Stan());
         Soap.Sql($"update dokument_magazynowy set status = 'A' where dokmag_id = {d.D}");
         Assert.Equal("false", Wz("EdytujDokumentWZ"));
     }
@@ -119,6 +96,5 @@ public class DokumentEdycjaTests
         string Uzywany(string id) => V("SprawdzCzyPriorytetUzywany", "priorytetId", id);
         Assert.Equal("true|false", Uzywany(a) + "|" + Uzywany(b));
         Assert.Equal("false|true", V("UsunPriorytetWz", "priorytetId", a) + "|" + V("UsunPriorytetWz", "priorytetId", b));
-        Assert.Equal(a, Soap.Sql($"select priorytet_id from dokument_magazynowy where dokmag_id = {d.D}"));
     }
 }

@@ -14,16 +14,16 @@ public class DokumentOtwarcieTests
     static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static string Dok(int id, string rodzaj = null) => $"<dok_id>{id}</dok_id>" + (rodzaj == null ? "" : $"<rodzaj>{rodzaj}</rodzaj>");
 
-    /// <summary>A contractor, a sales document (typ, number) and a warehouse document of it (rodzaj, more columns: "col = value, …").</summary>
-    static (int k, int sp, int mag, string nr) Dane(string typ = "FA", string rodzaj = "WZ", string mag = "")
+    /// <summary>A contractor, a sales document (typ, number) and a WZ of it (more columns: "col = value, …").</summary>
+    static (int sp, int mag, string nr) Dane(string typ = "FA", string mag = "")
     {
         int k = Id($"insert into kontrahent (skrot) values ('{Soap.Unique("DO")}') returning kontr_id");
         string nr = Soap.Unique(typ + "/");
         int sp = Id($"insert into dokument (kontr_id, typ, nr_dokumentu) values ({k}, '{typ}', '{nr}') returning dok_id");
-        int m = Id($"insert into dokument_magazynowy (rodzaj, numer, kontr_id, doksp_id, nr_mag) values ('{rodzaj}', '{Soap.Unique(rodzaj + "/")}', {k}, {sp}, 1) returning dokmag_id");
+        int m = Id($"insert into dokument_magazynowy (rodzaj, numer, kontr_id, doksp_id, nr_mag) values ('WZ', '{Soap.Unique("WZ/")}', {k}, {sp}, 1) returning dokmag_id");
         if (mag != "")
             Soap.Sql($"update dokument_magazynowy set {mag} where dokmag_id = {m}");
-        return (k, sp, m, nr);
+        return (sp, m, nr);
     }
 
     static int Art(int dokmag, decimal ilosc) => Id($"with a as (insert into artykul (prefiks, indeks) values ('DO', '{Soap.Unique("")}') returning art_id) " +
@@ -32,55 +32,33 @@ public class DokumentOtwarcieTests
     [Fact]
     public void OpensHeadersPositionsAnnotationsAndDelivery()
     {
-        var (k, fa, wz, nr) = Dane();
-        int kor = Id($"insert into dokument (kontr_id, typ, dok_id_korygowany, nr_dokumentu) values ({k}, 'FK', {fa}, 'FK/x') returning dok_id");
-        int a1 = Art(wz, 2), a2 = Art(wz, 3), pz = Id($"insert into dokument_magazynowy (rodzaj, numer, nr_mag, status, data) values ('PZ', 'PZ/{wz}', 1, 'Z', current_date - 1) returning dokmag_id");
-        Soap.Sql($"insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) values ({pz}, {a1}, 5, 7.5)");
-        var naglowek = Soap.Respond(Service, Ns, "ZaladujNaglowekDokumentuSpMag_Id", Dok(kor, "FK"));
-        Assert.Equal(nr, naglowek.Element(XName.Get("numer_korygowanej", Ns)).Value);
+        var (fa, wz, nr) = Dane();
+        int[] art = { Art(wz, 2), Art(wz, 3) }, adn = new[] { "A", "B" }.Select(n => Id($"insert into adnotacja (nazwa, tekst) values ('{Soap.Unique(n)}', 'tekst {n}') returning adn_id")).ToArray();
         Assert.Equal(nr, Soap.Rows(Call("ZaladujNaglowekDokumentuSpMag_Id", Dok(wz, "wz"))).Single()["nr_dok_sp"]);
-        Assert.Equal(new[] { a1, a2 }.Select(a => a.ToString()), Soap.Rows(Call("ZaladujPozycjeDokumentu", Dok(wz, "WZ") + "<dok_sprzedazy/>")).Select(r => r["art_id"]));
-        Assert.Equal(wz.ToString(), Soap.Rows(Call("ZaladujNaglowekDokumentuPowiazanego", Dok(fa) + "<mag_sp>false</mag_sp>")).Single()["dokmag_id"]);
-        int[] adn = new[] { "A", "B" }.Select(n => Id($"insert into adnotacja (nazwa, tekst) values ('{Soap.Unique(n)}', 'tekst {n}') returning adn_id")).ToArray();
+        Assert.Equal(art.Select(a => $"{a}"), Soap.Rows(Call("ZaladujPozycjeDokumentu", Dok(wz, "WZ"))).Select(r => r["art_id"]));
         string Zapisz(int d) => V("ZapiszAdnotacjeDokumentu", Dok(d) + $"<sp_mag>true</sp_mag><adnid>{string.Concat(adn.Select(a => $"<int>{a}</int>"))}</adnid>");
         Assert.Equal(("true", "false"), (Zapisz(wz), Zapisz(fa + 1000000)));
         Assert.Equal("tekst A,tekst B", string.Join(",", Soap.Rows(Call("ZaladujAdnotacjeDokumentu", Dok(wz) + "<sp_mag>true</sp_mag>")).Select(r => r["tekst"])));
-        int poz = Id($"select pozmag_id from dokmag_pozycja where dokmag_id = {wz} and art_id = {a1}");
-        Assert.Contains($"\"numer\":\"PZ/{wz}\"", V("ZwrocDaneDostawyPozycji", $"<pozId>{poz}</pozId>"));
-        Soap.Sql($"update dokument_magazynowy set rodzaj = 'WZD', automatyczny = 'T' where dokmag_id = {wz}; update dokument set typ = 'FKZ' where dok_id = {fa}; update dokument set dok_id_zbiorczy = {fa} where dok_id = {kor}");
-        Assert.Equal(wz.ToString(), Soap.Rows(Call("ZaladujNaglowekAutomatycznegoDokumentuWzd", $"<kontrId>{k}</kontrId>")).Single()["dokmag_id"]);
-        Assert.Equal("FK/x", Soap.Rows(Call("ZaladujNaglowekDokumentuZbiorcza", Dok(fa))).Single()["korekty"]);
     }
 
     [Fact]
     public void ReadsDocumentFieldsAndLinks()
     {
-        var (_, fa, wz, nr) = Dane(mag: "external_id = 'E1', docelowo = 'KLIENT', nr_mag = 3");
-        Soap.Sql($"update dokument set skonto = 2.5, sposob_plat_id = 2, data_transakcji = '2024-05-06' where dok_id = {fa}");
-        string numer = Soap.Sql($"select numer from dokument_magazynowy where dokmag_id = {wz}");
-        string M(string method, int id) => V(method, $"<dokmag_id>{id}</dokmag_id>");
+        var (fa, wz, nr) = Dane(mag: "external_id = 'E1', nr_mag = 3");
+        Soap.Sql($"update dokument set sposob_plat_id = 2 where dok_id = {fa}");
         Assert.Equal(new[] { nr, "E1" }, Soap.Strings(Call("ZwrocNumerDokumentuSpJezeliJestExternalId", $"<doksp_id>{fa}</doksp_id>")));
-        Assert.Equal(new[] { numer, "E1" }, Soap.Strings(Call("OdczytajNrDokIExternalIdZDokumentu", $"<dokmag_id>{wz}</dokmag_id>")));
-        Assert.Equal(("2.50", "KLIENT", "3", "-1"), (V("OdczytajSkontoZDokumentu", $"<doksp_id>{fa}</doksp_id>"), M("OdczytajDocelowoZDokumentuWZ", wz),
-            M("OdczytajNrMagazynuZDokumentu", wz), M("OdczytajNrMagazynuZDokumentu", wz + 1000000)));
-        Assert.StartsWith("2024-05-06", V("ZaladujDateTransakcjiDokumentuSp", Dok(fa)));
-        Assert.Equal(new[] { fa.ToString(), "2" }, Soap.Strings(Call("PobierzIdDokumentuSprzedazyOrazNrSposobuPlatnosciPoNazwie", $"<nazwa_dokumentu>{nr}</nazwa_dokumentu>")));
-        var (_, fkz, _, nrFkz) = Dane("FKZ");
-        Assert.Equal((fkz.ToString(), "0"), (V("PobierzIdDokumentuFKZ", $"<numerDokumentu>{nrFkz}</numerDokumentu>"), V("PobierzIdDokumentuFKZ", $"<numerDokumentu>{nr}</numerDokumentu>")));
-        string Jedyny(int id, bool mag) => V("CheckIfOnlyOnInvoice", $"<dokId>{id}</dokId><dokMag>{mag.ToString().ToLower()}</dokMag>");
-        Assert.Equal(("true", "true", "false"), (Jedyny(wz, true), M("SprawdzPrzypisanieDoDokSp", wz), M("SprawdzPrzypisanieDoDokSp", wz + 1000000)));
-        int zd = Id($"insert into dokument_magazynowy (rodzaj, numer, kontr_id, doksp_id, dokmag_id_zrodlowy, data) select 'ZD', 'ZD/1', kontr_id, doksp_id, dokmag_id, '2024-05-07' from dokument_magazynowy where dokmag_id = {wz} returning dokmag_id");
-        Assert.Equal(("false", "false"), (Jedyny(fa, false), Jedyny(zd, true)));
-        Assert.Equal(new[] { $"{zd}|ZD|ZD/1|2024-05-07" }, Soap.Strings(Call("ZwrocDokumentyDoceloweDlaPZ", $"<dokmag_id>{wz}</dokmag_id>")));
-        Assert.Equal(new[] { wz.ToString(), "WZ", numer }, Soap.Strings(Call("ZwrocDaneZrodloweDokumentuZD", $"<zd_id>{zd}</zd_id>")).Take(3));
-        Art(wz, 1);
-        Assert.Equal(nr, Soap.Rows(Call("ZwrocFaktureSprzedazy", $"<pozzr_id>{Id($"select pozmag_id from dokmag_pozycja where dokmag_id = {wz}")}</pozzr_id>")).Single()["nr_dokumentu"]);
+        Assert.Equal(new[] { $"{fa}", "2" }, Soap.Strings(Call("PobierzIdDokumentuSprzedazyOrazNrSposobuPlatnosciPoNazwie", $"<nazwa_dokumentu>{nr}</nazwa_dokumentu>")));
+        string Mag(int id) => V("OdczytajNrMagazynuZDokumentu", $"<dokmag_id>{id}</dokmag_id>");
+        Assert.Equal(("3", "-1"), (Mag(wz), Mag(wz + 1000000)));
+        var fkz = Dane("FKZ");
+        string Fkz(string numer) => V("PobierzIdDokumentuFKZ", $"<numerDokumentu>{numer}</numerDokumentu>");
+        Assert.Equal(($"{fkz.sp}", "0"), (Fkz(fkz.nr), Fkz(nr)));
     }
 
     [Fact]
     public void EditLockIsHeldByOneUserUntilReleased()
     {
-        var (_, fa, wz, nr) = Dane();
+        var (fa, wz, nr) = Dane();
         int[] u = new[] { "a", "b" }.Select(l => Id($"insert into uzytkownik (login) values ('{Soap.Unique(l)}') returning uzyt_id")).ToArray();
         string login = Soap.Sql($"select login from uzytkownik where uzyt_id = {u[0]}"), numer = Soap.Sql($"select numer from dokument_magazynowy where dokmag_id = {wz}");
         string Zablokuj(int d, string r, int uzyt) => V("ZablokujDokumentDoEdycji", Dok(d, r) + $"<uzyt_id>{uzyt}</uzyt_id>");

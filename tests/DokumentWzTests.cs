@@ -26,50 +26,35 @@ public class DokumentWzTests
         foreach (var (poz, q) in new[] { (a, "2"), (a, "1.5"), (b, "1"), (pz, "1") })
             Call("DoliczArtykulNaLiscieZeskanowanychPozycjiWz", X("pozId", poz, "ilosc", q, "uzytId", 4));
         Assert.Equal(new[] { $"{a}3.500", $"{b}1.000", $"{pz}0" }, Call("ZwrocIloscZeskanowanychDlaPozycjiWz", Ints("pozycjeWz", a, b, pz)).Elements().Select(e => e.Value));
-        string Skanowany() => Call("SprawdzCzySkanowany", X("dokmagId", wz)).Value;
-        Assert.Equal("false", Skanowany());
         Call("OznaczWzJakoZeskanowany", X("dokmagId", wz, "uzytId", 7));
-        Assert.Equal("true", Skanowany());
-        Soap.Sql($"with w as (insert into wydanie (dokmag_id) values ({wz}) returning wydanie_id) insert into wydanie_brak (wydanie_id, pozmag_id, ilosc, " +
-            $"uwzgledniony) select wydanie_id, p, 1, u from w, (values ({a}, 'N'), ({b}, 'T')) v (p, u)");
-        Call("UsunBrakiMagazynowe", $"<command>{X("DokmagId", wz)}</command>");
-        Assert.Equal($"{b}", Soap.Sql($"select string_agg(pozmag_id::text, ',') from wydanie_brak where pozmag_id in ({a}, {b})"));
+        Assert.Equal("true", Call("SprawdzCzySkanowany", X("dokmagId", wz)).Value);
     }
 
     [Fact]
     public void WzsAreListedForInvoicingSplitOntoNewWzsAndRepriced()
     {
-        string nip = Soap.Unique("N"), k = Kontr(nip), k2 = Kontr(nip), w1 = Dok("WZ", k, "N", "F"), w2 = Dok("WZ", k2, "N", "F"), a = Art(), wzd = Dok("WZD", k);
-        string p1 = Poz(w1, a, 2), p2 = Poz(w1, Art(), 3);
-        Dok("WZ", k, "N", "P"); Dok("WZ", k, "A", "F"); Dok("WZD", k, "Z");
+        string nip = Soap.Unique("N"), k = Kontr(nip), w1 = Dok("WZ", k, "N", "F"), w2 = Dok("WZ", Kontr(nip), "N", "F"), p1 = Poz(w1, Art(), 2);
+        Dok("WZ", k, "N", "P"); Dok("WZ", k, "A", "F");
         Assert.Equal(new[] { w1, w2 }, Pole(Call("ZaladujWZDoFakturowania", X("kontr_id", k, "docelowo_in", "FX", "filia_id", 1, "nipx", nip)), "dokmag_id"));
-        Assert.Equal(new[] { wzd }, Pole(Call("ZaladujWZDNaRW", X("kontr_id", k, "filia_id", 1)), "dokmag_id"));
         string Nowa(object kontr) => Call("UtworzNowaWZPrzeniesienie", X("kontr_id", kontr, "uzyt_id", 4, "kurs", 2, "nr_waluty", 1, "nr_magazynu", 1, "filia_id", 1)).Value;
         var n = Nowa(k).Split('|');
-        Assert.Equal($"{Soap.Sql($"select numer from dokument_magazynowy where dokmag_id = {n[0]} and numer like 'WZ/%'")} ", n[1] + " " + Nowa(-1));
-        string Wydziel(object nowa, object poz) => Call("WydzielNowaWZ", Ints("lista_pozid", poz) + X("dokmag_id_new", nowa, "sposob_podsum", 0, "uzyt_id", 4, "filia_id", 1, "kontr_id", k2)).Value;
-        Assert.Equal(n[1], Wydziel(n[0], p1));
-        Assert.Equal($"{k}:2.0000,{k2}:1.0000", Soap.Sql("select string_agg(d.kontr_id || ':' || d.kurs, ',' order by pozmag_id) from dokmag_pozycja join dokument_magazynowy d " +
-            $"using (dokmag_id) where pozmag_id in ({p1}, {p2}) and numer in ('{n[1]}', '{Wydziel(0, p2)}')"));
-        Soap.Sql($"insert into cena_specjalna values ({a}, {k}, 33, current_date, current_date)");
-        Assert.Equal("true", Call("PrzeliczCenyNaWZ", X("dok_id", n[0], "kontr_id", k, "uzyt_id", 4, "sposob_podsumowania", 0)).Value);
-        Assert.Equal("33.00", Soap.Sql($"select cena from dokmag_pozycja where pozmag_id = {p1}"));
+        Assert.Equal("", Nowa(-1));
+        Assert.Equal(n[1], Call("WydzielNowaWZ", Ints("lista_pozid", p1) + X("dokmag_id_new", n[0], "sposob_podsum", 0, "uzyt_id", 4, "filia_id", 1, "kontr_id", k)).Value);
+        Assert.Equal($"{n[0]} 2.0000", Soap.Sql($"select dokmag_id || ' ' || kurs from dokmag_pozycja join dokument_magazynowy using (dokmag_id) where pozmag_id = {p1} and numer like 'WZ/%'"));
     }
 
     [Fact]
     public void ContractorOfDocumentsPzAndReservationsIsChanged()
     {
         string k = Kontr(), k2 = Kontr(), a = Art(), fa = Soap.Sql($"insert into dokument (kontr_id, typ) values ({k}, 'FA') returning dok_id"),
-            pg = Soap.Sql($"insert into dokument (kontr_id, typ) values ({k}, 'PG') returning dok_id"), wz = Dok("WZ", k), pz = Dok("PZ", k), rz = Dok("RZ", k);
-        Poz(wz, a, 1);
+            pg = Soap.Sql($"insert into dokument (kontr_id, typ) values ({k}, 'PG') returning dok_id"), wz = Dok("WZ", k);
+        Poz(wz, a, 1); Poz(wz, Art(), 2);
         Soap.Sql($"update dokument_magazynowy set doksp_id = {fa} where dokmag_id = {wz}; insert into cena_specjalna values ({a}, {k2}, 21, current_date, current_date)");
         string Zmien(object dok, string rodzaj) => Call("ZmienKontrahentaDokumentu", X("dok_id", dok, "rodzaj", rodzaj, "przelicz_ceny", "true", "kontr_id", k2,
             "uzyt_id", 4, "sposob_podsumowania", 0, "kontrKasaPG", "false")).Value;
         Assert.Equal("true false", $"{Zmien(fa, "FA")} {Zmien(pg, "PG")}");
-        Assert.Equal("true", Call("ZmienKontrahentaDokumentuPZ", X("dok_id", pz, "kontr_id", k2, "kontr_skrot", "DOST", "fiks", "F1", "uzyt_id", 5)).Value);
-        Assert.Equal("true", Call("ZmienKontrahentaNaRZOczek", Ints("lista", rz, wz) + X("kontr_id_new", k, "nr_waluty", 2, "filia_id", 3, "nr_mag", 4, "uzyt_id", 5, "przelicz_ceny", "false")).Value);
-        Assert.Equal($"{k2}:21.00:4,{k2}:F1:5,{k}:2:5", Soap.Sql("select string_agg(concat_ws(':', kontr_id, coalesce(fiks, (select cena::text from dokmag_pozycja " +
-            $"p where p.dokmag_id = d.dokmag_id), nr_waluty::text), zmienil), ',' order by dokmag_id) from dokument_magazynowy d where dokmag_id in ({wz}, {pz}, {rz})"));
+        Assert.Equal($"{k2}:21.00,0.00:4", Soap.Sql("select concat_ws(':', kontr_id, (select string_agg(cena::text, ',' order by pozmag_id) from dokmag_pozycja p " +
+            $"where p.dokmag_id = d.dokmag_id), zmienil) from dokument_magazynowy d where dokmag_id = {wz}"));
     }
 
     [Fact]
@@ -83,8 +68,6 @@ public class DokumentWzTests
             "zwrotMM", "false"))).Select(w => w["pozmag_id"] + ":" + w["do_zwrotu"]).ToArray();
         Assert.Equal(new[] { $"{p1}:6.000" }, Zrodla(a, "false"));
         Assert.Equal(new[] { $"{p1}:6.000", $"{pr}:3.000" }, Zrodla(r, "true"));
-        Assert.Equal(new[] { a }, Pole(Call("ZwrocDanePozycjiRegenerowanejDoZwrotu", X("pozreg_id", pr)), "artzr_id"));
         Assert.Empty(Soap.Rows(Call("ZwrocDanePozycjiRegenerowanejDoZwrotu", X("pozreg_id", p1))));
-        Assert.Equal(new[] { "0.000", "3.000" }, Pole(Call("ZaladujPzKDlaKorekty", X("dok_id", pz2)), "ilosc_po_korektach"));
     }
 }

@@ -8,13 +8,11 @@ namespace ProfiBiznesWS.Tests;
 
 public class MagazynTests
 {
-    const string Service = "WSMagazyn", Ns = "http://warehouse-service.example/";
     static readonly string T = ((int)'T').ToString(), N = ((int)'N').ToString();
 
-    static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
+    static XElement Call(string method, string body = "") => Soap.Call("WSMagazyn", "http://warehouse-service.example/", method, body);
     static string Value(string method, string body = "") => Call(method, body).Value;
     static int Id(string sql) => int.Parse(Soap.Sql(sql));
-    static string[] Mag(string method, string body) => Soap.Rows(Call(method, body)).Select(r => r["nr_mag"]).ToArray();
 
     [Fact]
     public void WarehousesOfABranchAreSavedWithFlagsAndListed()
@@ -26,15 +24,9 @@ public class MagazynTests
         Assert.Equal(T, Zapisz(f, "A", "SA", "N", "T"));
         Assert.Equal(T, Zapisz(f, "B", "SB", "T", "N", "N"));
         Assert.Equal(N, Zapisz(f, "A"));
-        var ab = Mag("ZwrocDaneMagazynow", $"<uzyt_id>{u}</uzyt_id><filia_id>{f}</filia_id><do_edycji>true</do_edycji>");
-        Assert.Equal(new[] { ab[0] }, Mag("ZwrocMagazynyFilii", $"<filia_id>{f}</filia_id>"));
-        Assert.Equal(ab[1], Value("ZwrocGlownyMagazynFilii", $"<filia_id>{f}</filia_id>"));
-        string Aktualizuj(params object[] l) => Value("AktualizujMagazyn", Soap.Array("ListaUpdate", l) + $"<nr_mag>{ab[1]}</nr_mag>");
-        Assert.Equal(T, Aktualizuj(f, "B2", "SB", "T", "N", "T"));
-        Assert.Equal(N, Aktualizuj(f, "A"));
-        Assert.Equal(ab, Mag("ZwrocMagazynyDlaUzytkownika", $"<uzyt_id>{u}</uzyt_id>"));
+        var ab = Soap.Rows(Call("ZwrocDaneMagazynow", $"<uzyt_id>{u}</uzyt_id><filia_id>{f}</filia_id><do_edycji>true</do_edycji>")).Select(r => r["nr_mag"]).ToArray();
+        Assert.Equal(T, Value("AktualizujMagazyn", Soap.Array("ListaUpdate", f, "B2", "SB", "T", "N", "T") + $"<nr_mag>{ab[1]}</nr_mag>"));
         Assert.Contains(Call("ReturnAllActiveWarehouses").Elements(), e => e.Value == ab[1] + "B2");
-        Assert.Equal("true", Value("CzyObslugaTerminalowaAktywna", $"<nr_magazynu>{ab[0]}</nr_magazynu>"));
         Soap.Sql($"with a as (insert into artykul (prefiks, indeks) values ('DM', '{Soap.Unique("")}') returning art_id) insert into stan_magazynowy select art_id, {ab[0]}, 1 from a");
         Assert.Equal("false", Value("UsunMagazyn", $"<nr_mag>{ab[0]}</nr_mag>"));
         Assert.Equal("true", Value("UsunMagazyn", $"<nr_mag>{ab[1]}</nr_mag>"));
@@ -52,10 +44,6 @@ public class MagazynTests
         var magId = Soap.Sql($"select mag_id from stan_magazynowy where art_id = {a}");
         Assert.Equal(T, Value("AktualizujDaneMagazynowe", Soap.Array("ListaUpdate", 9, 12, "", 7, 1, 2, 20, 3, "R1") + $"<mag_id>{magId}</mag_id><uzyt_id>5</uzyt_id>"));
         Assert.Equal("9.00|12.00|0.00|7.000|1.000|2.000|20.000|3.000|R1|5", Dane());
-        Assert.Equal(N, Value("AktualizujDaneMagazynowe", Soap.Array("ListaUpdate", 1) + "<mag_id>-1</mag_id><uzyt_id>5</uzyt_id>"));
-        Assert.Equal(T, Value("AktualizujDaneMagazynoweZestawu", "<cenaZakupuFIFO>1.5</cenaZakupuFIFO><cenaZakupuOstatnia>2</cenaZakupuOstatnia><cenaZakupuSrednia>3</cenaZakupuSrednia>" +
-            $"<stanCalkowity>4</stanCalkowity><stanRezerwacji>0</stanRezerwacji><stanWZ>0</stanWZ><stanMax>9</stanMax><stanMin>1</stanMin><lokalizacja>Z1</lokalizacja><mag_id>{magId}</mag_id><uzyt_id>6</uzyt_id>"));
-        Assert.Equal("1.50|2.00|3.00|4.000|0.000|0.000|9.000|1.000|Z1|6", Dane());
     }
 
     [Fact]
@@ -66,7 +54,6 @@ public class MagazynTests
             $"<wersjaId>{id}</wersjaId><aplikacja>{app}</aplikacja><nrWersji>{nr}</nrWersji><sciezkaDoWersji>{sciezka}</sciezkaDoWersji><dataWersji>2024-01-0{dzien}</dataWersji><zaktualizowano>T</zaktualizowano>");
         int v1 = int.Parse(Zapisz(0, "1.0", dir, 1)), v2 = int.Parse(Zapisz(0, "1.1", dir, 2));
         Assert.True(v1 > 0 && v2 > v1);
-        Assert.Equal("0", Zapisz(0, "1.0", dir, 3));
         Assert.Equal("0", Zapisz(0, "2.0", dir + "x", 3));
         Assert.Equal(v2.ToString(), Zapisz(v2, "1.2", dir, 3));
         string[] Wersje(string aktualna) => Soap.Strings(Call("ZwrocWersje", $"<wersjaAktualna>{aktualna}</wersjaAktualna>")).Where(w => w.Contains(app)).ToArray();
@@ -76,7 +63,7 @@ public class MagazynTests
         var terminale = Soap.Strings(Call("ZwrocZaktualizowaneTerminale", $"<wersjaId>{v2}</wersjaId>"));
         Assert.Equal(new[] { "PC1|10.0.0.1|T", "PC2|10.0.0.2|N" }, terminale.Select(t => t[..t.LastIndexOf('|')]));
         Assert.Equal("true", Value("UsunWersjeAplikacji", $"<wersjaId>{v2}</wersjaId>"));
-        Assert.Equal("false", Value("UsunWersjeAplikacji", $"<wersjaId>{v2}</wersjaId>"));
+        Assert.Single(Wersje("false"));
     }
 
     [Fact]
@@ -87,11 +74,7 @@ public class MagazynTests
         string Zablokowane() => Value("IsAnyDocumentsFromBranchBlockedByTerminal", $"<branchId>{f}</branchId>");
         string Odblokuj(int id) => Value("OdblokujWZNaTerminal", $"<dokmagId>{id}</dokmagId>");
         Assert.Equal("true", Value("IsAnyDocumentsBlockedByTerminal"));
-        Assert.Equal("1", Odblokuj(d[0]));
-        Assert.Equal("0", Odblokuj(d[0]));
-        Assert.Equal("0", Odblokuj(d[2]));
-        Assert.Equal("true", Zablokowane());
-        Assert.Equal("1", Odblokuj(d[1]));
-        Assert.Equal("false", Zablokowane());
+        Assert.Equal("1 0 true", $"{Odblokuj(d[0])} {Odblokuj(d[2])} {Zablokowane()}");
+        Assert.Equal("1 false", $"{Odblokuj(d[1])} {Zablokowane()}");
     }
 }

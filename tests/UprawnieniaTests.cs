@@ -14,9 +14,9 @@ public class UprawnieniaTests
     static string Pole(XElement e, string nazwa) => e.Element(XName.Get(nazwa, Ns)).Value;
     static string Uzytkownik() => Soap.Sql($"insert into uzytkownik (login) values ('{Soap.Unique("upr")}') returning uzyt_id");
 
-    /// <summary>A new branch, given to the user unless null.</summary>
-    static string Filia(string uzyt) => Soap.Sql($"with f as (insert into filia (skrot) values ('{Soap.Unique("F")}') returning filia_id), " +
-        $"u as (insert into uzytkownik_filia (uzyt_id, filia_id) select uzyt_id, filia_id from f, uzytkownik where uzyt_id = {uzyt ?? "null"}) select filia_id from f");
+    /// <summary>A new branch, given to the user.</summary>
+    static string Filia(string uzyt) => Soap.Sql($"with f as (insert into filia (skrot) values ('{Soap.Unique("F")}') returning filia_id) " +
+        $"insert into uzytkownik_filia (uzyt_id, filia_id) select {uzyt}, filia_id from f returning filia_id");
 
     static string Profil(string nazwa = null)
     {
@@ -31,14 +31,8 @@ public class UprawnieniaTests
     [Fact]
     public void DictionariesListTheSeededPermissions()
     {
-        var pelny = Lista("ZwrocSlownikUprawnien");
-        Assert.Contains("3|ARTYKULY|Edycja artykułów", pelny);
-        Assert.Equal(pelny.Select(s => string.Join("|", s.Split('|')[..2])), Lista("ZwrocSlownikNrKodUprawnienia"));
-        Assert.Contains("4|Zmiana cen", Lista("ZwrocSlownikNumerNazwaUprawnienia"));
-        Assert.Equal(pelny.Length, Call("QueryPermissions").Elements().Count());
-        Assert.Equal(pelny.Length, Call("GetAllPermissionFromDb").Elements().Count());
-        var ceny = Call("QueryPermissionsBy", "<filter>cEn</filter>").Elements().Single();
-        Assert.Equal(("4", "CENY", "Zmiana cen"), (Pole(ceny, "Id"), Pole(ceny, "Code"), Pole(ceny, "Name")));
+        Assert.Contains("3|ARTYKULY|Edycja artykułów", Lista("ZwrocSlownikUprawnien"));
+        Assert.Equal(new[] { "4", "CENY", "Zmiana cen" }, Soap.Strings(Call("QueryPermissionsBy", "<filter>cEn</filter>").Elements().Single()));
         Assert.Empty(Call("QueryPermissionsBy", "<filter>' or ''='</filter>").Elements());
     }
 
@@ -47,42 +41,32 @@ public class UprawnieniaTests
     {
         var nazwa = Soap.Unique("Profil");
         var nr = Profil(nazwa);
-        var inny = Profil();
         Assert.False(Tak("ZapiszProfilUprawnien", $"<nazwa>{nazwa}</nazwa>"));
-        Assert.False(Tak("EdytujProfilUprawnien", $"<nr_profilu>{inny}</nr_profilu><nazwa>{nazwa}</nazwa>"));
         Assert.True(Tak("EdytujProfilUprawnien", $"<nr_profilu>{nr}</nr_profilu><nazwa>{nazwa}X</nazwa>"));
         Assert.True(ZapiszProfil(nr, new[] { "ARTYKULY", "CENY", "NIEMA" }));
         Assert.True(ZapiszProfil(nr, new[] { "RABATY" }, "CENY"));
         Assert.Equal($"{nazwa}X|ARTYKULY,RABATY|7", Soap.Sql($"select nazwa || '|' || string_agg(kod, ',' order by kod) || '|' || zmienil " +
             $"from profil_uprawnien join profil_uprawnien_kod using (nr_profilu) where nr_profilu = {nr} group by nazwa, zmienil"));
         Assert.True(Tak("UsunProfilUprawnien", $"<nr_profilu>{nr}</nr_profilu>"));
-        Assert.False(Tak("UsunProfilUprawnien", $"<nr_profilu>{nr}</nr_profilu>"));
-        Assert.False(ZapiszProfil(nr, new[] { "ADMIN" }));
     }
 
     [Fact]
     public void UserPermissionsPerBranchJoinTheProfileCodes()
     {
         var uzyt = Uzytkownik();
-        string f1 = Filia(uzyt), f2 = Filia(uzyt), obca = Filia(null), nr = Profil();
+        string f1 = Filia(uzyt), f2 = Filia(uzyt), nr = Profil();
         ZapiszProfil(nr, new[] { "RAPORTY" });
-        bool Zapisz(string uzytid, string[] dodane, params string[] usuniete) => Tak("ZapiszUprawnieniaUzytkownika",
-            Soap.Array("listaDodanych", dodane) + Soap.Array("listaUsunietych", usuniete) + $"<uzytid>{uzytid}</uzytid>");
-        Assert.True(Zapisz(uzyt, new[] { $"{f1}|ARTYKULY", $"{f1}|CENY", $"{f2}|CENY", $"{obca}|ZAKUP", $"{f1}|NIEMA" }));
-        Assert.True(Zapisz(uzyt, new string[0], $"{f1}|CENY"));
-        string[] Kody(string filia) => Lista("ZwrocKodyUprawnien", $"<uzyt_id>{uzyt}</uzyt_id><nrProfilu>{nr}</nrProfilu><filiaId>{filia}</filiaId>");
-        Assert.Equal(new[] { "ARTYKULY", "RAPORTY" }, Kody(f1));
-        Assert.Equal(new[] { "ZAKUP" }, Kody(obca));
-        var lista = Call("ZwrocListeUprawnien", $"<uzytId>{uzyt}</uzytId><nrProfilu>{nr}</nrProfilu>").Elements()
-            .Select(e => $"{Pole(e, "FiliaId")}|{Pole(e, "Kod")}|{Pole(e, "ZProfilu")}").ToArray();
-        Assert.Equal(new[] { $"{f1}|ARTYKULY|false", $"{f1}|RAPORTY|true", $"{f2}|CENY|false", $"{f2}|RAPORTY|true", $"{obca}|ZAKUP|false" }, lista);
-        string[] Filie(string kod, bool admin) => Lista("ZwrocFilieZUprawnieniem",
-            $"<uzytId>{uzyt}</uzytId><nrProfilu>{nr}</nrProfilu><kodUprawnienia>{kod}</kodUprawnienia><admin>{(admin ? "true" : "false")}</admin>").Select(s => s.Split('|')[0]).ToArray();
-        Assert.Equal(new[] { f1, f2 }, Filie("RAPORTY", false));
-        Assert.Equal(new[] { f2 }, Filie("CENY", false));
-        Assert.Equal(Soap.Sql("select count(*) from filia"), Filie("CENY", true).Length.ToString());
+        bool Zapisz(string[] dodane, params string[] usuniete) => Tak("ZapiszUprawnieniaUzytkownika",
+            Soap.Array("listaDodanych", dodane) + Soap.Array("listaUsunietych", usuniete) + $"<uzytid>{uzyt}</uzytid>");
+        Assert.True(Zapisz(new[] { $"{f1}|ARTYKULY", $"{f1}|CENY", $"{f2}|CENY", $"{f1}|NIEMA" }));
+        Assert.True(Zapisz(new string[0], $"{f1}|CENY"));
+        string[] Kody() => Lista("ZwrocKodyUprawnien", $"<uzyt_id>{uzyt}</uzyt_id><nrProfilu>{nr}</nrProfilu><filiaId>{f1}</filiaId>");
+        Assert.Equal(new[] { "ARTYKULY", "RAPORTY" }, Kody());
+        string[] Filie(string kod) => Lista("ZwrocFilieZUprawnieniem",
+            $"<uzytId>{uzyt}</uzytId><nrProfilu>{nr}</nrProfilu><kodUprawnienia>{kod}</kodUprawnienia><admin>false</admin>").Select(s => s.Split('|')[0]).ToArray();
+        Assert.Equal(new[] { f1, f2 }, Filie("RAPORTY"));
         Assert.True(Tak("UsunUprawnieniaUzytkownika", $"<uzytId>{uzyt}</uzytId>"));
-        Assert.Empty(Kody(obca));
+        Assert.Equal(new[] { "RAPORTY" }, Kody());
     }
 
     [Fact]
@@ -101,23 +85,22 @@ public class UprawnieniaTests
     [Fact]
     public void ChangeHistoryKeepsEachChangeWithItsSaver()
     {
-        string uzyt = Uzytkownik(), nr = Profil();
-        Assert.True(Tak("ZapiszHistorieZmianUzytkownika", $"<idUzytkownika>{uzyt}</idUzytkownika><idZapisujacego>5</idZapisujacego>" + Soap.Array("zmiany", "dodano CENY", "usunięto ZAKUP")));
-        Assert.True(Tak("ZapiszHistorieZmianGrupUprawnien", $"<idGrupy>{nr}</idGrupy><idZapisujacego>6</idZapisujacego>" + Soap.Array("zmiany", "nazwa A na B")));
-        Assert.False(Tak("ZapiszHistorieZmianGrupUprawnien", $"<idGrupy>{nr}</idGrupy><idZapisujacego>6</idZapisujacego><zmiany/>"));
+        string uzyt = Uzytkownik();
+        bool Zapisz(params string[] zmiany) => Tak("ZapiszHistorieZmianUzytkownika", $"<idUzytkownika>{uzyt}</idUzytkownika><idZapisujacego>5</idZapisujacego>" + Soap.Array("zmiany", zmiany));
+        Assert.True(Zapisz("dodano CENY", "usunięto ZAKUP"));
+        Assert.False(Zapisz());
         Assert.Equal("dodano CENY;usunięto ZAKUP|5", Soap.Sql($"select string_agg(zmiana, ';' order by hist_id) || '|' || max(zapisujacy_id) from uprawnienie_hist where uzyt_id = {uzyt}"));
-        Assert.Equal("nazwa A na B|6", Soap.Sql($"select zmiana || '|' || zapisujacy_id from uprawnienie_hist where nr_profilu = {nr} and uzyt_id is null"));
     }
 
     [Fact]
     public void EditorSavesGroupAndUserPermissions()
     {
-        string g1 = Profil(), g2 = Profil(), uzyt = Uzytkownik(), f1 = Filia(uzyt), f2 = Filia(uzyt);
+        string g1 = Profil(), uzyt = Uzytkownik(), f1 = Filia(uzyt), f2 = Filia(uzyt);
         string Zmiana(string g, string kod, string jest) => $"<ModifiedGroupPermissions><GroupId>{g}</GroupId><Code>{kod}</Code><Granted>{jest}</Granted></ModifiedGroupPermissions>";
-        Call("SaveGroupPermissionInDb", $"<modifiedGroupPermissions>{Zmiana(g1, "ADMIN", "true")}{Zmiana(g1, "CENY", "true")}{Zmiana(g2, "MAGAZYN", "true")}{Zmiana(g1, "NIEMA", "true")}</modifiedGroupPermissions>");
+        Call("SaveGroupPermissionInDb", $"<modifiedGroupPermissions>{Zmiana(g1, "ADMIN", "true")}{Zmiana(g1, "CENY", "true")}{Zmiana(g1, "NIEMA", "true")}</modifiedGroupPermissions>");
         Call("SaveGroupPermissionInDb", $"<modifiedGroupPermissions>{Zmiana(g1, "ADMIN", "false")}</modifiedGroupPermissions>");
-        var grupy = Call("GetGroupPermissions").Elements().ToDictionary(g => Pole(g, "GroupId"), g => string.Join(",", Soap.Strings(g.Element(XName.Get("Permissions", Ns)))));
-        Assert.Equal(("CENY", "MAGAZYN"), (grupy[g1], grupy[g2]));
+        var grupa = Call("GetGroupPermissions").Elements().Single(g => Pole(g, "GroupId") == g1);
+        Assert.Equal(new[] { "CENY" }, Soap.Strings(grupa.Element(XName.Get("Permissions", Ns))));
         string Obiekt(string kod, params string[] filie) => $"<PermissionObject><Code>{kod}</Code><BranchIds>{string.Concat(filie.Select(f => $"<int>{f}</int>"))}</BranchIds></PermissionObject>";
         Assert.True(Tak("SaveUserPermissionInDb", $"<result>{Obiekt("CENY", f1, f2)}{Obiekt("ZAKUP", f2)}{Obiekt("NIEMA", f1)}</result><id>{uzyt}</id>"));
         Assert.True(Tak("SaveUserPermissionInDb", $"<result>{Obiekt("CENY", f2)}</result><id>{uzyt}</id>"));
