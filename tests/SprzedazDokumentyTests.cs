@@ -34,7 +34,8 @@ public class SprzedazDokumentyTests
             Sp("PodepnijPozycjeDokMagDoSp", d, "dokmag_id_lista", I(wz1)), Stany($"{a},{b}")));
         Assert.Equal(("true", "10,6", ""), (Sp("UsunPozycjeZDokSp", d, "poz_lista", I(S($"select poz_id from dokument_pozycja where pozmag_id = {p1}"))), Stany($"{a},{b}"),
             S($"select doksp_id from dokument_magazynowy where dokmag_id = {wz1}")));
-        Assert.Equal(("false", "true", "10,10"), (Sp("SkasujDokumentSpPrzygotowanie", d, "skasowac_pozycje", "false"), Sp("SkasujDokumentSpPrzygotowanie", d, "skasowac_pozycje", "true"), Stany($"{a},{b}")));
+        Assert.Equal(("false", "true", "10,10", "3"), (Sp("SkasujDokumentSpPrzygotowanie", d, "skasowac_pozycje", "false"), Sp("SkasujDokumentSpPrzygotowanie", d, "skasowac_pozycje", "true"), Stany($"{a},{b}"),
+            S($"select count(*) from pozycja_przyg_skasowana where dok_id = {d}")));
     }
 
     [Fact]

@@ -66,8 +66,9 @@ public class SprzedazRezerwacjeTests
         string Zamknij() => V("ZamknijRezerwacjeInternetowa", "dokmag_id", kosz);
         string Skasuj(object rz) => V("SkasujRezerwacje", "dokmag_id", rz);
         var nie = Zamknij() + Sql($"update dokument_magazynowy set external_id = 'www' where dokmag_id = {kosz}");
-        Assert.Equal("false true false true 0", $"{nie} {Zamknij()} {Skasuj(kosz)} {Skasuj(Rz(k, m))} " +
-            Sql($"select count(*) from dokument_magazynowy where dokmag_id in ({rz1}, {pusta})"));
+        var skasowana = Rz(k, m);
+        Assert.Equal("false true false true 0 1", $"{nie} {Zamknij()} {Skasuj(kosz)} {Skasuj(skasowana)} " +
+            Sql($"select count(*) from dokument_magazynowy where dokmag_id in ({rz1}, {pusta})") + " " + Sql($"select count(*) from dokmag_skasowany where dokmag_id = {skasowana}"));
     }
 
     [Fact]

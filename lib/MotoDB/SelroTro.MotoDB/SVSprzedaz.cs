@@ -105,22 +105,23 @@ namespace SelroTro.MotoDB
 
         public bool UsunPozycjeZDokSp(int[] poz_lista, int doksp_id, int sposob_podsumowania, string rodzaj, int uzyt_id)
         {
-            return UsunPozycje(doksp_id, "p.poz_id = any(@p1)", poz_lista);
+            return UsunPozycje(doksp_id, "p.poz_id = any(@p1)", poz_lista, uzyt_id);
         }
 
         public bool OdepnijWZOdPrzygotowania(int doksp_id, int dokmag_id, int uzyt_id, int sposob_podsumowania)
         {
-            return UsunPozycje(doksp_id, "p.pozmag_id in (select pozmag_id from dokmag_pozycja where dokmag_id = @p1)", dokmag_id);
+            return UsunPozycje(doksp_id, "p.pozmag_id in (select pozmag_id from dokmag_pozycja where dokmag_id = @p1)", dokmag_id, uzyt_id);
         }
 
         /// <summary>
-        /// Usuwa pozycje (warunek) z dokumentu w przygotowaniu (zdjęty stan wraca); ich WZ znów są do zafakturowania.
+        /// Usuwa pozycje (warunek) z dokumentu w przygotowaniu (zdjęty stan wraca, wpis w pozycja_przyg_skasowana); ich WZ znów są do zafakturowania.
         /// </summary>
-        private bool UsunPozycje(int doksp_id, string warunek, object wybor)
+        private bool UsunPozycje(int doksp_id, string warunek, object wybor, int uzyt_id)
         {
             return (long)_polaczenie.ZwrocWartosc("with u as (delete from dokument_pozycja p using dokument d where d.dok_id = p.dok_id and d.dok_id = @p0 " +
-                "and d.w_przygotowaniu = 'T' and " + warunek + " returning p.pozmag_id), m as (update dokument_magazynowy set doksp_id = null where doksp_id = @p0 " +
-                "and dokmag_id in (select dokmag_id from dokmag_pozycja where pozmag_id in (select pozmag_id from u))) select count(*) from u", doksp_id, wybor) > 0;
+                "and d.w_przygotowaniu = 'T' and " + warunek + " returning p.*, d.kontr_id, d.filia_id), m as (update dokument_magazynowy set doksp_id = null where doksp_id = @p0 " +
+                "and dokmag_id in (select dokmag_id from dokmag_pozycja where pozmag_id in (select pozmag_id from u))), " + Skasowane + "from u) select count(*) from u",
+                doksp_id, wybor, uzyt_id) > 0;
         }
 
         /// <summary>
@@ -153,18 +154,25 @@ namespace SelroTro.MotoDB
         /// </summary>
         public bool SkasujDokumentSpPrzygotowanie(int doksp_id, bool skasowac_pozycje, bool mm, int uzyt_id, int sposob_podsumowania, int filia_id)
         {
-            return SkasujPrzygotowany(doksp_id, skasowac_pozycje, mm ? new[] { "MM" } : new[] { "FA", "PG" });
+            return SkasujPrzygotowany(doksp_id, skasowac_pozycje, mm ? new[] { "MM" } : new[] { "FA", "PG" }, uzyt_id);
         }
 
         public bool SkasujDokumentSpPrzygotowanieBezPozycji(int docId)
         {
-            return SkasujPrzygotowany(docId, false, new[] { "FA", "PG", "MM" });
+            return SkasujPrzygotowany(docId, false, new[] { "FA", "PG", "MM" }, 0);
         }
 
-        private bool SkasujPrzygotowany(int doksp_id, bool z_pozycjami, string[] typy)
+        /// <summary>
+        /// Wpis usuniętych pozycji u (kolumny dokument_pozycja z kontr_id i filia_id dokumentu) w pozycja_przyg_skasowana, przez użytkownika @p2.
+        /// </summary>
+        private const string Skasowane = "l as (insert into pozycja_przyg_skasowana (poz_id, dok_id, kontr_id, filia_id, art_id, ilosc, cena, uzyt_id) " +
+            "select poz_id, dok_id, kontr_id, filia_id, art_id, ilosc, cena, @p2 ";
+
+        private bool SkasujPrzygotowany(int doksp_id, bool z_pozycjami, string[] typy, int uzyt_id)
         {
-            return _polaczenie.WykonajPolecenie("delete from dokument where dok_id = @p0 and w_przygotowaniu = 'T' and dok_id_korygowany is null and typ = any(@p2) " +
-                "and (@p1 or not exists (select 1 from dokument_pozycja where dok_id = @p0))", doksp_id, z_pozycjami, typy) > 0;
+            return (long)_polaczenie.ZwrocWartosc("with d as (delete from dokument where dok_id = @p0 and w_przygotowaniu = 'T' and dok_id_korygowany is null and typ = any(@p3) " +
+                "and (@p1 or not exists (select 1 from dokument_pozycja where dok_id = @p0)) returning *), u as (select p.*, d.kontr_id, d.filia_id from dokument_pozycja p " +
+                "join d using (dok_id)), " + Skasowane + "from u) select count(*) from d", doksp_id, z_pozycjami, uzyt_id, typy) > 0;
         }
 
         /// <summary>
@@ -522,13 +530,15 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Anuluje otwartą RZ albo RZO (status 'A', wpis w dokument_anulowany z rodzaj_dok 3) i zwalnia jej rezerwacje; przy oczekujace usuwa jej pozycje oczekujące.
+        /// Anuluje otwartą RZ albo RZO (status 'A', wpisy w dokument_anulowany z rodzaj_dok 3 i w dokmag_skasowany) i zwalnia jej rezerwacje; przy oczekujace usuwa jej pozycje oczekujące.
         /// </summary>
         public bool SkasujRezerwacje(int dokmag_id, int uzyt_id, int sposob_podsumowania, int filia_id, bool oczekujace)
         {
             return _polaczenie.WykonajPolecenie("with d as (update dokument_magazynowy set status = 'A', zmienil = @p1 where dokmag_id = @p0 and rodzaj in ('RZ', 'RZO') " +
-                "and status = 'N' returning dokmag_id, nr_mag), " + Rezerwuj("select p.art_id, p.zest_id, d.nr_mag, -p.ilosc as ilosc from dokmag_pozycja p join d using (dokmag_id)") +
+                "and status = 'N' returning *), " + Rezerwuj("select p.art_id, p.zest_id, d.nr_mag, -p.ilosc as ilosc from dokmag_pozycja p join d using (dokmag_id)") +
                 ", o as (delete from pozycja_oczekujaca where @p2 and dokmag_id in (select dokmag_id from d)) " +
+                ", s as (insert into dokmag_skasowany (dokmag_id, rodzaj, numer, data, kontr_id, filia_id, wartosc, uzyt_id) select dokmag_id, rodzaj, numer, data, kontr_id, " +
+                "filia_id, (select coalesce(sum(ilosc * cena), 0) from dokmag_pozycja p where p.dokmag_id = d.dokmag_id), @p1 from d) " +
                 "insert into dokument_anulowany (rodzaj_dok, dok_id, uzyt_id) select 3, dokmag_id, @p1 from d", dokmag_id, uzyt_id, oczekujace) > 0;
         }
 
