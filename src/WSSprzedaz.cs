@@ -3,10 +3,7 @@ using System.Web;
 using System.Web.Services;
 using System.Data;
 using SelroTro.MotoDB;
-using SelroTro.Ogolne.ExceptionsDetails.Details;
 using SelroTro.Ogolne.Interfaces;
-using SelroTro.Ogolne.Interfaces.DataStructures.Legacy.Sprzedaz;
-using SelroTro.Ogolne.Periodics.Codes;
 
 namespace SelroTro.ProfiBiznesWS
 {

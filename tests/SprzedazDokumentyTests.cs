@@ -64,7 +64,7 @@ public class SprzedazDokumentyTests
         S($"insert into dokument_pozycja (dok_id, art_id, ilosc, cena) values ({pg}, {a}, 1, 5)");
         Assert.Equal(($"{d} false", "0 true Dokument jest już wystawiony.", $"{pg} false", d), (W(d), W(d), W(pg), V("SprawszCzyDokumentJestJuzWystawiony", "doksp_id_przyg", d)));
         string fz = V("WystawZbiorczeRwR", "data_od", Od, "data_do", Do, "kontr_id", k, "nr_sposobu_platnosci", 1, "filia_id", f), nr = S($"select nr_dokumentu from dokument where dok_id = {d}");
-        Assert.Equal("F 24.60 2030-01-01 T ZF 8 TP F 12.30", S($"select concat_ws(' ', left(d.nr_dokumentu, 1), w.kwota, w.termin_platnosci, (select pdf || ' ' || parametry from kolejka_wydruku where dok_id = {d}), " +
+        Assert.Equal("F 24.60 2030-01-01 T ZF 8 TP F 12.30", S($"select concat_ws(' ', left(d.nr_dokumentu, 1), w.kwota, w.termin_platnosci, (select pdf || ' ' || parametry from kolejka_wydruku where dok_id = {d} and rodzaj = 'FA'), " +
             $"{Stany(a)}, (select fiskalny || left(nr_dokumentu, 1) from dokument where dok_id = {pg}), (select left(nr_dokumentu, 1) || ' ' || kwota from dokument join wierzytelnosc using (nr_dokumentu) where dok_id = {fz})) " +
             $"from dokument d join wierzytelnosc w using (nr_dokumentu) where d.dok_id = {d}"));
         string Anuluj(string numer) => string.Join(" ", Soap.Respond(Service, Ns, "AnulujDokumentSp", $"<doksp_id_anul>{d}</doksp_id_anul><numer>{numer}</numer><kontr_id>{k}</kontr_id>").Elements().Select(e => e.Value));

@@ -562,7 +562,7 @@ namespace SelroTro.MotoDB
         public DataSet ZwrocAnulowaneDokumenty(DateTime dataOd, DateTime DataDo, int filia_id)
         {
             return Zestaw(_polaczenie.ZwrocTabele("select a.*, d.rodzaj, d.numer, d.data, d.nr_mag, k.skrot " +
-                "from dokument_anulowany a join dokument_magazynowy d on d.dokmag_id = a.dok_id left join kontrahent k on k.kontr_id = d.kontr_id " +
+                "from dokument_anulowany a join dokument_magazynowy d on d.dokmag_id = a.dok_id and a.rodzaj_dok <> 3 left join kontrahent k on k.kontr_id = d.kontr_id " +
                 "where d.filia_id = @p2 and a.czas::date between @p0::date and @p1::date order by a.czas", dataOd, DataDo, filia_id));
         }
 

@@ -530,7 +530,7 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Anuluje otwartą RZ albo RZO (status 'A', wpisy w dokument_anulowany z rodzaj_dok 3 i w dokmag_skasowany) i zwalnia jej rezerwacje; przy oczekujace usuwa jej pozycje oczekujące.
+        /// Anuluje otwartą RZ albo RZO (status 'A', wpisy w dokument_anulowany z rodzaj_dok 4 i w dokmag_skasowany) i zwalnia jej rezerwacje; przy oczekujace usuwa jej pozycje oczekujące.
         /// </summary>
         public bool SkasujRezerwacje(int dokmag_id, int uzyt_id, int sposob_podsumowania, int filia_id, bool oczekujace)
         {
@@ -539,7 +539,7 @@ namespace SelroTro.MotoDB
                 ", o as (delete from pozycja_oczekujaca where @p2 and dokmag_id in (select dokmag_id from d)) " +
                 ", s as (insert into dokmag_skasowany (dokmag_id, rodzaj, numer, data, kontr_id, filia_id, wartosc, uzyt_id) select dokmag_id, rodzaj, numer, data, kontr_id, " +
                 "filia_id, (select coalesce(sum(ilosc * cena), 0) from dokmag_pozycja p where p.dokmag_id = d.dokmag_id), @p1 from d) " +
-                "insert into dokument_anulowany (rodzaj_dok, dok_id, uzyt_id) select 3, dokmag_id, @p1 from d", dokmag_id, uzyt_id, oczekujace) > 0;
+                "insert into dokument_anulowany (rodzaj_dok, dok_id, uzyt_id) select 4, dokmag_id, @p1 from d", dokmag_id, uzyt_id, oczekujace) > 0;
         }
 
         /// <summary>

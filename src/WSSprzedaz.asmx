@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSSprzedaz.cs" Class="SelroTro.ProfiBiznesWS.WSSprzedaz" %>
