@@ -1253,7 +1253,8 @@ create table if not exists dokmag_pozycja_usunieta (
     cena numeric(12,2) not null,
     zeskanowano numeric(12,3) not null,
     uzyt_id int,
-    czas timestamp not null default now()
+    czas timestamp not null default now(),
+    powod text
 );
 create or replace function zapisz_zmiane_pozycji() returns trigger language plpgsql as $$
 begin
@@ -1383,15 +1384,6 @@ create table if not exists remanent_pozycja (
 );
 
 -- WSSprzedaz: deleting WZs and WZ positions, corrections, "-R" documents
--- wz_pozycja_skasowana: the positions deleted from WZs (powod: the reason given, e.g. for a scanned WZ); kurs, id_tabeli_kursu: the
+-- deleted WZ positions are kept by the trigger in dokmag_pozycja_usunieta (powod: the reason given); kurs, id_tabeli_kursu: the
 -- currency rate of a sales document and its rate table; dokument_magazynowy.rodzaj '-R': the stock-taking minus (goods found missing), open 'N'
-create table if not exists wz_pozycja_skasowana (
-    pozmag_id int not null,
-    dokmag_id int not null,
-    art_id int not null,
-    ilosc numeric(12,3) not null,
-    powod text,
-    uzyt_id int,
-    czas timestamp not null default now()
-);
 alter table dokument add column if not exists kurs numeric(12,4) not null default 1, add column if not exists id_tabeli_kursu int;

@@ -30,7 +30,7 @@ public class SprzedazKorektyTests
         Assert.Equal(("false ", $"true {a}:1.000:{lok}"), (R("SkasujWZ", "dokmag_id", Ins($"dokument_magazynowy (rodzaj, doksp_id) values ('WZ', {fa})")),
             R("SkasujWZKontrolaSkanu", "dokmag_id", wz, "uzyt_id", 5, "powod", "anulowana")));
         Assert.Equal("2.000 zly,3.000 brak,1.000 anulowana|0", S($"select string_agg(ilosc || ' ' || powod, ',' order by pozmag_id) || '|' || " +
-            $"(select count(*) from dokument_magazynowy where dokmag_id = {wz}) from wz_pozycja_skasowana where dokmag_id = {wz} and uzyt_id = 5"));
+            $"(select count(*) from dokument_magazynowy where dokmag_id = {wz}) from dokmag_pozycja_usunieta where dokmag_id = {wz} and uzyt_id = 5"));
     }
 
     [Fact]

@@ -1004,7 +1004,7 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Kasuje WZ z pozycjami (zapisanymi w wz_pozycja_skasowana z powodem) i podaje zdjęte artykuły z lokalizacją zwrotów magazynu;
+        /// Kasuje WZ z pozycjami (zapisanymi w dokmag_pozycja_usunieta z powodem) i podaje zdjęte artykuły z lokalizacją zwrotów magazynu;
         /// false, gdy to nie WZ albo leży na wystawionym dokumencie sprzedaży.
         /// </summary>
         public bool SkasujWZKontrolaSkanu(int dokmag_id, int sposob_podsumowania, int uzyt_id, int filia_id, string powod, out MotoCls.LokalizacjaZwroty[] listaLokalizacjaZwrot)
@@ -1031,18 +1031,28 @@ namespace SelroTro.MotoDB
         /// <summary>
         /// Kasuje pozycje (null: wszystkie) WZ, której dokument sprzedaży ani doksp_id_lista nie są wystawione, i przy usun_pusta WZ bez pozycji.
         /// </summary>
+        /// <summary>
+        /// Dopisuje powód (i-ty pozycji pozycje[i], bez listy - pierwszy) i użytkownika do pozycji WZ, które wyzwalacz zapisał w
+        /// dokmag_pozycja_usunieta w tej transakcji.
+        /// </summary>
+        private static System.Data.DataTable Usuniete(IConnectionHandler p, System.Data.DataTable wynik, int dokmag_id, int[] pozycje, string[] powody, int uzyt_id)
+        {
+            p.WykonajPolecenie("update dokmag_pozycja_usunieta set powod = (@p2::text[])[coalesce(array_position(@p1::int[], pozmag_id), 1)], uzyt_id = @p3 " +
+                "where dokmag_id = @p0 and czas = now()", dokmag_id, pozycje, powody, uzyt_id);
+            return wynik;
+        }
+
         private int UsunZWZ(int dokmag_id, int[] doksp_id_lista, int[] pozycje, string[] powody, bool usun_pusta, int uzyt_id, out MotoCls.LokalizacjaZwroty[] zwroty, out bool skasowana)
         {
-            System.Data.DataTable t = _polaczenie.ZwrocTabele("with d as (select dokmag_id, nr_mag from dokument_magazynowy w where dokmag_id = @p0 and rodzaj = 'WZ' " +
+            System.Data.DataTable t = _polaczenie.WykonajWTransakcji(p => Usuniete(p, p.ZwrocTabele("with d as (select dokmag_id, nr_mag from dokument_magazynowy w where dokmag_id = @p0 and rodzaj = 'WZ' " +
                 "and not exists (select 1 from dokument s where s.dok_id = any(@p1::int[] || w.doksp_id) and s.w_przygotowaniu = 'N')), " +
                 "x as (delete from dokmag_pozycja p using d where p.dokmag_id = d.dokmag_id and (@p2::int[] is null or p.pozmag_id = any(@p2::int[])) returning p.pozmag_id, " +
-                "p.dokmag_id, p.art_id, p.ilosc, d.nr_mag, (@p3::text[])[coalesce(array_position(@p2::int[], p.pozmag_id), 1)] as powod), " +
-                "s as (insert into wz_pozycja_skasowana (pozmag_id, dokmag_id, art_id, ilosc, powod, uzyt_id) select pozmag_id, dokmag_id, art_id, ilosc, powod, @p5 from x), " +
+                "p.dokmag_id, p.art_id, p.ilosc, d.nr_mag), " +
                 "h as (delete from dokument_magazynowy w where @p4 and dokmag_id in (select dokmag_id from d) and not exists (select 1 from dokmag_pozycja p " +
                 "where p.dokmag_id = w.dokmag_id and p.pozmag_id not in (select pozmag_id from x)) returning 1) " +
                 "select g.*, (select count(*) from x) as n, (select count(*) from h) as h from (select 1) o left join (select z.art_id, sum(z.ilosc) as ilosc, " +
                 "coalesce(l.lok_id, 0) as lok_id, l.nazwa from x z" + LokalizacjaZwrotow + " group by 1, 3, 4) g on true order by g.art_id",
-                dokmag_id, doksp_id_lista ?? new int[0], pozycje, powody, usun_pusta, uzyt_id);
+                dokmag_id, doksp_id_lista ?? new int[0], pozycje, powody, usun_pusta), dokmag_id, pozycje, powody, uzyt_id));
             zwroty = Zwroty(t.Select("art_id is not null"));
             skasowana = (long)t.Rows[0]["h"] > 0;
             return (int)(long)t.Rows[0]["n"];
