@@ -1387,3 +1387,19 @@ create table if not exists remanent_pozycja (
 -- deleted WZ positions are kept by the trigger in dokmag_pozycja_usunieta (powod: the reason given); kurs, id_tabeli_kursu: the
 -- currency rate of a sales document and its rate table; dokument_magazynowy.rodzaj '-R': the stock-taking minus (goods found missing), open 'N'
 alter table dokument add column if not exists kurs numeric(12,4) not null default 1, add column if not exists id_tabeli_kursu int;
+
+-- WSDostawa: prices and margins, logistic minimum
+-- artykul.cena_bazowa: the article's base price; dokmag_pozycja.cena_zbytu: a PZD line's sale price (UstawMarzeDlaDOstawy: purchase
+-- price plus the margin %), cena_bazowa: its base price (null: none). minimum_logistyczne: a contractor's logistic minimum variants
+-- (nr 0 the basic one): net value the open RZs since data_utworzenia must reach, dni to the expected shipping date (data_wysylki)
+alter table artykul add column if not exists cena_bazowa numeric(12,2) not null default 0;
+alter table dokmag_pozycja add column if not exists cena_zbytu numeric(12,2), add column if not exists cena_bazowa numeric(12,2);
+alter table dokument_magazynowy add column if not exists data_wysylki date;
+create table if not exists minimum_logistyczne (
+    kontr_id int not null references kontrahent on delete cascade,
+    nr int not null default 0,
+    wartosc numeric(12,2) not null,
+    dni int not null default 0,
+    data_utworzenia timestamp not null default now(),
+    primary key (kontr_id, nr)
+);
