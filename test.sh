@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Builds, prepares a fresh database and starts the service on its own port (start.sh), starts
-# RabbitMQ and the enova stand-in (stubs/Enova) for the FIKS request, runs the tests against the
-# service over SOAP, and stops what it started.
+# RabbitMQ, the enova stand-in (stubs/Enova) for the FIKS request and the supplier-confirmation
+# stand-in (stubs/ConfirmDelivery), runs the tests against the service over SOAP, and stops what it started.
 set -euo pipefail
 cd "$(dirname "$0")"
 export PORT=${TEST_PORT:-8090}
@@ -15,10 +15,14 @@ if ! rabbitmqctl status > /dev/null 2>&1; then
     RABBIT=1
 fi
 dotnet build stubs/Enova -nologo -v q > /dev/null
+dotnet build stubs/ConfirmDelivery -nologo -v q > /dev/null
 setsid ./start.sh > /tmp/pbws-test-start.log 2>&1 &
 started+=(-$!)
 rabbitmqctl await_startup --timeout 120 > /dev/null
 dotnet stubs/Enova/bin/Debug/net10.0/EnovaStandIn.dll "$PBWS_ENOVA_QUEUE" > /tmp/pbws-test-enova.log 2>&1 &
+started+=($!)
+rm -f /tmp/pbws-test-confirm.log
+dotnet stubs/ConfirmDelivery/bin/Debug/net10.0/ConfirmDeliveryStandIn.dll 8097 /tmp/pbws-test-confirm.log > /dev/null 2>&1 &
 started+=($!)
 for _ in $(seq 1 180); do
     curl -s -o /dev/null -w '%{http_code}' "$PBWS_URL/WSZwroty.asmx?WSDL" 2>/dev/null | grep -q 200 && break

@@ -1387,3 +1387,46 @@ create table if not exists remanent_pozycja (
 -- deleted WZ positions are kept by the trigger in dokmag_pozycja_usunieta (powod: the reason given); kurs, id_tabeli_kursu: the
 -- currency rate of a sales document and its rate table; dokument_magazynowy.rodzaj '-R': the stock-taking minus (goods found missing), open 'N'
 alter table dokument add column if not exists kurs numeric(12,4) not null default 1, add column if not exists id_tabeli_kursu int;
+
+-- WSDostawa: scanning and checking deliveries, the terminal scan queue, delivery confirmation endpoints
+-- skanowanie_dostawy: a row per scan of a PZD line (znacznik: the scan's marker, 'S' scanned by article; komis 'T': into consignment;
+-- paleta_id: the pallet's delivery); dostawa_plus: surplus goods scanned that are on no line; dostawa_skan: each PZD line with the
+-- quantity scanned; dostawa_sprawdzona: a delivery checked (mag_pm: where, 'M' warehouse) by uzyt_id; dokument_magazynowy.do_skanowania
+-- 'T': a delivery queued for the terminals (skanowany 'T' once its collective scan is finished); dostawca_potwierdzenie: the supplier's
+-- URLs (per branch) that a scanned delivery is confirmed to
+create table if not exists skanowanie_dostawy (
+    poz_skan_id serial primary key,
+    pozmag_id int not null references dokmag_pozycja on delete cascade,
+    ilosc numeric(12,3) not null,
+    znacznik char(1) not null default 'S',
+    komis char(1) not null default 'N',
+    paleta_id int,
+    uzyt_id int,
+    czas timestamp not null default now()
+);
+create table if not exists dostawa_plus (
+    plus_id serial primary key,
+    dokmag_id int not null references dokument_magazynowy on delete cascade,
+    ilosc int not null,
+    opis text,
+    paleta_id int,
+    czas timestamp not null default now()
+);
+create or replace view dostawa_skan as
+    select p.pozmag_id, p.dokmag_id, p.art_id, a.prefiks, a.indeks, a.nazwa, p.ilosc,
+        coalesce((select sum(s.ilosc) from skanowanie_dostawy s where s.pozmag_id = p.pozmag_id), 0) as zeskanowano
+    from dokmag_pozycja p join artykul a on a.art_id = p.art_id;
+create table if not exists dostawa_sprawdzona (
+    dokmag_id int not null references dokument_magazynowy on delete cascade,
+    mag_pm varchar(5) not null,
+    uzyt_id int,
+    dane_do_akt_pz text,
+    czas timestamp not null default now(),
+    primary key (dokmag_id, mag_pm)
+);
+alter table dokument_magazynowy add column if not exists do_skanowania char(1) not null default 'N';
+create table if not exists dostawca_potwierdzenie (
+    kontr_id int not null references kontrahent on delete cascade,
+    filia_id int not null,
+    url text not null
+);

@@ -830,5 +830,17 @@ namespace SelroTro.MotoDB
         }
 
         #endregion
+
+        /// <summary>
+        /// Dokumenty (rezerwacje) oczekujące na artykuły podanych pozycji dostawy: poz_id pozycji dostawy, poz_ocz_id, dokmag_id, rodzaj, numer, kontr_id, ilosc.
+        /// </summary>
+        public DataTable ZwrocDokumentyOczekujaceDlaPozycji(int[] poz_id)
+        {
+            DataTable tabela = _polaczenie.ZwrocTabele("select p.pozmag_id as poz_id, o.poz_id as poz_ocz_id, d.dokmag_id, d.rodzaj, d.numer, d.kontr_id, o.ilosc " +
+                "from dokmag_pozycja p join pozycja_oczekujaca o on o.art_id = p.art_id and o.pozmag_id is null join dokument_magazynowy d on d.dokmag_id = o.dokmag_id " +
+                "where p.pozmag_id = any(@p0) order by p.pozmag_id, o.poz_id", poz_id);
+            tabela.TableName = "DokumentyOczekujace";
+            return tabela;
+        }
     }
 }
