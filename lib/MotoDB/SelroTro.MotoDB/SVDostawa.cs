@@ -1,7 +1,7 @@
-using SelroTro.MotoDB.Utilities.ConnectionHandler;
 using System.Data;
 using System.Linq;
 using SelroTro.MotoDB.ExternalServices.ConfirmDeliveryOnline;
+using SelroTro.MotoDB.Utilities.ConnectionHandler;
 
 namespace SelroTro.MotoDB
 {
