@@ -1387,3 +1387,12 @@ create table if not exists remanent_pozycja (
 -- deleted WZ positions are kept by the trigger in dokmag_pozycja_usunieta (powod: the reason given); kurs, id_tabeli_kursu: the
 -- currency rate of a sales document and its rate table; dokument_magazynowy.rodzaj '-R': the stock-taking minus (goods found missing), open 'N'
 alter table dokument add column if not exists kurs numeric(12,4) not null default 1, add column if not exists id_tabeli_kursu int;
+
+-- WSDostawa: shortages and surpluses, returns to the supplier (WZD), goods exchange (ZT)
+-- dokument_magazynowy.braki 'T': a shortage WZD of the delivery dokmag_id_zrodlowy (its lines point at the delivery lines missing);
+-- nr_dok_powiazanego: the related document's number; a ZT holds the incoming lines, its WZD (dokmag_id_zrodlowy = ZT) the outgoing ones
+-- and its PZ (dokmag_id_zrodlowy = ZT) receives the ZT lines; dokmag_pozycja.ilosc_plus: surplus found on a delivery line;
+-- dokmag_skasowany.uwagi: the reason given (deleted shortage WZDs are logged with rodzaj 'WZD')
+alter table dokument_magazynowy add column if not exists braki char(1) not null default 'N', add column if not exists nr_dok_powiazanego varchar(100);
+alter table dokmag_pozycja add column if not exists ilosc_plus numeric(12,3) not null default 0;
+alter table dokmag_skasowany add column if not exists uwagi text;

@@ -1,0 +1,398 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using SelroTro.MotoDB.Utilities.ConnectionHandler;
+
+namespace SelroTro.MotoDB
+{
+    /// <summary>
+    /// Dostawy od dostawców (PZD), ich przyjęcie, braki i nadwyżki, zwroty do dostawcy (WZD) i zamiany towarowe (ZT).
+    /// </summary>
+    public class SVDostawa
+    {
+        private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
+
+        #region Braki i nadwyżki, zwroty do dostawcy, zamiana towarowa
+
+        /// <summary>
+        /// Dopisuje do otwartego dokumentu WZD pozycję zwracającą towar pozycji PZ (lub dostawy) pozzr_id (0: bez źródła) i zdejmuje ją
+        /// ze stanu magazynu WZD; -1, gdy nie ma takiego WZD albo źródło nie ma już tyle do zwrotu (jego ilość bez innych pozycji WZD).
+        /// </summary>
+        private int DodajPozycjeWzd(int dokWZD_id, int art_id, int pozzr_id, decimal ilosc, decimal cena, int nr_stawki, int uzyt_id, string uwagi, int poz_id_reg = 0)
+        {
+            return (int?)_polaczenie.ZwrocWartosc("with d as (select dokmag_id, nr_mag from dokument_magazynowy where dokmag_id = @p0 and rodzaj = 'WZD' and status <> 'A' " +
+                "and (@p2 = 0 or @p3 <= (select z.ilosc - coalesce(sum(w.ilosc), 0) from dokmag_pozycja z left join dokmag_pozycja w on w.pozmag_id_zrodlo = z.pozmag_id " +
+                "and exists (select from dokument_magazynowy r where r.dokmag_id = w.dokmag_id and r.rodzaj = 'WZD' and r.status <> 'A') where z.pozmag_id = @p2 group by z.ilosc))), " +
+                "i as (insert into dokmag_pozycja (dokmag_id, art_id, pozmag_id_zrodlo, ilosc, cena, nr_stawki, zmienil, uwagi, poz_id_reg) " +
+                "select dokmag_id, @p1, nullif(@p2, 0), @p3, @p4, @p5, @p6, @p7, nullif(@p8, 0) from d returning pozmag_id), " +
+                "s as (insert into stan_magazynowy (art_id, nr_mag, stan) select @p1, nr_mag, -@p3 from d on conflict (art_id, nr_mag) do update set stan = stan_magazynowy.stan + excluded.stan) " +
+                "select pozmag_id from i", dokWZD_id, art_id, pozzr_id, ilosc, cena, nr_stawki, uzyt_id, (object)uwagi ?? DBNull.Value, poz_id_reg) ?? -1;
+        }
+
+        /// <summary>
+        /// Zmienia ilość pozycji poz_id nieanulowanych WZD na ilosc (0 i mniej: usuwa je; uwagi null: bez zmiany); różnica wraca na stan
+        /// magazynu WZD, a towar zdjęty z WZD na pierwszą lokalizację zwrotów magazynu. Zwraca zdjęty towar z lokalizacją (LokalizacjaId 0,
+        /// gdy magazyn jej nie ma), null gdy nie było żadnej takiej pozycji.
+        /// </summary>
+        private MotoCls.LokalizacjaZwroty[] ZmienPozycjeWzd(int[] poz_id, decimal ilosc, int uzyt_id, string uwagi, IConnectionHandler t = null)
+        {
+            DataRow[] r = (t ?? _polaczenie).ZwrocTabele("with p as (select p.pozmag_id, p.art_id, d.nr_mag, p.ilosc - greatest(@p1, 0) as roznica, l.lok_id, l.nazwa " +
+                "from dokmag_pozycja p join dokument_magazynowy d using (dokmag_id) left join lateral (select lok_id, nazwa from lokalizacja where nr_mag = d.nr_mag " +
+                "and zwroty = 'T' order by lok_id limit 1) l on true where p.pozmag_id = any(@p0) and d.rodzaj = 'WZD' and d.status <> 'A'), " +
+                "u as (update dokmag_pozycja x set ilosc = @p1, zmienil = @p2, uwagi = coalesce(@p3, uwagi) from p where x.pozmag_id = p.pozmag_id and @p1 > 0), " +
+                "x as (delete from dokmag_pozycja x using p where x.pozmag_id = p.pozmag_id and @p1 <= 0), " +
+                "s as (insert into stan_magazynowy (art_id, nr_mag, stan) select art_id, nr_mag, sum(roznica) from p group by 1, 2 on conflict (art_id, nr_mag) do update set stan = stan_magazynowy.stan + excluded.stan), " +
+                "a as (insert into artykul_lokalizacja (art_id, lok_id, stan) select art_id, lok_id, sum(roznica) from p where roznica > 0 and lok_id is not null group by 1, 2 " +
+                "on conflict (art_id, lok_id) do update set stan = artykul_lokalizacja.stan + excluded.stan) select art_id, roznica, coalesce(lok_id, 0), nazwa from p",
+                poz_id, ilosc, uzyt_id, (object)uwagi ?? DBNull.Value).Rows.Cast<DataRow>().ToArray();
+            return r.Length == 0 ? null : r.Where(w => (decimal)w[1] > 0).Select(w => new MotoCls.LokalizacjaZwroty
+            { ArtId = (int)w[0], Ilosc = (decimal)w[1], LokalizacjaId = (int)w[2], Nazwa = w[3] as string }).ToArray();
+        }
+
+        /// <summary>
+        /// Pozycje dokumentów braków (WZD z braki 'T') dostawy dok_id z artykułem i pozycją dostawy, której brakuje (ilosc_dostawy).
+        /// </summary>
+        public DataTable ZaladujBrakiWDostwaie(int dok_id)
+        {
+            DataTable t = _polaczenie.ZwrocTabele("select p.*, d.numer, a.prefiks, a.indeks, a.nazwa as nazwa_artykulu, z.ilosc as ilosc_dostawy from dokmag_pozycja p " +
+                "join dokument_magazynowy d using (dokmag_id) join artykul a on a.art_id = p.art_id left join dokmag_pozycja z on z.pozmag_id = p.pozmag_id_zrodlo " +
+                "where d.dokmag_id_zrodlowy = @p0 and d.braki = 'T' and d.status <> 'A' order by p.pozmag_id", dok_id);
+            t.TableName = "Braki";
+            return t;
+        }
+
+        /// <summary>
+        /// Zmienia nagłówek dokumentu braków dokBr_id dostawy dokDost_id: data, kurs, dostawca, magazyn, numer faktury dostawcy i powiązane PZD/PZ.
+        /// </summary>
+        public bool EdytujDokumentBrakow(int dokDost_id, int dokPz_id, int dokBr_id, DateTime dataPZ, decimal kurs, int kontr_id, int uzyt_id, int nr_magazynu,
+            int filia_id, int sposob_podsumowania, string nr_fak_Dost, string NumerPzD, string NumerPz)
+        {
+            return _polaczenie.WykonajPolecenie("update dokument_magazynowy set data = @p1, kurs = @p2, kontr_id = @p3, nr_mag = @p4, nr_fak_dostawcy = @p5, " +
+                "nr_dok_powiazanego = @p6, dokmag_id_zrodlowy = @p7, zmienil = @p8 where dokmag_id = @p0 and rodzaj = 'WZD' and braki = 'T'",
+                dokBr_id, dataPZ, kurs, kontr_id, nr_magazynu, (object)nr_fak_Dost ?? DBNull.Value, NumerPzD + "/" + NumerPz, dokDost_id, uzyt_id) > 0;
+        }
+
+        /// <summary>
+        /// Ustala brak pozycji dostawy poz_id na ilosc w dokumencie braków dokmag_id (0: nowy dokument braków dostawy doksp_id na jej
+        /// dostawcę i magazyn); towar brakujący schodzi ze stanu, a odnaleziony (mniejszy brak) wraca na lokalizację zwrotów (lokalizacjaZwroty).
+        /// </summary>
+        public bool AktualizujPozycjeBraki_WZD(int dokmag_id, int doksp_id, int poz_id, decimal ilosc, int uzyt_id, int sposob_pods, int filia_id, bool braki,
+            string uwagi, out MotoCls.LokalizacjaZwroty[] lokalizacjaZwroty)
+        {
+            lokalizacjaZwroty = new MotoCls.LokalizacjaZwroty[0];
+            if (dokmag_id == 0)
+                dokmag_id = (int)_polaczenie.ZwrocWartosc("insert into dokument_magazynowy (rodzaj, numer, kontr_id, filia_id, nr_mag, uzyt_id, braki, " +
+                    "dokmag_id_zrodlowy) select 'WZD', nastepny_numer('WZD', filia_id), kontr_id, filia_id, nr_mag, @p1, 'T', dokmag_id from dokument_magazynowy " +
+                    "where dokmag_id = @p0 returning dokmag_id", doksp_id, uzyt_id);
+            object poz = _polaczenie.ZwrocWartosc("select pozmag_id from dokmag_pozycja where dokmag_id = @p0 and pozmag_id_zrodlo = @p1", dokmag_id, poz_id);
+            if (poz != null)
+                return (lokalizacjaZwroty = ZmienPozycjeWzd(new[] { (int)poz }, ilosc, uzyt_id, uwagi)) != null;
+            DataRow z = _polaczenie.ZwrocTabele("select art_id, cena, nr_stawki from dokmag_pozycja where pozmag_id = @p0", poz_id).Rows[0];
+            return ilosc <= 0 || DodajPozycjeWzd(dokmag_id, (int)z[0], poz_id, ilosc, (decimal)z[1], (int)z[2], uzyt_id, uwagi) > 0;
+        }
+
+        /// <summary>
+        /// Wydziela z pozycji braków poz_id (dokumentu dokmag_id, o ilości ilosc_stara) nową pozycję o ilości ilosc_nowa; pozycji zostaje reszta.
+        /// </summary>
+        public bool RozdzielPozycjeBraki(int dokmag_id, int doksp_id, int poz_id, decimal ilosc_stara, decimal ilosc_nowa, int uzyt_id, int sposob_podsum, int filia_id)
+        {
+            return _polaczenie.WykonajPolecenie("with p as (update dokmag_pozycja set ilosc = ilosc - @p3, zmienil = @p4 where pozmag_id = @p1 and dokmag_id = @p0 " +
+                "and ilosc = @p2 and @p3 > 0 and @p3 < @p2 returning *) insert into dokmag_pozycja (dokmag_id, art_id, pozmag_id_zrodlo, ilosc, cena, nr_stawki, uwagi, zmienil) " +
+                "select dokmag_id, art_id, pozmag_id_zrodlo, @p3, cena, nr_stawki, uwagi, @p4 from p", dokmag_id, poz_id, ilosc_stara, ilosc_nowa, uzyt_id) > 0;
+        }
+
+        /// <summary>
+        /// Usuwa pozycję poz_id dokumentu braków dokmag_id; odnaleziony towar wraca na stan i lokalizację zwrotów (lokalizacjaZwroty).
+        /// </summary>
+        public bool SkasujPozycjeBraki_WZD(int dokmag_id, int doksp_id, int poz_id, int sposob_podsum, int uzyt_id, int filia_id, bool braki, string uwagi,
+            out MotoCls.LokalizacjaZwroty[] lokalizacjaZwroty)
+        {
+            lokalizacjaZwroty = ZmienPozycjeWzd(_polaczenie.ZwrocTabele("select pozmag_id from dokmag_pozycja where pozmag_id = @p0 and dokmag_id = @p1", poz_id, dokmag_id)
+                .Rows.Cast<DataRow>().Select(r => (int)r[0]).ToArray(), 0, uzyt_id, uwagi);
+            return lokalizacjaZwroty != null;
+        }
+
+        /// <summary>
+        /// Usuwa dokument braków z pozycjami (towar wraca na stan i lokalizację zwrotów) i zapisuje go w dokmag_skasowany (rodzaj 'WZD', uwagi);
+        /// 1 usunięto, 0 nie ma takiego dokumentu.
+        /// </summary>
+        public int SkasujDokumentBraki_WZD(int dokmag_id, int uzyt_id, int sposob_podsumowania, int filia_id, bool braki, string uwagi,
+            out MotoCls.LokalizacjaZwroty[] lokalizacjaZwroty)
+        {
+            MotoCls.LokalizacjaZwroty[] l = null;
+            int wynik = _polaczenie.WykonajWTransakcji(t =>
+            {
+                l = ZmienPozycjeWzd(t.ZwrocTabele("select pozmag_id from dokmag_pozycja where dokmag_id = @p0", dokmag_id).Rows.Cast<DataRow>().Select(r => (int)r[0]).ToArray(),
+                    0, uzyt_id, uwagi, t) ?? new MotoCls.LokalizacjaZwroty[0];
+                return t.WykonajPolecenie("with d as (delete from dokument_magazynowy where dokmag_id = @p0 and rodzaj = 'WZD' and braki = 'T' returning *) " +
+                    "insert into dokmag_skasowany (dokmag_id, rodzaj, numer, data, kontr_id, filia_id, uzyt_id, uwagi) select dokmag_id, rodzaj, numer, data, kontr_id, " +
+                    "filia_id, @p1, @p2 from d", dokmag_id, uzyt_id, (object)uwagi ?? DBNull.Value);
+            });
+            lokalizacjaZwroty = l;
+            return wynik;
+        }
+
+        /// <summary>
+        /// Dokumenty braków filii usunięte w dniach od–do: "dokmag_id|numer|data|kontr_id|uzyt_id|czas|uwagi".
+        /// </summary>
+        public string[] ZaladujSkasowaneBraki(DateTime data_skas_od, DateTime data_skas_do, int filia_id)
+        {
+            return _polaczenie.ZwrocTabele("select dokmag_id, numer, data, kontr_id, uzyt_id, czas, uwagi from dokmag_skasowany where rodzaj = 'WZD' and filia_id = @p2 " +
+                "and czas::date between @p0 and @p1 order by czas", data_skas_od.Date, data_skas_do.Date, filia_id).Rows.Cast<DataRow>()
+                .Select(r => string.Join("|", r.ItemArray)).ToArray();
+        }
+
+        /// <summary>
+        /// Plusy (pozycje PZD/PZ dostawcy z ilosc_plus &gt; 0) i braki (pozycje jego otwartych dokumentów braków) jako tabele "Plusy" i "Braki".
+        /// </summary>
+        public DataSet ZaladujPlusyBraki(int kontr_id)
+        {
+            const string Pozycje = "select p.*, d.rodzaj, d.numer, d.data, a.prefiks, a.indeks, a.nazwa as nazwa_artykulu from dokmag_pozycja p join dokument_magazynowy d " +
+                "using (dokmag_id) join artykul a on a.art_id = p.art_id where d.kontr_id = @p0 and d.status <> 'A' and ";
+            DataSet s = new DataSet("PlusyBraki");
+            s.Tables.Add(_polaczenie.ZwrocTabele(Pozycje + "d.rodzaj in ('PZD', 'PZ') and p.ilosc_plus > 0 order by p.pozmag_id", kontr_id));
+            s.Tables[0].TableName = "Plusy";
+            s.Tables.Add(_polaczenie.ZwrocTabele(Pozycje + "d.rodzaj = 'WZD' and d.braki = 'T' order by p.pozmag_id", kontr_id));
+            s.Tables[1].TableName = "Braki";
+            return s;
+        }
+
+        /// <summary>
+        /// Ustawia ilość nadwyżki (plusa) na pozycji dostawy poz_id.
+        /// </summary>
+        public bool ZmienIloscPlus(int poz_id, decimal ile_plus, int uzyt_id)
+        {
+            return _polaczenie.WykonajPolecenie("update dokmag_pozycja set ilosc_plus = @p1, zmienil = @p2 where pozmag_id = @p0", poz_id, ile_plus, uzyt_id) > 0;
+        }
+
+        /// <summary>
+        /// Zakłada pusty, otwarty dokument zwrotu do dostawcy (WZD, autoWzd: automatyczny) z numerem z rejestru WZD; zwraca numer.
+        /// </summary>
+        public string ZapiszNoweWzDZwrot(int kontr_id, decimal netto, decimal vat, string uwagi, char drukowanie_uwag, decimal kurs, int nr_waluty, int id_tab_kursu,
+            int uzyt_id, int filia_id, int nr_magazynu, string nr_dok_powiazanego, int sposob_pods, string nr_fak_Dost, bool autoWzd, out int dokWZZwrotu_id)
+        {
+            DataRow r = _polaczenie.ZwrocTabele("insert into dokument_magazynowy (rodzaj, numer, kontr_id, filia_id, nr_mag, uzyt_id, uwagi, drukowanie_uwag, kurs, nr_waluty, " +
+                "id_tabeli_kursu, nr_dok_powiazanego, nr_fak_dostawcy, automatyczny) values ('WZD', nastepny_numer('WZD', @p1), @p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, " +
+                "@p9, @p10, @p11) returning dokmag_id, numer", kontr_id, filia_id, nr_magazynu, uzyt_id, (object)uwagi ?? DBNull.Value, drukowanie_uwag.ToString(), kurs, nr_waluty,
+                id_tab_kursu, (object)nr_dok_powiazanego ?? DBNull.Value, (object)nr_fak_Dost ?? DBNull.Value, autoWzd ? "T" : "N").Rows[0];
+            dokWZZwrotu_id = (int)r[0];
+            return (string)r[1];
+        }
+
+        /// <summary>
+        /// Zapisuje uwagi (i kontrahenta, walutę, gdy podane) WZD, przy zamknij zatwierdza go (status Z), przy wydanie zakłada jego wydanie
+        /// z magazynu, przy drukuj zleca wydruk 'WZD' (fizycznie: na drukarkę, inaczej PDF). Zwraca numer, null gdy nie ma takiego WZD.
+        /// </summary>
+        private string ZapiszWzd(int dokmag_id, int uzyt_id, string stacja, bool drukuj, string uwagi, char drukowanie_uwag, object kontr_id, object nr_waluty,
+            bool fizycznie, bool wydanie, bool zamknij)
+        {
+            return (string)_polaczenie.ZwrocWartosc("with d as (update dokument_magazynowy set uwagi = @p4, drukowanie_uwag = @p5, kontr_id = coalesce(@p6, kontr_id), " +
+                "nr_waluty = coalesce(@p7, nr_waluty), status = case when @p10 then 'Z' else status end, zmienil = @p1, wydrukow = wydrukow + case when @p3 then 1 else 0 end " +
+                "where dokmag_id = @p0 and rodzaj = 'WZD' and status <> 'A' returning *), k as (insert into kolejka_wydruku (dok_id, rodzaj, stacja, filia_id, uzyt_id, pdf) " +
+                "select dokmag_id, 'WZD', @p2, filia_id, @p1, case when @p8 then 'N' else 'T' end from d where @p3), " +
+                "w as (insert into wydanie (dokmag_id, uzyt_id) select dokmag_id, @p1 from d where @p9 on conflict do nothing) select numer from d",
+                dokmag_id, uzyt_id, (object)stacja ?? DBNull.Value, drukuj, (object)uwagi ?? DBNull.Value, drukowanie_uwag.ToString(), kontr_id, nr_waluty, fizycznie, wydanie, zamknij);
+        }
+
+        /// <summary>
+        /// Zatwierdza WZD zwrotu (status Z) i zleca jego wydruk; dokmag_new: id WZD (-1, gdy go nie ma). Zwraca numer WZD ("" gdy go nie ma).
+        /// </summary>
+        public string WydrukujUtworzWZdlaZwrotu(int dokmag_id, int uzyt_id, string stacja, int filia_id, bool drukuj_wz, string Uwagi, int Kontr_id, char Drukowanie_Uwag,
+            int Nr_magazynu, bool drukuj_fizycznie_wz, int sposob_podsumowania, int nr_waluty, bool wydanie_magazynowe, out int dokmag_new)
+        {
+            string numer = ZapiszWzd(dokmag_id, uzyt_id, stacja, drukuj_wz, Uwagi, Drukowanie_Uwag, Kontr_id, nr_waluty, drukuj_fizycznie_wz, wydanie_magazynowe, true);
+            dokmag_new = numer == null ? -1 : dokmag_id;
+            return numer ?? "";
+        }
+
+        /// <summary>
+        /// Zmienia uwagi WZD zwrotu i zleca jego wydruk (drukuj_wz).
+        /// </summary>
+        public bool EdytujWZdlaZwrotu(int dokmag_id, int uzyt_id, string stacja, int filia_id, bool drukuj_wz, string uwagi, int sposob_podsumowania, char drukowanie_Uwag,
+            bool drukuj_fizycznie_wz, bool wydanie_magazynowe)
+        {
+            return ZapiszWzd(dokmag_id, uzyt_id, stacja, drukuj_wz, uwagi, drukowanie_Uwag, DBNull.Value, DBNull.Value, drukuj_fizycznie_wz, wydanie_magazynowe, false) != null;
+        }
+
+        /// <summary>
+        /// Usuwa WZD zwrotu z pozycjami; ich towar wraca na stan (i lokalizację zwrotów).
+        /// </summary>
+        public bool SkasujDokumentWZdlaZrotu(int Dokmag_id, int uzyt_id)
+        {
+            return _polaczenie.WykonajWTransakcji(t =>
+            {
+                ZmienPozycjeWzd(t.ZwrocTabele("select pozmag_id from dokmag_pozycja where dokmag_id = @p0", Dokmag_id).Rows.Cast<DataRow>().Select(r => (int)r[0]).ToArray(), 0, uzyt_id, null, t);
+                return t.WykonajPolecenie("delete from dokument_magazynowy where dokmag_id = @p0 and rodzaj = 'WZD'", Dokmag_id) > 0;
+            });
+        }
+
+        /// <summary>
+        /// Zmienia magazyn WZD, który nie ma jeszcze pozycji.
+        /// </summary>
+        public bool ZmienMagazynNaNowymPustymWzD(int dokmag_id, int nr_mag_new)
+        {
+            return _polaczenie.WykonajPolecenie("update dokument_magazynowy d set nr_mag = @p1 where dokmag_id = @p0 and rodzaj = 'WZD' " +
+                "and not exists (select from dokmag_pozycja p where p.dokmag_id = d.dokmag_id)", dokmag_id, nr_mag_new) > 0;
+        }
+
+        /// <summary>
+        /// Pozycja zwrotu na WZD dokWZD_id towaru z pozycji PZ pozzr_id (0: bez źródła); zdejmuje go ze stanu magazynu WZD. Zwraca jej id, -1 gdy się nie da.
+        /// </summary>
+        public int UtworzPozycjeZwrotu(int art_id, int pozzr_id, DateTime dataPz, decimal ilosc, decimal cena, int nr_stawki_vat, int uzyt_id, int nr_mag, int dokWZD_id,
+            string tryb, int kontr_id, int dokZt_id)
+        {
+            return DodajPozycjeWzd(dokWZD_id, art_id, pozzr_id, ilosc, cena, nr_stawki_vat, uzyt_id, null);
+        }
+
+        /// <summary>
+        /// Pozycje zwrotu artykułu (z pozycji pozzr_id) i jego regeneracji reg_id (z pozRegZr_id, cena_reg, powiązana przez poz_id_reg): {id, id regeneracji}.
+        /// </summary>
+        public int[] UtworzPozycjeZwrotuZRegeneracja(int art_id, int reg_id, int pozzr_id, int pozRegZr_id, DateTime dataPz, decimal ilosc, decimal cena, decimal cena_reg,
+            int nr_stawki_vat, int uzyt_id, int nr_magazynu, int dokWZD_id, string tryb, int kontr_id, int dokDost_id)
+        {
+            int reg = DodajPozycjeWzd(dokWZD_id, reg_id, pozRegZr_id, ilosc, cena_reg, nr_stawki_vat, uzyt_id, null);
+            return new[] { DodajPozycjeWzd(dokWZD_id, art_id, pozzr_id, ilosc, cena, nr_stawki_vat, uzyt_id, null, Math.Max(reg, 0)), reg };
+        }
+
+        /// <summary>
+        /// Zmienia ilość pozycji zwrotu; zdjęty z niej towar wraca na stan i lokalizację zwrotów (lokalizacjaZwroty).
+        /// </summary>
+        public bool EdytujPozycjeZwrotu(int poz_id, decimal ilosc, int nr_mag, string tryb, int uzyt_id, int sposob_podsumowania, int filia_id,
+            out MotoCls.LokalizacjaZwroty lokalizacjaZwroty)
+        {
+            MotoCls.LokalizacjaZwroty[] l = ZmienPozycjeWzd(new[] { poz_id }, ilosc, uzyt_id, null);
+            lokalizacjaZwroty = l?.FirstOrDefault();
+            return l != null;
+        }
+
+        /// <summary>
+        /// Usuwa pozycję zwrotu; jej towar wraca na stan i lokalizację zwrotów (lokalizacjaZwroty).
+        /// </summary>
+        public bool UsunPozycjeZwrotu(int poz_id, int art_id, int pozzr_id, decimal ilosc, int nr_mag, int dokmag_id, int uzyt_id, int sposob_podsumowania, int filia_id,
+            out MotoCls.LokalizacjaZwroty lokalizacjaZwroty)
+        {
+            return EdytujPozycjeZwrotu(poz_id, 0, nr_mag, null, uzyt_id, sposob_podsumowania, filia_id, out lokalizacjaZwroty);
+        }
+
+        /// <summary>
+        /// Pozycje PZ (przy rodzaj 'MM': MM) źródła z ilością jeszcze do zwrotu (bez pozycji nieanulowanych WZD); kontr_id, nr_magazynu 0: każdy.
+        /// </summary>
+        private const string DoZwrotuWzd = "select * from (select d.dokmag_id, d.numer, d.data, d.nr_fak_dostawcy, p.pozmag_id, p.art_id, p.cena, p.nr_stawki, p.ilosc - " +
+            "coalesce((select sum(w.ilosc) from dokmag_pozycja w join dokument_magazynowy r using (dokmag_id) where w.pozmag_id_zrodlo = p.pozmag_id and r.rodzaj = 'WZD' " +
+            "and r.status <> 'A'), 0) as do_zwrotu from dokmag_pozycja p join dokument_magazynowy d using (dokmag_id) where d.rodzaj = @p0 and d.status <> 'A' " +
+            "and @p1 in (0, d.kontr_id) and @p2 in (0, d.filia_id) and @p3 in (0, d.nr_mag)) x where do_zwrotu > 0 ";
+
+        /// <summary>
+        /// Dokumenty rodzaju rodzaj (PZ, MM) dostawcy w filii i magazynie (0: każdym), z których zostało coś do zwrotu (do_zwrotu: ilość łącznie).
+        /// </summary>
+        public DataTable ZaladujDokumentyDoZwrotu(string rodzaj, int kontr_id, int filia_id, int nr_magazynu)
+        {
+            DataTable t = _polaczenie.ZwrocTabele("select dokmag_id, numer, data, nr_fak_dostawcy, sum(do_zwrotu) as do_zwrotu from (" + DoZwrotuWzd + ") y " +
+                "group by 1, 2, 3, 4 order by data, dokmag_id", rodzaj, kontr_id, filia_id, nr_magazynu);
+            t.TableName = "DokumentyDoZwrotu";
+            return t;
+        }
+
+        /// <summary>
+        /// Wystawia dokument sprzedaży w przygotowaniu (numer z rejestru jego typu) i zleca jego wydruk; zwraca jego id, -1 gdy go nie ma.
+        /// </summary>
+        public int ZapiszDokumentZwrotu(int doksp_id_przyg, int uzyt_id, string stacja, int sposob_pods, bool wydruk_fiz)
+        {
+            return (int?)_polaczenie.ZwrocWartosc("with d as (update dokument set w_przygotowaniu = 'N', nr_dokumentu = nastepny_numer(typ, filia_id), zmienil = @p1, " +
+                "wydrukow = wydrukow + 1 where dok_id = @p0 and w_przygotowaniu = 'T' returning *), k as (insert into kolejka_wydruku (dok_id, rodzaj, stacja, filia_id, " +
+                "uzyt_id, pdf) select dok_id, typ, @p2, filia_id, @p1, case when @p3 then 'N' else 'T' end from d) select dok_id from d",
+                doksp_id_przyg, uzyt_id, (object)stacja ?? DBNull.Value, wydruk_fiz) ?? -1;
+        }
+
+        /// <summary>
+        /// Dopisuje do WZD dokmag_id zwrot ilości artykułu prefiks.indeks z PZ dostawcy (zwrotzPzm: z MM; faDost: tylko PZ z tym numerem faktury
+        /// dostawcy) w magazynie, najstarsze najpierw. Zwraca dopisane pozycje "pozmag_id|art_id|ilosc|pozmag_id_zrodlo|numer_pz"; pusto gdy nic.
+        /// </summary>
+        public string[] ImportujArtykulDoZwrotu(string prefiks, string indeks, decimal ilosc, string faDost, int KontrId, int nrMagazynu, int dokmag_id, int uzyt_id, bool zwrotzPzm)
+        {
+            List<string> wynik = new List<string>();
+            foreach (DataRow r in _polaczenie.ZwrocTabele(DoZwrotuWzd + "and art_id = (select art_id from artykul where prefiks = @p4 and indeks = @p5) " +
+                "and coalesce(@p6, '') in ('', nr_fak_dostawcy) order by data, pozmag_id", zwrotzPzm ? "MM" : "PZ", zwrotzPzm ? 0 : KontrId, 0, nrMagazynu, prefiks, indeks,
+                (object)faDost ?? DBNull.Value).Rows)
+            {
+                decimal ile = Math.Min(ilosc, (decimal)r["do_zwrotu"]);
+                int poz = ile > 0 ? DodajPozycjeWzd(dokmag_id, (int)r["art_id"], (int)r["pozmag_id"], ile, (decimal)r["cena"], (int)r["nr_stawki"], uzyt_id, null) : -1;
+                if (poz < 0)
+                    continue;
+                ilosc -= ile;
+                wynik.Add($"{poz}|{r["art_id"]}|{ile}|{r["pozmag_id"]}|{r["numer"]}");
+            }
+            return wynik.ToArray();
+        }
+
+        /// <summary>
+        /// Usuwa PZ zamiany towarowej @p0 (dokmag_id_zrodlowy), zdejmując jego towar ze stanu.
+        /// </summary>
+        private const string UsunPzZamiany = "with l as (select p.art_id, d.nr_mag, -sum(p.ilosc) from dokmag_pozycja p join dokument_magazynowy d using (dokmag_id) " +
+            "where d.rodzaj = 'PZ' and d.dokmag_id_zrodlowy = @p0 group by 1, 2), s as (insert into stan_magazynowy (art_id, nr_mag, stan) select * from l " +
+            "on conflict (art_id, nr_mag) do update set stan = stan_magazynowy.stan + excluded.stan) delete from dokument_magazynowy where rodzaj = 'PZ' and dokmag_id_zrodlowy = @p0";
+
+        /// <summary>
+        /// Zapisuje zamianę towarową: dokument ZT dokzt_id (0: nowy) z pozycjami towaru przychodzącego od kontrDoc_id i WZD dokwzd_id z towarem
+        /// wracającym do kontrZr_id. Poza w_przygotowaniu zatwierdza WZD, zleca wydruk ZT i (na nowo) tworzy PZ z pozycji ZT na stan magazynu
+        /// (aktualizacja_cenZak: też ceny zakupu artykułów). Zwraca ids ZT, WZD (-1 gdy go nie ma) i PZ (-1 gdy go nie utworzono).
+        /// </summary>
+        public bool ZapiszDokumentZamianyTowarowej(int dokwzd_id, int dokzt_id, int uzyt_id, string stacja, int filia_id, string uwagi, int kontrZr_id, int kontrDoc_id,
+            int nr_magazynu, int sposob_podsumowania, int nr_waluty, bool aktualizacja_stanow, bool aktualizacja_cenZak, char aktualizacja_zamowien, bool w_przygotowaniu,
+            out int dokZt_id_new, out int dokWzd_id_new, out int dokPZ_id_new)
+        {
+            int[] id = _polaczenie.WykonajWTransakcji(t =>
+            {
+                int zt = (int)t.ZwrocWartosc("with u as (update dokument_magazynowy set uwagi = @p1, kontr_id = @p2, nr_mag = @p4, nr_waluty = @p5, zmienil = @p6 " +
+                    "where dokmag_id = @p0 and rodzaj = 'ZT' returning dokmag_id), i as (insert into dokument_magazynowy (rodzaj, numer, uwagi, kontr_id, filia_id, nr_mag, " +
+                    "nr_waluty, uzyt_id) select 'ZT', nastepny_numer('ZT', @p3), @p1, @p2, @p3, @p4, @p5, @p6 where not exists (select from u) returning dokmag_id) " +
+                    "select dokmag_id from u union all select dokmag_id from i", dokzt_id, (object)uwagi ?? DBNull.Value, kontrDoc_id, filia_id, nr_magazynu, nr_waluty, uzyt_id);
+                int wzd = (int?)t.ZwrocWartosc("update dokument_magazynowy set dokmag_id_zrodlowy = @p1, kontr_id = @p2, zmienil = @p3, status = case when @p4 then status " +
+                    "else 'Z' end where dokmag_id = @p0 and rodzaj = 'WZD' and status <> 'A' returning dokmag_id", dokwzd_id, zt, kontrZr_id, uzyt_id, w_przygotowaniu) ?? -1;
+                t.WykonajPolecenie(UsunPzZamiany, zt);
+                int pz = w_przygotowaniu ? -1 : (int)t.ZwrocWartosc("with z as (update dokument_magazynowy set status = 'Z', wydrukow = wydrukow + 1 where dokmag_id = @p0 " +
+                    "returning *), k as (insert into kolejka_wydruku (dok_id, rodzaj, stacja, filia_id, uzyt_id) select dokmag_id, 'ZT', @p1, filia_id, @p2 from z), " +
+                    "d as (insert into dokument_magazynowy (rodzaj, numer, kontr_id, filia_id, nr_mag, nr_waluty, uzyt_id, status, dokmag_id_zrodlowy) select 'PZ', " +
+                    "nastepny_numer('PZ', filia_id), kontr_id, filia_id, nr_mag, nr_waluty, @p2, 'Z', dokmag_id from z returning dokmag_id, nr_mag), " +
+                    "p as (insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena, nr_stawki, pozmag_id_zrodlo, zmienil) select d.dokmag_id, p.art_id, p.ilosc, p.cena, " +
+                    "p.nr_stawki, p.pozmag_id, @p2 from d, dokmag_pozycja p where p.dokmag_id = @p0 returning art_id, ilosc, cena), " +
+                    "s as (insert into stan_magazynowy (art_id, nr_mag, stan) select art_id, (select nr_mag from d), sum(ilosc) from p group by 1 " +
+                    "on conflict (art_id, nr_mag) do update set stan = stan_magazynowy.stan + excluded.stan), " +
+                    "c as (update artykul a set cena_zakupu = p.cena from p where a.art_id = p.art_id and @p3) select dokmag_id from d",
+                    zt, (object)stacja ?? DBNull.Value, uzyt_id, aktualizacja_cenZak);
+                return new[] { zt, wzd, pz };
+            });
+            dokZt_id_new = id[0];
+            dokWzd_id_new = id[1];
+            dokPZ_id_new = id[2];
+            return true;
+        }
+
+        /// <summary>
+        /// Zapisuje zmienioną zamianę towarową jak ZapiszDokumentZamianyTowarowej (PZ powstaje na nowo).
+        /// </summary>
+        public bool EdytujDokumentZamianyTowarowej(int dokwzd_id, int dokzt_id, int uzyt_id, string stacja, int filia_id, string uwagi, int kontrDoc_id, int kontrZr_id,
+            int nr_magazynu, int sposob_podsumowania, int nr_waluty, bool aktualizacja_stanow, bool aktualizacja_cenZak, char aktualizacja_zamowien, bool w_przygotowaniu,
+            out int dokZt_id_new, out int dokPZ_id_new)
+        {
+            return ZapiszDokumentZamianyTowarowej(dokwzd_id, dokzt_id, uzyt_id, stacja, filia_id, uwagi, kontrZr_id, kontrDoc_id, nr_magazynu, sposob_podsumowania,
+                nr_waluty, aktualizacja_stanow, aktualizacja_cenZak, aktualizacja_zamowien, w_przygotowaniu, out dokZt_id_new, out _, out dokPZ_id_new);
+        }
+
+        /// <summary>
+        /// Usuwa zamianę towarową: jej PZ (towar schodzi ze stanu), WZD (towar wraca na stan) i dokument ZT; false, gdy nie ma takiego ZT.
+        /// </summary>
+        public bool UsunDokumentZT(int dokZT_id, int dokWzD_id)
+        {
+            return _polaczenie.WykonajWTransakcji(t =>
+            {
+                t.WykonajPolecenie(UsunPzZamiany, dokZT_id);
+                ZmienPozycjeWzd(t.ZwrocTabele("select pozmag_id from dokmag_pozycja where dokmag_id = @p0", dokWzD_id).Rows.Cast<DataRow>().Select(r => (int)r[0]).ToArray(), 0, 0, null, t);
+                return t.WykonajPolecenie("delete from dokument_magazynowy where dokmag_id = @p0 and rodzaj = 'WZD' or dokmag_id = @p1 and rodzaj = 'ZT'", dokWzD_id, dokZT_id) > 0;
+            });
+        }
+
+        #endregion
+    }
+}
