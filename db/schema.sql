@@ -1387,3 +1387,29 @@ create table if not exists remanent_pozycja (
 -- deleted WZ positions are kept by the trigger in dokmag_pozycja_usunieta (powod: the reason given); kurs, id_tabeli_kursu: the
 -- currency rate of a sales document and its rate table; dokument_magazynowy.rodzaj '-R': the stock-taking minus (goods found missing), open 'N'
 alter table dokument add column if not exists kurs numeric(12,4) not null default 1, add column if not exists id_tabeli_kursu int;
+
+-- WSDostawa: supplier symbol map, online/MPF suppliers, delivery lookups, inbound history
+-- (the supplier symbol map is artykul_dostawca) dostawca_online: a supplier served online in a branch, rodzaj 'I' internet supplier,
+-- 'S' asked for stock and prices, 'M' the MPF supplier; adres_ws1/2: its service addresses, fiks/motonet/pin: the login data
+create table if not exists dostawca_online (
+    kontr_id int not null references kontrahent on delete cascade,
+    filia_id int not null references filia on delete cascade,
+    rodzaj char(1) not null,
+    adres_ws1 varchar(200),
+    adres_ws2 varchar(200),
+    fiks varchar(20),
+    motonet varchar(20),
+    pin varchar(20),
+    primary key (kontr_id, filia_id, rodzaj)
+);
+-- inbound history of delivery (PZD) positions (pozmag_id) by document number; potwierdzone 'T': confirmed
+create table if not exists przyjecie_historia (
+    przyj_id serial primary key,
+    numer_dokumentu varchar(50) not null,
+    pozmag_id int not null references dokmag_pozycja on delete cascade,
+    art_id int not null,
+    ilosc numeric(12,3) not null default 0,
+    potwierdzone char(1) not null default 'N',
+    uzyt_id int not null default 0,
+    czas timestamp not null default now()
+);

@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using SelroTro.MotoCls.Pozycje;
+using SelroTro.MotoCls.Terminal;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 using SelroTro.Ogolne.Dto;
 using SelroTro.Ogolne.Dto.Pozycja;
 using SelroTro.Ogolne.Dto.ZwrotyPH;
+using SelroTro.Ogolne.Models.DeliveryCheck;
 
 namespace SelroTro.MotoDB
 {
@@ -697,6 +699,41 @@ namespace SelroTro.MotoDB
                 "left join dokument_magazynowy d using (dokmag_id) left join kontrahent k on k.kontr_id = d.kontr_id join artykul a on a.art_id = s.art_id " +
                 "left join uzytkownik u on u.uzyt_id = s.uzyt_id where s.czas::date between @p0::date and @p1::date and (not @p2 or s.zeskanowano > 0) order by s.czas",
                 dataod, datado, skanowane);
+        }
+
+        #endregion
+
+        #region Pozycje dostaw i dokumentów ZD
+
+        /// <summary>
+        /// Pozycje dostawy (PZD) documentId z magazynu nrMagazynu, z ilością przyjętą już na PZ.
+        /// </summary>
+        public ClDokumentPzDPozycja[] GetAllPositionsOfPzDDocuments(int documentId, int nrMagazynu)
+        {
+            return _polaczenie.ZwrocTabele("select p.pozmag_id, p.art_id, a.prefiks, a.indeks, a.nazwa, p.ilosc, " + Przyjeto + ", p.cena " +
+                "from dokmag_pozycja p join dokument_magazynowy d using (dokmag_id) join artykul a on a.art_id = p.art_id " +
+                "where d.dokmag_id = @p0 and d.nr_mag = @p1 and d.rodzaj = 'PZD' order by p.pozmag_id", documentId, nrMagazynu).Rows.Cast<DataRow>()
+                .Select(w => new ClDokumentPzDPozycja
+                {
+                    PozId = (int)w[0], ArtId = (int)w[1], Prefiks = w[2] as string, Indeks = w[3] as string, Nazwa = w[4] as string,
+                    Ilosc = (decimal)w[5], IloscPrzyjeta = (decimal)w[6], Cena = (decimal)w[7]
+                }).ToArray();
+        }
+
+        /// <summary>
+        /// Pozycje dokumentu ZD id z powiązaną pozycją regeneracji (poz_id_reg); pozycje będące regeneracją innej pomija.
+        /// </summary>
+        public DocumentZDLinkedRegeneration[] ZwrocDaneDokumentuZDOrazPowiazanejRegeneracji(int id)
+        {
+            return _polaczenie.ZwrocTabele("select d.numer, p.pozmag_id, p.art_id, a.prefiks, a.indeks, p.ilosc, p.cena, r.pozmag_id, r.art_id, r.cena " +
+                "from dokmag_pozycja p join dokument_magazynowy d using (dokmag_id) join artykul a on a.art_id = p.art_id left join dokmag_pozycja r on r.pozmag_id = p.poz_id_reg " +
+                "where d.dokmag_id = @p0 and not exists (select 1 from dokmag_pozycja x where x.poz_id_reg = p.pozmag_id) order by p.pozmag_id", id).Rows.Cast<DataRow>()
+                .Select(w => new DocumentZDLinkedRegeneration
+                {
+                    DocumentNumber = w[0] as string, PositionId = (int)w[1], ArticleId = (int)w[2], Prefix = w[3] as string, Index = w[4] as string,
+                    Quantity = (decimal)w[5], Price = (decimal)w[6], RegenerationPositionId = w[7] as int?, RegenerationArticleId = w[8] as int?,
+                    RegenerationPrice = w[9] as decimal?
+                }).ToArray();
         }
 
         #endregion
