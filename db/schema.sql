@@ -1455,3 +1455,29 @@ create table if not exists dostawca_potwierdzenie (
 alter table dokument_magazynowy add column if not exists braki char(1) not null default 'N', add column if not exists nr_dok_powiazanego varchar(100);
 alter table dokmag_pozycja add column if not exists ilosc_plus numeric(12,3) not null default 0;
 alter table dokmag_skasowany add column if not exists uwagi text;
+
+-- WSDostawa: supplier symbol map, online/MPF suppliers, delivery lookups, inbound history
+-- (the supplier symbol map is artykul_dostawca) dostawca_online: a supplier served online in a branch, rodzaj 'I' internet supplier,
+-- 'S' asked for stock and prices, 'M' the MPF supplier; adres_ws1/2: its service addresses, fiks/motonet/pin: the login data
+create table if not exists dostawca_online (
+    kontr_id int not null references kontrahent on delete cascade,
+    filia_id int not null references filia on delete cascade,
+    rodzaj char(1) not null,
+    adres_ws1 varchar(200),
+    adres_ws2 varchar(200),
+    fiks varchar(20),
+    motonet varchar(20),
+    pin varchar(20),
+    primary key (kontr_id, filia_id, rodzaj)
+);
+-- inbound history of delivery (PZD) positions (pozmag_id) by document number; potwierdzone 'T': confirmed
+create table if not exists przyjecie_historia (
+    przyj_id serial primary key,
+    numer_dokumentu varchar(50) not null,
+    pozmag_id int not null references dokmag_pozycja on delete cascade,
+    art_id int not null,
+    ilosc numeric(12,3) not null default 0,
+    potwierdzone char(1) not null default 'N',
+    uzyt_id int not null default 0,
+    czas timestamp not null default now()
+);
