@@ -1387,3 +1387,15 @@ create table if not exists remanent_pozycja (
 -- deleted WZ positions are kept by the trigger in dokmag_pozycja_usunieta (powod: the reason given); kurs, id_tabeli_kursu: the
 -- currency rate of a sales document and its rate table; dokument_magazynowy.rodzaj '-R': the stock-taking minus (goods found missing), open 'N'
 alter table dokument add column if not exists kurs numeric(12,4) not null default 1, add column if not exists id_tabeli_kursu int;
+
+-- WSDostawa: PZD header, delivery lines, receiving onto PZ
+-- a PZD's header: wartosc/netto/vat (the supplier's totals), elektroniczny 'T', rodzaj_pz (the client's kind, e.g. 'S', 'P'), zerowy_vat,
+-- wz_komis, kontrola_detalu, marza_narzut 'T' flags, numer_ksef; w_trakcie_przyjecia 'T': being received on partial PZs during the delivery.
+-- PZD lines: ilosc_w_dostawie (the supplier's quantity), cena_zbytu, cena_bazowa; poz_id_reg: the line's regeneration line
+alter table dokument_magazynowy add column if not exists wartosc numeric(12,2), add column if not exists netto numeric(12,2),
+    add column if not exists vat numeric(12,2), add column if not exists elektroniczny char(1) not null default 'N', add column if not exists rodzaj_pz char(1),
+    add column if not exists zerowy_vat char(1) not null default 'N', add column if not exists wz_komis char(1) not null default 'N',
+    add column if not exists kontrola_detalu char(1) not null default 'N', add column if not exists marza_narzut char(1) not null default 'N',
+    add column if not exists numer_ksef varchar(100), add column if not exists w_trakcie_przyjecia char(1) not null default 'N';
+alter table dokmag_pozycja add column if not exists ilosc_w_dostawie numeric(12,3), add column if not exists cena_zbytu numeric(12,2),
+    add column if not exists cena_bazowa numeric(12,2);
