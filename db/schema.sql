@@ -1481,3 +1481,15 @@ create table if not exists przyjecie_historia (
     uzyt_id int not null default 0,
     czas timestamp not null default now()
 );
+
+-- WSDostawa: PZD header, delivery lines, receiving onto PZ
+-- a PZD's header: wartosc/netto/vat (the supplier's totals), elektroniczny 'T', rodzaj_pz (the client's kind, e.g. 'S', 'P'), zerowy_vat,
+-- wz_komis, kontrola_detalu, marza_narzut 'T' flags, numer_ksef; w_trakcie_przyjecia 'T': being received on partial PZs during the delivery.
+-- PZD lines: ilosc_w_dostawie (the supplier's quantity), cena_zbytu, cena_bazowa; poz_id_reg: the line's regeneration line
+alter table dokument_magazynowy add column if not exists wartosc numeric(12,2), add column if not exists netto numeric(12,2),
+    add column if not exists vat numeric(12,2), add column if not exists elektroniczny char(1) not null default 'N', add column if not exists rodzaj_pz char(1),
+    add column if not exists zerowy_vat char(1) not null default 'N', add column if not exists wz_komis char(1) not null default 'N',
+    add column if not exists kontrola_detalu char(1) not null default 'N', add column if not exists marza_narzut char(1) not null default 'N',
+    add column if not exists numer_ksef varchar(100), add column if not exists w_trakcie_przyjecia char(1) not null default 'N';
+alter table dokmag_pozycja add column if not exists ilosc_w_dostawie numeric(12,3), add column if not exists cena_zbytu numeric(12,2),
+    add column if not exists cena_bazowa numeric(12,2);
