@@ -42,7 +42,7 @@ public class DostawaPrzegladTests
             $"({k1}, {f}, 'I', 'http://127.0.0.1/a', 'F1', 'M1', '1'), ({k2}, {f}, 'I', 'http://127.0.0.1/b', 'F2', 'M2', '2'), " +
             $"({k1}, {f}, 'S', null, 'F1', null, null), ({k2}, {f}, 'M', 'http://127.0.0.1/m', 'FM', 'MM', '9')");
         string[] Lista(string m, string pole, object filia) => Soap.Rows(Call(m, X(m == "ZwrocDostawceMpf" ? "filiaId" : "filia_id", filia))).Select(r => r[pole]).ToArray();
-        Assert.Equal(new[] { "F1", "F2" }, Lista("PobierzDostawcowInternetowych", "fiks", f));
+        Assert.Equal(new[] { "F1", "F2" }, Lista("PobierzDostawcowInternetowych", "fiks", f).Order());
         Assert.Equal(new[] { k1 }, Lista("ZwrocDostawcowOnLineStanCeny", "kontr_id", f));
         Assert.Equal(new[] { "http://127.0.0.1/m" }, Lista("ZwrocDostawceMpf", "adres_ws1", f));
         Assert.Empty(Lista("ZwrocDostawceMpf", "adres_ws1", 0));

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSDostawa.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSDostawa" %>
