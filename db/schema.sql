@@ -1493,3 +1493,12 @@ alter table dokument_magazynowy add column if not exists wartosc numeric(12,2), 
     add column if not exists numer_ksef varchar(100), add column if not exists w_trakcie_przyjecia char(1) not null default 'N';
 alter table dokmag_pozycja add column if not exists ilosc_w_dostawie numeric(12,3), add column if not exists cena_zbytu numeric(12,2),
     add column if not exists cena_bazowa numeric(12,2);
+-- WSZamowienie: order headers (user, guid, status and its date, special flag, customer ordered for, notes) and lines (warehouse,
+-- price, status, source, quantities ordered/sent/confirmed/from MP, substitute article); edit locks are blokada_dokumentu rows of rodzaj 'ZAM'
+alter table zamowienie add column if not exists uzyt_id int, add column if not exists guid varchar(50), add column if not exists status int not null default 0,
+    add column if not exists data_statusu timestamp, add column if not exists specjalne char(1) not null default 'N',
+    add column if not exists kontr_id_zam int, add column if not exists uwagi text;
+alter table zamowienie_pozycja add column if not exists poz_id serial, add column if not exists nr_magazynu int, add column if not exists cena numeric(12,2) not null default 0,
+    add column if not exists status int not null default 0, add column if not exists zrodlo varchar(50), add column if not exists uzyt_id int,
+    add column if not exists uwagi text, add column if not exists uzyt_id_rzo int, add column if not exists ilosc_zamowiona numeric(12,3) not null default 0,
+    add column if not exists ilosc_potw numeric(12,3) not null default 0, add column if not exists ilosc_mp int not null default 0, add column if not exists art_id_zast int;
