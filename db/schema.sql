@@ -1493,3 +1493,43 @@ alter table dokument_magazynowy add column if not exists wartosc numeric(12,2), 
     add column if not exists numer_ksef varchar(100), add column if not exists w_trakcie_przyjecia char(1) not null default 'N';
 alter table dokmag_pozycja add column if not exists ilosc_w_dostawie numeric(12,3), add column if not exists cena_zbytu numeric(12,2),
     add column if not exists cena_bazowa numeric(12,2);
+
+-- WSTrasyDostawy: routes, delivery slots, customer deliveries and codes per route, route-with-deliveries templates
+-- trasa: a route (tr_id as dokument_magazynowy.tr_id and kontrahent_dostawa.tr_id hold it); przewoznik: the carrier's name only.
+-- dostawa: opis, rodzaj (the client's kind), symbol (unique); kontrahent_dostawa.komentarz; trasa_kod: a customer's code on a route
+-- ('' cleared); szablon_trasy: templates of routes (szablon_trasa) with their deliveries (szablon_dostawa)
+create table if not exists trasa (
+    tr_id serial primary key,
+    symbol varchar(20) unique,
+    nazwa varchar(100),
+    opis text,
+    priorytet int,
+    przewoznik varchar(100)
+);
+alter table dostawa add column if not exists opis text, add column if not exists rodzaj char(1), add column if not exists symbol varchar(20);
+create unique index if not exists dostawa_symbol on dostawa (symbol);
+alter table kontrahent_dostawa add column if not exists komentarz text;
+create table if not exists trasa_kod (
+    tr_id int not null references trasa on delete cascade,
+    kontr_id int not null references kontrahent on delete cascade,
+    kod varchar(20) not null,
+    uzyt_id int,
+    data timestamp not null default now(),
+    primary key (tr_id, kontr_id)
+);
+create table if not exists szablon_trasy (
+    szablon_id serial primary key,
+    nazwa varchar(100)
+);
+create table if not exists szablon_trasa (
+    szablon_id int not null references szablon_trasy on delete cascade,
+    tr_id int not null references trasa on delete cascade,
+    primary key (szablon_id, tr_id)
+);
+create table if not exists szablon_dostawa (
+    szablon_id int not null,
+    tr_id int not null,
+    dost_id int not null references dostawa on delete cascade,
+    primary key (szablon_id, tr_id, dost_id),
+    foreign key (szablon_id, tr_id) references szablon_trasa on delete cascade
+);

@@ -8,7 +8,6 @@ using SelroTro.MotoDB;
 using SelroTro.MotoDB.DeliveryRoutes;
 using PBR.Dostawy.Repository.Repositories;
 using PBR.Dostawy.Repository.Dbos;
-using ProfiBiznesRynkowy.Depot.Definitions;
 
 namespace SelroTro.ProfiBiznesWS
 {

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSTrasyDostawy.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSTrasyDostawy" %>
