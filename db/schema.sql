@@ -1502,3 +1502,43 @@ alter table zamowienie_pozycja add column if not exists poz_id serial, add colum
     add column if not exists status int not null default 0, add column if not exists zrodlo varchar(50), add column if not exists uzyt_id int,
     add column if not exists uwagi text, add column if not exists uzyt_id_rzo int, add column if not exists ilosc_zamowiona numeric(12,3) not null default 0,
     add column if not exists ilosc_potw numeric(12,3) not null default 0, add column if not exists ilosc_mp int not null default 0, add column if not exists art_id_zast int;
+
+-- WSTrasyDostawy: routes, delivery slots, customer deliveries and codes per route, route-with-deliveries templates
+-- trasa: a route (tr_id as dokument_magazynowy.tr_id and kontrahent_dostawa.tr_id hold it); przewoznik: the carrier's name only.
+-- dostawa: opis, rodzaj (the client's kind), symbol (unique); kontrahent_dostawa.komentarz; trasa_kod: a customer's code on a route
+-- ('' cleared); szablon_trasy: templates of routes (szablon_trasa) with their deliveries (szablon_dostawa)
+create table if not exists trasa (
+    tr_id serial primary key,
+    symbol varchar(20) unique,
+    nazwa varchar(100),
+    opis text,
+    priorytet int,
+    przewoznik varchar(100)
+);
+alter table dostawa add column if not exists opis text, add column if not exists rodzaj char(1), add column if not exists symbol varchar(20);
+create unique index if not exists dostawa_symbol on dostawa (symbol);
+alter table kontrahent_dostawa add column if not exists komentarz text;
+create table if not exists trasa_kod (
+    tr_id int not null references trasa on delete cascade,
+    kontr_id int not null references kontrahent on delete cascade,
+    kod varchar(20) not null,
+    uzyt_id int,
+    data timestamp not null default now(),
+    primary key (tr_id, kontr_id)
+);
+create table if not exists szablon_trasy (
+    szablon_id serial primary key,
+    nazwa varchar(100)
+);
+create table if not exists szablon_trasa (
+    szablon_id int not null references szablon_trasy on delete cascade,
+    tr_id int not null references trasa on delete cascade,
+    primary key (szablon_id, tr_id)
+);
+create table if not exists szablon_dostawa (
+    szablon_id int not null,
+    tr_id int not null,
+    dost_id int not null references dostawa on delete cascade,
+    primary key (szablon_id, tr_id, dost_id),
+    foreign key (szablon_id, tr_id) references szablon_trasa on delete cascade
+);
