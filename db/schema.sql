@@ -1493,3 +1493,30 @@ alter table dokument_magazynowy add column if not exists wartosc numeric(12,2), 
     add column if not exists numer_ksef varchar(100), add column if not exists w_trakcie_przyjecia char(1) not null default 'N';
 alter table dokmag_pozycja add column if not exists ilosc_w_dostawie numeric(12,3), add column if not exists cena_zbytu numeric(12,2),
     add column if not exists cena_bazowa numeric(12,2);
+
+-- WSZamowienie: order proposals, online supplier setup, supplier account numbers, online order responses
+-- artykul.opakowanie: the quantity in a package (proposals rounded up to it); dostawca_online: dos_id the record's id, aktywny,
+-- pobierz_dok 'T' flags, edi_mp_ref/edi_std the EDI settings (sprawdzStanCene 'T' keeps a twin row rodzaj 'S'); kontrahent.nr_interfejsu:
+-- the online interface a supplier is reached by; dostawca_numery: the supplier's login accounts (glowne 'T' the main one), the account an
+-- order uses is zamowienie.dostnumery_id; zamowienie_odpowiedz: the supplier's online answer per order line (poz_id)
+alter table artykul add column if not exists opakowanie numeric(12,3);
+alter table kontrahent add column if not exists nr_interfejsu int;
+alter table dostawca_online add column if not exists dos_id serial unique, add column if not exists aktywny char(1) not null default 'T',
+    add column if not exists pobierz_dok char(1) not null default 'N', add column if not exists edi_mp_ref varchar(50), add column if not exists edi_std varchar(50);
+create table if not exists dostawca_numery (
+    dostnumery_id serial primary key,
+    dos_id int not null references dostawca_online (dos_id) on delete cascade,
+    fiks varchar(20),
+    motonet varchar(20),
+    pin varchar(20),
+    glowne char(1) not null default 'N'
+);
+alter table zamowienie add column if not exists dostnumery_id int;
+create table if not exists zamowienie_odpowiedz (
+    poz_id int primary key,
+    ilosc numeric(12,3),
+    cena numeric(12,2),
+    data_dostawy timestamp,
+    komunikat text,
+    czas timestamp not null default now()
+);

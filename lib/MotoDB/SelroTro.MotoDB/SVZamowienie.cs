@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using SelroTro.MotoDB.Dtos;
+using SelroTro.MotoDB.Utilities.ConnectionHandler;
+
+namespace SelroTro.MotoDB
+{
+    /// <summary>
+    /// Zamówienia do dostawców.
+    /// </summary>
+    public class SVZamowienie
+    {
+        private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
+
+        #region Propozycje zamówień, dostawcy online, odpowiedzi
+
+        /// <summary>
+        /// Oczekujące pozycje rezerwacji filii, których nie pokrywa wolny stan (do zamówienia).
+        /// </summary>
+        public DataTable ZwrocListeOczekujacychDoZamowienia(int filia_id)
+        {
+            return _polaczenie.ZwrocTabele("select o.poz_id, o.art_id, a.prefiks, a.indeks, a.nazwa, o.ilosc, o.cena, o.nr_mag, o.kontr_id, k.skrot, o.dokmag_id, " +
+                "d.numer, o.uzyt_id, o.data, o.uwagi, o.specjalna from pozycja_oczekujaca o join artykul a using (art_id) join kontrahent k using (kontr_id) " +
+                "left join dokument_magazynowy d using (dokmag_id) where o.filia_id = @p0 and o.dokmag_id is not null and o.pozmag_id is null " +
+                "and o.dostepna = 'N' order by a.prefiks, a.indeks, o.data", filia_id);
+        }
+
+        /// <summary>
+        /// Propozycja zamówienia z magazynu nr_mag (0: wszystkie magazyny filii filiId) dla artykułów dostawcy dost_id (0: wszystkich)
+        /// o prefiksie (pusty: wszystkie) i rotacji (lista rot_id, pusta: wszystkie): gdy stan (mniej WZ do wydania, gdy uwzglednij_wz,
+        /// plus zamówione w filii, gdy uwzglednij_zam) spadł poniżej stan_min, zamawia do stan_min (do stan_max gdy zam_do_max);
+        /// zamDoMaxBezMin zamawia do stan_max bez względu na minimum. uwzglednij_opakowanie zaokrągla w górę do pełnych opakowań.
+        /// sprzedaz: sprzedaż z magazynu od dataOd do dataDo.
+        /// </summary>
+        public DataTable ZwrocListeZamowieniaMinMax(int dost_id, int nr_mag, string prefiks, bool uwzglednij_zam, bool uwzglednij_opakowanie, bool zam_do_max,
+            bool uwzglednij_wz, bool zamDoMaxBezMin, DateTime dataOd, DateTime dataDo, int filiId, string rotacja)
+        {
+            return _polaczenie.ZwrocTabele("select a.art_id, a.prefiks, a.indeks, a.nazwa, s.nr_mag, s.stan, s.stan_min, s.stan_max, s.stan_wz, z.ilosc as zamowione, " +
+                "coalesce(p.ilosc, 0) as sprzedaz, a.opakowanie, q.ilosc from stan_magazynowy s join magazyn m using (nr_mag) join artykul a using (art_id) " +
+                "cross join lateral (select coalesce(sum(zp.ilosc), 0) as ilosc from zamowienie_pozycja zp join zamowienie zz using (zam_id) where zp.art_id = a.art_id and zz.filia_id = m.filia_id) z " +
+                "left join lateral (select sum(dp.ilosc) as ilosc from dokument_pozycja dp join dokument d using (dok_id) where dp.art_id = a.art_id and d.nr_mag = s.nr_mag " +
+                "and d.data between @p8::date and @p9::date) p on true " +
+                "cross join lateral (select s.stan - case when @p6 then s.stan_wz else 0 end + case when @p3 then z.ilosc else 0 end as dostepne) w " +
+                "cross join lateral (select case when @p7 then s.stan_max - w.dostepne when w.dostepne < s.stan_min then case when @p5 then s.stan_max else s.stan_min end - w.dostepne " +
+                "else 0 end as brak) b cross join lateral (select case when @p4 and a.opakowanie > 0 then ceil(b.brak / a.opakowanie) * a.opakowanie else b.brak end as ilosc) q " +
+                "where (s.nr_mag = @p1 or @p1 = 0 and m.filia_id = @p10) and coalesce(@p2, '') in ('', a.prefiks) and q.ilosc > 0 " +
+                "and (@p0 = 0 or exists (select 1 from artykul_dostawca ad where ad.art_id = a.art_id and ad.kontr_id = @p0)) " +
+                "and (coalesce(@p11, '') = '' or a.rot_id = any (regexp_split_to_array(trim(@p11), '\\s*[,;]\\s*')::int[])) order by a.prefiks, a.indeks, s.nr_mag",
+                dost_id, nr_mag, prefiks, uwzglednij_zam, uwzglednij_opakowanie, zam_do_max, uwzglednij_wz, zamDoMaxBezMin, dataOd, dataDo, filiId, rotacja);
+        }
+
+        /// <summary>
+        /// Dostawca internetowy dost_id filii (dostawca_online rodzaj 'I'); sprawdz_stan_cene 'T' gdy jest też pytany o stany i ceny.
+        /// </summary>
+        public DataTable ZwrocDaneDostawcyOnline(int dost_id, int filia_id)
+        {
+            return _polaczenie.ZwrocTabele("select o.*, k.skrot, k.nazwa, case when exists (select 1 from dostawca_online s where s.kontr_id = o.kontr_id " +
+                "and s.filia_id = o.filia_id and s.rodzaj = 'S') then 'T' else 'N' end as sprawdz_stan_cene from dostawca_online o join kontrahent k using (kontr_id) " +
+                "where o.kontr_id = @p0 and o.filia_id = @p1 and o.rodzaj = 'I'", dost_id, filia_id);
+        }
+
+        /// <summary>
+        /// Zapisuje dostawcę internetowego filii (rodzaj 'I'); sprawdzStanCene 'T' zapisuje też wiersz rodzaju 'S' (pytany o stany i ceny), inaczej go usuwa.
+        /// </summary>
+        public bool ZapiszDostawceOnline(int dost_id, string ws1, string ws2, char aktywny, char pobierzDok, int filia_id, string ediMpRef, string ediStd,
+            char sprawdzStanCene, string k_fiks, string k_motonet, string k_pin)
+        {
+            return Convert.ToInt32(_polaczenie.ZwrocWartosc("with d as (delete from dostawca_online where kontr_id = @p0 and filia_id = @p5 and rodzaj = 'S' and @p8 <> 'T'), " +
+                "i as (insert into dostawca_online (kontr_id, filia_id, rodzaj, adres_ws1, adres_ws2, aktywny, pobierz_dok, edi_mp_ref, edi_std, fiks, motonet, pin) " +
+                "select @p0, @p5, r, @p1, @p2, @p3, @p4, @p6, @p7, @p9, @p10, @p11 from unnest(case when @p8 = 'T' then '{I,S}' else '{I}' end::text[]) r " +
+                "on conflict (kontr_id, filia_id, rodzaj) do update set adres_ws1 = excluded.adres_ws1, adres_ws2 = excluded.adres_ws2, aktywny = excluded.aktywny, " +
+                "pobierz_dok = excluded.pobierz_dok, edi_mp_ref = excluded.edi_mp_ref, edi_std = excluded.edi_std, fiks = excluded.fiks, motonet = excluded.motonet, " +
+                "pin = excluded.pin returning 1) select count(*) from i", dost_id, ws1, ws2, aktywny.ToString(), pobierzDok.ToString(), filia_id, ediMpRef, ediStd,
+                sprawdzStanCene.ToString(), k_fiks, k_motonet, k_pin)) > 0;
+        }
+
+        /// <summary>
+        /// Usuwa zapis dostawcy online dos_id (dostawcy internetowego razem z jego wierszem 'S') z numerami; zwraca liczbę usuniętych wierszy.
+        /// </summary>
+        public int UsunDostawceOnline(int dos_id)
+        {
+            return _polaczenie.WykonajPolecenie("delete from dostawca_online o using dostawca_online d where d.dos_id = @p0 and o.kontr_id = d.kontr_id " +
+                "and o.filia_id = d.filia_id and (o.dos_id = d.dos_id or d.rodzaj = 'I' and o.rodzaj = 'S')", dos_id);
+        }
+
+        public DataTable ZwrocDostawceMPF(int filia_id)
+        {
+            return new SVDostawa().ZwrocDostawceMpf(filia_id);
+        }
+
+        /// <summary>
+        /// Dostawcy MPF (rodzaj 'M') filii głównej (centrala 'T').
+        /// </summary>
+        public DataTable ZwrocDostawceMPFGlownaFilia()
+        {
+            return _polaczenie.ZwrocTabele("select o.*, k.skrot, k.nazwa from dostawca_online o join kontrahent k using (kontr_id) join filia f on f.filia_id = o.filia_id " +
+                "where f.centrala = 'T' and o.rodzaj = 'M' order by k.skrot");
+        }
+
+        /// <summary>
+        /// kontr_id dostawcy obsługiwanego interfejsem nr_interfejsu; 0 gdy żadnego.
+        /// </summary>
+        public int ZwrocKontrIdDlaInterfejsu(int nr_interfejsu)
+        {
+            return Convert.ToInt32(_polaczenie.ZwrocWartosc("select coalesce(min(kontr_id), 0) from kontrahent where nr_interfejsu = @p0", nr_interfejsu));
+        }
+
+        public DataTable ZwrocNumeryDostawcyOnline(int dos_id)
+        {
+            return _polaczenie.ZwrocTabele("select dostnumery_id, dos_id, fiks, motonet, pin, glowne from dostawca_numery where dos_id = @p0 order by dostnumery_id", dos_id);
+        }
+
+        /// <summary>
+        /// Zapisuje numery dostawcy dos_id z tabeli (kolumny jak z ZwrocNumeryDostawcyOnline): wiersze z dostnumery_id zmienia, bez niego (lub 0)
+        /// dopisuje, a numery dostawcy, których w tabeli nie ma, usuwa. false gdy nie ma dostawcy dos_id.
+        /// </summary>
+        public bool ZapiszNumeryDostawcyOnLine(int dos_id, DataTable dtNumery)
+        {
+            DataRow[] w = dtNumery.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted).ToArray();
+            Func<string, string[]> kol = k => w.Select(r => r[k] is DBNull ? null : Convert.ToString(r[k])).ToArray();
+            return (bool)_polaczenie.ZwrocWartosc("with t as (select * from unnest(@p1::int[], @p2::text[], @p3::text[], @p4::text[], @p5::text[]) as t(id, fiks, motonet, pin, glowne)), " +
+                "d as (delete from dostawca_numery n where dos_id = @p0 and not exists (select 1 from t where t.id = n.dostnumery_id)), " +
+                "u as (update dostawca_numery n set fiks = t.fiks, motonet = t.motonet, pin = t.pin, glowne = coalesce(t.glowne, 'N') from t where n.dostnumery_id = t.id and n.dos_id = @p0), " +
+                "i as (insert into dostawca_numery (dos_id, fiks, motonet, pin, glowne) select @p0, fiks, motonet, pin, coalesce(glowne, 'N') from t " +
+                "where coalesce(id, 0) <= 0 and exists (select 1 from dostawca_online where dos_id = @p0)) select exists (select 1 from dostawca_online where dos_id = @p0)",
+                dos_id, w.Select(r => r["dostnumery_id"] is DBNull ? 0 : Convert.ToInt32(r["dostnumery_id"])).ToArray(), kol("fiks"), kol("motonet"), kol("pin"), kol("glowne"));
+        }
+
+        /// <summary>
+        /// true gdy numery dostnumery_id są użyte w zamówieniu.
+        /// </summary>
+        public bool SprawdzUzycieNumerowDostawcyOnLine(int dostnumery_id)
+        {
+            return (bool)_polaczenie.ZwrocWartosc("select exists (select 1 from zamowienie where dostnumery_id = @p0)", dostnumery_id);
+        }
+
+        /// <summary>
+        /// Numery dostnumery_id stają się głównymi numerami dostawcy dos_id; false gdy nie są jego.
+        /// </summary>
+        public bool UstawGlowneNumery(int dos_id, int dostnumery_id)
+        {
+            return _polaczenie.WykonajPolecenie("update dostawca_numery set glowne = case when dostnumery_id = @p1 then 'T' else 'N' end where dos_id = @p0 " +
+                "and exists (select 1 from dostawca_numery where dos_id = @p0 and dostnumery_id = @p1)", dos_id, dostnumery_id) > 0;
+        }
+
+        /// <summary>
+        /// Zamówienie zam_id będzie złożone na numery dostnumery_id (0: bez wskazania).
+        /// </summary>
+        public void AktualizujDostNumery(int zam_id, int dostnumery_id)
+        {
+            _polaczenie.WykonajPolecenie("update zamowienie set dostnumery_id = nullif(@p1, 0) where zam_id = @p0", zam_id, dostnumery_id);
+        }
+
+        /// <summary>
+        /// Zapisuje odpowiedzi dostawcy online na pozycje zamówienia (nowsza odpowiedź zastępuje poprzednią pozycji); false dla pustej listy.
+        /// </summary>
+        public bool ZapiszSzczegolyOdpowiedziPozycji(List<ZamowienieSzczegolyOdpowiedziDto> odpowiedzi)
+        {
+            return odpowiedzi.Count > 0 && _polaczenie.WykonajWTransakcji(p => odpowiedzi.Sum(o => p.WykonajPolecenie("insert into zamowienie_odpowiedz " +
+                "(poz_id, ilosc, cena, data_dostawy, komunikat) values (@p0, @p1, @p2, @p3, @p4) on conflict (poz_id) do update set ilosc = excluded.ilosc, " +
+                "cena = excluded.cena, data_dostawy = excluded.data_dostawy, komunikat = excluded.komunikat, czas = now()",
+                o.PozId, o.Ilosc, o.Cena, o.DataDostawy, o.Komunikat))) == odpowiedzi.Count;
+        }
+
+        #endregion
+    }
+}
