@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSZamowienie.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSZamowienie" %>
