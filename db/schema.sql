@@ -1569,3 +1569,21 @@ create table if not exists zamowienie_odpowiedz (
     komunikat text,
     czas timestamp not null default now()
 );
+
+-- WSKasa: cash reports, internal registers, cash documents (KP/KW) and their lines
+-- raport_kasowy: main cash report of register nr_kasy in a branch, stan O open / Z closed, one open per branch and register
+create table if not exists raport_kasowy (rap_id serial primary key, nr_kasy int not null, filia_id int, uzyt_id int, stan char(1) not null default 'O',
+    data_otw timestamp not null default now(), data_zam timestamp, uzyt_zam_id int);
+create unique index if not exists raport_kasowy_otwarty on raport_kasowy (filia_id, nr_kasy) where stan = 'O';
+-- kasa_wew: internal registers (their K+ twin and its SERVICE_DESK register are outside) of workstation pc_id under main register kasa_gl_id
+create table if not exists kasa_wew (kasawew_id serial primary key, nazwa varchar(100) not null, pc_id varchar(100), filia_id int, kasa_gl_id int, unique (filia_id, nazwa));
+-- raport_kasowy_wew: internal sub-report of an internal register within main report rap_gl_id
+create table if not exists raport_kasowy_wew (rapwew_id serial primary key, kasawew_id int not null references kasa_wew, rap_gl_id int references raport_kasowy,
+    uzyt_id int, stan char(1) not null default 'O', data_otw timestamp not null default now(), data_zam timestamp);
+-- dokument_kasowy: rodzaj P (KP) / W (KW), dok_nr from nastepny_numer('K' || rodzaj, filia_id); usuniety 'T': deleted; zmienil: last editor
+create table if not exists dokument_kasowy (dok_id serial primary key, dok_nr varchar(50), rap_id int references raport_kasowy, rapwew_id int, rodzaj char(1) not null,
+    status char(1), kontr_id int, uzyt_id int, filia_id int, data timestamp not null default now(), uwagi text, przygotowanie char(1) not null default 'N',
+    dokid_old int, usuniety char(1) not null default 'N', zmienil int);
+-- dokument_kasowy_pozycja: doksp_id is the sales document (dokument) whose receivable (wierzytelnosc by kontr_id, nr_dokumentu) the line pays
+create table if not exists dokument_kasowy_pozycja (poz_id serial primary key, dok_id int not null references dokument_kasowy on delete cascade, poz_nr int not null,
+    opis text, wartosc numeric(12,2) not null, doksp_id int, uzyt_id int, usunieta char(1) not null default 'N');

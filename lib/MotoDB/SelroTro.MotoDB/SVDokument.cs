@@ -1320,5 +1320,15 @@ namespace SelroTro.MotoDB
         }
 
         #endregion
+
+        /// <summary>
+        /// Pozycje WZ o numerze numerDok albo wydanych do faktury o tym numerze: nazwa, ilosc, cena, numer faktury, jej doksp_id i wartość ogółem.
+        /// </summary>
+        public DataTable ZaladujPozycjeDokumentuWzNumer(string numerDok)
+        {
+            return _polaczenie.ZwrocTabele("select a.nazwa, p.ilosc, p.cena, d.nr_dokumentu as nr_faktury, m.doksp_id, sum(p.ilosc * p.cena) over () as wartosc_ogolem " +
+                "from dokument_magazynowy m join dokmag_pozycja p using (dokmag_id) join artykul a using (art_id) left join dokument d on d.dok_id = m.doksp_id " +
+                "where m.rodzaj = 'WZ' and @p0 in (m.numer, d.nr_dokumentu) order by p.pozmag_id", numerDok);
+        }
     }
 }
