@@ -1326,7 +1326,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public DataTable ZaladujPozycjeDokumentuWzNumer(string numerDok)
         {
-            return _polaczenie.ZwrocTabele("select a.nazwa, p.ilosc, p.cena, d.nr_dokumentu as nr_faktury, m.doksp_id, sum(p.ilosc * p.cena) over () as wartosc_ogolem " +
+            return _polaczenie.ZwrocTabele("select a.nazwa, p.ilosc, p.cena, d.nr_dokumentu as nr_faktury, m.doksp_id, sum(p.ilosc * p.cena) over ()::numeric(12, 2) as wartosc_ogolem " +
                 "from dokument_magazynowy m join dokmag_pozycja p using (dokmag_id) join artykul a using (art_id) left join dokument d on d.dok_id = m.doksp_id " +
                 "where m.rodzaj = 'WZ' and @p0 in (m.numer, d.nr_dokumentu) order by p.pozmag_id", numerDok);
         }
