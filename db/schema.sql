@@ -1569,3 +1569,32 @@ create table if not exists zamowienie_odpowiedz (
     komunikat text,
     czas timestamp not null default now()
 );
+
+-- WSWierzytelnosc: receivable date and waybill number, payments (splata), deleted payments (splata_skasowana, read by WSKasa), customer overpayment
+alter table wierzytelnosc add column if not exists data date not null default current_date;
+alter table wierzytelnosc add column if not exists numer_przewozowy varchar(50);
+alter table kontrahent add column if not exists nadplata numeric(12,2) not null default 0;
+
+create table if not exists splata (
+    splata_id serial primary key,
+    wierz_id int not null references wierzytelnosc on delete cascade,
+    kwota numeric(12,2) not null,
+    kwota_pln numeric(12,2) not null,
+    data date not null,
+    calkowita char(1) not null default 'N',
+    import char(1) not null default 'N',
+    uzyt_id int,
+    sposob_plat_id int
+);
+
+create table if not exists splata_skasowana (
+    splata_id int primary key,
+    wierz_id int,
+    filia_id int,
+    kwota numeric(12,2),
+    kwota_pln numeric(12,2),
+    data date,
+    uzyt_id int,
+    usunal int,
+    data_usuniecia timestamp not null default now()
+);

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSWierzytelnosc.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSWierzytelnosc" %>
