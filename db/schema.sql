@@ -1569,3 +1569,19 @@ create table if not exists zamowienie_odpowiedz (
     komunikat text,
     czas timestamp not null default now()
 );
+
+-- WSKasa: cash document browser, transfers between registers, printing and cash reporting
+-- the cash tables as WSKasa jobs 1-5 create them (repeated here so both blocks agree)
+create table if not exists raport_kasowy (rap_id serial primary key, nr_kasy int not null, filia_id int, uzyt_id int, stan char(1) not null default 'O',
+    data_otw timestamp not null default now(), data_zam timestamp, uzyt_zam_id int);
+create table if not exists kasa_wew (kasawew_id serial primary key, nazwa varchar(100) not null, pc_id varchar(100), filia_id int, kasa_gl_id int, unique (filia_id, nazwa));
+create table if not exists raport_kasowy_wew (rapwew_id serial primary key, kasawew_id int not null references kasa_wew, rap_gl_id int references raport_kasowy,
+    uzyt_id int, stan char(1) not null default 'O', data_otw timestamp not null default now(), data_zam timestamp);
+create table if not exists dokument_kasowy (dok_id serial primary key, dok_nr varchar(50), rap_id int references raport_kasowy, rapwew_id int, rodzaj char(1) not null,
+    status char(1), kontr_id int, uzyt_id int, filia_id int, data timestamp not null default now(), uwagi text, przygotowanie char(1) not null default 'N',
+    dokid_old int, usuniety char(1) not null default 'N', zmienil int);
+create table if not exists dokument_kasowy_pozycja (poz_id serial primary key, dok_id int not null references dokument_kasowy on delete cascade, poz_nr int not null,
+    opis text, wartosc numeric(12,2) not null, doksp_id int, uzyt_id int, usunieta char(1) not null default 'N');
+-- protokol_raportowy: funds handed from cash report rap_zrodlo_id to rap_docelowo_id (on a change of contractor), at workstation pc
+create table if not exists protokol_raportowy (prot_id serial primary key, rap_zrodlo_id int, rap_docelowo_id int, uzyt_id int, wartosc numeric(12,2) not null,
+    filia_id int, pc varchar(100), czas timestamp not null default now());
