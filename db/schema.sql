@@ -1616,3 +1616,8 @@ create table if not exists splata_skasowana (
     usunal int,
     data_usuniecia timestamp not null default now()
 );
+
+-- WSKasa: cash document browser, transfers between registers, printing and cash reporting
+-- protokol_raportowy: funds handed from cash report rap_zrodlo_id to rap_docelowo_id (on a change of contractor), at workstation pc
+create table if not exists protokol_raportowy (prot_id serial primary key, rap_zrodlo_id int, rap_docelowo_id int, uzyt_id int, wartosc numeric(12,2) not null,
+    filia_id int, pc varchar(100), czas timestamp not null default now());
