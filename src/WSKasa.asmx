@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSKasa.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSKasa" %>
