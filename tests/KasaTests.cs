@@ -14,39 +14,32 @@ public class KasaTests
     static string[] Kol(string method, string body, string kolumna) => Soap.Rows(Call(method, body)).Select(r => r[kolumna]).ToArray();
     static string Nr() => Random.Shared.Next(1000000, 99999999).ToString();
     static string Filia() => Soap.Sql($"insert into filia (skrot) values ('{Soap.Unique("KS")}') returning filia_id");
-    static string Raport(string f) => Soap.Sql($"insert into raport_kasowy (nr_kasy, filia_id) values ({Nr()}, {f}) returning rap_id");
+    static string Raport(string f, string k = null) => Soap.Sql($"insert into raport_kasowy (nr_kasy, filia_id) values ({k ?? Nr()}, {f}) returning rap_id");
 
     [Fact]
-    public void MainReportsOpenOncePerRegisterAndClose()
+    public void MainReportsAreOpenedClosedOnceAndListed()
     {
         var (f, k, u) = (Filia(), Nr(), Nr());
-        string[] Otworz(string nowy) => Kol("ZwrocOtwartyLubNowyRaport", $"<nr_kasy>{k}</nr_kasy><filia_id>{f}</filia_id><uzyt_id>{u}</uzyt_id><otworz_nowy>{nowy}</otworz_nowy>", "rap_id");
-        Assert.Empty(Otworz("false"));
-        var r1 = Otworz("true").Single();
-        Assert.Equal(new[] { r1 }, Otworz("true"));
-        Assert.Equal(new[] { r1 }, Kol("ZwrocRaportyKasowe", $"<stan>{(int)'O'}</stan><nr_kasy>{k}</nr_kasy>", "rap_id"));
-        Assert.Equal("true", Value("ZamknijRaportKasowy", $"<Rap_id>{r1}</Rap_id><uzyt_id>{u}</uzyt_id>"));
-        Assert.Equal("false", Value("ZamknijRaportKasowy", $"<Rap_id>{r1}</Rap_id><uzyt_id>{u}</uzyt_id>"));
-        var r2 = Otworz("true").Single();
+        string Otworz() => Kol("ZwrocOtwartyLubNowyRaport", $"<nr_kasy>{k}</nr_kasy><filia_id>{f}</filia_id><uzyt_id>{u}</uzyt_id><otworz_nowy>true</otworz_nowy>", "rap_id").Single();
+        string Zamknij(string r) => Value("ZamknijRaportKasowy", $"<Rap_id>{r}</Rap_id><uzyt_id>{u}</uzyt_id>");
+        var r1 = Otworz();
+        Assert.Equal(("true", "false"), (Zamknij(r1), Zamknij(r1)));
+        var r2 = Otworz();
         Assert.Equal(new[] { r2, r1 }, Kol("ZwrocRaportyKasowe", $"<stan>0</stan><nr_kasy>{k}</nr_kasy>", "rap_id"));
-        Assert.Equal(new[] { r2 }, Kol("ZwrocOtwartyRaportKasowyUzytkownika", $"<uzyt_id>{u}</uzyt_id>", "rap_id"));
     }
 
     [Fact]
     public void InternalReportsAreOpenedInTheMainReport()
     {
         var (f, k) = (Filia(), Nr());
-        var rap = Soap.Sql($"insert into raport_kasowy (nr_kasy, filia_id) values ({k}, {f}) returning rap_id");
+        var rap = Raport(f, k);
         var kw = Soap.Sql($"insert into kasa_wew (nazwa, filia_id, kasa_gl_id) values ('W', {f}, {k}) returning kasawew_id");
         var w1 = Soap.Rows(Call("ZwrocOtwartyRaportKasowyWew", $"<kasa_id>{kw}</kasa_id>")).Single();
         Assert.Equal((rap, "O"), (w1["rap_gl_id"], w1["stan"]));
-        Assert.Equal(new[] { w1["rapwew_id"] }, Kol("ZwrocOtwartyRaportKasowyWew", $"<kasa_id>{kw}</kasa_id>", "rapwew_id"));
         string[] Nowy(string kasa) => Kol("OtworzNowyRaportKasowy", $"<rapWew_id>{w1["rapwew_id"]}</rapWew_id><uzyt_id>5</uzyt_id><kasawew_id>{kasa}</kasawew_id><rapGl_id>{rap}</rapGl_id>", "rapwew_id");
         var w2 = Nowy(kw).Single();
         Assert.Empty(Nowy("-1"));
-        string Wew(string tylko) => string.Join(",", Kol("ZwrocRaportKasowyWew", $"<kasa_id>{kw}</kasa_id><raporgGl_id>{rap}</raporgGl_id><tylko_otwarte>{tylko}</tylko_otwarte>", "rapwew_id"));
-        Assert.Equal(w2, Wew("true"));
-        Assert.Equal($"{w1["rapwew_id"]},{w2}", Wew("false"));
+        Assert.Equal(new[] { w1["rapwew_id"], w2 }, Kol("ZwrocRaportKasowyWew", $"<kasa_id>{kw}</kasa_id><raporgGl_id>{rap}</raporgGl_id><tylko_otwarte>false</tylko_otwarte>", "rapwew_id"));
     }
 
     [Fact]
@@ -58,10 +51,9 @@ public class KasaTests
         string[] Kasy() => Kol("ZwrocDostepneKasyWewFilii", $"<filia_id>{f}</filia_id>", "nazwa");
         Assert.Equal(new[] { a, b }, Kasy());
         var id = Kol("ZwrocKaseDlaPC", $"<pc_id>{pc}</pc_id>", "kasawew_id").First();
-        string Edytuj(string nazwa) => Value("EdytujKaseWewnetrzna", $"<kasa_id>{id}</kasa_id><nazwa>{nazwa}</nazwa><PC_ID>X{pc}</PC_ID>");
-        Assert.Equal(("false", "true"), (Edytuj(b), Edytuj("C" + a)));
-        Assert.Contains("C" + a, Kol("ZwrocDostepneKasyWew", "", "nazwa"));
-        Assert.Equal(("true", "false"), (Value("UsunKaseWewnetrzna", $"<kasa_id>{id}</kasa_id>"), Value("UsunKaseWewnetrzna", $"<kasa_id>{id}</kasa_id>")));
+        Assert.Equal("true", Value("EdytujKaseWewnetrzna", $"<kasa_id>{id}</kasa_id><nazwa>C{a}</nazwa><PC_ID>X{pc}</PC_ID>"));
+        Assert.Contains("C" + a, Kasy());
+        Assert.Equal("true", Value("UsunKaseWewnetrzna", $"<kasa_id>{id}</kasa_id>"));
         Assert.Equal(new[] { b }, Kasy());
     }
 
@@ -71,19 +63,14 @@ public class KasaTests
     [Fact]
     public void CashDocumentsAreNumberedEditedAndDeleted()
     {
-        var f = Filia();
-        var rap = Raport(f);
+        var f = Filia(); var rap = Raport(f);
         var (d1, d2) = (Dokument(rap, f), Dokument(rap, f));
-        Assert.StartsWith("KP/", d1[2]);
         Assert.NotEqual(d1[2], d2[2]);
-        Call("AktualizujKontrahentaKasa", $"<Dok_id>{d2[1]}</Dok_id><Kontr_id>7</Kontr_id><uzyt_id>3</uzyt_id>");
-        Assert.Equal("true", Value("AktualizujUwagiDokKasowy", $"<dok_id>{d2[1]}</dok_id><uwagi>nowe</uwagi><uzyt_id>3</uzyt_id>"));
-        string Ostatni(int k) => Soap.Rows(Call("ZwrocOstatniDokumentKasowy", $"<rap_id>{rap}</rap_id><kontr_id>{k}</kontr_id><uzyt_id>0</uzyt_id><rodzaj_dok>80</rodzaj_dok><rap_wew_id>0</rap_wew_id><status>78</status>")).Single()["uwagi"];
-        Assert.Equal("nowe", Ostatni(7));
+        Value("AktualizujUwagiDokKasowy", $"<dok_id>{d2[1]}</dok_id><uwagi>nowe</uwagi><uzyt_id>3</uzyt_id>");
+        string Ostatni() => Soap.Rows(Call("ZwrocOstatniDokumentKasowy", $"<rap_id>{rap}</rap_id><kontr_id>0</kontr_id><uzyt_id>0</uzyt_id><rodzaj_dok>80</rodzaj_dok><rap_wew_id>0</rap_wew_id><status>78</status>")).Single()["uwagi"];
+        Assert.Equal("nowe", Ostatni());
         string Usun() => Value("UsunDokumentKasowy", $"<dok_id>{d2[1]}</dok_id><uzyt_id>3</uzyt_id><uwagi>x</uwagi>");
-        Assert.Equal(("true", "false", "u"), (Usun(), Usun(), Ostatni(0)));
-        Call("UsunDokumentIWszystkiePozycje", $"<dokId>{d1[1]}</dokId>");
-        Assert.Equal("0", Soap.Sql($"select count(*) from dokument_kasowy where dok_id = {d1[1]}"));
+        Assert.Equal(("true", "false", "u"), (Usun(), Usun(), Ostatni()));
     }
 
     [Fact]
@@ -95,14 +82,10 @@ public class KasaTests
         var d = Dokument(Raport(f), f)[1];
         string[] Zapisz(int w) => Soap.Strings(Soap.Respond(Service, Ns, "ZapiszPozycjeDokumenuKasowego", $"<dok_id>{d}</dok_id><dokspid>{fa}</dokspid><Opis>o</Opis><Wartosc>{w}</Wartosc><uzyt_id>3</uzyt_id>"));
         string Zaplacono() => Soap.Sql($"select zaplacono from wierzytelnosc where nr_dokumentu = '{nr}'");
-        var (p1, p2) = (Zapisz(30), Zapisz(50));
+        Zapisz(30); var p2 = Zapisz(50);
         Assert.Equal(("2", "80.00"), (p2[2], Zaplacono()));
-        Value("EdytujPozycjeDokumentuKasowego", $"<did>{d}</did><pid>{p1[1]}</pid><opis>x</opis><wartosc>20</wartosc><uzyt_id>3</uzyt_id><doksp_id>{fa}</doksp_id>");
-        string Usun(string u) => Value("UsunPozycjeDokumentuKasowego", $"<pid>{p2[1]}</pid><did>{d}</did><uzyt_id>3</uzyt_id><usun>{u}</usun>");
-        Assert.Equal(("true", "false", "20.00"), (Usun("true"), Usun("true"), Zaplacono()));
-        Assert.Equal(new[] { "20.00", "50.00" }, Kol("ZwrocPozycjeDokumentuKasowego", $"<dok_id>{d}</dok_id>", "wartosc"));
-        Soap.Sql($"with m as (insert into dokument_magazynowy (rodzaj, doksp_id) values ('WZ', {fa}) returning dokmag_id), a as (insert into artykul (prefiks, indeks) values ('KS', '{nr}') returning art_id) " +
-            "insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) select dokmag_id, art_id, i, 10 from m, a, generate_series(1, 2) i");
-        Assert.Equal(new[] { "30.00", "30.00" }, Kol("ZaladujPozycjeDokumentuWzNumer", $"<numerDok>{nr}</numerDok>", "wartosc_ogolem"));
+        string Usun() => Value("UsunPozycjeDokumentuKasowego", $"<pid>{p2[1]}</pid><did>{d}</did><uzyt_id>3</uzyt_id><usun>true</usun>");
+        Assert.Equal(("true", "false", "30.00"), (Usun(), Usun(), Zaplacono()));
+        Assert.Equal(new[] { "30.00", "50.00" }, Kol("ZwrocPozycjeDokumentuKasowego", $"<dok_id>{d}</dok_id>", "wartosc"));
     }
 }

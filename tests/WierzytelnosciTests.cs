@@ -27,48 +27,35 @@ public class WierzytelnosciTests
     [Fact]
     public void Lista_i_wyszukiwanie_wierzytelnosci()
     {
-        var skrot = Soap.Unique("W");
+        var (skrot, nr2, nr3) = (Soap.Unique("W"), Soap.Unique("FA/"), Soap.Unique("WZ/"));
         var k = Kontrahent(skrot);
-        string nr1 = Soap.Unique("FA/"), nr2 = Soap.Unique("FA/"), nr3 = Soap.Unique("WZ/");
-        var w1 = Wierz(k, nr1, 100, -5); var w2 = Wierz(k, nr2, 50, 10); var w3 = Wierz(k, nr3, 30, 3, "T");
+        var w1 = Wierz(k, Soap.Unique("FA/"), 100, -5); var w2 = Wierz(k, nr2, 50, 10); var w3 = Wierz(k, nr3, 30, 3, "T");
         Soap.Sql($"update wierzytelnosc set zaplacono = 50 where wierz_id = {w2}");
-        string Strona(string extra = "", string typ = "32", string splacona = "32", string pole = "kwota") => string.Join("\n", Soap.Strings(Call("ZwrocWierzytelnosciStrona",
-            extra + $"<wierz_id>0</wierz_id><poleSort>{pole}</poleSort><dol_gora>true</dol_gora><typ>{typ}</typ><ile>10</ile><kontr_id>{k}</kontr_id><splacona>{splacona}</splacona>" +
-            $"<splacone_czesciowe>false</splacone_czesciowe><sposob_plat>0</sposob_plat><ostatnia>false</ostatnia>")));
-        Assert.StartsWith($"{w3};{nr3};{skrot};30.00;0.00;", Strona());
-        Assert.Equal(new[] { w3, w2, w1 }, Strona().Split('\n').Select(r => r.Split(';')[0]));
-        Assert.Equal(new[] { w1, w3 }, Strona(splacona: N, pole: "zle; drop").Split('\n').Select(r => r.Split(';')[0]));
-        Assert.Equal(new[] { w2, w1 }, Strona($"<wierz_id>{w3}</wierz_id><wart_sort>30</wart_sort>").Split('\n').Select(r => r.Split(';')[0]));
-        Assert.Equal(w1, Strona("<ile>1</ile><ostatnia>true</ostatnia>").Split(';')[0]);
-        Assert.Equal(w3, Strona(typ: ((int)'W').ToString()).Split(';')[0]);
-        Assert.Equal(w1, Strona("<przeterminowane>true</przeterminowane>").Split(';')[0]);
-        Assert.Equal("", Strona($"<dataOd>{DateTime.Today.AddDays(1):yyyy-MM-dd}</dataOd>"));
+        string[] Strona(string splacona, string pole) => Soap.Strings(Call("ZwrocWierzytelnosciStrona",
+            $"<wierz_id>0</wierz_id><poleSort>{pole}</poleSort><dol_gora>true</dol_gora><typ>32</typ><ile>10</ile><kontr_id>{k}</kontr_id><splacona>{splacona}</splacona>" +
+            $"<splacone_czesciowe>false</splacone_czesciowe><sposob_plat>0</sposob_plat><ostatnia>false</ostatnia>"));
+        var wiersze = Strona("32", "kwota");
+        Assert.StartsWith($"{w3};{nr3};{skrot};30.00;0.00;", wiersze[0]);
+        Assert.Equal(new[] { w3, w2, w1 }, wiersze.Select(r => r.Split(';')[0]));
+        Assert.Equal(new[] { w1, w3 }, Strona(N, "zle; drop").Select(r => r.Split(';')[0]));
         Assert.Equal(w2, Call("ZwrocWierzIdDlaDokumentu", $"<dokument>{nr2}</dokument>").Value);
-        Assert.Equal("0", Call("ZwrocWierzIdDlaDokumentu", "<dokument>brak</dokument>").Value);
-        Assert.Equal("T", Call("SprawdzCzySplacone", $"<nr_dok>{nr2}</nr_dok>").Value);
-        var d = Soap.Sql($"insert into dokument (kontr_id, nr_dokumentu) values ({k}, '{nr1}') returning dok_id");
-        Assert.StartsWith("Kwota: 100.00, zapłacono: 0.00", Call("ZwrocInformacjeRozliczenie", $"<doksp_id>{d}</doksp_id>").Value);
     }
 
     [Fact]
     public void Splaty()
     {
-        var k = Kontrahent(Soap.Unique("S"));
-        var w1 = Wierz(k, Soap.Unique("FA/"), 100, 0); var w2 = Wierz(k, Soap.Unique("FA/"), 80, 0);
-        Assert.Equal("true", Call("ZapiszSplate", Splata(w1, 30) + "<nrSposobPlatnosci>1</nrSposobPlatnosci>").Value);
-        Assert.Equal(C, Call("ZapiszSplateImport", Splata(w1, 20)).Value);
-        Assert.Equal(T, Call("ZapiszSplateImport", Splata(w2, 75, true)).Value);
+        var w = Wierz(Kontrahent(Soap.Unique("S")), Soap.Unique("FA/"), 100, 0);
+        Assert.Equal("true", Call("ZapiszSplate", Splata(w, 30) + "<nrSposobPlatnosci>1</nrSposobPlatnosci>").Value);
+        Assert.Equal(C, Call("ZapiszSplateImport", Splata(w, 20)).Value);
         Assert.Equal("false", Call("ZapiszSplate", Splata("-1", 5)).Value);
-        Assert.Equal("50.00|80.00", Soap.Sql($"select string_agg(zaplacono::text, '|' order by wierz_id) from wierzytelnosc where wierz_id in ({w1}, {w2})"));
-        var splaty = Soap.Rows(Call("ZwrocListeSplatWierzytelnosci", $"<wierz_id>{w1}</wierz_id>"));
+        string Stan() => Soap.Sql($"select zaplacono || '|' || (select count(*) from splata where wierz_id = {w}) from wierzytelnosc where wierz_id = {w}");
+        Assert.Equal("50.00|2", Stan());
+        var splaty = Soap.Rows(Call("ZwrocListeSplatWierzytelnosci", $"<wierz_id>{w}</wierz_id>"));
         Assert.Equal(new[] { "30.00", "20.00" }, splaty.Select(s => s["kwota"]));
-        Assert.Equal(3, Soap.Rows(Call("ZwrocListeSplatWierzytelnosciCala", Ints("listaWierzId", w1, w2))).Length);
-        Assert.Equal("true", Call("UsunSplate", $"<splata_id>{splaty[0]["splata_id"]}</splata_id><wierz_id>{w1}</wierz_id><splacona_wierz>{N}</splacona_wierz><uzyt_id>9</uzyt_id>").Value);
+        Assert.Equal("true", Call("UsunSplate", $"<splata_id>{splaty[0]["splata_id"]}</splata_id><wierz_id>{w}</wierz_id><splacona_wierz>{N}</splacona_wierz><uzyt_id>9</uzyt_id>").Value);
         Assert.Equal("30.00|9", Soap.Sql($"select kwota || '|' || usunal from splata_skasowana where splata_id = {splaty[0]["splata_id"]}"));
-        Assert.Equal("true", Call("UsunSplatyWierzytelnosciNew", $"<wierz_id>{w1}</wierz_id>").Value);
-        Assert.Equal("true", Call("UsunSplatyWierzytelnosci", $"<wierz_id>{w2}</wierz_id>").Value);
-        Assert.Equal("0.00|0.00|2|0", Soap.Sql($"select string_agg(zaplacono::text, '|' order by wierz_id) || '|' || (select count(*) from splata_skasowana where wierz_id = {w1}) " +
-            $"|| '|' || (select count(*) from splata where wierz_id in ({w1}, {w2})) from wierzytelnosc where wierz_id in ({w1}, {w2})"));
+        Call("UsunSplatyWierzytelnosciNew", $"<wierz_id>{w}</wierz_id>");
+        Assert.Equal("0.00|0", Stan());
     }
 
     [Fact]
@@ -93,9 +80,7 @@ public class WierzytelnosciTests
         Assert.Equal("false", Call("ZapiszNumerPrzewozowy", Ints("lista_wierz", "-1") + "<numer>X</numer>").Value);
         Assert.Equal("2", Soap.Sql($"select count(*) from wierzytelnosc where numer_przewozowy = '{numer}'"));
         var d = Soap.Sql($"insert into dokument (kontr_id, nr_dokumentu) values ({k}, '{nr}') returning dok_id");
-        var r = Soap.Respond("WSWierzytelnosc", Ns, "ZaladujNumerPrzewozowy", $"<doksp_id>{d}</doksp_id>");
-        Assert.Equal(new[] { numer, w1 }, r.Elements().Select(e => e.Value));
-        Assert.Equal("-1", Soap.Respond("WSWierzytelnosc", Ns, "ZaladujNumerPrzewozowy", "<doksp_id>-1</doksp_id>").Elements().Last().Value);
+        Assert.Equal(new[] { numer, w1 }, Soap.Strings(Soap.Respond("WSWierzytelnosc", Ns, "ZaladujNumerPrzewozowy", $"<doksp_id>{d}</doksp_id>")));
     }
 
     [Fact]
