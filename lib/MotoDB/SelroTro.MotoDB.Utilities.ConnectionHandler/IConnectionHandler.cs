@@ -15,6 +15,11 @@ namespace SelroTro.MotoDB.Utilities.ConnectionHandler
         DataTable ZwrocTabele(string sql, params object[] parametry);
 
         /// <summary>
+        /// Wiersze wyniku jako tekst "kolumna|kolumna|…" (przy jednej kolumnie - jej wartość).
+        /// </summary>
+        string[] ZwrocWiersze(string sql, params object[] parametry);
+
+        /// <summary>
         /// Pierwsza kolumna pierwszego wiersza wyniku albo null.
         /// </summary>
         object ZwrocWartosc(string sql, params object[] parametry);

@@ -34,6 +34,15 @@ namespace SelroTro.MotoDB.Utilities.ConnectionHandler
             });
         }
 
+        public string[] ZwrocWiersze(string sql, params object[] parametry)
+        {
+            DataTable tabela = ZwrocTabele(sql, parametry);
+            string[] wiersze = new string[tabela.Rows.Count];
+            for (int i = 0; i < wiersze.Length; i++)
+                wiersze[i] = string.Join("|", tabela.Rows[i].ItemArray);
+            return wiersze;
+        }
+
         public object ZwrocWartosc(string sql, params object[] parametry)
         {
             object wartosc = Wykonaj(sql, parametry, polecenie => polecenie.ExecuteScalar());

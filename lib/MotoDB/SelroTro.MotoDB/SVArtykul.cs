@@ -654,7 +654,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZaladujArtykulyStany(string prefiks, bool tylko_reg, int nr_magazynu)
         {
-            return Lista(
+            return _polaczenie.ZwrocWiersze(
                 "select a.art_id || '|' || a.prefiks || '|' || a.indeks || '|' || coalesce(a.nazwa, '') || '|' || coalesce(s.stan, 0) from artykul a " +
                 "left join stan_magazynowy s on s.art_id = a.art_id and s.nr_mag = @p2 where a.prefiks = @p0 and (not @p1 or a.regeneracja = 'T') order by a.indeks",
                 prefiks, tylko_reg, nr_magazynu);
@@ -675,7 +675,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] GetArticlesShortInfo(int[] artIds)
         {
-            return Lista("select art_id || '|' || prefiks || '|' || indeks || '|' || coalesce(nazwa, '') from artykul where art_id = any(@p0) order by art_id", artIds);
+            return _polaczenie.ZwrocWiersze("select art_id || '|' || prefiks || '|' || indeks || '|' || coalesce(nazwa, '') from artykul where art_id = any(@p0) order by art_id", artIds);
         }
 
         /// <summary>
@@ -683,7 +683,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] WeryfikujListeArtykulow(string[] lista)
         {
-            return Lista("select x from unnest(@p0) with ordinality u(x, n) where not exists (select 1 from artykul a where a.prefiks || '.' || a.indeks = x) order by n",
+            return _polaczenie.ZwrocWiersze("select x from unnest(@p0) with ordinality u(x, n) where not exists (select 1 from artykul a where a.prefiks || '.' || a.indeks = x) order by n",
                 (object)lista);
         }
 
@@ -755,7 +755,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocDaneMagazynowe(int idArt)
         {
-            return Lista("select s.nr_mag || '|' || coalesce(m.nazwa, '') || '|' || s.stan from stan_magazynowy s left join magazyn m on m.nr_mag = s.nr_mag " +
+            return _polaczenie.ZwrocWiersze("select s.nr_mag || '|' || coalesce(m.nazwa, '') || '|' || s.stan from stan_magazynowy s left join magazyn m on m.nr_mag = s.nr_mag " +
                 "where s.art_id = @p0 order by s.nr_mag", idArt);
         }
 
@@ -951,11 +951,6 @@ namespace SelroTro.MotoDB
         private int IdArtykulu(string sql, params object[] parametry)
         {
             return System.Convert.ToInt32(_polaczenie.ZwrocWartosc(sql, parametry) ?? -1);
-        }
-
-        private string[] Lista(string sql, params object[] parametry)
-        {
-            return _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
         }
 
         #endregion

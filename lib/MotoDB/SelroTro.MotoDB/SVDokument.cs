@@ -687,7 +687,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocPozycjeDokumentuRaportPrefiksObroty(int idDok, string pref, DateTime data)
         {
-            return ListaWierszy("select array_to_string(array[p.poz_id::text, a.prefiks || '.' || a.indeks, a.nazwa, p.ilosc::text, p.cena::text, " +
+            return _polaczenie.ZwrocWiersze("select array_to_string(array[p.poz_id::text, a.prefiks || '.' || a.indeks, a.nazwa, p.ilosc::text, p.cena::text, " +
                 "(p.ilosc * p.cena)::text, (select coalesce(sum(o.ilosc), 0) from dokument_pozycja o join dokument s using (dok_id) " +
                 "where o.art_id = p.art_id and s.kontr_id = d.kontr_id and s.data >= @p2::date)::text], '|', '') " +
                 "from dokument d join dokument_pozycja p using (dok_id) join artykul a using (art_id) where d.dok_id = @p0 and @p1 in ('', a.prefiks) order by p.poz_id",
@@ -703,7 +703,7 @@ namespace SelroTro.MotoDB
         private string[] Dokumenty(string zapytanie, int kontr_id, string rodzaj, string podtyp, string status, string docelowo, int filia_id, DateTime data_od,
             DateTime data_do, string filtr_uwagi, int uzytkownik_id, bool ukryjSystemowe, int sort_kontr, int dok_id, int rozmiar, object dodatkowy)
         {
-            return ListaWierszy(
+            return _polaczenie.ZwrocWiersze(
                 "with f as (select x.*, k.skrot, case when @p11 = 1 then coalesce(k.skrot, '') else '' end as klucz, array_to_string(array[x.dok_id::text, " +
                 "x.rodzaj, x.numer, x.data::text, x.kontr_id::text, k.skrot, x.filia_id::text, x.nr_mag::text, x.status, x.docelowo, x.wartosc::text, " +
                 "x.powiazane, x.uwagi], '|', '') as wiersz from (" +
@@ -787,7 +787,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZaladujFakturySkontowe(bool bez_korekt)
         {
-            return ListaWierszy("select array_to_string(array[d.dok_id::text, d.nr_dokumentu, d.data::text, d.kontr_id::text, k.skrot, d.skonto::text, " +
+            return _polaczenie.ZwrocWiersze("select array_to_string(array[d.dok_id::text, d.nr_dokumentu, d.data::text, d.kontr_id::text, k.skrot, d.skonto::text, " +
                 WartoscSp + "::text], '|', '') from dokument d left join kontrahent k on k.kontr_id = d.kontr_id where d.skonto > 0 and d.dok_id_korygowany is null " +
                 "and not (@p0 and exists (select 1 from dokument c where c.dok_id_korygowany = d.dok_id)) order by d.dok_id", bez_korekt);
         }
@@ -817,7 +817,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocPozycjeOczekujaceDlaRezerwacji(string dokument_rezerwacja)
         {
-            return ListaWierszy("select array_to_string(array[poz_id::text, indeks, ilosc::text, cena::text, nr_waluty::text], '|', '') from pozycja_oczekujaca " +
+            return _polaczenie.ZwrocWiersze("select array_to_string(array[poz_id::text, indeks, ilosc::text, cena::text, nr_waluty::text], '|', '') from pozycja_oczekujaca " +
                 "where kontr_id = (select kontr_id from dokument_magazynowy where rodzaj = 'RZ' and numer = @p0 order by dokmag_id desc limit 1) order by poz_id",
                 dokument_rezerwacja);
         }
@@ -862,11 +862,6 @@ namespace SelroTro.MotoDB
             "left join kontrahent k on k.kontr_id = d.kontr_id left join uzytkownik u on u.uzyt_id = d.uzyt_id left join dokument s on s.dok_id = d.doksp_id " +
             "where d.rodzaj = 'WZ' and d.data between @p0::date and @p1::date and (@p2 = 0 or d.filia_id in (select filia_id from uzytkownik_filia " +
             "where uzyt_id = @p2)) and @p3 in ('', d.docelowo) and not (@p4 and d.status = 'A') ";
-
-        private string[] ListaWierszy(string sql, params object[] parametry)
-        {
-            return _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
-        }
 
         #endregion
 

@@ -130,7 +130,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] DajListeKontrahentow(string prefiks)
         {
-            return Lista("select kontr_id || '|' || skrot || '|' || coalesce(nazwa, '') from kontrahent where skrot ilike @p0 || '%' order by skrot", prefiks);
+            return _polaczenie.ZwrocWiersze("select kontr_id || '|' || skrot || '|' || coalesce(nazwa, '') from kontrahent where skrot ilike @p0 || '%' order by skrot", prefiks);
         }
 
         public int[] QueryContractorIds()
@@ -283,7 +283,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] DajHistorieKontrahenta(int iKontr_id)
         {
-            return Lista(
+            return _polaczenie.ZwrocWiersze(
                 "select to_char(h.data, 'YYYY-MM-DD HH24:MI:SS') || '|' || coalesce(u.login, '') || '|' || h.kolumna || '|' || " +
                 "coalesce(h.wartosc_stara, '') || '|' || coalesce(h.wartosc_nowa, '') from kontrahent_hist h " +
                 "left join uzytkownik u on u.uzyt_id = h.uzyt_id where h.kontr_id = @p0 order by h.data desc, h.hist_id desc", iKontr_id);
@@ -398,7 +398,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocFilieKontrahentaNIP(decimal kontr_id)
         {
-            return Lista("select kontr_id::text from kontrahent where " + NipCyfry + " <> '' and " + NipCyfry + "::numeric = @p0 order by kontr_id", kontr_id);
+            return _polaczenie.ZwrocWiersze("select kontr_id::text from kontrahent where " + NipCyfry + " <> '' and " + NipCyfry + "::numeric = @p0 order by kontr_id", kontr_id);
         }
 
         /// <summary>
@@ -406,7 +406,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocFilieKontrahentaFIKS(decimal kontr_id)
         {
-            return Lista("select kontr_id::text from kontrahent where " + FiksCyfry + " <> '' and " + FiksCyfry + "::numeric = @p0 order by kontr_id", kontr_id);
+            return _polaczenie.ZwrocWiersze("select kontr_id::text from kontrahent where " + FiksCyfry + " <> '' and " + FiksCyfry + "::numeric = @p0 order by kontr_id", kontr_id);
         }
 
         /// <summary>
@@ -552,7 +552,7 @@ namespace SelroTro.MotoDB
 
         public List<string> ZaladujSlownikFaktor()
         {
-            return Lista("select nazwa from faktor order by nazwa").ToList();
+            return _polaczenie.ZwrocWiersze("select nazwa from faktor order by nazwa").ToList();
         }
 
         /// <summary>
@@ -560,13 +560,13 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocStatusySpolek(bool odwrocony)
         {
-            return Lista("select s.nr || '|' || n.nazwa from status_spolki s join status_spolki n on n.nr = case when @p0 then " +
+            return _polaczenie.ZwrocWiersze("select s.nr || '|' || n.nazwa from status_spolki s join status_spolki n on n.nr = case when @p0 then " +
                 "(select max(nr) + min(nr) from status_spolki) - s.nr else s.nr end order by s.nr", odwrocony);
         }
 
         public string[] ZwrocNumeryPesel(int kontrId)
         {
-            return Lista("select pesel from kontrahent_pesel where kontr_id = @p0 order by pesel", kontrId);
+            return _polaczenie.ZwrocWiersze("select pesel from kontrahent_pesel where kontr_id = @p0 order by pesel", kontrId);
         }
 
         /// <summary>
@@ -624,7 +624,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] RaportRezerwacjiZaleglych(int kontrId)
         {
-            return Lista("select indeks || '|' || ilosc_blokady || '|' || ilosc_zlecenia || '|' || ilosc_specyfikacji || '|' || termin from rezerwacja " +
+            return _polaczenie.ZwrocWiersze("select indeks || '|' || ilosc_blokady || '|' || ilosc_zlecenia || '|' || ilosc_specyfikacji || '|' || termin from rezerwacja " +
                 "where kontr_id = @p0 and termin < current_date order by termin, indeks", kontrId);
         }
 
@@ -767,11 +767,6 @@ namespace SelroTro.MotoDB
         }
 
         #endregion
-
-        private string[] Lista(string sql, params object[] parametry)
-        {
-            return _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
-        }
 
         private int[] Liczby(string sql, params object[] parametry)
         {

@@ -63,7 +63,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocTabeleKursow(char rodzaj)
         {
-            return Lista("select id_tabeli || '|' || numer || '|' || data_obowiazywania || '|' || data_publikacji from tabela_kursow " +
+            return _polaczenie.ZwrocWiersze("select id_tabeli || '|' || numer || '|' || data_obowiazywania || '|' || data_publikacji from tabela_kursow " +
                 "where rodzaj = @p0 order by data_obowiazywania desc, id_tabeli desc", rodzaj);
         }
 
@@ -77,7 +77,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocKursyWalut(int idTabeli)
         {
-            return Lista("select nr_waluty || '|' || symbol || '|' || k.kurs from kurs_waluty k join waluta using (nr_waluty) " +
+            return _polaczenie.ZwrocWiersze("select nr_waluty || '|' || symbol || '|' || k.kurs from kurs_waluty k join waluta using (nr_waluty) " +
                 "where id_tabeli = @p0 order by nr_waluty", idTabeli);
         }
 
@@ -86,7 +86,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocKursyWalut(int nrWaluty, char rodzajTabeli)
         {
-            return Lista("select id_tabeli || '|' || numer || '|' || data_obowiazywania || '|' || kurs from kurs_waluty join tabela_kursow using (id_tabeli) " +
+            return _polaczenie.ZwrocWiersze("select id_tabeli || '|' || numer || '|' || data_obowiazywania || '|' || kurs from kurs_waluty join tabela_kursow using (id_tabeli) " +
                 "where nr_waluty = @p0 and rodzaj = @p1 order by data_obowiazywania desc, id_tabeli desc", nrWaluty, rodzajTabeli);
         }
 
@@ -142,11 +142,6 @@ namespace SelroTro.MotoDB
                 "and t.rodzaj = 'A' and t.data_obowiazywania <= d.data order by t.data_obowiazywania desc, t.id_tabeli desc limit 1), w.kurs), 2) " +
                 "from dokument d join waluta w using (nr_waluty) where d.dok_id = @p1",
                 wartosc, dokspId));
-        }
-
-        private string[] Lista(string sql, params object[] parametry)
-        {
-            return _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
         }
     }
 }

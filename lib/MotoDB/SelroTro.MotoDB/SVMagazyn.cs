@@ -23,7 +23,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocLokalizacjeMagazynowe(int nrMagazynu)
         {
-            return Wiersze("select lok_id, kolejnosc, nazwa, opis, kod_kreskowy, komis, lada, zwroty, komis_temp, zwrot_tymcz from lokalizacja where nr_mag = @p0 " +
+            return _polaczenie.ZwrocWiersze("select lok_id, kolejnosc, nazwa, opis, kod_kreskowy, komis, lada, zwroty, komis_temp, zwrot_tymcz from lokalizacja where nr_mag = @p0 " +
                 "order by kolejnosc, nazwa", nrMagazynu);
         }
 
@@ -33,7 +33,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocLokalizacjeMagazynoweZZerowymiArtykulami(int nrMagazynu)
         {
-            return Wiersze("select l.lok_id, l.nazwa, count(*) from lokalizacja l join artykul_lokalizacja al on al.lok_id = l.lok_id where l.nr_mag = @p0 " +
+            return _polaczenie.ZwrocWiersze("select l.lok_id, l.nazwa, count(*) from lokalizacja l join artykul_lokalizacja al on al.lok_id = l.lok_id where l.nr_mag = @p0 " +
                 "and al.stan = 0 and al.domyslna = 'N' and al.komis_domyslna = 'N' group by l.lok_id order by l.kolejnosc, l.nazwa", nrMagazynu);
         }
 
@@ -42,7 +42,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZaladujSlownikLokalizacje(int nr_magazynu)
         {
-            return Wiersze("select lok_id, nazwa from lokalizacja where nr_mag = @p0 order by kolejnosc, nazwa", nr_magazynu);
+            return _polaczenie.ZwrocWiersze("select lok_id, nazwa from lokalizacja where nr_mag = @p0 order by kolejnosc, nazwa", nr_magazynu);
         }
 
         public LocalisationDTO[] ReturnAllLocalisations()
@@ -161,7 +161,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocLokalizacjeArtykulu(int magId)
         {
-            return Wiersze("select l.lok_id, l.nazwa, al.stan::text, al.domyslna, al.komis_domyslna from stan_magazynowy s join artykul_lokalizacja al on al.art_id = s.art_id " +
+            return _polaczenie.ZwrocWiersze("select l.lok_id, l.nazwa, al.stan::text, al.domyslna, al.komis_domyslna from stan_magazynowy s join artykul_lokalizacja al on al.art_id = s.art_id " +
                 "join lokalizacja l on l.lok_id = al.lok_id and l.nr_mag = s.nr_mag where s.mag_id = @p0 order by l.kolejnosc, l.nazwa", magId);
         }
 
@@ -299,14 +299,6 @@ namespace SelroTro.MotoDB
                     WarehouseStock = (decimal)w[5], LocalisationStock = (decimal)w[6] }).ToList();
         }
 
-        /// <summary>
-        /// Wiersze wyniku jako "pole|pole|…".
-        /// </summary>
-        private string[] Wiersze(string sql, params object[] parametry)
-        {
-            return _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>().Select(w => string.Join("|", w.ItemArray)).ToArray();
-        }
-
         #endregion
 
         #region Wydanie, braki, wydruki i przyjęcia
@@ -374,7 +366,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] WeryfikujDokumentWydania(int wydanie_id, int status, int uzyt_id)
         {
-            return Wiersze("with u as (update wydanie set status = @p1, weryfikowal = @p2, czas_statusu = now() where wydanie_id = @p0 returning wydanie_id) " +
+            return _polaczenie.ZwrocWiersze("with u as (update wydanie set status = @p1, weryfikowal = @p2, czas_statusu = now() where wydanie_id = @p0 returning wydanie_id) " +
                 "select b.pozmag_id || '|' || a.prefiks || '.' || a.indeks || '|' || p.ilosc || '|' || b.ilosc from u " +
                 "join wydanie_brak b on b.wydanie_id = u.wydanie_id and b.uwzgledniony = 'N' join dokmag_pozycja p on p.pozmag_id = b.pozmag_id " +
                 "join artykul a on a.art_id = p.art_id order by b.pozmag_id", wydanie_id, status, uzyt_id);
@@ -398,7 +390,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocSlownikUzytkownikKod()
         {
-            return Wiersze("select uzyt_id || '|' || kod_kreskowy || '|' || concat_ws(' ', imie, nazwisko) from uzytkownik " +
+            return _polaczenie.ZwrocWiersze("select uzyt_id || '|' || kod_kreskowy || '|' || concat_ws(' ', imie, nazwisko) from uzytkownik " +
                 "where aktywny = 'T' and coalesce(kod_kreskowy, '') <> '' order by uzyt_id");
         }
 
@@ -451,7 +443,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] UwzglednnijBrakiSP(string[] lista_pozycji, int doksp_id, string numer, int kontr_id, string skrot, int kontr_braki_id, int sposob_podsumowania, int uzyt_id, int filia_id, int nr_magazynu)
         {
-            return Wiersze("with r as (update dokument_pozycja p set ilosc = p.ilosc - b.ilosc from " + Lista + ", dokument z " +
+            return _polaczenie.ZwrocWiersze("with r as (update dokument_pozycja p set ilosc = p.ilosc - b.ilosc from " + Lista + ", dokument z " +
                 "where z.dok_id = p.dok_id and z.kontr_id = @p3 and p.poz_id = b.id and p.dok_id = @p1 and b.ilosc > 0 and b.ilosc <= p.ilosc " +
                 "returning p.art_id, b.ilosc, p.cena, p.nr_stawki, z.typ, z.nr_waluty), " +
                 "s as (select dok_id from dokument where @p6 = 1 and kontr_id = @p5 and nr_mag = @p9 and data = current_date " +
@@ -531,7 +523,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] PrzyjmijTowarNaMagazyn(int zwrot_id, int status, int uzyt_id)
         {
-            return Wiersze("with z as (update zwrot set status_przyjecia = @p1, zatwierdzil = @p2, czas_zatwierdzenia = now() where zwrot_id = @p0 and czas_zatwierdzenia is null " +
+            return _polaczenie.ZwrocWiersze("with z as (update zwrot set status_przyjecia = @p1, zatwierdzil = @p2, czas_zatwierdzenia = now() where zwrot_id = @p0 and czas_zatwierdzenia is null " +
                 "returning zwrot_id, (select m.nr_mag from magazyn m where m.filia_id = zwrot.filia_id order by m.glowny desc, m.nr_mag limit 1) as nr_mag), " +
                 "s as (insert into stan_magazynowy (art_id, nr_mag, stan) select p.art_id, z.nr_mag, sum(p.ilosc) from zwrot_pozycja p join z on z.zwrot_id = p.zwrot_id " +
                 "group by p.art_id, z.nr_mag on conflict (art_id, nr_mag) do update set stan = stan_magazynowy.stan + excluded.stan returning art_id, stan) " +

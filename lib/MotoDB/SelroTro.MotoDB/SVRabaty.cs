@@ -78,7 +78,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public List<string> ZwrocGrupyRabatowe()
         {
-            return Lista("select baza || '|' || nazwa from baza_rabatowa order by baza").ToList();
+            return _polaczenie.ZwrocWiersze("select baza || '|' || nazwa from baza_rabatowa order by baza").ToList();
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocProfileRabatowe(bool odwrocony, string indeks)
         {
-            return Lista(
+            return _polaczenie.ZwrocWiersze(
                 "select nr_prof || '|' || nazwa from profil_rabatowy, lateral (select case when @p1 = 'nazwa' then nazwa else lpad(nr_prof::text, 10, '0') end as klucz) k " +
                 "order by case when @p0 then null else k.klucz end, k.klucz desc", odwrocony, indeks ?? "");
         }
@@ -194,7 +194,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocProfileRabatoweZeZnacznikiem()
         {
-            return Lista("select nr_prof || '|' || nazwa || '|' || coalesce(znacznik, '') from profil_rabatowy order by nr_prof");
+            return _polaczenie.ZwrocWiersze("select nr_prof || '|' || nazwa || '|' || coalesce(znacznik, '') from profil_rabatowy order by nr_prof");
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocProfileRabatoweDlaKoszyka()
         {
-            return Lista("select nr_prof || '|' || nazwa || '|' || znacznik from profil_rabatowy where coalesce(znacznik, '') <> '' order by nr_prof");
+            return _polaczenie.ZwrocWiersze("select nr_prof || '|' || nazwa || '|' || znacznik from profil_rabatowy where coalesce(znacznik, '') <> '' order by nr_prof");
         }
 
         public string ZwrocZnacznik(string nazwa)
@@ -247,7 +247,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocWartoscRabatowDlaProfili(int nrProf)
         {
-            return Lista(
+            return _polaczenie.ZwrocWiersze(
                 "select nr_grupy_rabatowej || '|' || nr_profilu || '|' || wartosc from slow_rab where @p0 = -1 or nr_profilu = @p0 order by nr_profilu, nr_grupy_rabatowej",
                 nrProf);
         }
@@ -277,10 +277,5 @@ namespace SelroTro.MotoDB
         }
 
         #endregion
-
-        private string[] Lista(string sql, params object[] parametry)
-        {
-            return _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
-        }
     }
 }

@@ -25,17 +25,12 @@ namespace SelroTro.MotoDB
 
         private static readonly string Pozycja = Pola("p.poz_id", "a.prefiks || '.' || a.indeks", "a.nazwa", "p.ilosc", "p.cena", "s.procent");
 
-        private string[] Wiersze(string sql, params object[] parametry)
-        {
-            return _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
-        }
-
         /// <summary>
         /// Dokumenty filii z okresu, rozliczone albo nie: "tf_id|numer|data_wystawienia|nr paragonu|nazwisko imie|nr_paszportu|wartosc|rozliczony".
         /// </summary>
         public string[] ZwrocDokumentyTaxFree(int filia_id, DateTime dataOd, DateTime dataDo, bool czyRozliczone)
         {
-            return Wiersze("select " + Pola("t.tf_id", "t.numer", "t.data_wystawienia", "d.nr_dokumentu", "concat_ws(' ', k.nazwisko, k.imie)", "k.nr_paszportu",
+            return _polaczenie.ZwrocWiersze("select " + Pola("t.tf_id", "t.numer", "t.data_wystawienia", "d.nr_dokumentu", "concat_ws(' ', k.nazwisko, k.imie)", "k.nr_paszportu",
                 "(select round(sum(p.ilosc * dp.cena), 2) from taxfree_pozycja p join dokument_pozycja dp using (poz_id) where p.tf_id = t.tf_id)", "t.rozliczony") +
                 " from taxfree t join dokument d on d.dok_id = t.doksp_id left join taxfree_kontrahent k using (tf_kontr_id) " +
                 "where t.filia_id = @p0 and t.data_wystawienia between @p1::date and @p2::date and (t.rozliczony = 'T') = @p3 order by t.tf_id",
@@ -85,7 +80,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] DajKontrahentowTaxFree()
         {
-            return Wiersze("select tf_kontr_id || '|' || " + Podrozny + " from taxfree_kontrahent where aktywny = 'T' order by nazwisko, imie, tf_kontr_id");
+            return _polaczenie.ZwrocWiersze("select tf_kontr_id || '|' || " + Podrozny + " from taxfree_kontrahent where aktywny = 'T' order by nazwisko, imie, tf_kontr_id");
         }
 
         /// <summary>
@@ -93,7 +88,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] DajPozycjeWybranegoParagonu(int doksp_id)
         {
-            return Wiersze("select " + Pola(Pozycja, "(select t.tf_id from taxfree_pozycja t where t.poz_id = p.poz_id)") + " from dokument_pozycja p join artykul a using (art_id) " +
+            return _polaczenie.ZwrocWiersze("select " + Pola(Pozycja, "(select t.tf_id from taxfree_pozycja t where t.poz_id = p.poz_id)") + " from dokument_pozycja p join artykul a using (art_id) " +
                 "left join stawka_vat s on s.nr_stawki = p.nr_stawki where p.dok_id = @p0 order by p.poz_id", doksp_id);
         }
 
@@ -102,7 +97,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] DajPozycjeWybranegoTaxFree(int tf_id)
         {
-            return Wiersze("select " + Pozycja.Replace("p.ilosc", "t.ilosc") +
+            return _polaczenie.ZwrocWiersze("select " + Pozycja.Replace("p.ilosc", "t.ilosc") +
                 " from taxfree_pozycja t join dokument_pozycja p using (poz_id) join artykul a using (art_id) left join stawka_vat s on s.nr_stawki = p.nr_stawki " +
                 "where t.tf_id = @p0 order by p.poz_id", tf_id);
         }
@@ -116,7 +111,7 @@ namespace SelroTro.MotoDB
         {
             int[] poz = pozycje.Select(p => int.Parse(p.Split('|')[0])).ToArray();
             decimal[] ilosci = pozycje.Select(p => decimal.Parse(p.Split('|')[1], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-            pozycjeUzyte = Wiersze("select poz_id from taxfree_pozycja where poz_id = any(@p0) and tf_id <> @p1 order by poz_id", poz, tf_id)
+            pozycjeUzyte = _polaczenie.ZwrocWiersze("select poz_id from taxfree_pozycja where poz_id = any(@p0) and tf_id <> @p1 order by poz_id", poz, tf_id)
                 .Select(int.Parse).ToArray();
             if (pozycjeUzyte.Length > 0)
                 return 0;

@@ -71,7 +71,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocKodyUprawnien(int uzyt_id, int nrProfilu, int filiaId)
         {
-            return Lista(
+            return _polaczenie.ZwrocWiersze(
                 "select kod from uprawnienie_uzytkownika where uzyt_id = @p0 and filia_id = @p2 union select kod from profil_uprawnien_kod " +
                 "where nr_profilu = @p1 and exists (select 1 from uzytkownik_filia where uzyt_id = @p0 and filia_id = @p2) order by 1",
                 uzyt_id, nrProfilu, filiaId);
@@ -82,7 +82,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocFilieZUprawnieniem(int uzytId, int nrProfilu, string kodUprawnienia, bool admin)
         {
-            return Lista(
+            return _polaczenie.ZwrocWiersze(
                 "select filia_id || '|' || skrot from filia f where @p3 " +
                 "or exists (select 1 from uprawnienie_uzytkownika u where u.uzyt_id = @p0 and u.filia_id = f.filia_id and u.kod = @p2) " +
                 "or exists (select 1 from profil_uprawnien_kod k join uzytkownik_filia uf on uf.uzyt_id = @p0 and uf.filia_id = f.filia_id " +
@@ -148,7 +148,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocUprawnieniaPrefiks(int uzytId)
         {
-            return Lista("select prefiks from uprawnienie_prefiks where uzyt_id = @p0 order by prefiks", uzytId);
+            return _polaczenie.ZwrocWiersze("select prefiks from uprawnienie_prefiks where uzyt_id = @p0 order by prefiks", uzytId);
         }
 
         /// <summary>
@@ -185,12 +185,7 @@ namespace SelroTro.MotoDB
 
         private string[] Slownik(string pola)
         {
-            return Lista("select numer || '|' || " + pola + " from uprawnienie order by numer");
-        }
-
-        private string[] Lista(string sql, params object[] parametry)
-        {
-            return _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
+            return _polaczenie.ZwrocWiersze("select numer || '|' || " + pola + " from uprawnienie order by numer");
         }
     }
 }
