@@ -22,8 +22,7 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocSlownikJednostkiMiar()
         {
-            return _polaczenie.ZwrocTabele("select nr_jm || '|' || jm || '|' || domyslna || '|' || aktywna from jednostka_miary order by jm")
-                .Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
+            return _polaczenie.ZwrocWiersze("select nr_jm || '|' || jm || '|' || domyslna || '|' || aktywna from jednostka_miary order by jm");
         }
 
         #region Prefiksy, rotacje, zestawy, zamienniki, regeneracja i numery

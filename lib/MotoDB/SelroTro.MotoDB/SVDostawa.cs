@@ -677,10 +677,9 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocPozycjeNaRw(int dokspId)
         {
-            return _polaczenie.ZwrocTabele("select z.pozmag_id, z.art_id, a.prefiks, a.indeks, z.ilosc, z.cena from dokmag_pozycja p join dokmag_pozycja z " +
+            return _polaczenie.ZwrocWiersze("select z.pozmag_id, z.art_id, a.prefiks, a.indeks, z.ilosc, z.cena from dokmag_pozycja p join dokmag_pozycja z " +
                 "on z.pozmag_id_zrodlo = p.pozmag_id join dokument_magazynowy r on r.dokmag_id = z.dokmag_id join artykul a on a.art_id = z.art_id " +
-                "where p.dokmag_id = @p0 and r.rodzaj = 'PZ' and r.status <> 'A' order by z.pozmag_id", dokspId)
-                .Rows.Cast<DataRow>().Select(w => string.Join("|", w.ItemArray)).ToArray();
+                "where p.dokmag_id = @p0 and r.rodzaj = 'PZ' and r.status <> 'A' order by z.pozmag_id", dokspId);
         }
 
         /// <summary>

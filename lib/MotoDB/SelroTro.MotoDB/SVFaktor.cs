@@ -17,9 +17,8 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocListeFaktor()
         {
-            return _polaczenie.ZwrocTabele(
-                "select nr_faktora || '|' || nazwa || '|' || coalesce(uwagi, '') || '|' || aktywny || '|' || zewnetrzny from faktor order by nr_faktora")
-                .Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
+            return _polaczenie.ZwrocWiersze(
+                "select nr_faktora || '|' || nazwa || '|' || coalesce(uwagi, '') || '|' || aktywny || '|' || zewnetrzny from faktor order by nr_faktora");
         }
 
         public bool ZapiszFaktora(string nazwa, string uwagi, char aktywny, char zewnetrzny)

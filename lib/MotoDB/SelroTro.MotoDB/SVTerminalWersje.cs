@@ -19,10 +19,9 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocWersje(bool wersjaAktualna)
         {
-            return _polaczenie.ZwrocTabele("select concat_ws('|', wersja_id, aplikacja, nr_wersji, coalesce(sciezka, ''), coalesce(data_wersji::text, ''), coalesce(zaktualizowano, '')) " +
+            return _polaczenie.ZwrocWiersze("select concat_ws('|', wersja_id, aplikacja, nr_wersji, coalesce(sciezka, ''), coalesce(data_wersji::text, ''), coalesce(zaktualizowano, '')) " +
                 "from terminal_wersja w where not @p0 or not exists (select 1 from terminal_wersja n where n.aplikacja = w.aplikacja and " +
-                "(n.data_wersji, n.wersja_id) > (w.data_wersji, w.wersja_id)) order by aplikacja, data_wersji, wersja_id", wersjaAktualna)
-                .Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
+                "(n.data_wersji, n.wersja_id) > (w.data_wersji, w.wersja_id)) order by aplikacja, data_wersji, wersja_id", wersjaAktualna);
         }
 
         /// <summary>
@@ -30,8 +29,8 @@ namespace SelroTro.MotoDB
         /// </summary>
         public string[] ZwrocZaktualizowaneTerminale(int wersjaId)
         {
-            return _polaczenie.ZwrocTabele("select concat_ws('|', coalesce(pc, ''), coalesce(ip, ''), coalesce(zaktualizowano, ''), to_char(data, 'YYYY-MM-DD HH24:MI:SS')) " +
-                "from terminal_aktualizacja where wersja_id = @p0 order by data", wersjaId).Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
+            return _polaczenie.ZwrocWiersze("select concat_ws('|', coalesce(pc, ''), coalesce(ip, ''), coalesce(zaktualizowano, ''), to_char(data, 'YYYY-MM-DD HH24:MI:SS')) " +
+                "from terminal_aktualizacja where wersja_id = @p0 order by data", wersjaId);
         }
 
         /// <summary>

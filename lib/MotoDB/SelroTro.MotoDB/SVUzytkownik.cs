@@ -296,9 +296,9 @@ namespace SelroTro.MotoDB
         /// </summary>
         private string[] Slownik(string warunek, params object[] parametry)
         {
-            return _polaczenie.ZwrocTabele(
+            return _polaczenie.ZwrocWiersze(
                 "select uzyt_id || '|' || trim(coalesce(imie, '') || ' ' || coalesce(nazwisko, '')) from uzytkownik where " + warunek + " order by uzyt_id",
-                parametry).Rows.Cast<DataRow>().Select(w => w[0].ToString()).ToArray();
+                parametry);
         }
 
         private static string WartoscFilii(string pole, int nr)

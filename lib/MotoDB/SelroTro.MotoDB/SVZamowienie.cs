@@ -27,10 +27,9 @@ namespace SelroTro.MotoDB
         {
             string[] kolumny = { "zam_id", "nr_zamowienia", "data", "kontr_id", "skrot", "status", "filia_id", "uzyt_id" };
             string sort = kolumny.Contains(kolumnaSort) ? kolumnaSort : "zam_id";
-            return _polaczenie.ZwrocTabele("select * from (select z.zam_id, z.nr_zamowienia, z.data::date::text as data, z.kontr_id, k.skrot, z.status, z.filia_id, z.uzyt_id, " +
+            return _polaczenie.ZwrocWiersze("select * from (select z.zam_id, z.nr_zamowienia, z.data::date::text as data, z.kontr_id, k.skrot, z.status, z.filia_id, z.uzyt_id, " +
                 "z.specjalne, z.kontr_id_zam " + WarunekListy + " and (@p3 = 0 or z.zam_id = @p3)) t order by " + sort + (kierunekSortGora ? "" : " desc") +
-                ", zam_id offset @p4 limit case when @p5 > @p4 then @p5 - @p4 end", Status(status), filia_id, iSpecjalne, zamId, wskaznikOd, wskaznikDo)
-                .Rows.Cast<DataRow>().Select(w => string.Join("|", w.ItemArray)).ToArray();
+                ", zam_id offset @p4 limit case when @p5 > @p4 then @p5 - @p4 end", Status(status), filia_id, iSpecjalne, zamId, wskaznikOd, wskaznikDo);
         }
 
         public int ZwrocIloscZamowien(char status, int filiaId, bool iSpecjalne)
