@@ -1621,3 +1621,7 @@ create table if not exists splata_skasowana (
 -- protokol_raportowy: funds handed from cash report rap_zrodlo_id to rap_docelowo_id (on a change of contractor), at workstation pc
 create table if not exists protokol_raportowy (prot_id serial primary key, rap_zrodlo_id int, rap_docelowo_id int, uzyt_id int, wartosc numeric(12,2) not null,
     filia_id int, pc varchar(100), czas timestamp not null default now());
+
+-- Reports (WSObroty, WSRaport): usluga 'T' marks a service article (labour, transport), kept apart from goods in the
+-- turnover and margin reports; regenerations are the articles with regeneracja 'T'
+alter table artykul add column if not exists usluga char(1) not null default 'N';
