@@ -1625,3 +1625,22 @@ create table if not exists protokol_raportowy (prot_id serial primary key, rap_z
 -- Reports (WSObroty, WSRaport): usluga 'T' marks a service article (labour, transport), kept apart from goods in the
 -- turnover and margin reports; regenerations are the articles with regeneracja 'T'
 alter table artykul add column if not exists usluga char(1) not null default 'N';
+
+-- WSRemanent: stock-taking (remanent). A snapshot (migawka, remanent_migawka) freezes the stock of a warehouse's
+-- articles that match its filter: one remanent_snapshot row (rs_id) per article with stan the system stock then, stan_rez
+-- its reserved (RZ) part, policzono the counted quantity (null until counted), blokada the user counting it ("locked"),
+-- lok_id the location of a partial or consignment inventory. Scans (remanent_skan) add up to policzono; barcodes that
+-- matched no article or the wrong one are kept in remanent_bledny_kod. The differences become remanent documents in
+-- dokument_magazynowy, rodzaj '+R' surplus and '-R' shortage, with their lines in dokmag_pozycja (nazwa, sztywna_cena
+-- 'T' fixed price); a closed one (status 'Z') has moved the stock.
+create table if not exists remanent_migawka (mig_id serial primary key, nr_mag int not null, filia_id int, filtr text,
+    data timestamp not null default now(), uzyt_id int, zamknieta char(1) not null default 'N');
+create table if not exists remanent_snapshot (rs_id serial primary key, mig_id int not null references remanent_migawka on delete cascade,
+    art_id int not null references artykul, nr_mag int not null, stan numeric(12,3) not null default 0, stan_rez numeric(12,3) not null default 0,
+    policzono numeric(12,3), cena numeric(12,2) not null default 0, lokalizacja text, lok_id int, blokada int, uwagi text,
+    zerowanie char(1) not null default 'N', data_dodania timestamp not null default now());
+create table if not exists remanent_skan (rskan_id serial primary key, rs_id int not null references remanent_snapshot on delete cascade,
+    art_id int not null, kod varchar(50), ilosc numeric(12,3) not null, uzyt_id int, lok_id int, czas timestamp not null default now());
+create table if not exists remanent_bledny_kod (id serial primary key, art_id int, kod varchar(50), uzyt_id int, powod text, nr_mag int,
+    czas timestamp not null default now());
+alter table dokmag_pozycja add column if not exists sztywna_cena char(1) not null default 'N';
