@@ -1625,3 +1625,13 @@ create table if not exists protokol_raportowy (prot_id serial primary key, rap_z
 -- Reports (WSObroty, WSRaport): usluga 'T' marks a service article (labour, transport), kept apart from goods in the
 -- turnover and margin reports; regenerations are the articles with regeneracja 'T'
 alter table artykul add column if not exists usluga char(1) not null default 'N';
+
+-- WSObroty: turnover pre-computed per contractor, branch, warehouse and day (FKN_TabObrotow; ZapiszWartoscTabObrotow,
+-- GenerateTurnoversForDate with uzyt_id the generating user, PodsumujWartoscObotow), regeneration ('R') and service ('U')
+-- turnover per day, and the warehouse value ledger per warehouse and day (the first row the opening value, later rows increments)
+create table if not exists obroty_dzien (kontr_id int not null, filia_id int not null, nr_mag int not null, data date not null, uzyt_id int,
+    netto numeric(14,2) not null, marza numeric(14,2) not null, ilosc numeric(14,3) not null, primary key (kontr_id, filia_id, nr_mag, data));
+create table if not exists obroty_reg_usl (data date not null, rodzaj char(1) not null, netto numeric(14,2) not null, marza numeric(14,2) not null,
+    ilosc numeric(14,3) not null, primary key (data, rodzaj));
+create table if not exists magazyn_wartosc (filia_id int not null, nr_mag int not null, data date not null, netto numeric(14,2) not null,
+    ilosc numeric(14,3) not null, primary key (filia_id, nr_mag, data));

@@ -9,7 +9,6 @@ using System.Security.Principal;
 using System.Security.Authentication;
 using SelroTro.MotoDB;
 using AutoMapper;
-using ObiektyDanych;
 using System.Data;
 
 namespace SelroTro.ProfiBiznesWS
@@ -229,7 +228,7 @@ namespace SelroTro.ProfiBiznesWS
             if (!this.SprawdzAutoryzacje())
                 return null;
             SVObroty svo = new SVObroty();
-            return svo.ZwrocObrotyArtykulu(dataPocz, art_Id, kontr_id, nr_magazynu, 0);
+            return svo.ZwrocObrotyArtykulu(dataPocz, art_Id, kontr_id, filia_id, nr_magazynu);
         }
 
         [WebMethod]

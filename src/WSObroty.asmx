@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSObroty.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSObroty" %>
