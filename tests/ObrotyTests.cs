@@ -36,19 +36,19 @@ public class ObrotyTests
     public void Obroty_kontrahentow()
     {
         string Suma(bool uslugi) => string.Join(";", Call("ZwrocObrotySumaKontrahent", Ints("kontrahent", K1, K2) + $"<obsluga_id>{O}</obsluga_id>" + RokC + Filia + Ch("rodzaj_obr", ' ') + $"<uwzglednijMarzeZaUslugi>{uslugi.ToString().ToLower()}</uwzglednijMarzeZaUslugi>"));
-        Assert.Equal($"{K1}|{S1}|20.00|6.00|2.000;{K2}|{S2}|40.00|40.00|1.000", Suma(true));
-        Assert.Equal($"{K1}|{S1}|20.00|6.00|2.000;{K2}|{S2}|40.00|0.00|1.000", Suma(false));
-        Assert.Equal(new[] { $"{K1}|{P1}|20.00|6.00|2.000" }, Call("ZwrocObroty", $"<kontr>{K1}</kontr><prefiks>{P1}</prefiks>{Wyb}<poziom>1</poziom>{Filia}" + Ch("rodzaj_obr", ' ')));
-        Assert.Equal(new[] { $"{K2}|{S2}|{Y}-02|40.00|40.00|1.000" }, Call("ZwrocKontrahentowObrotyNO", $"<grupowanie>M</grupowanie>{Rok}<opiekun_id>{O}</opiekun_id>" + Ch("rodzaj_obr", ' ') + Ch("rodzaj_kontr", 'D')));
-        Assert.Equal(new[] { $"{K1}|{S1}|{P1}|20.00|6.00|2.000" }, Call("ZwrocObrotyKontrPref", Ints("kontrahent", K1, K2) + Soap.Array("prefiks", P1) + RokC + Filia + "<manager_id>0</manager_id>" + Ch("rodzaj_obr", 'F')));
+        Assert.Equal($"{K1}|{S1}|20,00|6,00|2,000;{K2}|{S2}|40,00|40,00|1,000", Suma(true));
+        Assert.Equal($"{K1}|{S1}|20,00|6,00|2,000;{K2}|{S2}|40,00|0,00|1,000", Suma(false));
+        Assert.Equal(new[] { $"{K1}|{P1}|20,00|6,00|2,000" }, Call("ZwrocObroty", $"<kontr>{K1}</kontr><prefiks>{P1}</prefiks>{Wyb}<poziom>1</poziom>{Filia}" + Ch("rodzaj_obr", ' ')));
+        Assert.Equal(new[] { $"{K2}|{S2}|{Y}-02|40,00|40,00|1,000" }, Call("ZwrocKontrahentowObrotyNO", $"<grupowanie>M</grupowanie>{Rok}<opiekun_id>{O}</opiekun_id>" + Ch("rodzaj_obr", ' ') + Ch("rodzaj_kontr", 'D')));
+        Assert.Equal(new[] { $"{K1}|{S1}|{P1}|20,00|6,00|2,000" }, Call("ZwrocObrotyKontrPref", Ints("kontrahent", K1, K2) + Soap.Array("prefiks", P1) + RokC + Filia + "<manager_id>0</manager_id>" + Ch("rodzaj_obr", 'F')));
     }
 
     [Fact]
     public void Obroty_prefiksow()
     {
-        Assert.Equal(new[] { $"{P1}|20.00|6.00|2.000", $"{P2}|40.00|40.00|1.000" }, Call("ZwrocObrotySumaPrefiksy", Soap.Array("prefiks", P1, P2) + Rok + Filia + $"<opiekun_id>{O}</opiekun_id>" + Ch("rodzaj_obr", ' ') + Ch("rodzaj_kontr", ' ')));
+        Assert.Equal(new[] { $"{P1}|20,00|6,00|2,000", $"{P2}|40,00|40,00|1,000" }, Call("ZwrocObrotySumaPrefiksy", Soap.Array("prefiks", P1, P2) + Rok + Filia + $"<opiekun_id>{O}</opiekun_id>" + Ch("rodzaj_obr", ' ') + Ch("rodzaj_kontr", ' ')));
         var okres = Wyb + Filia;
-        Assert.Equal(new[] { $"{P1}|FA|25.00|7.00|3.000", $"{P1}|FK|-5.00|-1.00|-1.000" }, Call("ZwrocObrotySumaTypPrefiks", Soap.Array("prefiks", P1) + okres));
+        Assert.Equal(new[] { $"{P1}|FA|25,00|7,00|3,000", $"{P1}|FK|-5,00|-1,00|-1,000" }, Call("ZwrocObrotySumaTypPrefiks", Soap.Array("prefiks", P1) + okres));
         Assert.Equal(3, Call("ZwrocObrotySumaTypPrefiks", "<prefiks/>" + okres).Length);
     }
 
@@ -57,13 +57,13 @@ public class ObrotyTests
     {
         var filtr = Filia + $"<manager_id>{O}</manager_id><opiekun_id>{O}</opiekun_id>";
         Assert.Equal(new[] { "60.00", "46.00", "3.000" }, Call("ZwrocObrotyData", RokC + filtr + Ch("rodzaj_obrotow", ' ') + Ch("rodzaj_kontr", ' ')));
-        string[] Nowe(string poziom) => Call("ZwrocObroty_new", Rok + filtr + $"<poziom>{poziom}</poziom>" + Ch("rodzaj_obrotow", ' ') + Ch("rodzaj_kontr", ' ')).Select(s => s.Replace(',', '.')).ToArray();
-        Assert.Equal(new[] { $"{P1}|20.00|6.00|2.000", $"{P2}|40.00|40.00|1.000" }, Nowe("1"));
-        Assert.Equal(new[] { "|60.00|46.00|3.000" }, Nowe("x"));
+        string[] Nowe(string poziom) => Call("ZwrocObroty_new", Rok + filtr + $"<poziom>{poziom}</poziom>" + Ch("rodzaj_obrotow", ' ') + Ch("rodzaj_kontr", ' ')).ToArray();
+        Assert.Equal(new[] { $"{P1}|20,00|6,00|2,000", $"{P2}|40,00|40,00|1,000" }, Nowe("1"));
+        Assert.Equal(new[] { "|60,00|46,00|3,000" }, Nowe("x"));
         var okres = Wyb;
-        Assert.Equal(new[] { "FA|25.00|7.00|3.000", "FK|-5.00|-1.00|-1.000", "PG|40.00|40.00|1.000" }, Call("ZwrocObrotySumaTypData", okres + Filia));
-        Assert.Equal(new[] { $"FA|{P1}|25.00|7.00|3.000" }, Call("ZwrocObrotySumaTyp", "<typ>FA</typ>" + okres + "<poziom>1</poziom>" + Filia));
-        Assert.Equal(new[] { $"{O}|60.00|46.00|3.000" }, Call("ZwrocObrotySumaOpiekun", RokC).Where(s => s.StartsWith(O + "|")));
+        Assert.Equal(new[] { "FA|25,00|7,00|3,000", "FK|-5,00|-1,00|-1,000", "PG|40,00|40,00|1,000" }, Call("ZwrocObrotySumaTypData", okres + Filia));
+        Assert.Equal(new[] { $"FA|{P1}|25,00|7,00|3,000" }, Call("ZwrocObrotySumaTyp", "<typ>FA</typ>" + okres + "<poziom>1</poziom>" + Filia));
+        Assert.Equal(new[] { $"{O}|60,00|46,00|3,000" }, Call("ZwrocObrotySumaOpiekun", RokC).Where(s => s.StartsWith(O + "|")));
         Assert.True(DateTime.Parse(Jeden("ZwrocMinDateDokumentow")) <= new DateTime(Y, 1, 10));
     }
 
@@ -71,8 +71,8 @@ public class ObrotyTests
     public void Eksport_obrotow()
     {
         string[] Eksport(string metoda, char kontr) => Call(metoda, Rok + Filia + $"<manager_id>0</manager_id><opiekun_id>{O}</opiekun_id>" + Ch("rodzaj_obr", 'F') + Ch("rodzaj_kontr", kontr));
-        Assert.Equal(new[] { $"{K1}|{S1}||20.00|6.00|2.000" }, Eksport("ZwrocObrotyKontrahentowEksport", ' '));
-        Assert.Equal(new[] { $"{P1}|{K1}|{S1}|20.00|6.00|2.000" }, Eksport("ZwrocObrotyPrefiksowEksport", 'O'));
+        Assert.Equal(new[] { $"{K1}|{S1}||20,00|6,00|2,000" }, Eksport("ZwrocObrotyKontrahentowEksport", ' '));
+        Assert.Equal(new[] { $"{P1}|{K1}|{S1}|20,00|6,00|2,000" }, Eksport("ZwrocObrotyPrefiksowEksport", 'O'));
         Assert.Empty(Eksport("ZwrocObrotyPrefiksowEksport", 'D'));
     }
 
@@ -80,10 +80,10 @@ public class ObrotyTests
     public void Obroty_artykulu()
     {
         string[] Artykul(string filia) => Call("ZwrocObrotyArtykulu", $"<dataPocz>{Y}-01-01</dataPocz><art_Id>{A3}</art_Id><kontr_id>{K1}</kontr_id><filia_id>{filia}</filia_id><nr_magazynu>{M}</nr_magazynu>");
-        Assert.Equal(new[] { $"{Y}-01|5.00|1.00|1.000", $"{Y}-02|-5.00|-1.00|-1.000" }, Artykul(F));
+        Assert.Equal(new[] { $"{Y}-01|5,00|1,00|1,000", $"{Y}-02|-5,00|-1,00|-1,000" }, Artykul(F));
         Assert.Empty(Artykul("-1"));
         var wiersze = Call("ZwrocObrotyArtykulPrefiks", $"<dataOd>{Y}-01-01</dataOd><dataDo>{Y}-12-31</dataDo>" + Soap.Array("prefiks", P1) + Ints("kontrahent", K1));
-        Assert.Equal(new[] { $"{A1}|20.00|6.00|2.000", $"{A3}|0.00|0.00|0.000" }, wiersze.Select(s => s.Split('|')).Select(w => $"{w[0]}|{w[4]}|{w[5]}|{w[6]}"));
+        Assert.Equal(new[] { $"{A1}|20,00|6,00|2,000", $"{A3}|0,00|0,00|0,000" }, wiersze.Select(s => s.Split('|')).Select(w => $"{w[0]}|{w[4]}|{w[5]}|{w[6]}"));
     }
 
     [Fact]
@@ -113,30 +113,28 @@ public class ObrotyTests
         Assert.Equal(new[] { "4.00", "1.000" }, Przyrost("03-03"));
         Assert.Equal(new[] { "0", "0" }, Przyrost("03-04"));
         Assert.Equal(new[] { "112.00", "12.000" }, Call("ZwrocMagazynNetto", $"<data>{Y}-03-03</data>{Filia}"));
-        Assert.Equal(new[] { $"{F}|{M}|{Y}-03-01|100.00|10.000" }, Call("ZwrocWartoscPoczatkowaMagazynu", $"<nr_magazynu>{M}</nr_magazynu>"));
+        Assert.Equal(new[] { $"{F}|{M}|{Y}-03-01|100,00|10,000" }, Call("ZwrocWartoscPoczatkowaMagazynu", $"<nr_magazynu>{M}</nr_magazynu>"));
     }
 
     [Fact]
     public void Obroty_przeliczone()
     {
-        Assert.Equal(new[] { $"{K1}|{F}|{M}|{Y}-01-10|25.00|7.00|3.000" }, Call("GenerateTurnoversForDate", $"<date>{Y}-01-10</date><userId>5</userId><branchId>{F}</branchId><depotId>{M}</depotId>"));
+        Assert.Equal(new[] { $"{K1}|{F}|{M}|{Y}-01-10|25,00|7,00|3,000" }, Call("GenerateTurnoversForDate", $"<date>{Y}-01-10</date><userId>5</userId><branchId>{F}</branchId><depotId>{M}</depotId>"));
         Assert.Equal("5", Soap.Sql($"select uzyt_id from obroty_dzien where kontr_id = {K1} and data = '{Y}-01-10'"));
         Assert.Equal("true", Jeden("ZapiszWartoscTabObrotow", $"<kontr_id>{K2}</kontr_id>{Filia}<data>{Y}-05-05</data>" + Soap.Array("wart_dzien", "12,5", "3", "1")));
         Assert.Equal("true", Jeden("PodsumujWartoscObotow", $"<dataOd>{Y}-02-01</dataOd><dataDo>{Y}-02-28</dataDo>"));
         string[] Obroty(string grupowanie, char rodzaj) => Call("ZwrocKontrahentowObroty", $"<grupowanie>{grupowanie}</grupowanie><opiekun_id>{O}</opiekun_id>" + Ch("rodzaj_kontr", rodzaj));
-        Assert.Equal(new[] { $"{K1}|{S1}|{Y}|20.00|6.00|2.000", $"{K2}|{S2}|{Y}|52.50|43.00|2.000" }, Obroty("R", ' '));
-        Assert.Equal(new[] { $"{K2}|{S2}|{Y}-02|40.00|40.00|1.000", $"{K2}|{S2}|{Y}-05|12.50|3.00|1.000" }, Obroty("M", 'D'));
+        Assert.Equal(new[] { $"{K1}|{S1}|{Y}|20,00|6,00|2,000", $"{K2}|{S2}|{Y}|52,50|43,00|2,000" }, Obroty("R", ' '));
+        Assert.Equal(new[] { $"{K2}|{S2}|{Y}-02|40,00|40,00|1,000", $"{K2}|{S2}|{Y}-05|12,50|3,00|1,000" }, Obroty("M", 'D'));
     }
-
-    static readonly IFormatProvider Inv = System.Globalization.CultureInfo.InvariantCulture;
 
     [Fact]
     public void Obroty_archiwalne()
     {
         var lata = Call("ZwrocObrotyArchiwalne_Rok", "");
-        Assert.Contains($"{Y}|60.00|46.00|3.000", lata);
-        Assert.Contains($"{Y}-02|35.00|39.00|0.000", Call("ZwrocObrotyArchiwalne_Miesiac", ""));
+        Assert.Contains($"{Y}|60,00|46,00|3,000", lata);
+        Assert.Contains($"{Y}-02|35,00|39,00|0,000", Call("ZwrocObrotyArchiwalne_Miesiac", ""));
         var suma = Jeden("ZwrocObrotyArchiwalne_OgolnaSuma").Split('|');
-        Assert.Equal(lata.Sum(r => decimal.Parse(r.Split('|')[1], Inv)), decimal.Parse(suma[0], Inv));
+        Assert.Equal(lata.Sum(r => decimal.Parse(r.Split('|')[1].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture)), decimal.Parse(suma[0].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture));
     }
 }

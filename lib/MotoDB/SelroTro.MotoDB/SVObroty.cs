@@ -42,45 +42,43 @@ namespace SelroTro.MotoDB
         /// <summary>Okres według grupowania: "R" rok, "M" miesiąc, inne - dzień.</summary>
         private static string Okres(string grupowanie, string data) => "to_char(" + data + ", '" + (grupowanie == "R" ? "YYYY" : grupowanie == "M" ? "YYYY-MM" : "YYYY-MM-DD") + "')";
 
-        private string[] Wiersze(string sql, params object[] parametry) => _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>()
-            .Select(r => string.Join("|", r.ItemArray.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)))).ToArray();
 
         private decimal[] Liczby(string sql, params object[] parametry) => _polaczenie.ZwrocTabele(sql, parametry).Rows[0].ItemArray.Select(v => Convert.ToDecimal(v)).ToArray();
 
         #region Kontrahenci
 
         /// <summary>Obroty przeliczone (obroty_dzien) kontrahentów: kontr_id|skrot|okres|netto|marza|ilosc.</summary>
-        public string[] ZwrocKontrahentowObroty(string grupowanie, int? opiekun_id, char rodzaj_kontr) => Wiersze("select o.kontr_id, k.skrot, " + Okres(grupowanie, "o.data") +
+        public string[] ZwrocKontrahentowObroty(string grupowanie, int? opiekun_id, char rodzaj_kontr) => _polaczenie.ZwrocWiersze("select o.kontr_id, k.skrot, " + Okres(grupowanie, "o.data") +
             ", sum(o.netto), sum(o.marza), sum(o.ilosc) from obroty_dzien o left join kontrahent k on k.kontr_id = o.kontr_id where @p0 in (0, k.obsluga_id) " +
             "and (@p1 not in (68, 79, 83) or ascii(k.rodzaj) = @p1) group by 1, 2, 3 order by 1, 3", opiekun_id ?? 0, (int)rodzaj_kontr);
 
         /// <summary>Obroty kontrahentów w okresie z dokumentów: kontr_id|skrot|okres|netto|marza|ilosc.</summary>
         public string[] ZwrocKontrahentowObrotyNO(string grupowanie, DateTime dataPocz, DateTime dataKon, int? opiekun_id, char rodzaj_obr, char rodzaj_kontr) =>
-            Wiersze(Sql("d.kontr_id, k.skrot, " + Okres(grupowanie, "d.data")), Filtr(dataPocz, dataKon, opiekun_id: opiekun_id, rodzaj_obr: rodzaj_obr, rodzaj_kontr: rodzaj_kontr));
+            _polaczenie.ZwrocWiersze(Sql("d.kontr_id, k.skrot, " + Okres(grupowanie, "d.data")), Filtr(dataPocz, dataKon, opiekun_id: opiekun_id, rodzaj_obr: rodzaj_obr, rodzaj_kontr: rodzaj_kontr));
 
         /// <summary>Obroty kontrahentów w prefiksach: kontr_id|skrot|prefiks|netto|marza|ilosc.</summary>
         public string[] ZwrocObroty(int[] kontrahent, string[] prefiks, DateTime dataPocz, DateTime dataKonc, int filia_id, int nr_magazynu, int manager_id, char rodzaj_obr) =>
-            Wiersze(Sql("d.kontr_id, k.skrot, a.prefiks"), Filtr(dataPocz, dataKonc, filia_id, nr_magazynu, manager_id, rodzaj_obr: rodzaj_obr, kontr: kontrahent, prefiks: prefiks));
+            _polaczenie.ZwrocWiersze(Sql("d.kontr_id, k.skrot, a.prefiks"), Filtr(dataPocz, dataKonc, filia_id, nr_magazynu, manager_id, rodzaj_obr: rodzaj_obr, kontr: kontrahent, prefiks: prefiks));
 
         /// <summary>Obroty kontrahenta (0 - wszystkich) w prefiksie na poziomie: kontr_id|klucz poziomu…|netto|marza|ilosc.</summary>
         public string[] ZwrocObroty(int kontr, string prefiks, DateTime WybranaDataPocz, DateTime WybranaDataKon, int poziom, int filia_id, int nr_magazynu, char rodzaj_obr) =>
-            Wiersze(Sql("d.kontr_id" + Poziom(poziom)), Filtr(WybranaDataPocz, WybranaDataKon, filia_id, nr_magazynu, rodzaj_obr: rodzaj_obr, kontr: new[] { kontr }, prefiks: new[] { prefiks ?? "" }));
+            _polaczenie.ZwrocWiersze(Sql("d.kontr_id" + Poziom(poziom)), Filtr(WybranaDataPocz, WybranaDataKon, filia_id, nr_magazynu, rodzaj_obr: rodzaj_obr, kontr: new[] { kontr }, prefiks: new[] { prefiks ?? "" }));
 
         /// <summary>Obroty kontrahentów: kontr_id|skrot|netto|marza|ilosc; bez marży za usługi, gdy nie uwzględniać.</summary>
         public string[] ZwrocObrotySumaKontrahent(int[] kontrahent, int? obsluga_id, DateTime dataPocz, DateTime dataKonc, int filia_id, int nr_magazynu, char rodzaj_obr, bool uwzglednijMarzeZaUslugi) =>
-            Wiersze(Sql("d.kontr_id, k.skrot"), Filtr(dataPocz, dataKonc, filia_id, nr_magazynu, 0, obsluga_id, rodzaj_obr, kontr: kontrahent, marzaUslug: uwzglednijMarzeZaUslugi));
+            _polaczenie.ZwrocWiersze(Sql("d.kontr_id, k.skrot"), Filtr(dataPocz, dataKonc, filia_id, nr_magazynu, 0, obsluga_id, rodzaj_obr, kontr: kontrahent, marzaUslug: uwzglednijMarzeZaUslugi));
 
         /// <summary>Obroty podanych kontrahentów razem w prefiksach: prefiks|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotySumaKontrahentPrefiks(int[] kontrahent, DateTime dataPocz, DateTime dataKon, int filia_id, int nr_magazynu, int manager_id, char rodzaj_obr) =>
-            Wiersze(Sql("a.prefiks"), Filtr(dataPocz, dataKon, filia_id, nr_magazynu, manager_id, rodzaj_obr: rodzaj_obr, kontr: kontrahent));
+            _polaczenie.ZwrocWiersze(Sql("a.prefiks"), Filtr(dataPocz, dataKon, filia_id, nr_magazynu, manager_id, rodzaj_obr: rodzaj_obr, kontr: kontrahent));
 
         /// <summary>Obroty kontrahentów na poziomie: kontr_id|klucz poziomu…|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotyKontrahentaPrefiks(DateTime dataPocz, DateTime dataKon, int[] kontr, int poziom, char rodzaj, bool uwzglednijMarzeZaUslugi) =>
-            Wiersze(Sql("d.kontr_id" + Poziom(poziom)), Filtr(dataPocz, dataKon, rodzaj_obr: rodzaj, kontr: kontr, marzaUslug: uwzglednijMarzeZaUslugi));
+            _polaczenie.ZwrocWiersze(Sql("d.kontr_id" + Poziom(poziom)), Filtr(dataPocz, dataKon, rodzaj_obr: rodzaj, kontr: kontr, marzaUslug: uwzglednijMarzeZaUslugi));
 
         /// <summary>Obroty kontrahentów w prefiksach po miesiącach: kontr_id|prefiks|miesiac|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotyKontrahentaPrefiksOkres(DateTime dataPocz, DateTime dataKon, int[] kontr, char typ, bool uwzglednijMarzeZaUslugi) =>
-            Wiersze(Sql("d.kontr_id, a.prefiks, to_char(d.data, 'YYYY-MM')"), Filtr(dataPocz, dataKon, rodzaj_obr: typ, kontr: kontr, marzaUslug: uwzglednijMarzeZaUslugi));
+            _polaczenie.ZwrocWiersze(Sql("d.kontr_id, a.prefiks, to_char(d.data, 'YYYY-MM')"), Filtr(dataPocz, dataKon, rodzaj_obr: typ, kontr: kontr, marzaUslug: uwzglednijMarzeZaUslugi));
 
         #endregion
 
@@ -88,11 +86,11 @@ namespace SelroTro.MotoDB
 
         /// <summary>Obroty prefiksów: prefiks|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotySumaPrefiksy(string[] prefiks, DateTime dataPocz, DateTime dataKon, int filia_id, int nr_magazynu, int? opiekun_id, char rodzaj_obr, char rodzaj_kontr) =>
-            Wiersze(Sql("a.prefiks"), Filtr(dataPocz, dataKon, filia_id, nr_magazynu, 0, opiekun_id, rodzaj_obr, rodzaj_kontr, prefiks: prefiks));
+            _polaczenie.ZwrocWiersze(Sql("a.prefiks"), Filtr(dataPocz, dataKon, filia_id, nr_magazynu, 0, opiekun_id, rodzaj_obr, rodzaj_kontr, prefiks: prefiks));
 
         /// <summary>Obroty prefiksów według typów dokumentów: prefiks|typ|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotySumaTypPrefiks(string[] prefiks, DateTime WybranaDataPocz, DateTime WybranaDataKon, int filia_id, int nr_magazynu) =>
-            Wiersze(Sql("a.prefiks, d.typ"), Filtr(WybranaDataPocz, WybranaDataKon, filia_id, nr_magazynu, prefiks: prefiks));
+            _polaczenie.ZwrocWiersze(Sql("a.prefiks, d.typ"), Filtr(WybranaDataPocz, WybranaDataKon, filia_id, nr_magazynu, prefiks: prefiks));
 
         /// <summary>Sumy obrotów: netto, marża, ilość.</summary>
         public decimal[] ZwrocObroty(DateTime dataPocz, DateTime dataKonc, int filia_id, int nr_magazynu, int manager_id, int? opiekun_id, char rodzaj_obrotow, char rodzaj_kontr) =>
@@ -108,14 +106,14 @@ namespace SelroTro.MotoDB
 
         /// <summary>Obroty według typów dokumentów: typ|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotySumaTyp(DateTime WybranaDataPocz, DateTime WybranaDataKon, int filia_id, int nr_magazynu) =>
-            Wiersze(Sql("d.typ"), Filtr(WybranaDataPocz, WybranaDataKon, filia_id, nr_magazynu));
+            _polaczenie.ZwrocWiersze(Sql("d.typ"), Filtr(WybranaDataPocz, WybranaDataKon, filia_id, nr_magazynu));
 
         /// <summary>Obroty typu dokumentu ("" - wszystkich) na poziomie: typ|klucz poziomu…|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotySumaTyp(string typ, DateTime WybranaDataPocz, DateTime WybranaDataKon, int poziom, int filia_id, int nr_magazynu) =>
-            Wiersze(Sql("d.typ" + Poziom(poziom)), Filtr(WybranaDataPocz, WybranaDataKon, filia_id, nr_magazynu, typ: typ));
+            _polaczenie.ZwrocWiersze(Sql("d.typ" + Poziom(poziom)), Filtr(WybranaDataPocz, WybranaDataKon, filia_id, nr_magazynu, typ: typ));
 
         /// <summary>Obroty według opiekunów kontrahentów: obsluga_id|netto|marza|ilosc.</summary>
-        public string[] ZwrocObrotySumaOpiekun(DateTime dataPocz, DateTime dataKonc) => Wiersze(Sql("k.obsluga_id"), Filtr(dataPocz, dataKonc));
+        public string[] ZwrocObrotySumaOpiekun(DateTime dataPocz, DateTime dataKonc) => _polaczenie.ZwrocWiersze(Sql("k.obsluga_id"), Filtr(dataPocz, dataKonc));
 
         /// <summary>Data najstarszego dokumentu sprzedaży (bez dokumentów - DateTime.MinValue).</summary>
         public DateTime ZwrocMinDateDokumentow() =>
@@ -123,11 +121,11 @@ namespace SelroTro.MotoDB
 
         /// <summary>Eksport obrotów kontrahentów: kontr_id|skrot|nazwa|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotyKontrahentowEksport(DateTime dataPocz, DateTime dataKon, int filia_id, int nr_magazynu, int manager_id, int? opiekun_id, char rodzaj_obr, char rodzaj_kontr) =>
-            Wiersze(Sql("d.kontr_id, k.skrot, k.nazwa"), Filtr(dataPocz, dataKon, filia_id, nr_magazynu, manager_id, opiekun_id, rodzaj_obr, rodzaj_kontr));
+            _polaczenie.ZwrocWiersze(Sql("d.kontr_id, k.skrot, k.nazwa"), Filtr(dataPocz, dataKon, filia_id, nr_magazynu, manager_id, opiekun_id, rodzaj_obr, rodzaj_kontr));
 
         /// <summary>Eksport obrotów prefiksów u kontrahentów: prefiks|kontr_id|skrot|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotyPrefiksowEksport(DateTime dataPocz, DateTime dataKon, int filia_id, int nr_magazynu, int manager_id, int? opiekun_id, char rodzaj_obr, char rodzaj_kontr) =>
-            Wiersze(Sql("a.prefiks, d.kontr_id, k.skrot"), Filtr(dataPocz, dataKon, filia_id, nr_magazynu, manager_id, opiekun_id, rodzaj_obr, rodzaj_kontr));
+            _polaczenie.ZwrocWiersze(Sql("a.prefiks, d.kontr_id, k.skrot"), Filtr(dataPocz, dataKon, filia_id, nr_magazynu, manager_id, opiekun_id, rodzaj_obr, rodzaj_kontr));
 
         #endregion
 
@@ -135,11 +133,11 @@ namespace SelroTro.MotoDB
 
         /// <summary>Obroty artykułu u kontrahenta (0 - wszystkich) od daty po miesiącach: miesiac|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotyArtykulu(DateTime dataPocz, int art_Id, int kontr_id, int filia_id, int nr_magazynu) =>
-            Wiersze(Sql("to_char(d.data, 'YYYY-MM')", "and p.art_id = @p12"), Filtr(dataPocz, DateTime.MaxValue.Date, filia_id, nr_magazynu, kontr: new[] { kontr_id }, inny: art_Id));
+            _polaczenie.ZwrocWiersze(Sql("to_char(d.data, 'YYYY-MM')", "and p.art_id = @p12"), Filtr(dataPocz, DateTime.MaxValue.Date, filia_id, nr_magazynu, kontr: new[] { kontr_id }, inny: art_Id));
 
         /// <summary>Obroty artykułów prefiksów u kontrahentów: art_id|prefiks|indeks|nazwa|netto|marza|ilosc.</summary>
         public string[] ZwrocObrotyArtykulPrefiks(DateTime dataOd, DateTime dataDo, string[] prefiks, int[] kontrahent) =>
-            Wiersze(Sql("a.art_id, a.prefiks, a.indeks, a.nazwa"), Filtr(dataOd, dataDo, kontr: kontrahent, prefiks: prefiks));
+            _polaczenie.ZwrocWiersze(Sql("a.art_id, a.prefiks, a.indeks, a.nazwa"), Filtr(dataOd, dataDo, kontr: kontrahent, prefiks: prefiks));
 
         /// <summary>Sumy obrotów regeneracji: netto, marża, ilość.</summary>
         public decimal[] ZwrocObrotyRegeneracjeSuma(DateTime dataPocz, DateTime dataKon, int filia_id, int nr_magazynu, int manager_id, int? opiekun_id) =>
@@ -185,7 +183,7 @@ namespace SelroTro.MotoDB
             "on conflict (filia_id, nr_mag, data) do update set netto = excluded.netto, ilosc = excluded.ilosc", data, nrFilii, nr_magazynu) >= 0;
 
         /// <summary>Wartość początkowa (pierwszy zapis) magazynu (0 - każdego): filia_id|nr_mag|data|netto|ilosc.</summary>
-        public string[] ZwrocWartoscPoczatkowaMagazynu(int nr_magazynu) => Wiersze("select distinct on (nr_mag) filia_id, nr_mag, to_char(data, 'YYYY-MM-DD'), netto, ilosc " +
+        public string[] ZwrocWartoscPoczatkowaMagazynu(int nr_magazynu) => _polaczenie.ZwrocWiersze("select distinct on (nr_mag) filia_id, nr_mag, to_char(data, 'YYYY-MM-DD'), netto, ilosc " +
             "from magazyn_wartosc where @p0 in (0, nr_mag) order by nr_mag, data", nr_magazynu);
 
         #endregion
@@ -193,7 +191,7 @@ namespace SelroTro.MotoDB
         #region Obroty przeliczone i archiwalne
 
         /// <summary>Przelicza obroty dnia (obroty_dzien) filii i magazynu z dokumentów: kontr_id|filia_id|nr_mag|data|netto|marza|ilosc.</summary>
-        public string[] GenerateTurnoversForDate(DateTime date, int userId, int branchId, int depotId) => Wiersze(Dzien +
+        public string[] GenerateTurnoversForDate(DateTime date, int userId, int branchId, int depotId) => _polaczenie.ZwrocWiersze(Dzien +
             Sql("coalesce(d.kontr_id, 0), coalesce(d.filia_id, 0), coalesce(d.nr_mag, 0), d.data, @p12::int") + NaDzien +
             " returning kontr_id, filia_id, nr_mag, to_char(data, 'YYYY-MM-DD'), netto, marza, ilosc", Filtr(date.Date, date.Date, branchId, depotId, inny: userId));
 
@@ -207,13 +205,13 @@ namespace SelroTro.MotoDB
             Sql("coalesce(d.kontr_id, 0), coalesce(d.filia_id, 0), coalesce(d.nr_mag, 0), d.data, @p12::int") + NaDzien, Filtr(dataOd.Date, dataDo.Date)) >= 0;
 
         /// <summary>Obroty lat przed bieżącym: rok|netto|marza|ilosc.</summary>
-        public string[] ZwrocObrotyArchiwalne_Rok() => Wiersze(Sql("extract(year from d.data)::int"), Filtr(DateTime.MinValue, new DateTime(DateTime.Today.Year, 1, 1).AddDays(-1)));
+        public string[] ZwrocObrotyArchiwalne_Rok() => _polaczenie.ZwrocWiersze(Sql("extract(year from d.data)::int"), Filtr(DateTime.MinValue, new DateTime(DateTime.Today.Year, 1, 1).AddDays(-1)));
 
         /// <summary>Obroty miesięcy przed bieżącym: miesiac|netto|marza|ilosc.</summary>
-        public string[] ZwrocObrotyArchiwalne_Miesiac() => Wiersze(Sql("to_char(d.data, 'YYYY-MM')"), Filtr(DateTime.MinValue, DateTime.Today.AddDays(1 - DateTime.Today.Day).AddDays(-1)));
+        public string[] ZwrocObrotyArchiwalne_Miesiac() => _polaczenie.ZwrocWiersze(Sql("to_char(d.data, 'YYYY-MM')"), Filtr(DateTime.MinValue, DateTime.Today.AddDays(1 - DateTime.Today.Day).AddDays(-1)));
 
         /// <summary>Suma obrotów lat przed bieżącym: netto|marza|ilosc.</summary>
-        public string ZwrocObrotyArchiwalne_OgolnaSuma() => Wiersze(Sql(""), Filtr(DateTime.MinValue, new DateTime(DateTime.Today.Year, 1, 1).AddDays(-1)))[0];
+        public string ZwrocObrotyArchiwalne_OgolnaSuma() => _polaczenie.ZwrocWiersze(Sql(""), Filtr(DateTime.MinValue, new DateTime(DateTime.Today.Year, 1, 1).AddDays(-1)))[0];
 
         #endregion
     }
