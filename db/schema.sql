@@ -1644,3 +1644,13 @@ create table if not exists remanent_skan (rskan_id serial primary key, rs_id int
 create table if not exists remanent_bledny_kod (id serial primary key, art_id int, kod varchar(50), uzyt_id int, powod text, nr_mag int,
     czas timestamp not null default now());
 alter table dokmag_pozycja add column if not exists sztywna_cena char(1) not null default 'N';
+
+-- WSObroty: turnover pre-computed per contractor, branch, warehouse and day (FKN_TabObrotow; ZapiszWartoscTabObrotow,
+-- GenerateTurnoversForDate with uzyt_id the generating user, PodsumujWartoscObotow), regeneration ('R') and service ('U')
+-- turnover per day, and the warehouse value ledger per warehouse and day (the first row the opening value, later rows increments)
+create table if not exists obroty_dzien (kontr_id int not null, filia_id int not null, nr_mag int not null, data date not null, uzyt_id int,
+    netto numeric(14,2) not null, marza numeric(14,2) not null, ilosc numeric(14,3) not null, primary key (kontr_id, filia_id, nr_mag, data));
+create table if not exists obroty_reg_usl (data date not null, rodzaj char(1) not null, netto numeric(14,2) not null, marza numeric(14,2) not null,
+    ilosc numeric(14,3) not null, primary key (data, rodzaj));
+create table if not exists magazyn_wartosc (filia_id int not null, nr_mag int not null, data date not null, netto numeric(14,2) not null,
+    ilosc numeric(14,3) not null, primary key (filia_id, nr_mag, data));
