@@ -1625,3 +1625,6 @@ create table if not exists protokol_raportowy (prot_id serial primary key, rap_z
 -- Reports (WSObroty, WSRaport): usluga 'T' marks a service article (labour, transport), kept apart from goods in the
 -- turnover and margin reports; regenerations are the articles with regeneracja 'T'
 alter table artykul add column if not exists usluga char(1) not null default 'N';
+
+-- WSRaport: an article's GTU code (gtu_definicja rodzaj 'A') and split-payment flag (mpp 'T') for the GTU/MPP report
+alter table artykul add column if not exists gtu varchar(20), add column if not exists mpp char(1) not null default 'N';
