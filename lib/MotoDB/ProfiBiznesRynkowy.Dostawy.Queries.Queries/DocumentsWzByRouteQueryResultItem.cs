@@ -15,8 +15,6 @@ namespace ProfiBiznesRynkowy.Dostawy.Queries.Queries
 
         public string ContractorName { get; set; }
 
-        public int RouteId { get; set; }
-
         public string RouteName { get; set; }
 
         public decimal Value { get; set; }

@@ -16,7 +16,7 @@ namespace SelroTro.MotoDB
     {
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
 
-        #region WZ i trasy, regeneracje, zamówienia, rabaty, blokady, MotoProfit, uprawnienia, GTU/MPP
+        #region WZ, trasy, regeneracje, zamówienia, rabaty, blokady, MotoProfit, uprawnienia, GTU
         private const string WartoscWz = "(select coalesce(sum(p.ilosc * p.cena), 0) from dokmag_pozycja p where p.dokmag_id = d.dokmag_id)";
         private const string Zwrocono = "coalesce((select sum(z.ilosc) from zwrot_pozycja z join zwrot r using (zwrot_id) where r.kontr_id = d.kontr_id and z.art_id = p.art_id), 0)";
         private const string SprzedazRegeneracji = "from dokument_pozycja p join dokument d using (dok_id) join artykul a on a.art_id = p.art_id join kontrahent k on k.kontr_id = d.kontr_id " +
@@ -24,37 +24,37 @@ namespace SelroTro.MotoDB
         private const string Poziomy = "join baza_rabatowa b on b.baza = g.nr_grupy left join podgrupa_rabatowa s on s.id = g.id_podgrupy left join rotacja r on r.rot_id = g.id_rotacji " +
             "left join przedzial_cenowy c on c.id = g.id_przedzialu ";
 
-        /// <summary>WZ na trasach w okresie: liczba, wartość i (czyDolaczDokumentyKasowe) wpłaty KP za ich dokumenty, po trasie i (czPodzialNaUzytkownikow) wystawiającym.</summary>
+        /// <summary>WZ na trasach: liczba, wartość, wpłaty KP za ich dokumenty (czyDolaczDokumentyKasowe), po trasie (i wystawiającym).</summary>
         public DataTable RaportDokumentyWgTras(DateTime DataOd, DateTime DataDo, int[] nrFilii, int nrTrasy, int nrSposobPlatnosci, bool czyDolaczDokumentyKasowe, bool czPodzialNaUzytkownikow)
         {
-            return _polaczenie.ZwrocTabele("select t.tr_id, t.symbol, t.nazwa, case when @p6 then d.uzyt_id else 0 end as uzyt_id, count(*) as liczba_wz, sum(d.w) as wartosc, sum(d.k) as kasa " +
+            return _polaczenie.ZwrocTabele("select t.tr_id, t.symbol, case when @p6 then d.uzyt_id else 0 end as uzyt_id, count(*) as liczba_wz, sum(d.w) as wartosc, sum(d.k) as kasa " +
                 "from (select d.tr_id, d.uzyt_id, " + WartoscWz + " w, case when @p5 then (select coalesce(sum(k.wartosc), 0) from dokument_kasowy_pozycja k where k.doksp_id = d.doksp_id " +
                 "and k.usunieta = 'N') else 0 end k from dokument_magazynowy d where d.rodzaj = 'WZ' and d.data between @p0 and @p1 and (coalesce(cardinality(@p2::int[]), 0) = 0 " +
-                "or d.filia_id = any(@p2::int[])) and @p3 in (0, d.tr_id) and @p4 in (0, d.sposob_plat_id)) d join trasa t on t.tr_id = d.tr_id group by 1, 2, 3, 4 order by 2, 4",
+                "or d.filia_id = any(@p2::int[])) and @p3 in (0, d.tr_id) and @p4 in (0, d.sposob_plat_id)) d join trasa t on t.tr_id = d.tr_id group by 1, 2, 3 order by 2, 3",
                 DataOd, DataDo, nrFilii, nrTrasy, nrSposobPlatnosci, czyDolaczDokumentyKasowe, czPodzialNaUzytkownikow);
         }
 
         public DocumentsWzByRouteQueryResultItem[] ZwrocDokumentyWzWgTras(DocumentsWzByRoutesQuery query)
         {
-            return _polaczenie.ZwrocTabele("select d.dokmag_id, d.numer, d.data, k.skrot, t.tr_id, t.symbol, " + WartoscWz + " from dokument_magazynowy d join trasa t on t.tr_id = d.tr_id " +
+            return _polaczenie.ZwrocTabele("select d.dokmag_id, d.numer, d.data, k.skrot, t.symbol, " + WartoscWz + " from dokument_magazynowy d join trasa t on t.tr_id = d.tr_id " +
                 "left join kontrahent k on k.kontr_id = d.kontr_id where d.rodzaj = 'WZ' and d.data between @p0 and @p1 and (coalesce(cardinality(@p2::int[]), 0) = 0 or d.tr_id = any(@p2::int[])) " +
                 "order by t.symbol, d.data, d.dokmag_id", query.DateFrom, query.DateTo, query.RouteIds).Rows.Cast<DataRow>().Select(w => new DocumentsWzByRouteQueryResultItem
                 {
-                    DocumentId = (int)w[0], Number = w[1] as string, Date = (DateTime)w[2], ContractorName = w[3] as string, RouteId = (int)w[4], RouteName = w[5] as string, Value = (decimal)w[6]
+                    DocumentId = (int)w[0], Number = w[1] as string, Date = (DateTime)w[2], ContractorName = w[3] as string, RouteName = w[4] as string, Value = (decimal)w[5]
                 }).ToArray();
         }
 
-        /// <summary>Pozycje WZ z okresu: opiekun kontrahenta, cel (docelowo '\0'/' ': każdy), tylko niezafakturowane, kontrahent (wg_fiks: każdy z jego FIKS-em), filia; 0: wszystkie.</summary>
+        /// <summary>Pozycje WZ: opiekun, cel ('\0'/' ': każdy), niezafakturowane, kontrahent (wg_fiks: z jego FIKS-em), filia; 0: wszystkie.</summary>
         public DataTable ZwrocWzPozycjeRaport(DateTime dataOd, DateTime dataDo, int obs_id, char docelowo, bool tylko_nierozliczone, int kontrId, bool wg_fiks, int filia_id)
         {
-            return _polaczenie.ZwrocTabele("select d.dokmag_id, d.numer, d.data, d.kontr_id, k.skrot, k.fiks, d.docelowo, p.pozmag_id, a.prefiks, a.indeks, a.nazwa, p.ilosc, p.cena, " +
-                "p.ilosc * p.cena as wartosc from dokmag_pozycja p join dokument_magazynowy d using (dokmag_id) join kontrahent k on k.kontr_id = d.kontr_id join artykul a on a.art_id = p.art_id " +
+            return _polaczenie.ZwrocTabele("select d.dokmag_id, d.numer, d.data, d.kontr_id, k.skrot, k.fiks, d.docelowo, a.prefiks, a.indeks, p.ilosc, p.cena " +
+                "from dokmag_pozycja p join dokument_magazynowy d using (dokmag_id) join kontrahent k on k.kontr_id = d.kontr_id join artykul a on a.art_id = p.art_id " +
                 "where d.rodzaj = 'WZ' and d.data between @p0 and @p1 and @p2 in (0, k.obsluga_id) and @p3 in ('', d.docelowo) and not (@p4 and exists (select 1 from dokument_pozycja s " +
                 "where s.pozmag_id = p.pozmag_id)) and (@p5 in (0, k.kontr_id) or @p6 and k.fiks = (select fiks from kontrahent where kontr_id = @p5)) and @p7 in (0, d.filia_id) " +
                 "order by d.data, d.dokmag_id, p.pozmag_id", dataOd, dataDo, obs_id, docelowo.ToString().Trim('\0', ' '), tylko_nierozliczone, kontrId, wg_fiks, filia_id);
         }
 
-        /// <summary>Pozycje usunięte z WZD w okresie: "pozmag_id|dokmag_id|numer|prefiks.indeks|ilosc|cena|uzyt_id|data|powod".</summary>
+        /// <summary>Pozycje usunięte z WZD: "pozmag_id|dokmag_id|numer|prefiks.indeks|ilosc|cena|uzyt_id|data|powod".</summary>
         public string[] ZwrocSkasowaneOdpietePozycjeWzd(DateTime dataOd, DateTime dataDo)
         {
             return _polaczenie.ZwrocWiersze("select u.pozmag_id, u.dokmag_id, d.numer, a.prefiks || '.' || a.indeks, u.ilosc::text, u.cena::text, u.uzyt_id, u.czas::date::text, u.powod " +
@@ -62,8 +62,7 @@ namespace SelroTro.MotoDB
                 "where u.czas::date between @p0 and @p1 order by u.czas, u.pozmag_id", dataOd, dataDo);
         }
 
-        /// <summary>Regeneracje sprzedane kontrahentom (magazyn, prefiksy "A,B", kontrahent; 0/"": wszystkie) ponad zwrócone na protokołach zwrotu:
-        /// "kontr_id|skrot|prefiks|indeks|nazwa|sprzedano|do_zwrotu".</summary>
+        /// <summary>Regeneracje sprzedane (magazyn, prefiksy "A,B", kontrahent) ponad zwrócone: "kontr_id|skrot|prefiks|indeks|nazwa|sprzedano|do_zwrotu".</summary>
         public string[] DajDaneDoRaportuNieoddanychRegeneracji(int iNumerMagazynu, string prefiksy, int kontrId)
         {
             return _polaczenie.ZwrocWiersze("select kontr_id, skrot, prefiks, indeks, nazwa, sprzedano, reszta::text from (select d.kontr_id, k.skrot, a.prefiks, a.indeks, a.nazwa, sum(p.ilosc)::text as sprzedano, " +
@@ -72,7 +71,7 @@ namespace SelroTro.MotoDB
                 "group by 1, 2, 3, 4, 5, p.art_id) x where reszta > 0 order by 2, 3, 4", iNumerMagazynu, prefiksy, kontrId);
         }
 
-        /// <summary>Sprzedaże regeneracji, których rdzenie nie wróciły (zwroty zaliczane od najstarszej): "dok_id|nr_dokumentu|data|kontr_id|skrot|prefiks.indeks|ilosc|dni".</summary>
+        /// <summary>Sprzedaże regeneracji bez zwrotu (zwroty od najstarszej): "dok_id|nr_dokumentu|data|kontr_id|skrot|prefiks.indeks|ilosc|dni".</summary>
         public string[] DajDaneDoRaportuZalegajacychRegeneracji(int kontrId)
         {
             return _polaczenie.ZwrocWiersze("select dok_id, nr_dokumentu, data::text, kontr_id, skrot, art, ilosc::text, current_date - data from (select d.dok_id, d.nr_dokumentu, d.data, d.kontr_id, " +
@@ -80,7 +79,7 @@ namespace SelroTro.MotoDB
                 SprzedazRegeneracji + "and p.ilosc > 0 and @p0 in (0, d.kontr_id)) x where ilosc > 0 order by data, poz_id", kontrId);
         }
 
-        /// <summary>Zamówienia internetowe (RZ z identyfikatorem sklepu) z okresu: "dokmag_id|numer|data|external_id|kontr_id|skrot|wartosc|status".</summary>
+        /// <summary>Rezerwacje ze sklepu (external_id): "dokmag_id|numer|data|external_id|kontr_id|skrot|wartosc|status".</summary>
         public string[] RaportZamowieniaInternetowe(DateTime data_od, DateTime data_do, int? kontrId)
         {
             return _polaczenie.ZwrocWiersze("select d.dokmag_id, d.numer, d.data::text, d.external_id, d.kontr_id, k.skrot, " + WartoscWz + "::text, d.status from dokument_magazynowy d " +
@@ -88,8 +87,7 @@ namespace SelroTro.MotoDB
                 "order by d.data, d.dokmag_id", data_od, data_do, kontrId);
         }
 
-        /// <summary>Pozycje zamówień do dostawców z okresu (prefiks, dostawca, zakładający; ""/0: wszystkie; niezrealizowane: potwierdzono mniej niż zamówiono):
-        /// "zam_id|nr_zamowienia|data|kontr_id|skrot|uzyt_id|prefiks.indeks|ilosc|ilosc_potw|status".</summary>
+        /// <summary>Pozycje zamówień (niezrealizowane: ilosc_potw &lt; ilosc): "zam_id|nr_zamowienia|data|kontr_id|skrot|uzyt_id|prefiks.indeks|ilosc|ilosc_potw|status".</summary>
         public string[] RaportZamowien(DateTime iDataOd, DateTime iDataDo, string iPrefiks, bool iZamowieniaNieZrealizowane, int iKontrId, int iUtworzylId)
         {
             return _polaczenie.ZwrocWiersze("select z.zam_id, z.nr_zamowienia, z.data::date::text, z.kontr_id, k.skrot, z.uzyt_id, a.prefiks || '.' || a.indeks, p.ilosc::text, p.ilosc_potw::text, z.status " +
@@ -105,21 +103,21 @@ namespace SelroTro.MotoDB
                 "left join baza_rabatowa b on b.baza = g.baza order by k.skrot, g.baza");
         }
 
-        /// <summary>Rabaty i minimalne marże kontrahentów w pozycjach słownika kształtowania cen, z nazwami poziomów.</summary>
+        /// <summary>Rabaty kontrahentów w pozycjach słownika kształtowania cen.</summary>
         public DataTable RaportRabatyKsztaltowanie()
         {
             return _polaczenie.ZwrocTabele("select g.kontr_id, k.skrot, g.nr_grupy, b.nazwa, s.nazwa as podgrupa, r.nazwa as rotacja, c.nazwa as przedzial, g.wartosc, g.min_marza, g.dla_wszystkich " +
                 "from kontrahent_grupa_rabatowa g join kontrahent k using (kontr_id) " + Poziomy + "order by k.skrot, 3, g.id_podgrupy, g.id_rotacji, g.id_przedzialu");
         }
 
-        /// <summary>Słownik kształtowania cen: wartość i minimalna marża pozycji w każdym profilu.</summary>
+        /// <summary>Słownik kształtowania cen w profilach.</summary>
         public DataTable RaportRabatyKsztaltowanieSlowniki()
         {
             return _polaczenie.ZwrocTabele("select g.nr_grupy, b.nazwa, s.nazwa as podgrupa, r.nazwa as rotacja, c.nazwa as przedzial, g.nr_profilu, f.nazwa as profil, g.wartosc, g.min_marza " +
                 "from slowniki_grupy_rabatowe g join profil_rabatowy f on f.nr_prof = g.nr_profilu " + Poziomy + "order by 1, g.id_podgrupy, g.id_rotacji, g.id_przedzialu, 6");
         }
 
-        /// <summary>Kontrahenci z blokadą (0: wszyscy, każda filia), kiedy i kto ich zablokował, i ich niespłacone wierzytelności.</summary>
+        /// <summary>Kontrahenci z blokadą: kiedy i kto ją nadał, niespłacone wierzytelności.</summary>
         public DataTable RaportZablokowaniKontrahenci(int kontr_id, int filia_id)
         {
             return _polaczenie.ZwrocTabele("select k.kontr_id, k.skrot, k.nazwa, k.fiks, k.filia_id, h.data as data_blokady, h.uzyt_id, (select coalesce(sum(w.kwota - w.zaplacono), 0) " +
@@ -128,7 +126,6 @@ namespace SelroTro.MotoDB
                 kontr_id, filia_id);
         }
 
-        /// <summary>Kontrahenci do wyboru w raporcie zablokowanych: ci z blokadą.</summary>
         public DataTable KontrDoRapZablokKontr()
         {
             return _polaczenie.ZwrocTabele("select kontr_id, skrot, nazwa from kontrahent where blokada = 'T' order by skrot");
@@ -147,7 +144,6 @@ namespace SelroTro.MotoDB
             return GetContractorMotoProfitHistory(0, dateFrom);
         }
 
-        /// <summary>Kody uprawnień użytkowników (tylko aktywnych) w filiach (0: wszystkich).</summary>
         public DataTable RaportUprawnieniaUzytkownikow(bool TylkoAktywni, int filiaId)
         {
             return _polaczenie.ZwrocTabele("select u.uzyt_id, u.login, u.imie, u.nazwisko, u.aktywny, p.filia_id, f.skrot as filia, p.kod, d.nazwa from uprawnienie_uzytkownika p join uzytkownik u using (uzyt_id) " +
@@ -155,7 +151,7 @@ namespace SelroTro.MotoDB
                 TylkoAktywni, filiaId);
         }
 
-        /// <summary>Kody GTU dokumentów z okresu: rodzajDok 'Z' zakupu (doc_type 'FZ', dokument magazynowy), inny sprzedaży.</summary>
+        /// <summary>Kody GTU dokumentów: rodzajDok 'Z' zakupu (doc_type 'FZ'), inny sprzedaży.</summary>
         public DataTable RaportKodyGTUNaDokumentach(DateTime dataOd, DateTime dataDo, char rodzajDok)
         {
             return _polaczenie.ZwrocTabele("select g.dok_id, g.doc_type, coalesce(d.nr_dokumentu, m.numer) as numer, coalesce(d.data, m.data) as data, k.skrot, string_agg(g.kod, ',' order by g.kod) as kody " +
@@ -164,7 +160,7 @@ namespace SelroTro.MotoDB
                 dataOd, dataDo, rodzajDok.ToString());
         }
 
-        /// <summary>Artykuły prefiksu z kodem GTU i MPP: tylko o kodach gtuCodes (puste: każdym), MPP, z kodem, ze stanem w magazynie filtra (0: wszystkich) ponad 0.</summary>
+        /// <summary>Artykuły z kodem GTU i MPP; filtry: kody gtuCodes (puste: każde), MPP, z kodem, stan &gt; 0.</summary>
         public DataTable GetGtuMppArticles(ArticleGtuMppFilter filters, List<GTUKod> gtuCodes, bool mpp, bool hasGtu, bool articlesWithMoreThanZeroQuantit)
         {
             return _polaczenie.ZwrocTabele("select * from (select a.art_id, a.prefiks, a.indeks, a.nazwa, a.gtu, a.mpp, coalesce((select sum(s.stan) from stan_magazynowy s where s.art_id = a.art_id " +
