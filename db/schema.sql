@@ -1654,3 +1654,6 @@ create table if not exists obroty_reg_usl (data date not null, rodzaj char(1) no
     ilosc numeric(14,3) not null, primary key (data, rodzaj));
 create table if not exists magazyn_wartosc (filia_id int not null, nr_mag int not null, data date not null, netto numeric(14,2) not null,
     ilosc numeric(14,3) not null, primary key (filia_id, nr_mag, data));
+
+-- WSRaport: an article's GTU code (gtu_definicja rodzaj 'A') and split-payment flag (mpp 'T') for the GTU/MPP report
+alter table artykul add column if not exists gtu varchar(20), add column if not exists mpp char(1) not null default 'N';
