@@ -1325,5 +1325,26 @@ namespace SelroTro.MotoDB
                 "from dokument_magazynowy m join dokmag_pozycja p using (dokmag_id) join artykul a using (art_id) left join dokument d on d.dok_id = m.doksp_id " +
                 "where m.rodzaj = 'WZ' and @p0 in (m.numer, d.nr_dokumentu) order by p.pozmag_id", numerDok);
         }
+
+        #region Raporty dokumentów i zakupów
+        /// <summary>Dokumenty sprzedaży (wystawione) i magazynowe rodzaju rodzaj_dok (puste: każdego): id|rodzaj|numer|data|skrot|wartosc; rodzaj_filtra 1: skrót
+        /// kontrahenta zaczyna się od filtr, 2: numer zawiera filtr, inny: bez filtru. baza (archiwum): ta sama baza.</summary>
+        public string[] RaportDokumenty(string filtr, int rodzaj_filtra, DateTime data_od, DateTime data_do, string rodzaj_dok, int baza)
+        {
+            return _polaczenie.ZwrocWiersze("select x.id, x.rodzaj, x.numer, x.data::text, k.skrot, x.wartosc::text from (select dok_id as id, typ as rodzaj, nr_dokumentu as numer, data, kontr_id, " +
+                "(select round(sum(ilosc * cena), 2) from dokument_pozycja where dok_id = d.dok_id) as wartosc from dokument d where w_przygotowaniu = 'N' union all select dokmag_id, rodzaj, " +
+                "numer, data, kontr_id, (select round(sum(ilosc * cena), 2) from dokmag_pozycja where dokmag_id = m.dokmag_id) from dokument_magazynowy m) x left join kontrahent k using (kontr_id) " +
+                "where x.data between @p0::date and @p1::date and coalesce(@p4, '') in ('', x.rodzaj) and case @p3 when 1 then k.skrot ilike @p2 || '%' when 2 then x.numer ilike '%' || @p2 || '%' " +
+                "else true end order by x.data, x.numer", data_od, data_do, filtr, rodzaj_filtra, rodzaj_dok);
+        }
+
+        /// <summary>Zakupy (PZ) i zwroty do dostawcy (WZD bez braków) kontrahenta (0: wszystkich), przy regeneracje tylko regeneracji: "zakupy|zwroty" netto.</summary>
+        public string RaportZakupyZwroty(int kontr_id, DateTime data_od, DateTime data_do, bool regeneracje)
+        {
+            return (string)_polaczenie.ZwrocWartosc("select concat(round(coalesce(sum(p.ilosc * p.cena) filter (where m.rodzaj = 'PZ'), 0), 2), '|', round(coalesce(sum(p.ilosc * p.cena) " +
+                "filter (where m.rodzaj = 'WZD'), 0), 2)) from dokument_magazynowy m join dokmag_pozycja p using (dokmag_id) join artykul a using (art_id) where m.rodzaj in ('PZ', 'WZD') " +
+                "and m.braki = 'N' and @p0 in (0, m.kontr_id) and m.data between @p1::date and @p2::date and (not @p3 or a.regeneracja = 'T')", kontr_id, data_od, data_do, regeneracje);
+        }
+        #endregion
     }
 }
