@@ -10,12 +10,11 @@ namespace SelroTro.MotoDB.Reports
     {
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
 
-        /// <summary>{ netto, marża, liczba dokumentów } sprzedaży dnia w filii (0: wszystkich).</summary>
+        /// <summary>{ netto, marża, liczba dokumentów } dnia w filii (0: wszystkich).</summary>
         public decimal[] ReturnDailyTurnover(DateTime date, int branchId)
         {
-            return (decimal[])_polaczenie.ZwrocWartosc("select array[coalesce(round(sum(p.ilosc * p.cena), 2), 0), coalesce(round(sum(" + SVRaport.Marza + "), 2), 0), " +
-                "count(distinct d.dok_id)] from dokument d join dokument_pozycja p using (dok_id) join artykul a using (art_id) where " + SVRaport.Obrot +
-                " and @p2 in (0, d.filia_id)", date, date, branchId);
+            return (decimal[])_polaczenie.ZwrocWartosc("select array[coalesce(" + SVRaport.Netto + ", 0), coalesce(round(sum(" + SVRaport.Marza + "), 2), 0), count(distinct d.dok_id)]" +
+                SVRaport.Pozycje + " and @p2 in (0, d.filia_id)", date, date, branchId);
         }
     }
 }
