@@ -1,11 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System;
 using ProfiBiznesRynkowy.Dostawy.Queries.Queries;
 using SelroTro.MotoCls;
-using SelroTro.MotoDB.Reports.ProductGroupSales.Models.Enums;
 using SelroTro.MotoDB.Reports;
+using SelroTro.MotoDB.Reports.ProductGroupSales.Models.Enums;
 using SelroTro.MotoDB.Temp;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 using SelroTro.Ogolne.Enums;
