@@ -1368,20 +1368,6 @@ create table if not exists pozycja_przyg_skasowana (
     uzyt_id int,
     czas timestamp not null default now()
 );
--- stock-taking entries of a stock-taking document (a Minus R in dokument_magazynowy): ilosc is taken off the stock of nr_mag
-create table if not exists remanent_pozycja (
-    poz_id serial primary key,
-    dokmag_id int not null references dokument_magazynowy on delete cascade,
-    art_id int not null references artykul,
-    nr_mag int not null,
-    ilosc numeric(12,3) not null,
-    cena numeric(12,2) not null default 0,
-    nr_waluty int not null default 1,
-    sztywna_cena char(1) not null default 'N',
-    nazwa varchar(200),
-    uzyt_id int,
-    czas timestamp not null default now()
-);
 
 -- WSSprzedaz: deleting WZs and WZ positions, corrections, "-R" documents
 -- deleted WZ positions are kept by the trigger in dokmag_pozycja_usunieta (powod: the reason given); kurs, id_tabeli_kursu: the

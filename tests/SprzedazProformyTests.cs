@@ -64,7 +64,7 @@ public class SprzedazProformyTests
             "unitPrice userId summaryType branchId bookingId currencyId isFixedPrice name", a, poz, m, przed, po, "2.5", 0, 0, 0, dok, 1, 84, "n"))));
         string nowa = Zmien(0, 0, 3), id = nowa.Split(' ')[0];
         Assert.Equal(($"{id} 3.000 7.000", $"{id} 5.000 5.000", "", "5.000 T n 5.000"), (nowa, Zmien(int.Parse(id), 3, 5), Zmien(int.Parse(id), 3, 1),
-            S($"select concat_ws(' ', ilosc, sztywna_cena, nazwa, (select stan from stan_magazynowy where art_id = {a} and nr_mag = {m})) from remanent_pozycja where poz_id = {id}")));
+            S($"select concat_ws(' ', ilosc, sztywna_cena, nazwa, (select stan from stan_magazynowy where art_id = {a} and nr_mag = {m})) from dokmag_pozycja where pozmag_id = {id}")));
     }
 
     [Fact]

@@ -971,12 +971,13 @@ namespace SelroTro.MotoDB
         public string[] UpdateStockTakingDocumentEntryStocks(int articleId, int entryId, int depotId, decimal quantityBefore, decimal quantityAfter, decimal unitPrice,
             int userId, int summaryType, int branchId, int bookingId, int currencyId, char isFixedPrice, string name)
         {
-            return (string[])_polaczenie.ZwrocWartosc("with u as (update remanent_pozycja set ilosc = @p4, cena = @p5, uzyt_id = @p6, nr_waluty = @p10, sztywna_cena = @p11, " +
-                "nazwa = nullif(@p12, ''), czas = now() where poz_id = @p1 and dokmag_id = @p9 and ilosc = @p3 returning poz_id, art_id, nr_mag, ilosc, @p3 as przed), " +
-                "i as (insert into remanent_pozycja (dokmag_id, art_id, nr_mag, ilosc, cena, nr_waluty, sztywna_cena, nazwa, uzyt_id) " +
-                "select @p9, @p0, @p2, @p4, @p5, @p10, @p11, nullif(@p12, ''), @p6 where @p1 <= 0 returning poz_id, art_id, nr_mag, ilosc, 0 as przed), " +
-                "r as (select * from u union all select * from i), s as (insert into stan_magazynowy as s (art_id, nr_mag, stan) select art_id, nr_mag, przed - ilosc from r " +
-                "on conflict (art_id, nr_mag) do update set stan = s.stan + excluded.stan returning stan) select array[r.poz_id::text, r.ilosc::text, s.stan::text] from r, s",
+            return (string[])_polaczenie.ZwrocWartosc("with u as (update dokmag_pozycja set ilosc = @p4, cena = @p5, zmienil = @p6, sztywna_cena = @p11, " +
+                "nazwa = nullif(@p12, '') where pozmag_id = @p1 and dokmag_id = @p9 and ilosc = @p3 returning pozmag_id, art_id, ilosc, @p3 as przed), " +
+                "i as (insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena, sztywna_cena, nazwa, zmienil) " +
+                "select @p9, @p0, @p4, @p5, @p11, nullif(@p12, ''), @p6 where @p1 <= 0 returning pozmag_id, art_id, ilosc, 0 as przed), " +
+                "r as (select * from u union all select * from i), h as (update dokument_magazynowy set nr_waluty = @p10 where dokmag_id = @p9 and exists (select from r)), " +
+                "s as (insert into stan_magazynowy as s (art_id, nr_mag, stan) select art_id, @p2, przed - ilosc from r " +
+                "on conflict (art_id, nr_mag) do update set stan = s.stan + excluded.stan returning stan) select array[r.pozmag_id::text, r.ilosc::text, s.stan::text] from r, s",
                 articleId, entryId, depotId, quantityBefore, quantityAfter, unitPrice, userId, summaryType, branchId, bookingId, currencyId,
                 isFixedPrice == 'T' ? "T" : "N", name) ?? new string[0];
         }
