@@ -12,13 +12,11 @@ namespace SelroTro.ProfiBiznesWS
     using SelroTro.MotoDB.Reports.ProductGroupSales.Models.Enums;
     using SelroTro.MotoDB.ResponseObjects;
     using SelroTro.MotoDB.Temp;
-    using SelroTro.Ogolne.Consts;
     using SelroTro.Ogolne.Dto.Raporty.Params;
     using SelroTro.Ogolne.Enums;
     using SelroTro.Ogolne.Models.Reports;
     using ProfiBiznesRynkowy.Dostawy.DTO;
     using ProfiBiznesRynkowy.Dostawy.Queries.Queries;
-    using PBR.Contest.Repository.Model;
 
     /// <summary>
     /// Every web method in this class follows one pattern: it checks authorisation first and

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSRaport.cs" Class="SelroTro.ProfiBiznesWS.WSRaport" %>
