@@ -1644,3 +1644,8 @@ create table if not exists remanent_skan (rskan_id serial primary key, rs_id int
 create table if not exists remanent_bledny_kod (id serial primary key, art_id int, kod varchar(50), uzyt_id int, powod text, nr_mag int,
     czas timestamp not null default now());
 alter table dokmag_pozycja add column if not exists sztywna_cena char(1) not null default 'N';
+
+-- WSTerminal: delivery put-away, location moves, WZ picking. skanowanie_dostawy.lok_id: the location the scanned goods were put on;
+-- dokument_magazynowy.terminal_uzyt_id: who holds the terminal lock (blokada_terminal 'T') of a WZ
+alter table skanowanie_dostawy add column if not exists lok_id int;
+alter table dokument_magazynowy add column if not exists terminal_uzyt_id int;

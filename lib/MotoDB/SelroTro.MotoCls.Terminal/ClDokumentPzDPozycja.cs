@@ -1,7 +1,7 @@
 namespace SelroTro.MotoCls.Terminal
 {
     /// <summary>
-    /// Pozycja dokumentu dostawy (PZD) z ilością przyjętą już na PZ.
+    /// Pozycja dokumentu dostawy (PZD) z ilością przyjętą już na PZ; na terminalu z ilością zeskanowaną (rozłożoną), rekordem magazynowym i lokalizacją domyślną.
     /// </summary>
     public class ClDokumentPzDPozycja
     {
@@ -20,5 +20,13 @@ namespace SelroTro.MotoCls.Terminal
         public decimal IloscPrzyjeta { get; set; }
 
         public decimal Cena { get; set; }
+
+        public int DokspId { get; set; }
+
+        public int MagId { get; set; }
+
+        public decimal IloscZeskanowana { get; set; }
+
+        public string Lokalizacja { get; set; }
     }
 }

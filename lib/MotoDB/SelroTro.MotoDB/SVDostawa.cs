@@ -893,5 +893,25 @@ namespace SelroTro.MotoDB
         }
 
         #endregion
+    
+
+        #region WSTerminal: rozkładanie dostaw PZD
+
+        /// <summary>
+        /// Skan pozycji dostawy do komisu na lokalizację komisową magazynu artykułu (rekord magId): skanowanie_dostawy z komis 'T' i lok_id,
+        /// dolicza się do stanu lokalizacji (historia 'D'); zwraca ilość, wyjątek - lokalizacja niekomisowa albo spoza magazynu.
+        /// </summary>
+        public decimal PrzypiszDostaweKomis(int magId, int lokalizacjaId, int pozId, decimal iloscSkan, int uzytId)
+        {
+            if (_polaczenie.WykonajPolecenie("with s as (insert into skanowanie_dostawy (pozmag_id, ilosc, komis, uzyt_id, lok_id) select p.pozmag_id, @p3, 'T', @p4, l.lok_id " +
+                "from dokmag_pozycja p join stan_magazynowy m on m.mag_id = @p0 and m.art_id = p.art_id join lokalizacja l on l.lok_id = @p1 and l.nr_mag = m.nr_mag " +
+                "and l.komis = 'T' where p.pozmag_id = @p2 returning pozmag_id), l as (insert into artykul_lokalizacja (art_id, lok_id, stan) select p.art_id, @p1, @p3 " +
+                "from s join dokmag_pozycja p using (pozmag_id) on conflict (art_id, lok_id) do update set stan = artykul_lokalizacja.stan + excluded.stan returning art_id) " +
+                "insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, @p1, @p3, @p4, 'D' from l", magId, lokalizacjaId, pozId, iloscSkan, uzytId) == 0)
+                throw new Ogolne.Exceptions.BusinessLogicException("To nie jest lokalizacja komisowa magazynu artykułu");
+            return iloscSkan;
+        }
+
+        #endregion
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using SelroTro.MotoCls;
+using SelroTro.MotoCls.Terminal;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 using SelroTro.Ogolne.Abstractions.Articles;
 using SelroTro.Ogolne.Models;
@@ -834,5 +835,318 @@ namespace SelroTro.MotoDB
             tabela.TableName = "DokumentyOczekujace";
             return tabela;
         }
+
+        #region WSTerminal: rozkładanie dostaw PZD, lokalizacje i przesunięcia, zbieranie WZ
+
+        private const string NaglowekPzd = "select d.dokmag_id, d.numer, d.data, d.kontr_id, k.skrot, d.nr_fak_dostawcy, d.komisowa from dokument_magazynowy d " +
+            "left join kontrahent k using (kontr_id) where d.rodzaj = 'PZD' and d.status <> 'A' and d.filia_id = @p0 and ";
+
+        private static ClDokumentyPzdNaglowek[] NaglowkiPzd(DataTable t)
+        {
+            return t.Rows.Cast<DataRow>().Select(w => new ClDokumentyPzdNaglowek { DokspId = (int)w[0], Numer = w[1] as string, Data = (DateTime)w[2],
+                KontrId = w[3] as int? ?? 0, Dostawca = w[4] as string, NumerFakturyDostawcy = w[5] as string, Komis = (string)w[6] == "T" }).ToArray();
+        }
+
+        /// <summary>
+        /// Dostawy PZD filii jeszcze niesprawdzone w magazynie (dostawa_sprawdzona 'M').
+        /// </summary>
+        public ClDokumentyPzdNaglowek[] ZwrocDokumentyPzDdoRozlozenia(int filiaId)
+        {
+            return NaglowkiPzd(_polaczenie.ZwrocTabele(NaglowekPzd + "not exists (select 1 from dostawa_sprawdzona s where s.dokmag_id = d.dokmag_id " +
+                "and s.mag_pm = 'M') order by d.data, d.dokmag_id", filiaId));
+        }
+
+        /// <summary>
+        /// Dostawy PZD filii w kolejce terminali (do_skanowania 'T'), jeszcze nie zeskanowane zbiorczo.
+        /// </summary>
+        public ClDokumentyPzdNaglowek[] ZwrocDokumentyPzDdoRozlozeniaTrybZbiorczy(int filiaId)
+        {
+            return NaglowkiPzd(_polaczenie.ZwrocTabele(NaglowekPzd + "d.do_skanowania = 'T' and d.skanowany = 'N' order by d.data, d.dokmag_id", filiaId));
+        }
+
+        /// <summary>
+        /// Dostawa PZD filii o numerze albo numerze faktury dostawcy z kodu kreskowego (najnowsza); null - brak.
+        /// </summary>
+        public ClDokumentyPzdNaglowek ZwrocNaglowekPzdDokumentuSprzedazy(string kodKreskowy, int filiaId)
+        {
+            return NaglowkiPzd(_polaczenie.ZwrocTabele(NaglowekPzd + "@p1 in (d.numer, d.nr_fak_dostawcy) order by d.dokmag_id desc limit 1", filiaId, kodKreskowy)).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Najstarsza niesprawdzona dostawa PZD filii z niedoskanowaną pozycją artykułu; null - brak.
+        /// </summary>
+        public ClDokumentyPzdNaglowek ZwrocNaglowekPzdDokumentuSprzedazyPoArtId(int artId, int filiaId)
+        {
+            return NaglowkiPzd(_polaczenie.ZwrocTabele(NaglowekPzd + "exists (select 1 from dostawa_skan s where s.dokmag_id = d.dokmag_id and s.art_id = @p1 " +
+                "and s.zeskanowano < s.ilosc) and not exists (select 1 from dostawa_sprawdzona s where s.dokmag_id = d.dokmag_id and s.mag_pm = 'M') " +
+                "order by d.data, d.dokmag_id limit 1", filiaId, artId)).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Pozycje dostaw (pozycje "s.pozmag_id, s.dokmag_id" albo zbiorczo na artykuł "0, 0") z ilością zeskanowaną, rekordem magazynowym
+        /// i lokalizacją domyślną artykułu w magazynie @p0; po "where" warunek.
+        /// </summary>
+        private ClDokumentPzDPozycja[] PozycjePzd(string pozycje, string warunek, params object[] p)
+        {
+            return _polaczenie.ZwrocTabele("select " + pozycje + ", s.art_id, s.prefiks, s.indeks, s.nazwa, sum(s.ilosc), sum(s.zeskanowano), m.mag_id, (select l.nazwa " +
+                "from artykul_lokalizacja al join lokalizacja l using (lok_id) where al.art_id = s.art_id and l.nr_mag = @p0 order by al.domyslna desc, l.kolejnosc limit 1) " +
+                "from dostawa_skan s join dokument_magazynowy d on d.dokmag_id = s.dokmag_id left join stan_magazynowy m on m.art_id = s.art_id and m.nr_mag = @p0 where " +
+                warunek + " group by 1, 2, 3, 4, 5, 6, m.mag_id order by 1, 4, 5", p).Rows.Cast<DataRow>().Select(w => new ClDokumentPzDPozycja
+            {
+                PozId = (int)w[0], DokspId = (int)w[1], ArtId = (int)w[2], Prefiks = w[3] as string, Indeks = w[4] as string, Nazwa = w[5] as string,
+                Ilosc = (decimal)w[6], IloscZeskanowana = (decimal)w[7], MagId = w[8] as int? ?? 0, Lokalizacja = w[9] as string
+            }).ToArray();
+        }
+
+        public ClDokumentPzDPozycja[] ZwrocPozycjePzDdoRozlozenia(int dokspId, int nrMagazynu)
+        {
+            return PozycjePzd("s.pozmag_id, s.dokmag_id", "s.dokmag_id = @p1", nrMagazynu, dokspId);
+        }
+
+        private const string Zbiorcze = "d.rodzaj = 'PZD' and d.do_skanowania = 'T' and d.skanowany = 'N' and d.filia_id = (select filia_id from magazyn where nr_mag = @p0)";
+
+        public ClDokumentPzDPozycja[] ZwrocPozycjePzDdoRozlozeniaTrybZbiorczy(int nrMagazynu)
+        {
+            return PozycjePzd("0, 0", Zbiorcze, nrMagazynu);
+        }
+
+        public ClDokumentPzDPozycja[] ZwrocPozycjePzDdoRozlozeniaTrybZbiorczySzczegolowo(int nrMagazynu)
+        {
+            return PozycjePzd("s.pozmag_id, s.dokmag_id", Zbiorcze, nrMagazynu);
+        }
+
+        /// <summary>
+        /// Skan artykułu dostawy kładziony na lokalizację: trafia na pierwszą niedoskanowaną pozycję artykułu (skanowanie_dostawy z lok_id)
+        /// i dolicza się do stanu lokalizacji (historia 'D'); false - artykułu nie ma w dostawie.
+        /// </summary>
+        public bool ZapiszSkanPozycjiDostawy(int dokspId, int artId, decimal ilosc, int uzytId, int lokalizacjaId, int magId, int nrMagazynu)
+        {
+            return _polaczenie.WykonajPolecenie("with s as (insert into skanowanie_dostawy (pozmag_id, ilosc, uzyt_id, lok_id) select pozmag_id, @p2, @p3, @p4 " +
+                "from dostawa_skan where dokmag_id = @p0 and art_id = @p1 order by zeskanowano >= ilosc, pozmag_id limit 1 returning pozmag_id), " + NaLokalizacje +
+                "select @p1, @p4, @p2 from s" + PoNaLokalizacji, dokspId, artId, ilosc, uzytId, lokalizacjaId) == 1;
+        }
+
+        /// <summary>
+        /// Dolicza ilość @p2 artykułu @p1 do stanu lokalizacji @p4 i zapisuje w historii jako 'D' (użytkownik @p3); przed select.
+        /// </summary>
+        private const string NaLokalizacje = "l as (insert into artykul_lokalizacja (art_id, lok_id, stan) ";
+        private const string PoNaLokalizacji = " on conflict (art_id, lok_id) do update set stan = artykul_lokalizacja.stan + excluded.stan returning art_id) " +
+            "insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, @p4, @p2, @p3, 'D' from l";
+
+        /// <summary>
+        /// Dolicza ilość artykułu rekordu magazynowego do stanu lokalizacji jego magazynu; zwraca ją, wyjątek - lokalizacja z innego magazynu.
+        /// </summary>
+        public decimal AssignArticleLocation(int locationId, int articleDepotId, decimal quantityToAssign, int userId)
+        {
+            if (_polaczenie.WykonajPolecenie("with " + NaLokalizacje + "select s.art_id, o.lok_id, @p2 from stan_magazynowy s join lokalizacja o on o.nr_mag = s.nr_mag " +
+                "where s.mag_id = @p1 and o.lok_id = @p4" + PoNaLokalizacji, 0, articleDepotId, quantityToAssign, userId, locationId) == 0)
+                throw new Ogolne.Exceptions.BusinessLogicException("Lokalizacja nie należy do magazynu artykułu");
+            return quantityToAssign;
+        }
+
+        public ProfiBiznesRynkowy.Depot.Definitions.Dto.ArticleDepotLocationDto[] QueryArticleDepotLocations(int articleDepotId)
+        {
+            return LokalizacjeTerminal("al.lok_id is not null", articleDepotId).Select(l => new ProfiBiznesRynkowy.Depot.Definitions.Dto.ArticleDepotLocationDto
+            {
+                LocationId = l.LokalizacjaId, LocationName = l.Nazwa, Quantity = l.Stan, IsDefault = l.Domyslna
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// Lokalizacje ze stanem na nich artykułu rekordu magazynowego @p0 (0 i MagId 0 poza jego magazynem); po "where" warunek (al: artykuł na lokalizacji).
+        /// </summary>
+        private ClLokalizacja[] LokalizacjeTerminal(string warunek, params object[] p)
+        {
+            return _polaczenie.ZwrocTabele("select l.lok_id, l.nazwa, l.kod_kreskowy, l.komis, s.mag_id, coalesce(al.stan, 0), al.domyslna from lokalizacja l " +
+                "left join stan_magazynowy s on s.nr_mag = l.nr_mag and s.mag_id = @p0 left join artykul_lokalizacja al on al.art_id = s.art_id and al.lok_id = l.lok_id " +
+                "where " + warunek + " order by al.domyslna desc, l.kolejnosc, l.nazwa", p).Rows.Cast<DataRow>().Select(w => new ClLokalizacja
+            {
+                LokalizacjaId = (int)w[0], Nazwa = w[1] as string, KodKreskowy = w[2] as string, Komis = (string)w[3] == "T", MagId = w[4] as int? ?? 0,
+                Stan = (decimal)w[5], Domyslna = w[6] as string == "T"
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// Lokalizacje, na których leży artykuł rekordu magazynowego.
+        /// </summary>
+        public ClLokalizacja[] ZwrocLokalizacjeArtykuluTerminal(int magId)
+        {
+            return LokalizacjeTerminal("al.lok_id is not null", magId);
+        }
+
+        /// <summary>
+        /// Lokalizacja docelowa przesunięcia artykułu ze źródłowej: inna jego lokalizacja (najpierw domyślna); null - nie ma.
+        /// </summary>
+        public ClLokalizacja ZwrocLokalizacjeDocelowaArtykuluTerminal(int magId, ClLokalizacja lokalizacjaZrodlowa)
+        {
+            return LokalizacjeTerminal("al.lok_id is not null and l.lok_id <> @p1", magId, lokalizacjaZrodlowa.LokalizacjaId).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Lokalizacje magazynu artykułu, na których go nie ma.
+        /// </summary>
+        public ClLokalizacja[] ZwrocLokalizacjeBezTegoTowaru(int magId)
+        {
+            return LokalizacjeTerminal("s.mag_id is not null and al.lok_id is null", magId);
+        }
+
+        /// <summary>
+        /// Lokalizacje artykułu ze stanem do zebrania (większym od 0).
+        /// </summary>
+        public ClLokalizacja[] ZwrocLokalizacjeWz(int magId)
+        {
+            return LokalizacjeTerminal("al.stan > 0", magId);
+        }
+
+        /// <summary>
+        /// Lokalizacja ze stanem artykułu na niej (0, gdy na niej nie leży); null - nie ma lokalizacji.
+        /// </summary>
+        public ClLokalizacja ZwrocDaneLokalizacjiArtykuluTerminal(int magId, int lokalizacjaId)
+        {
+            return LokalizacjeTerminal("l.lok_id = @p1", magId, lokalizacjaId).FirstOrDefault();
+        }
+
+        public ClLokalizacja ZwrocDaneLokalizacjiTerminal(int lokalizacjaId)
+        {
+            return ZwrocDaneLokalizacjiArtykuluTerminal(0, lokalizacjaId);
+        }
+
+        /// <summary>
+        /// Id lokalizacji magazynu o kodzie kreskowym; 0 - nie ma.
+        /// </summary>
+        public int ZwrocLokalizacjaIdNaPodstawieKodu(string kodKreskowyLokalizacji, int nrMagazynu)
+        {
+            return _polaczenie.ZwrocWartosc("select lok_id from lokalizacja where kod_kreskowy = @p0 and nr_mag = @p1", kodKreskowyLokalizacji, nrMagazynu) as int? ?? 0;
+        }
+
+        /// <summary>
+        /// Przenosi ilość artykułu między lokalizacjami jego magazynu (historia: 'S' źródłowej ze stanem przed, 'D' docelowej); zwraca ją,
+        /// wyjątek - za mały stan źródłowej albo docelowa spoza magazynu.
+        /// </summary>
+        public decimal TransferStockBetweenLocations(int articleDepotId, int sourceLocationId, int destinationLocationId, decimal quantity, int userId)
+        {
+            if (_polaczenie.WykonajPolecenie("with z as (update artykul_lokalizacja al set stan = al.stan - @p2 from stan_magazynowy s join lokalizacja o " +
+                "on o.nr_mag = s.nr_mag and o.lok_id = @p4 where s.mag_id = @p0 and al.art_id = s.art_id and al.lok_id = @p1 and al.stan >= @p2 and @p1 <> @p4 " +
+                "returning al.art_id, al.stan + @p2 as przed), h as (insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, @p1, przed, @p3, 'S' " +
+                "from z), " + NaLokalizacje + "select art_id, @p4, @p2 from z" + PoNaLokalizacji, articleDepotId, sourceLocationId, quantity, userId, destinationLocationId) == 0)
+                throw new Ogolne.Exceptions.BusinessLogicException("Za mały stan lokalizacji źródłowej albo zła lokalizacja docelowa");
+            return quantity;
+        }
+
+        /// <summary>
+        /// Ustawia stan artykułów artIds[i] na lokalizacjach lokalizacjeIds[i], na których leżą (historia 'S' ze stanem przed).
+        /// </summary>
+        public void ZmienStanCalkowityArtykulowDlaLokalizacji(int uzytId, int[] lokalizacjeIds, int[] magIds, int[] artIds, int nowyStanCalkowity)
+        {
+            _polaczenie.WykonajPolecenie("with z as (update artykul_lokalizacja n set stan = @p3 from artykul_lokalizacja o, unnest(@p1, @p2) x (lok_id, art_id) " +
+                "where o.lok_id = x.lok_id and o.art_id = x.art_id and n.lok_id = o.lok_id and n.art_id = o.art_id returning n.art_id, n.lok_id, o.stan) " +
+                "insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, lok_id, stan, @p0, 'S' from z", uzytId, lokalizacjeIds, artIds, nowyStanCalkowity);
+        }
+
+        /// <summary>
+        /// Blokada dokumentu do edycji (blokada_dokumentu, rodzaj 'W' WZ, 'D' PZD): "" gdy się udało, inaczej login trzymającego.
+        /// </summary>
+        public string ZablokujDokumentDoEdycji(int dokmagId, string rodzaj, int uzytId)
+        {
+            return new SVDokument().ZablokujDokumentDoEdycji(dokmagId, rodzaj, uzytId);
+        }
+
+        public void ZwolnijDokumentDoEdycji(int dokmagId, string rodzaj, int uzytId)
+        {
+            new SVDokument().ZwolnijDokumentDoEdycji(dokmagId, rodzaj, true, uzytId);
+        }
+
+        /// <summary>
+        /// Blokada WZ na terminalu (blokada_terminal, terminal_uzyt_id): "" gdy się udało (także gdy już ją miał), inaczej login trzymającego.
+        /// </summary>
+        public string ZalozBlokadaDokumentuWzTerminal(int dokmagId, int uzytId)
+        {
+            return Convert.ToString(_polaczenie.ZwrocWartosc("with u as (update dokument_magazynowy set blokada_terminal = 'T', terminal_uzyt_id = @p1 where dokmag_id = @p0 " +
+                "and (blokada_terminal = 'N' or terminal_uzyt_id = @p1) returning 1) select coalesce(u.login, '?') from dokument_magazynowy d left join uzytkownik u " +
+                "on u.uzyt_id = d.terminal_uzyt_id where d.dokmag_id = @p0 and not exists (select 1 from u)", dokmagId, uzytId));
+        }
+
+        public void ZdejmijBlokadaDokumentuWzTerminal(int dokmagId)
+        {
+            OdblokujWZNaTerminal(dokmagId);
+        }
+
+        /// <summary>
+        /// WZ magazynu do zebrania (wydanie o statusie @p3 - 1, 0: 0 i 1); filtr 1 pomija WZ zablokowane na terminalu przez innych.
+        /// </summary>
+        public ClDokumentyWzNaglowek[] ZwrocDokumentyWzDdoZebrania(int filiaId, int nrMagazynu, int uzytId, int filtr)
+        {
+            return _polaczenie.ZwrocTabele("select d.dokmag_id, d.numer, d.data, k.skrot, w.status, w.priorytet, case when d.blokada_terminal = 'T' then coalesce(u.login, '?') else '' end " +
+                "from wydanie w join dokument_magazynowy d using (dokmag_id) left join kontrahent k on k.kontr_id = d.kontr_id left join uzytkownik u on u.uzyt_id = d.terminal_uzyt_id " +
+                "where d.filia_id = @p0 and d.nr_mag = @p1 and d.status <> 'A' and w.status < 2 and (@p3 <> 1 or d.blokada_terminal = 'N' or d.terminal_uzyt_id = @p2) " +
+                "order by w.priorytet desc, w.wydanie_id", filiaId, nrMagazynu, uzytId, filtr).Rows.Cast<DataRow>().Select(w => new ClDokumentyWzNaglowek
+            {
+                DokmagId = (int)w[0], Numer = w[1] as string, Data = (DateTime)w[2], Kontrahent = w[3] as string, Status = (int)w[4], Priorytet = (int)w[5], Blokada = (string)w[6]
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// Nieanulowana WZ o numerze (albo id) z kodu kreskowego; 0 - nie ma.
+        /// </summary>
+        public int ZwrocDokmagIdWzNaPodstawieKoduKreskowego(string kodKreskowy)
+        {
+            return _polaczenie.ZwrocWartosc("select dokmag_id from dokument_magazynowy where rodzaj = 'WZ' and status <> 'A' and @p0 in (numer, dokmag_id::text) " +
+                "order by dokmag_id desc limit 1", kodKreskowy) as int? ?? 0;
+        }
+
+        /// <summary>
+        /// Pozycje WZ z ilością zebraną i lokalizacjami artykułu w magazynie WZ; lokalizacjaId (0: wszystkie) - tylko artykuły na niej,
+        /// komis - tylko leżące (true) albo nieleżące (false) na lokalizacji komisowej.
+        /// </summary>
+        public ClDokumentWzPozycja[] ZwrocPozycjeWzDoZebrania(int dokmagId, int lokalizacjaId, bool? komis = null)
+        {
+            return _polaczenie.ZwrocTabele("select p.pozmag_id, p.art_id, a.prefiks, a.indeks, a.nazwa, p.ilosc, coalesce((select sum(z.ilosc) from skanowanie_wz z " +
+                "where z.pozmag_id = p.pozmag_id), 0), m.mag_id, (select string_agg(l.nazwa, ',' order by l.kolejnosc, l.nazwa) from artykul_lokalizacja al join lokalizacja l " +
+                "using (lok_id) where al.art_id = p.art_id and l.nr_mag = d.nr_mag) from dokmag_pozycja p join dokument_magazynowy d using (dokmag_id) join artykul a " +
+                "on a.art_id = p.art_id left join stan_magazynowy m on m.art_id = p.art_id and m.nr_mag = d.nr_mag where p.dokmag_id = @p0 and (@p1 = 0 or exists " +
+                "(select 1 from artykul_lokalizacja al where al.art_id = p.art_id and al.lok_id = @p1)) and (@p2::boolean is null or @p2 = exists (select 1 " +
+                "from artykul_lokalizacja al join lokalizacja l using (lok_id) where al.art_id = p.art_id and l.nr_mag = d.nr_mag and l.komis = 'T')) order by 9, 3, 4",
+                dokmagId, lokalizacjaId, komis).Rows.Cast<DataRow>().Select(w => new ClDokumentWzPozycja
+            {
+                PozId = (int)w[0], ArtId = (int)w[1], Prefiks = w[2] as string, Indeks = w[3] as string, Nazwa = w[4] as string, Ilosc = (decimal)w[5],
+                IloscZebrana = (decimal)w[6], MagId = w[7] as int? ?? 0, Lokalizacje = w[8] as string
+            }).ToArray();
+        }
+
+        public ClDokumentWzPozycja[] ZwrocPozycjeWzDDoZebrania(int dokmagId, int lokalizacjaId, bool komis)
+        {
+            return ZwrocPozycjeWzDoZebrania(dokmagId, lokalizacjaId, komis);
+        }
+
+        /// <summary>
+        /// Lokalizacje magazynu WZ z artykułami jej pozycji jeszcze do zebrania: ile pozycji i ilość do zebrania.
+        /// </summary>
+        public ClLokalizacjaZagregowanaWz[] QueryAvailableDepotLocationsForDocument(int dokmagId)
+        {
+            return _polaczenie.ZwrocTabele("select l.lok_id, l.nazwa, count(*)::int, sum(r.reszta) from (select p.art_id, d.nr_mag, p.ilosc - coalesce((select sum(z.ilosc) " +
+                "from skanowanie_wz z where z.pozmag_id = p.pozmag_id), 0) as reszta from dokmag_pozycja p join dokument_magazynowy d using (dokmag_id) where p.dokmag_id = @p0) r " +
+                "join artykul_lokalizacja al on al.art_id = r.art_id join lokalizacja l on l.lok_id = al.lok_id and l.nr_mag = r.nr_mag where r.reszta > 0 " +
+                "group by l.lok_id order by l.kolejnosc, l.nazwa", dokmagId).Rows.Cast<DataRow>().Select(w => new ClLokalizacjaZagregowanaWz
+            {
+                LokalizacjaId = (int)w[0], Nazwa = w[1] as string, Pozycji = (int)w[2], Ilosc = (decimal)w[3]
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// Skan zebrania ilości pozycji WZ z lokalizacji (0: bez lokalizacji): zapis w skanowanie_wz i zdjęcie ze stanu lokalizacji (historia 'S');
+        /// zwraca ilość pozycji jeszcze do zebrania, wyjątek - ilość większa niż do zebrania albo niż stan lokalizacji.
+        /// </summary>
+        public decimal PerformDepotReleaseUsingScanner(int pozId, int magId, decimal ilosc, int uzytId, int lokalizacjaId)
+        {
+            return _polaczenie.ZwrocWartosc("with p as (select * from (select pozmag_id, art_id, ilosc - coalesce((select sum(ilosc) from skanowanie_wz z where z.pozmag_id = p.pozmag_id), 0) " +
+                "as reszta from dokmag_pozycja p where pozmag_id = @p0) p where reszta >= @p1), " +
+                "l as (update artykul_lokalizacja al set stan = al.stan - @p1 from p where al.art_id = p.art_id and al.lok_id = @p3 and al.stan >= @p1 " +
+                "returning al.art_id, al.stan + @p1 as przed), h as (insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, @p3, przed, @p2, 'S' from l), " +
+                "s as (insert into skanowanie_wz (pozmag_id, ilosc, uzyt_id) select pozmag_id, @p1, @p2 from p where @p3 = 0 or exists (select 1 from l) returning ilosc) " +
+                "select p.reszta - s.ilosc from p, s", pozId, ilosc, uzytId, lokalizacjaId) as decimal?
+                ?? throw new Ogolne.Exceptions.BusinessLogicException("Ilość większa niż do zebrania albo niż stan lokalizacji");
+        }
+
+        #endregion
     }
 }

@@ -1192,5 +1192,35 @@ namespace SelroTro.MotoDB
         }
 
         #endregion
+    
+
+        #region WSTerminal: zbieranie WZ
+
+        /// <summary>
+        /// Kończy skanowanie WZ (skanowany 'T', skanowal, zdjęta blokada terminala): niezebrane ilości zastępują niezgłoszone braki wydania
+        /// (wydanie_brak), wydanie ma status 2 (bez braków) albo 1.
+        /// </summary>
+        public MotoCls.Enums.EWynikKonczeniaWz ZakonczSkanowanieWZ(int dokmagId, int uzytId)
+        {
+            return (MotoCls.Enums.EWynikKonczeniaWz)(int)_polaczenie.ZwrocWartosc("with w as (select wydanie_id from wydanie where dokmag_id = @p0), r as (select p.pozmag_id, " +
+                "p.ilosc - coalesce((select sum(z.ilosc) from skanowanie_wz z where z.pozmag_id = p.pozmag_id), 0) as brak from dokmag_pozycja p where p.dokmag_id = @p0), " +
+                "x as (delete from wydanie_brak where wydanie_id in (select wydanie_id from w) and uwzgledniony = 'N'), b as (insert into wydanie_brak (wydanie_id, pozmag_id, " +
+                "ilosc, uzyt_id) select w.wydanie_id, r.pozmag_id, r.brak, @p1 from w, r where r.brak > 0), u as (update wydanie set status = case when exists (select 1 " +
+                "from r where brak > 0) then 1 else 2 end, weryfikowal = @p1, czas_statusu = now() where wydanie_id in (select wydanie_id from w)), d as (update " +
+                "dokument_magazynowy set skanowany = 'T', skanowal = @p1, blokada_terminal = 'N' where dokmag_id = @p0 and exists (select 1 from w)) " +
+                "select case when not exists (select 1 from w) then 2 when exists (select 1 from r where brak > 0) then 1 else 0 end", dokmagId, uzytId);
+        }
+
+        /// <summary>
+        /// Kończy skanowanie WZ bez braków: usuwa niezgłoszone braki wydania, wydanie ma status 2.
+        /// </summary>
+        public void ZakonczSkanowanieWZBezBrakow(int dokmagId)
+        {
+            _polaczenie.WykonajPolecenie("with x as (delete from wydanie_brak b using wydanie w where w.wydanie_id = b.wydanie_id and w.dokmag_id = @p0 and b.uwzgledniony = 'N'), " +
+                "u as (update wydanie set status = 2, czas_statusu = now() where dokmag_id = @p0) update dokument_magazynowy set skanowany = 'T', blokada_terminal = 'N' " +
+                "where dokmag_id = @p0", dokmagId);
+        }
+
+        #endregion
     }
 }
