@@ -1643,3 +1643,8 @@ create table if not exists magazyn_wartosc (filia_id int not null, nr_mag int no
 
 -- WSRaport: an article's GTU code (gtu_definicja rodzaj 'A') and split-payment flag (mpp 'T') for the GTU/MPP report
 alter table artykul add column if not exists gtu varchar(20), add column if not exists mpp char(1) not null default 'N';
+
+-- WSTerminal: delivery put-away, location moves, WZ picking. skanowanie_dostawy.lok_id: the location the scanned goods were put on;
+-- dokument_magazynowy.terminal_uzyt_id: who holds the terminal lock (blokada_terminal 'T') of a WZ
+alter table skanowanie_dostawy add column if not exists lok_id int;
+alter table dokument_magazynowy add column if not exists terminal_uzyt_id int;
