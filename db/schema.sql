@@ -1644,3 +1644,7 @@ create table if not exists remanent_skan (rskan_id serial primary key, rs_id int
 create table if not exists remanent_bledny_kod (id serial primary key, art_id int, kod varchar(50), uzyt_id int, powod text, nr_mag int,
     czas timestamp not null default now());
 alter table dokmag_pozycja add column if not exists sztywna_cena char(1) not null default 'N';
+-- WSRemanent: partial (per-location) inventory. remanent_lokalizacja: the location's inventory status (no row: 0 none,
+-- 1 in progress), the user who started it and when; reset when the location's inventory is closed or reverted.
+create table if not exists remanent_lokalizacja (lok_id int primary key references lokalizacja on delete cascade, status int not null default 0,
+    uzyt_id int, data timestamp not null default now());
