@@ -9,16 +9,15 @@ namespace SelroTro.RemanentRynek.Services
     {
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
 
-        /// <summary>Różnice policzonych pozycji lokalizacji idą na zamknięte +R/-R (po cenie migawki) i do stanów; migawka lokalizacji znika, stan wraca do 0.</summary>
+        /// <summary>Różnice policzonych pozycji lokalizacji idą na zamknięte +R/-R i do stanu; jej migawka i stan znikają.</summary>
         public void ClosePartialInventory(ClosePartialInventoryDTO c)
         {
-            _polaczenie.WykonajPolecenie("with r as (select art_id, r.nr_mag, policzono, policzono - stan d, cena, filia_id, case when policzono > stan then '+R' else '-R' end k " +
+            _polaczenie.WykonajPolecenie("with r as (select art_id, r.nr_mag, policzono - stan d, cena, filia_id, case when policzono > stan then '+R' else '-R' end k " +
                 "from remanent_snapshot r join magazyn m on m.nr_mag = r.nr_mag where lok_id = @p0 and policzono <> stan), " +
                 "dk as (insert into dokument_magazynowy (rodzaj, numer, filia_id, nr_mag, status, uzyt_id) select k, nastepny_numer(k, filia_id), filia_id, nr_mag, 'Z', @p1 " +
                 "from (select distinct k, filia_id, nr_mag from r) x returning dokmag_id, rodzaj), p as (insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena, nazwa) " +
                 "select dokmag_id, r.art_id, abs(d), cena, nazwa from r join dk on rodzaj = k join artykul a on a.art_id = r.art_id), s as (insert into stan_magazynowy (art_id, nr_mag, stan) " +
                 "select art_id, nr_mag, d from r on conflict (art_id, nr_mag) do update set stan = stan_magazynowy.stan + excluded.stan), " +
-                "l as (update artykul_lokalizacja al set stan = policzono from r where al.art_id = r.art_id and lok_id = @p0), " +
                 "u as (delete from remanent_snapshot where lok_id = @p0) delete from remanent_lokalizacja where lok_id = @p0", c.LocalisationId, c.UserId);
         }
 
