@@ -1648,3 +1648,8 @@ alter table artykul add column if not exists gtu varchar(20), add column if not 
 -- dokument_magazynowy.terminal_uzyt_id: who holds the terminal lock (blokada_terminal 'T') of a WZ
 alter table skanowanie_dostawy add column if not exists lok_id int;
 alter table dokument_magazynowy add column if not exists terminal_uzyt_id int;
+
+-- WSRemanent: partial (per-location) inventory. remanent_lokalizacja: the location's inventory status (no row: 0 none,
+-- 1 in progress), the user who started it and when; reset when the location's inventory is closed or reverted.
+create table if not exists remanent_lokalizacja (lok_id int primary key references lokalizacja on delete cascade, status int not null default 0,
+    uzyt_id int, data timestamp not null default now());

@@ -12,7 +12,6 @@ using SelroTro.MotoDB.Reports.EndOfInvetoryYear.Models;
 using SelroTro.MotoDB.Reports.EnedOfInvetoryYear;
 using SelroTro.Ogolne.Models;
 using SelroTro.MotoDB.Remanent.Abstract;
-using SelroTro.Ogolne.Dto.Magazyn;
 using SelroTro.Ogolne.Abstractions.Inventory;
 
 namespace SelroTro.ProfiBiznesWS

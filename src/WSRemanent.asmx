@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSRemanent.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSRemanent" %>
