@@ -1643,3 +1643,7 @@ create table if not exists magazyn_wartosc (filia_id int not null, nr_mag int no
 
 -- WSRaport: an article's GTU code (gtu_definicja rodzaj 'A') and split-payment flag (mpp 'T') for the GTU/MPP report
 alter table artykul add column if not exists gtu varchar(20), add column if not exists mpp char(1) not null default 'N';
+
+-- WSTerminal: label queue for the outside label-print program (one row per label: the article's barcode; status 'N' waiting)
+create table if not exists etykieta_wydruk (etyk_id serial primary key, uzyt_id int, art_id int not null, kod varchar(50) not null,
+    status char(1) not null default 'N', czas timestamp not null default now());

@@ -994,5 +994,15 @@ namespace SelroTro.MotoDB
         }
 
         #endregion
+
+        #region WSTerminal: wyszukiwanie artykułów
+        /// <summary>Artykuły prefiksu o indeksie od podanego początku: "art_id|mag_id|indeks|nazwa|stan w magazynie|stan w lokalizacji".</summary>
+        public string[] ZwrocArtykulyOPoczatkuIndeksu(int nrMagazynu, int lokalizacjaId, string prefiks, string indeks)
+        {
+            return _polaczenie.ZwrocWiersze("select a.art_id, s.mag_id, a.indeks, a.nazwa, coalesce(s.stan, 0)::text, coalesce(l.stan, 0)::text from artykul a " +
+                "left join stan_magazynowy s on s.art_id = a.art_id and s.nr_mag = @p0 left join artykul_lokalizacja l on l.art_id = a.art_id and l.lok_id = @p1 " +
+                "where a.prefiks = @p2 and a.indeks like @p3 || '%' order by a.indeks", nrMagazynu, lokalizacjaId, prefiks, indeks);
+        }
+        #endregion
     }
 }

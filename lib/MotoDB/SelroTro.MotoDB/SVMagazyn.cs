@@ -834,5 +834,25 @@ namespace SelroTro.MotoDB
             tabela.TableName = "DokumentyOczekujace";
             return tabela;
         }
+
+        #region WSTerminal: artykuł po kodzie kreskowym
+        private const string ArtykulPoKodzie = "select a.art_id, s.mag_id, a.prefiks, a.indeks, a.nazwa, coalesce(s.stan, 0)::text as stan, coalesce(l.stan, 0)::text from kod_kreskowy k join artykul a on a.art_id = k.art_id " +
+            "left join stan_magazynowy s on s.art_id = a.art_id and s.nr_mag = @p0 left join artykul_lokalizacja l on l.art_id = a.art_id and l.lok_id = @p1 where k.kod = @p2";
+
+        /// <summary>Artykuł o kodzie kreskowym ze stanem w magazynie; null, gdy kodu nie ma.</summary>
+        public MotoCls.Terminal.ClArtykul ZwrocPrefiksIndeksDlaKodKreskowy(string kodKreskowy, int nrMagazynu)
+        {
+            return _polaczenie.ZwrocTabele(ArtykulPoKodzie, nrMagazynu, 0, kodKreskowy).Rows.Cast<DataRow>().Select(w => new MotoCls.Terminal.ClArtykul
+            {
+                ArtId = (int)w["art_id"], MagId = w["mag_id"] as int? ?? 0, Prefiks = (string)w["prefiks"], Indeks = (string)w["indeks"], Nazwa = w["nazwa"] as string, Stan = Convert.ToDecimal(w["stan"], System.Globalization.CultureInfo.InvariantCulture)
+            }).FirstOrDefault();
+        }
+
+        /// <summary>Artykuł o kodzie kreskowym: "art_id|mag_id|prefiks|indeks|nazwa|stan w magazynie|stan w lokalizacji"; "", gdy kodu nie ma.</summary>
+        public string ZwrocDaneArtykuluDlaKodKreskowy(int nrMagazynu, int lokalizacjaId, string kodKreskowy)
+        {
+            return _polaczenie.ZwrocWiersze(ArtykulPoKodzie, nrMagazynu, lokalizacjaId, kodKreskowy).FirstOrDefault() ?? "";
+        }
+        #endregion
     }
 }

@@ -349,5 +349,19 @@ namespace SelroTro.MotoDB
             }).ToArray();
         }
         #endregion
+
+        #region WSTerminal: filie i magazyny
+        /// <summary>Filie: "filia_id|skrot".</summary>
+        public string[] ZwrocFilie()
+        {
+            return _polaczenie.ZwrocWiersze("select filia_id, skrot from filia order by filia_id");
+        }
+
+        /// <summary>Aktywne magazyny filii: "nr_mag|nazwa".</summary>
+        public string[] ZwrocMagazynyFilii(int filiaId)
+        {
+            return _polaczenie.ZwrocWiersze("select nr_mag, nazwa from magazyn where filia_id = @p0 and aktywny = 'T' order by nr_mag", filiaId);
+        }
+        #endregion
     }
 }

@@ -55,5 +55,39 @@ namespace SelroTro.MotoDB
                   "(select 1 from terminal_wersja where aplikacja = @p1 and nr_wersji = @p2 and wersja_id <> @p0) returning wersja_id",
                 wersjaId, aplikacja, nrWersji, sciezkaDoWersji, dataWersji.Date, zaktualizowano) ?? 0;
         }
+
+        #region WSTerminal: logowanie i aktualizacje
+        /// <summary>Aktywny użytkownik o identyfikatorze "UZ" + uzytkownik.kod_kreskowy: {uzyt_id, imie nazwisko, login}; puste pola, gdy go nie ma.</summary>
+        public string[] WeryfikujUzytkownikaMagazynu(string kodKreskowy)
+        {
+            var w = _polaczenie.ZwrocWiersze("select uzyt_id, concat_ws(' ', imie, nazwisko), login from uzytkownik where aktywny = 'T' and 'UZ' || kod_kreskowy = @p0", kodKreskowy);
+            return w.Length > 0 ? w[0].Split('|') : new[] { "", "", "" };
+        }
+
+        /// <summary>Folder plików wersji; null, gdy wersji nie ma.</summary>
+        public string ZwrocSciezkeDoWersji(int wersjaId)
+        {
+            return (string)_polaczenie.ZwrocWartosc("select sciezka from terminal_wersja where wersja_id = @p0", wersjaId);
+        }
+
+        /// <summary>Id najnowszej wersji aplikacji (data_wersji, potem wersja_id); 0, gdy nie ma żadnej.</summary>
+        public int ZwrocOstatniaWersja(string aplikacja)
+        {
+            return (int?)_polaczenie.ZwrocWartosc("select wersja_id from terminal_wersja where aplikacja = @p0 order by data_wersji desc nulls last, wersja_id desc limit 1", aplikacja) ?? 0;
+        }
+
+        /// <summary>Czy urządzenie nie zgłosiło jeszcze aktualizacji do najnowszej wersji aplikacji (wersjaId).</summary>
+        public bool SprawdzCzyJestNowaWersja(string nazwaUrzadzenia, string aplikacja, out int wersjaId)
+        {
+            wersjaId = ZwrocOstatniaWersja(aplikacja);
+            return wersjaId > 0 && _polaczenie.ZwrocWartosc("select 1 from terminal_aktualizacja where wersja_id = @p0 and pc = @p1", wersjaId, nazwaUrzadzenia) == null;
+        }
+
+        /// <summary>Zgłoszenie terminala o aktualizacji do wersji.</summary>
+        public void WstawInformacjeOAktualizacji(int wersjaId, string ip, string pc, string zaktualizowano)
+        {
+            _polaczenie.WykonajPolecenie("insert into terminal_aktualizacja (wersja_id, ip, pc, zaktualizowano) values (@p0, @p1, @p2, @p3)", wersjaId, ip, pc, zaktualizowano);
+        }
+        #endregion
     }
 }

@@ -187,5 +187,13 @@ namespace SelroTro.MotoDB
         {
             return _polaczenie.ZwrocWiersze("select numer || '|' || " + pola + " from uprawnienie order by numer");
         }
+
+        #region WSTerminal: logowanie
+        /// <summary>Czy użytkownik ma własny kod uprawnienia w filii.</summary>
+        public bool SprawdzUprawnienie(int uzyt_id, string kod, int filiaId)
+        {
+            return _polaczenie.ZwrocWartosc("select 1 from uprawnienie_uzytkownika where uzyt_id = @p0 and kod = @p1 and filia_id = @p2", uzyt_id, kod, filiaId) != null;
+        }
+        #endregion
     }
 }
