@@ -1653,3 +1653,7 @@ alter table dokument_magazynowy add column if not exists terminal_uzyt_id int;
 -- 1 in progress), the user who started it and when; reset when the location's inventory is closed or reverted.
 create table if not exists remanent_lokalizacja (lok_id int primary key references lokalizacja on delete cascade, status int not null default 0,
     uzyt_id int, data timestamp not null default now());
+
+-- WSTerminal: label queue for the outside label-print program (one row per label: the article's barcode; status 'N' waiting)
+create table if not exists etykieta_wydruk (etyk_id serial primary key, uzyt_id int, art_id int not null, kod varchar(50) not null,
+    status char(1) not null default 'N', czas timestamp not null default now());
