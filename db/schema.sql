@@ -1643,3 +1643,8 @@ create table if not exists magazyn_wartosc (filia_id int not null, nr_mag int no
 
 -- WSRaport: an article's GTU code (gtu_definicja rodzaj 'A') and split-payment flag (mpp 'T') for the GTU/MPP report
 alter table artykul add column if not exists gtu varchar(20), add column if not exists mpp char(1) not null default 'N';
+
+-- WSImportEksport: kinds of extra article numbers, ProfiAuto special prices, contractor phone and e-mail (ie-a)
+alter table artykul_numer add column if not exists rodzaj int not null default 0;
+alter table cena_specjalna add column if not exists profi_auto boolean not null default false;
+alter table kontrahent add column if not exists telefon varchar(50), add column if not exists email varchar(100);

@@ -994,5 +994,26 @@ namespace SelroTro.MotoDB
         }
 
         #endregion
+
+        #region Import cen specjalnych
+
+        /// <summary>
+        /// Ceny specjalne "prefiks.indeks|cena" dla każdego z kontrahentów w okresie (istniejące zastąpione); zwraca wiersze z nieznanym artykułem.
+        /// </summary>
+        public string[] ImportCenSpecjalnych(string[] lista, int[] listaKontr, System.DateTime dataOd, System.DateTime dataDo, bool profi_auto)
+        {
+            return _polaczenie.ZwrocWiersze("with r as (select w, a.art_id, replace(split_part(w, '|', 2), ',', '.') c from unnest(@p0) w left join artykul a on a.prefiks || '.' || a.indeks = split_part(w, '|', 1)), " +
+                "i as (insert into cena_specjalna (art_id, kontr_id, cena, data_od, data_do, profi_auto) select art_id, k, c::numeric, @p2, @p3, @p4 from r, unnest(@p1) k where art_id is not null " +
+                "on conflict (art_id, kontr_id) do update set cena = excluded.cena, data_od = excluded.data_od, data_do = excluded.data_do, profi_auto = excluded.profi_auto) " +
+                "select w from r where art_id is null", lista, listaKontr, dataOd, dataDo, profi_auto);
+        }
+
+        /// <summary>Usuwa ceny specjalne kontrahentów; false gdy nie mieli żadnej.</summary>
+        public bool UsunCenySpecjalne(int[] lista_kontr)
+        {
+            return _polaczenie.WykonajPolecenie("delete from cena_specjalna where kontr_id = any(@p0)", lista_kontr) > 0;
+        }
+
+        #endregion
     }
 }
