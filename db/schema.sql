@@ -1657,3 +1657,8 @@ create table if not exists remanent_lokalizacja (lok_id int primary key referenc
 -- WSTerminal: label queue for the outside label-print program (one row per label: the article's barcode; status 'N' waiting)
 create table if not exists etykieta_wydruk (etyk_id serial primary key, uzyt_id int, art_id int not null, kod varchar(50) not null,
     status char(1) not null default 'N', czas timestamp not null default now());
+
+-- WSImportEksport: kinds of extra article numbers, ProfiAuto special prices, contractor phone and e-mail (ie-a)
+alter table artykul_numer add column if not exists rodzaj int not null default 0;
+alter table cena_specjalna add column if not exists profi_auto boolean not null default false;
+alter table kontrahent add column if not exists telefon varchar(50), add column if not exists email varchar(100);
