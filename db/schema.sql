@@ -1643,3 +1643,8 @@ create table if not exists magazyn_wartosc (filia_id int not null, nr_mag int no
 
 -- WSRaport: an article's GTU code (gtu_definicja rodzaj 'A') and split-payment flag (mpp 'T') for the GTU/MPP report
 alter table artykul add column if not exists gtu varchar(20), add column if not exists mpp char(1) not null default 'N';
+
+-- WSImportEksport: CDN Optima sync queue read by the outside sync program: rodzaj K contractor, D document (typ_dok its
+-- kind), C cash report, R the report of a day (data); status N new (the program marks what it took)
+create table if not exists optima_kolejka (id serial primary key, rodzaj char(1) not null, obiekt_id int, typ_dok char(1), data date,
+    status char(1) not null default 'N', czas timestamp not null default now());
