@@ -1,23 +1,22 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
-/// <summary>WSImportEksport: RAKS and CDN Optima exports, payments, JPK/GTU codes, the Optima sync queue, PBR2 export.</summary>
+/// <summary>WSImportEksport: RAKS, CDN Optima and PBR2 exports, payments, JPK/GTU codes, the Optima sync queue.</summary>
 public class ImportEksportKsiegoweTests
 {
     const string Service = "WSImportEksport", Ns = "http://selrotro.pl/";
 
     static string V(string m, string b = "") => Soap.Call(Service, Ns, m, b)?.Value;
-    static string[] R(string m, string b, params string[] c) => Soap.Rows(Soap.Call(Service, Ns, m, b)).Select(r => string.Join("|", c.Select(r.GetValueOrDefault))).ToArray();
+    static string[] R(string m, string b, params string[] c) => Soap.Rows(Soap.Call(Service, Ns, m, b)).Select(r => string.Join("|", c.Select(k => r[k]))).ToArray();
     static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string I(params object[] ids) => string.Concat(ids.Select(i => $"<int>{i}</int>"));
     static string Id(string sql) => Soap.Sql(sql);
 
     /// <summary>Contractor, articles at 23% and 5%; on a day d of its own an FA (2×10 + 1×5), a PG (1×4) and a PZ (2×5 at 5%).</summary>
-    static (string k, string a1, string a2, string fa, string pg, string pz, string nr, string d) Dane()
+    static (string k, string a1, string a2, string fa, string pg, string pz, string nr, string d, string od, string Od) Dane()
     {
         string d = new DateTime(2200, 1, 1).AddDays(Random.Shared.Next(150000)).ToString("yyyy-MM-dd"), nr = Soap.Unique("FA"), k = Id($"insert into kontrahent (skrot) values ('{nr}') returning kontr_id");
         string A(string s) => Id($"insert into artykul (prefiks, indeks, nr_stawki, gtu) values ('IE', '{Soap.Unique("")}', {s}, '{Soap.Unique("G")}') returning art_id");
@@ -25,39 +24,37 @@ public class ImportEksportKsiegoweTests
         string a1 = A("1"), a2 = A("2"), fa = D("FA"), pg = D("PG"), pz = Id($"insert into dokument_magazynowy (rodzaj, data) values ('PZ', '{d}') returning dokmag_id");
         Id($"insert into dokument_pozycja (dok_id, art_id, ilosc, cena, nr_stawki) values ({fa}, {a1}, 2, 10, 1), ({fa}, {a2}, 1, 5, 2), ({pg}, {a1}, 1, 4, 1);" +
            $"insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena, nr_stawki) values ({pz}, {a2}, 2, 5, 2)");
-        return (k, a1, a2, fa, pg, pz, nr + "FA", d);
+        return (k, a1, a2, fa, pg, pz, nr + "FA", d, X("data_od", d, "data_do", d), X("dataOd", d, "dataDo", d));
     }
 
     [Fact]
-    public void RaksGetsTheVatRegisterArticlesAndContractors()
+    public void RaksExport()
     {
         var x = Dane();
-        string od = X("data_od", x.d, "data_do", x.d);
-        Assert.Equal(new[] { $"{x.fa}|5|0.25", $"{x.fa}|23|4.60" }, R("ZaladujDokumentyRaks", od + X("rodzaj", 70), "dok_id", "stawka", "vat"));
-        Assert.Equal("2", V("ObliczIloscDokumentow", od));
+        Assert.Equal(new[] { $"{x.fa}|5|0.25", $"{x.fa}|23|4.60" }, R("ZaladujDokumentyRaks", x.od + X("rodzaj", 70), "dok_id", "stawka", "vat"));
+        Assert.Equal("2", V("ObliczIloscDokumentow", x.od));
         Assert.Equal(new[] { $"{x.a1}|23", $"{x.a2}|5" }, R("ZaladujArtykulyRaks", X("lista_art", I(x.a1, x.a2)), "art_id", "stawka"));
         Assert.Equal(new[] { x.k }, R("ZaladujKontrahentowRaks", X("lista_kontr", I(x.k, -1)), "kontr_id"));
     }
 
     [Fact]
-    public void CdnOptimaGetsDocumentsPurchasesAndPayments()
+    public void CdnOptimaExportAndPayments()
     {
         var x = Dane();
-        string od = X("dataOd", x.d, "dataDo", x.d);
-        Assert.Equal(new[] { $"{x.fa}|25.00|4.85" }, R("EksportCDNOPtimaSprzedaz", od + X("typyDokumentow", "FA,FK"), "dok_id", "netto", "vat"));
-        Assert.Equal(new[] { $"{x.pg}|4.00" }, R("ZaladujDokumentyCDN", X("data_od", x.d, "data_do", x.d, "rodzaj", 80), "dok_id", "netto"));
+        Assert.Equal(new[] { $"{x.fa}|25.00|4.85" }, R("EksportCDNOPtimaSprzedaz", x.Od + X("typyDokumentow", "FA,FK"), "dok_id", "netto", "vat"));
+        Assert.Equal(new[] { $"{x.pg}|4.00" }, R("ZaladujDokumentyCDN", x.od + X("rodzaj", 80), "dok_id", "netto"));
         Assert.Equal(new[] { $"{x.a1}|20.00", $"{x.a2}|5.00" }, R("EksportCDNOPtimaPozycje", X("doksp_id", x.fa), "art_id", "netto"));
-        Assert.Equal(new[] { x.k }, R("EksportCDNOptimaKontrahent", od + X("paragony", "false"), "kontr_id"));
-        Assert.Equal(new[] { $"{x.pz}|10.00|0.50" }, R("EksportCDNOPtimaZakup", od, "dokmag_id", "netto", "vat"));
+        Assert.Equal(new[] { x.k }, R("EksportCDNOptimaKontrahent", x.Od + X("paragony", "false"), "kontr_id"));
+        Assert.Equal(new[] { $"{x.pz}|10.00|0.50" }, R("EksportCDNOPtimaZakup", x.Od, "dokmag_id", "netto", "vat"));
         string s = Id($"with w as (insert into wierzytelnosc (kontr_id, nr_dokumentu, kwota, zaplacono, termin_platnosci) values ({x.k}, '{x.nr}', 30, 10, now()) returning wierz_id) " +
             $"insert into splata (wierz_id, kwota, kwota_pln, data) select wierz_id, 10, 10, '{x.d}' from w returning splata_id");
         Assert.Equal(new[] { "20.00" }, R("ZwrocDaneDoZaplatyNew", X("numerFaktury", x.nr, "typ", "FA"), "do_zaplaty"));
         Assert.Equal(new[] { $"{x.fa}|{s}" }, R("EkportCDNOptimaPlatnosci", X("rodzaj", "", "idDokumentow", $"{x.fa},{x.pg}", "splacona", 2), "dok_id", "splata_id"));
-        Assert.Equal(new[] { $"{s}|{x.nr}" }, R("ZwrocSplatyZaOkres", od, "splata_id", "nr_dokumentu"));
+        Assert.Equal(new[] { $"{s}|{x.nr}" }, R("ZwrocSplatyZaOkres", x.Od, "splata_id", "nr_dokumentu"));
     }
 
     [Fact]
-    public void JpkCodesComeFromProceduresAndGtu()
+    public void JpkAndGtuCodes()
     {
         var x = Dane();
         string g = Id($"select gtu from artykul where art_id = {x.a2}");
@@ -72,7 +69,7 @@ public class ImportEksportKsiegoweTests
     }
 
     [Fact]
-    public void OptimaSyncQueuesContractorsDocumentsAndReports()
+    public void OptimaSyncQueue()
     {
         var x = Dane();
         string od = Id("select coalesce(max(id), 0) from optima_kolejka");
@@ -84,7 +81,7 @@ public class ImportEksportKsiegoweTests
     }
 
     [Fact]
-    public void Pbr2GetsArticlesContractorsCategoriesAndAttributes()
+    public void Pbr2Export()
     {
         string p = Soap.Unique("P"), b = Id("select coalesce(max(baza), 0) + 1 from baza_rabatowa"), k = Id($"insert into kontrahent (skrot, panstwo) values ('{p}', 'ZZ') returning kontr_id");
         string a = Id($"insert into prefiks (prefiks, oferowany) values ('{p}', 'T'); insert into baza_rabatowa values ({b}, 'Kat');" +
