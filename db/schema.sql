@@ -1662,3 +1662,8 @@ create table if not exists etykieta_wydruk (etyk_id serial primary key, uzyt_id 
 alter table artykul_numer add column if not exists rodzaj int not null default 0;
 alter table cena_specjalna add column if not exists profi_auto boolean not null default false;
 alter table kontrahent add column if not exists telefon varchar(50), add column if not exists email varchar(100);
+
+-- WSImportEksport: CDN Optima sync queue read by the outside sync program: rodzaj K contractor, D document (typ_dok its
+-- kind), C cash report, R the report of a day (data); status N new (the program marks what it took)
+create table if not exists optima_kolejka (id serial primary key, rodzaj char(1) not null, obiekt_id int, typ_dok char(1), data date,
+    status char(1) not null default 'N', czas timestamp not null default now());
