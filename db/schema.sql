@@ -1657,3 +1657,8 @@ create table if not exists remanent_lokalizacja (lok_id int primary key referenc
 -- WSTerminal: label queue for the outside label-print program (one row per label: the article's barcode; status 'N' waiting)
 create table if not exists etykieta_wydruk (etyk_id serial primary key, uzyt_id int, art_id int not null, kod varchar(50) not null,
     status char(1) not null default 'N', czas timestamp not null default now());
+
+-- WSECommerce: e-mail, common-address name and invoice address of a shop's contractor
+alter table kontrahent add column if not exists email varchar(100), add column if not exists adres_nazwa varchar(200),
+    add column if not exists fakt_nazwa varchar(200), add column if not exists fakt_miejscowosc varchar(100),
+    add column if not exists fakt_kod varchar(10), add column if not exists fakt_panstwo varchar(3);

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSECommerce.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSECommerce" %>
