@@ -1668,7 +1668,7 @@ alter table kontrahent add column if not exists telefon varchar(50), add column 
 create table if not exists optima_kolejka (id serial primary key, rodzaj char(1) not null, obiekt_id int, typ_dok char(1), data date,
     status char(1) not null default 'N', czas timestamp not null default now());
 
--- WSECommerce: e-mail, common-address name and invoice address of a shop's contractor
+-- WSECommerce: common-address name and invoice address of a shop's contractor (its e-mail is kontrahent.email)
 alter table kontrahent add column if not exists adres_nazwa varchar(200),
     add column if not exists fakt_nazwa varchar(200), add column if not exists fakt_miejscowosc varchar(100),
     add column if not exists fakt_kod varchar(10), add column if not exists fakt_panstwo varchar(3);
