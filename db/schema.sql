@@ -1657,3 +1657,24 @@ create table if not exists remanent_lokalizacja (lok_id int primary key referenc
 -- WSTerminal: label queue for the outside label-print program (one row per label: the article's barcode; status 'N' waiting)
 create table if not exists etykieta_wydruk (etyk_id serial primary key, uzyt_id int, art_id int not null, kod varchar(50) not null,
     status char(1) not null default 'N', czas timestamp not null default now());
+
+-- WSReklamacje: market complaints (numer from register REK; status 'T' until changed; usunal: who deleted it), edit locks as
+-- blokada_dokumentu rows of kind 'REK'; reklamacja_hist: changes logged by trigger, uzyt_id the deleting user, else the lock holder;
+-- dokmag_pozycja.powiazania: comma list of the complaint positions a replacement WZD line was issued for
+create table if not exists reklamacja (rekl_id serial primary key, numer varchar(50), data timestamp not null default now(), poz_id int, art_id int,
+    kontr_id int, filia_id int, uzyt_id int, numer_fabryczny text, marka text, model text, rok_produkcji text, numer_nadwozia text, numer_silnika text,
+    montaz_warsztat text, montaz_adres text, montaz_data date, montaz_stan_licznika int, demontaz_warsztat text, demontaz_adres text, demontaz_data date,
+    demontaz_stan_licznika int, opis_wady text, wykrycie_wady text, uwagi text, wymiana_korekta text, czy_zwrot_kosztow numeric(12,2), ilosc numeric(12,3),
+    czy_montowane text, uwagi_operator text, numer_dokumentu_sp text, data_sprzedazy date, termin_rozpatrzenia date, status varchar(5) not null default 'T', usunal int);
+create table if not exists reklamacja_hist (hist_id serial primary key, rekl_id int not null, data timestamp not null default now(), uzyt_id int,
+    kolumna text, wartosc_stara text, wartosc_nowa text);
+insert into historia_tabela values (2, 'reklamacja', 'reklamacja_hist', 'rekl_id') on conflict do nothing;
+create or replace function zapisz_zmiane_reklamacji() returns trigger language plpgsql as $$
+begin
+    insert into reklamacja_hist (rekl_id, uzyt_id, kolumna, wartosc_stara, wartosc_nowa)
+    select new.rekl_id, coalesce(new.usunal, (select uzyt_id from blokada_dokumentu where dok_id = new.rekl_id and rodzaj = 'REK')), n.key, o.value, n.value
+    from jsonb_each_text(to_jsonb(new)) n join jsonb_each_text(to_jsonb(old)) o using (key) where n.value is distinct from o.value;
+    return new;
+end $$;
+create or replace trigger reklamacja_hist after update on reklamacja for each row execute function zapisz_zmiane_reklamacji();
+alter table dokmag_pozycja add column if not exists powiazania text;

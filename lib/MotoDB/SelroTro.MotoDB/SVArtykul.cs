@@ -1004,5 +1004,19 @@ namespace SelroTro.MotoDB
                 "where a.prefiks = @p2 and a.indeks like @p3 || '%' order by a.indeks", nrMagazynu, lokalizacjaId, prefiks, indeks);
         }
         #endregion
+
+        #region WSEZwroty
+        /// <summary>Pozycje wystawionych FA/PG z artykułem o prefiksie i indeksie od podanego początku i nazwie zawierającej podaną, z ilością
+        /// pomniejszoną o korekty dokumentu (tylko ta, której zostało więcej niż 0).</summary>
+        public List<SelroTro.Ogolne.Dto.Artykuly.ArtykulDoZwrotuDto> ZwrocListeArtykulowDoZwrotu(string prefiks, string indeks, string nazwa)
+        {
+            return _polaczenie.ZwrocTabele("select * from (select a.prefiks, a.indeks, a.nazwa, p.ilosc + coalesce((select sum(c.ilosc) from dokument_pozycja c join dokument k " +
+                "using (dok_id) where k.dok_id_korygowany = d.dok_id and c.art_id = p.art_id), 0) as ilosc, p.cena, d.nr_dokumentu, d.data from dokument_pozycja p join dokument d " +
+                "using (dok_id) join artykul a using (art_id) where d.typ in ('FA', 'PG') and d.w_przygotowaniu = 'N' and a.prefiks ilike @p0 || '%' and a.indeks ilike @p1 || '%' " +
+                "and coalesce(a.nazwa, '') ilike '%' || @p2 || '%') x where ilosc > 0 order by data desc, nr_dokumentu", prefiks, indeks, nazwa).Rows.Cast<DataRow>()
+                .Select(w => new SelroTro.Ogolne.Dto.Artykuly.ArtykulDoZwrotuDto { Prefiks = (string)w[0], Indeks = (string)w[1], Nazwa = w[2] as string,
+                    MozliwaIlosc = System.Convert.ToDouble(w[3]), Cena = System.Convert.ToDouble(w[4]), NumerFA_PG = w[5] as string, DataWystawieniaDokumentu = (System.DateTime)w[6] }).ToList();
+        }
+        #endregion
     }
 }

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSEZwroty.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSEZwroty" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSEnova.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSEnova" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSReklamacje.cs" Class="SelroTro.ProfiBiznesWS.WSReklamacje" %>
