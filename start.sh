@@ -48,6 +48,9 @@ http {
 CONF
 nginx -c "$RUN/nginx.conf" -p "$RUN" &
 NGINX=$!
+# The server runs from its own working folder: under MONO_IOMAP=all the code's c:\MotoBiznesWS\… paths (offer files,
+# KlientCenyDetal.txt) are read as $RUN/praca/c:/MotoBiznesWS/…, where runs put the files.
+mkdir -p "$RUN/praca/c:/MotoBiznesWS/"{OfertaPH,OfertaMP,OfertaGP} && cd "$RUN/praca"
 MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$SRC" /socket=tcp:127.0.0.1:"$FCGI_PORT" /logfile="$RUN/fastcgi.log" &
 FCGI=$!
 trap 'kill $NGINX $FCGI 2>/dev/null' EXIT

@@ -1657,3 +1657,6 @@ create table if not exists remanent_lokalizacja (lok_id int primary key referenc
 -- WSTerminal: label queue for the outside label-print program (one row per label: the article's barcode; status 'N' waiting)
 create table if not exists etykieta_wydruk (etyk_id serial primary key, uzyt_id int, art_id int not null, kod varchar(50) not null,
     status char(1) not null default 'N', czas timestamp not null default now());
+
+-- WSGenerowanieOferty: the offered-article flag of offers (tylko oferowane artykuły)
+alter table artykul add column if not exists oferowany char(1) not null default 'T';

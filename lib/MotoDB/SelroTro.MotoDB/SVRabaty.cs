@@ -14,7 +14,7 @@ namespace SelroTro.MotoDB
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
 
         /// <summary>
-        /// Rabaty kontrahenta; baza wybiera zwracane pole: 0 - wszystkie (od numeru bazy), 1 - nazwa,
+        /// Rabaty kontrahenta; baza wybiera zwracane pole: 0 - wszystkie ("baza|rabat|nazwa|s_indeks|zeruj|…"), 1 - nazwa,
         /// 2 - s_indeks, 3 - rabat, 4 - zeruj, 5 - czas, 6 - offer_date, 7 - id, 8 - od, 9 - do,
         /// 10 - kurs, 11 - indeks_oryg, 12 - priorytet; inna wartość - null.
         /// </summary>
@@ -27,7 +27,7 @@ namespace SelroTro.MotoDB
                 "r.offer_date, r.id, r.data_od, r.data_do, r.kurs, r.indeks_oryg, r.priorytet " +
                 "from kontrahent_rabat r left join baza_rabatowa b on b.baza = r.baza where r.kontr_id = @p0 order by r.baza",
                 kontr_id, zerowac_ujemne).Rows.Cast<DataRow>()
-                .Select(r => baza == 0 ? string.Join("|", r.ItemArray) : r[baza].ToString()).ToList();
+                .Select(r => baza == 0 ? string.Join("|", new[] { 0, 3, 1, 2, 4, 5, 6, 7, 8, 9, 10, 11, 12 }.Select(i => r[i])) : r[baza].ToString()).ToList();
         }
 
         /// <summary>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSGenerowanieOferty.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSGenerowanieOferty" %>

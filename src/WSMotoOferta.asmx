@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSMotoOferta.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSMotoOferta" %>
