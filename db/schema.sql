@@ -1693,3 +1693,6 @@ begin
 end $$;
 create or replace trigger reklamacja_hist after update on reklamacja for each row execute function zapisz_zmiane_reklamacji();
 alter table dokmag_pozycja add column if not exists powiazania text;
+
+-- WSGenerowanieOferty: the offered-article flag of offers (tylko oferowane artykuły)
+alter table artykul add column if not exists oferowany char(1) not null default 'T';
