@@ -1643,3 +1643,6 @@ create table if not exists magazyn_wartosc (filia_id int not null, nr_mag int no
 
 -- WSRaport: an article's GTU code (gtu_definicja rodzaj 'A') and split-payment flag (mpp 'T') for the GTU/MPP report
 alter table artykul add column if not exists gtu varchar(20), add column if not exists mpp char(1) not null default 'N';
+
+-- WSImportEksport: JPK files (the tax office code KodUrzedu and the taxpayer's e-mail of the JPK headers; set the real ones)
+insert into ustawienia (nazwa, wartosc) values ('kod_urzedu', '0000'), ('jpk_email', '') on conflict do nothing;

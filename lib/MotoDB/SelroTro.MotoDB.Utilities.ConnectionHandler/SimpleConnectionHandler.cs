@@ -18,6 +18,13 @@ namespace SelroTro.MotoDB.Utilities.ConnectionHandler
         {
         }
 
+        /// <summary>
+        /// Zapytania na podanym, otwartym połączeniu (np. z SVDBManager.OpenConnection), którego nie zamyka.
+        /// </summary>
+        public SimpleConnectionHandler(IDbConnection polaczenie) : this((NpgsqlConnection)polaczenie, null)
+        {
+        }
+
         private SimpleConnectionHandler(NpgsqlConnection polaczenie, NpgsqlTransaction transakcja)
         {
             _polaczenie = polaczenie;
@@ -65,7 +72,7 @@ namespace SelroTro.MotoDB.Utilities.ConnectionHandler
             }
         }
 
-        private static NpgsqlConnection Otworz()
+        internal static NpgsqlConnection Otworz()
         {
             NpgsqlConnection polaczenie = new NpgsqlConnection(ConfigurationManager.ConnectionStrings["MotoDB"].ConnectionString);
             polaczenie.Open();
