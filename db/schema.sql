@@ -1696,3 +1696,6 @@ alter table dokmag_pozycja add column if not exists powiazania text;
 
 -- WSGenerowanieOferty: the offered-article flag of offers (tylko oferowane artykuły)
 alter table artykul add column if not exists oferowany char(1) not null default 'T';
+
+-- WSImportEksport: JPK files (the tax office code KodUrzedu and the taxpayer's e-mail of the JPK headers; set the real ones)
+insert into ustawienia (nazwa, wartosc) values ('kod_urzedu', '0000'), ('jpk_email', '') on conflict do nothing;

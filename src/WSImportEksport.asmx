@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSImportEksport.cs" Class="SelroTro.ProfiBiznesWS.WSImportEksport" %>
