@@ -1653,3 +1653,6 @@ alter table dokument_magazynowy add column if not exists terminal_uzyt_id int;
 -- 1 in progress), the user who started it and when; reset when the location's inventory is closed or reverted.
 create table if not exists remanent_lokalizacja (lok_id int primary key references lokalizacja on delete cascade, status int not null default 0,
     uzyt_id int, data timestamp not null default now());
+
+-- WSTerminal: stock-taking scans. remanent_migawka.lok_id: the location of a partial or consignment snapshot (null: a warehouse snapshot)
+alter table remanent_migawka add column if not exists lok_id int;

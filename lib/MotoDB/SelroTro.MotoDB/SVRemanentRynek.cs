@@ -381,5 +381,137 @@ namespace SelroTro.MotoDB
                 Stock = (decimal)w[4], Counted = w[5] as decimal? }).ToList();
         }
         #endregion
+
+        #region WSTerminal: skanowanie remanentu
+        public enum EWynikTworzeniaMigawkiKomisu { Utworzona, Otwarta, Zablokowana, NieKomisowa }
+        public enum WynikSkanowaniaKomisu { Zapisano, Nadwyzka, BrakWMigawce, Zablokowana }
+
+        /// <summary>Skan artykułu w otwartej migawce magazynu (wiersze bez lok_id) podnosi policzono; 1 zapisano, 0 brak w migawce.</summary>
+        public int ZapiszSkanWMigawce(int artId, int ilosc, int nrMagazynu, int uzytmagId, int? lokalizacjaId)
+        {
+            return _polaczenie.WykonajPolecenie("with s as (select max(s.rs_id) rs_id" + OtwarteRS + "and s.art_id = @p0 and s.lok_id is null), i as (insert into remanent_skan (rs_id, art_id, ilosc, uzyt_id, lok_id) " +
+                "select rs_id, @p0, @p2, @p3, @p4::int from s where rs_id > 0 returning rs_id) update remanent_snapshot set policzono = coalesce(policzono, 0) + @p2 where rs_id in (select rs_id from i)",
+                artId, nrMagazynu, ilosc, uzytmagId, lokalizacjaId);
+        }
+
+        /// <summary>Suma skanów artykułu w otwartych migawkach: lokalizacji lok, a przy lok 0 magazynu (bez lok_id); uzyt 0 - wszystkich.</summary>
+        internal decimal Zeskanowano(int art, int nrMag, int lok, int uzyt)
+        {
+            return (decimal)_polaczenie.ZwrocWartosc("select coalesce(sum(k.ilosc), 0) from remanent_skan k join remanent_snapshot s using (rs_id) join remanent_migawka m using (mig_id) where m.zamknieta = 'N' " +
+                "and k.art_id = @p0 and @p3 in (0, k.uzyt_id) and (s.lok_id = @p2 or @p2 = 0 and s.lok_id is null and s.nr_mag = @p1)", art, nrMag, lok, uzyt);
+        }
+
+        public decimal ZwrocIloscJuzZeskanowanaRemanent(int artId, int nrMagazynu, int uzytId) => Zeskanowano(artId, nrMagazynu, 0, uzytId);
+
+        public decimal ZwrocIloscJuzZeskanowanaRemanentKomis(int lokalizacjaId, int artId) => Zeskanowano(artId, 0, lokalizacjaId, 0);
+
+        public bool SprawdzCzyArtykulJuzWMigawce(int artId, int filiaId, int nrMagazynu)
+        {
+            return (bool)_polaczenie.ZwrocWartosc("select exists (select" + OtwarteRS + "and s.art_id = @p0 and s.lok_id is null)", artId, nrMagazynu);
+        }
+
+        /// <summary>Artykuły lokalizacji (art 0 - wszystkie; art &gt; 0 kładzie go na niej) do najnowszej otwartej migawki magazynu, a przy czesciowa - migawki lokalizacji (ze stanem lokalizacji); liczba dodanych.</summary>
+        internal int DodajZLokalizacji(int nrMag, int lok, int art, int uzyt, bool czesciowa)
+        {
+            return _polaczenie.WykonajPolecenie("with p as (insert into artykul_lokalizacja (art_id, lok_id) select @p2, @p1 where @p2 > 0 on conflict do nothing returning art_id, lok_id, stan), " +
+                "h as (insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, lok_id, 0, @p3, 'D' from p), m as (select max(mig_id) mig_id from remanent_migawka " +
+                "where zamknieta = 'N' and case when @p4 then lok_id = @p1 else nr_mag = @p0 and lok_id is null end) insert into remanent_snapshot (mig_id, art_id, nr_mag, stan, stan_rez, cena, lokalizacja, lok_id) " +
+                "select m.mig_id, a.art_id, l.nr_mag, case when @p4 then p.stan else coalesce(s.stan, 0) end, coalesce(s.stan_rezerwacji, 0), coalesce(s.cena_zak_srednia, a.cena_zakupu), l.nazwa, " +
+                "case when @p4 then l.lok_id end from m, (select art_id, lok_id, stan from artykul_lokalizacja union all select * from p) p join lokalizacja l using (lok_id) join artykul a using (art_id) " +
+                "left join stan_magazynowy s on s.art_id = a.art_id and s.nr_mag = l.nr_mag where p.lok_id = @p1 and @p2 in (0, a.art_id) and m.mig_id > 0 " +
+                "and not exists (select from remanent_snapshot x where x.mig_id = m.mig_id and x.art_id = a.art_id)", nrMag, lok, art, uzyt, czesciowa);
+        }
+
+        public int DodajArtykulyDoMigawkiCzytnik(int filiaId, int nrMagazynu, int uzytId, int lokalizacjaId) => DodajZLokalizacji(nrMagazynu, lokalizacjaId, 0, uzytId, false);
+
+        public int DodajArtDoLokalizacjiIdoMigawkiCzytnik(int artId, int magId, int filiaId, int nrMagazynu, int uzytId, int lokalizacjaId) => DodajZLokalizacji(nrMagazynu, lokalizacjaId, artId, uzytId, false);
+
+        public void WstawBlednyArtykul(int artId, string kodkreskowy, int uzytId, int powodBledu, int nrMagazynu)
+        {
+            _polaczenie.WykonajPolecenie("insert into remanent_bledny_kod (art_id, kod, uzyt_id, powod, nr_mag) values (@p0, @p1, @p2, @p3, @p4)", artId, kodkreskowy, uzytId, powodBledu.ToString(), nrMagazynu);
+        }
+
+        /// <summary>Czy magazyn ma otwartą migawkę (nie lokalizacji).</summary>
+        public bool SprawdzCzyJestOtwartaMigawka(int nrMagazynu)
+        {
+            return (bool)_polaczenie.ZwrocWartosc("select exists (select from remanent_migawka where nr_mag = @p0 and zamknieta = 'N' and lok_id is null)", nrMagazynu);
+        }
+
+        /// <summary>Otwiera liczenie lokalizacji przez uzyt (remanent_lokalizacja) i, gdy nie ma jej otwartych wierszy, migawkę jej artykułów: kod EWynikTworzeniaMigawkiKomisu|login blokującego.</summary>
+        internal string[] OtworzLokalizacje(int lok, int uzyt, bool komis)
+        {
+            string[] w = _polaczenie.ZwrocWiersze("with o as (select l.lok_id, l.komis, s.uzyt_id from lokalizacja l left join remanent_lokalizacja s using (lok_id) where l.lok_id = @p0), " +
+                "w as (select case when o.lok_id is null or @p2 and o.komis <> 'T' then 3 when o.uzyt_id <> @p1 then 2 when exists (select from remanent_snapshot r join remanent_migawka g using (mig_id) " +
+                "where g.zamknieta = 'N' and r.lok_id = @p0) then 1 else 0 end w, o.uzyt_id from (select) d left join o on true), x as (insert into remanent_lokalizacja (lok_id, status, uzyt_id) " +
+                "select @p0, 1, @p1 from w where w < 2 on conflict do nothing), m as (insert into remanent_migawka (nr_mag, filia_id, uzyt_id, lok_id) select l.nr_mag, g.filia_id, @p1, @p0 " +
+                "from w, lokalizacja l join magazyn g using (nr_mag) where w = 0 and l.lok_id = @p0) select w, coalesce((select login from uzytkownik u where u.uzyt_id = w.uzyt_id and w = 2), '') from w",
+                lok, uzyt, komis)[0].Split('|');
+            if (w[0] == "0")
+                DodajZLokalizacji(0, lok, 0, uzyt, true);
+            return w;
+        }
+
+        public EWynikTworzeniaMigawkiKomisu ZapiszMigawkeStanuLokalizacjiKomisowej(int lokalizacjaId, int nrMagazynu, int uzytId, out string blokada)
+        {
+            string[] w = OtworzLokalizacje(lokalizacjaId, uzytId, true);
+            blokada = w[1];
+            return (EWynikTworzeniaMigawkiKomisu)int.Parse(w[0]);
+        }
+
+        /// <summary>Skan artykułu w otwartej migawce lokalizacji: w (WynikSkanowaniaKomisu; 0 i 1 zapisane)|stan|login innego liczącego.</summary>
+        internal DataRow SkanujLokalizacje(int lok, int art, decimal ilosc, int uzyt)
+        {
+            return _polaczenie.ZwrocTabele("with s as (select r.rs_id, r.stan, coalesce(r.policzono, 0) + @p2 > r.stan n from remanent_snapshot r join remanent_migawka g using (mig_id) " +
+                "where g.zamknieta = 'N' and r.lok_id = @p0 and r.art_id = @p1 order by 1 desc limit 1), b as (select uzyt_id from remanent_lokalizacja where lok_id = @p0 and uzyt_id <> @p3), " +
+                "w as (select case when exists (select from b) then 3 when not exists (select from s) then 2 when (select n from s) then 1 else 0 end w), i as (insert into remanent_skan " +
+                "(rs_id, art_id, ilosc, uzyt_id, lok_id) select rs_id, @p1, @p2, @p3, @p0 from s, w where w < 2 returning rs_id), u as (update remanent_snapshot set policzono = coalesce(policzono, 0) + @p2 " +
+                "where rs_id in (select rs_id from i)) select w, coalesce((select stan from s), 0), coalesce((select login from uzytkownik join b using (uzyt_id)), '') from w", lok, art, ilosc, uzyt).Rows[0];
+        }
+
+        public WynikSkanowaniaKomisu ZapiszSkanRemKomisu(int artId, int magId, decimal ilosc, int nrMagazynu, int uzytId, int lokalizacjaId, out decimal iloscPrawidlowa, out string tekstBlokady)
+        {
+            DataRow w = SkanujLokalizacje(lokalizacjaId, artId, ilosc, uzytId);
+            iloscPrawidlowa = (decimal)w[1];
+            tekstBlokady = (string)w[2];
+            return (WynikSkanowaniaKomisu)(int)w[0];
+        }
+
+        /// <summary>Liczenie od nowa: usuwa skany otwartych wierszy lokalizacji (magId &gt; 0: tylko tego rekordu magazynowego), policzono null; ile wierszy.</summary>
+        private long OdNowa(int lok, int magId)
+        {
+            return (long)_polaczenie.ZwrocWartosc("with r as (update remanent_snapshot r set policzono = null from remanent_migawka g where g.mig_id = r.mig_id and g.zamknieta = 'N' and r.lok_id = @p0 " +
+                "and @p1 in (0, (select mag_id from stan_magazynowy m where m.art_id = r.art_id and m.nr_mag = r.nr_mag)) returning rs_id), " +
+                "d as (delete from remanent_skan where rs_id in (select rs_id from r)) select count(*) from r", lok, magId);
+        }
+
+        public bool LiczOdNowaKomisArt(int magId, int nr_magazynu, int uzyt_id, int lokalizacjaId) => OdNowa(lokalizacjaId, magId) > 0;
+
+        public void UsunSkanLokalizacji(int lokalizacjaId) => OdNowa(lokalizacjaId, 0);
+
+        public bool SprawdzCzyLokalizacjaBylaSkanowana(int lokalizacjaId)
+        {
+            return (bool)_polaczenie.ZwrocWartosc("select exists (select from remanent_snapshot r join remanent_migawka g using (mig_id) where g.zamknieta = 'N' and r.lok_id = @p0 and r.policzono is not null)", lokalizacjaId);
+        }
+
+        /// <summary>Kończy liczenie lokalizacji (nie innego liczącego): niepoliczone na 0, uwagi, zdejmuje jej stan w toku.</summary>
+        public bool ZakonczLiczenieLokalizacjiKomisowej(int filiaId, int lokalizcjaId, string uwagi, int uzytId, int nrMagazynu)
+        {
+            return (long)_polaczenie.ZwrocWartosc("with u as (update remanent_snapshot r set policzono = coalesce(policzono, 0), uwagi = coalesce(nullif(@p1, ''), r.uwagi) from remanent_migawka g " +
+                "where g.mig_id = r.mig_id and g.zamknieta = 'N' and r.lok_id = @p0 and not exists (select from remanent_lokalizacja where lok_id = @p0 and uzyt_id <> @p2) returning 1), " +
+                "d as (delete from remanent_lokalizacja where lok_id = @p0 and exists (select from u)) select count(*) from u", lokalizcjaId, uwagi, uzytId) > 0;
+        }
+
+        /// <summary>Czy magazyn ma lokalizacje komisowe.</summary>
+        public bool SprawdzCzyMagazynKomisowy(int nrMagazynu)
+        {
+            return (bool)_polaczenie.ZwrocWartosc("select exists (select from lokalizacja where nr_mag = @p0 and komis = 'T')", nrMagazynu);
+        }
+
+        /// <summary>Czy artykuł leży na lokalizacji komisowej magazynu.</summary>
+        public bool SprawdzCzyArtykulKomisowy(int artId, int nrMagazynu)
+        {
+            return (bool)_polaczenie.ZwrocWartosc("select exists (select from artykul_lokalizacja a join lokalizacja l using (lok_id) where a.art_id = @p0 and l.nr_mag = @p1 and l.komis = 'T')", artId, nrMagazynu);
+        }
+        #endregion
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using SelroTro.MotoDB;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 using SelroTro.Ogolne.Abstractions.Inventory;
 using SelroTro.Ogolne.Models.Inventory;
@@ -34,5 +36,43 @@ namespace SelroTro.RemanentRynek.Services
         {
             _polaczenie.WykonajPolecenie("with u as (delete from remanent_snapshot where lok_id = @p0) delete from remanent_lokalizacja where lok_id = @p0", localisationId);
         }
+
+        /// <summary>"" gdy użytkownik może liczyć lokalizację, inaczej powód.</summary>
+        public string CheckIfPartialRemanentCanBeStarted(int localisationId, int userId)
+        {
+            return (string)_polaczenie.ZwrocWartosc("select case when l.lok_id is null then 'Brak lokalizacji' when s.uzyt_id <> @p1 then 'Lokalizację liczy ' || coalesce(u.login, '') else '' end " +
+                "from (select) d left join lokalizacja l on l.lok_id = @p0 left join remanent_lokalizacja s on s.lok_id = l.lok_id left join uzytkownik u on u.uzyt_id = s.uzyt_id", localisationId, userId);
+        }
+
+        /// <summary>Lokalizacja w toku (1) i migawka jej artykułów ze stanami lokalizacji.</summary>
+        public void BeginTemporaryInventory(int userId, int localisationId) => new SVRemanentRynek().OtworzLokalizacje(localisationId, userId, false);
+
+        /// <summary>Skan: 0 zapisany, 1 zapisany ponad stan, 2 artykułu nie ma w migawce lokalizacji, 3 liczy ją ktoś inny.</summary>
+        public byte AddPositionToLocalisationPartialInventory(int localisationId, int articleId, decimal qty, int userId) =>
+            Convert.ToByte(new SVRemanentRynek().SkanujLokalizacje(localisationId, articleId, qty, userId)[0]);
+
+        /// <summary>Ile użytkownik zeskanował artykułu na lokalizacji.</summary>
+        public decimal GetAmountOfArticles(ref int artId, ref int localisationId, ref int userId) => new SVRemanentRynek().Zeskanowano(artId, 0, localisationId, userId);
+
+        /// <summary>Kładzie artykuł na lokalizacji i dodaje go do jej migawki; 1 dodano.</summary>
+        public int AddNewArticleToLocalisationPartialInventory(int artId, int localisationId, int warehouseId, int userId) =>
+            new SVRemanentRynek().DodajZLokalizacji(warehouseId, localisationId, artId, userId, true);
+
+        /// <summary>Różnice lokalizacji na +R/-R (ClosePartialInventory); zwraca jej migawkę (0 brak).</summary>
+        public int GeneratePartialRemanentDocument(int localisationId, int userId)
+        {
+            int mig = Convert.ToInt32(_polaczenie.ZwrocWartosc("select coalesce(max(mig_id), 0) from remanent_migawka where lok_id = @p0 and zamknieta = 'N'", localisationId));
+            ClosePartialInventory(new ClosePartialInventoryDTO { LocalisationId = localisationId, UserId = userId });
+            return mig;
+        }
+
+        /// <summary>Zamyka migawkę lokalizacji, z której powstały dokumenty.</summary>
+        public void FinishLocalInventory(int userId, int localisationId, int migawka)
+        {
+            _polaczenie.WykonajPolecenie("update remanent_migawka set zamknieta = 'T' where mig_id = @p0 and lok_id = @p1", migawka, localisationId);
+        }
+
+        /// <summary>Czy jakaś lokalizacja jest w trakcie inwentaryzacji.</summary>
+        public bool IsDuringPartialInventory() => (bool)_polaczenie.ZwrocWartosc("select exists (select from remanent_lokalizacja where status > 0)");
     }
 }
