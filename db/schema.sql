@@ -1699,3 +1699,6 @@ alter table artykul add column if not exists oferowany char(1) not null default 
 
 -- WSImportEksport: JPK files (the tax office code KodUrzedu and the taxpayer's e-mail of the JPK headers; set the real ones)
 insert into ustawienia (nazwa, wartosc) values ('kod_urzedu', '0000'), ('jpk_email', '') on conflict do nothing;
+
+-- WSTerminal: stock-taking scans. remanent_migawka.lok_id: the location of a partial or consignment snapshot (null: a warehouse snapshot)
+alter table remanent_migawka add column if not exists lok_id int;

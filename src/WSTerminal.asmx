@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSTerminal.cs" Class="SelroTro.ProfiBiznesWS.WSTerminal" %>
