@@ -1657,3 +1657,9 @@ create table if not exists remanent_lokalizacja (lok_id int primary key referenc
 -- WSTerminal: label queue for the outside label-print program (one row per label: the article's barcode; status 'N' waiting)
 create table if not exists etykieta_wydruk (etyk_id serial primary key, uzyt_id int, art_id int not null, kod varchar(50) not null,
     status char(1) not null default 'N', czas timestamp not null default now());
+
+-- WSKomis, WSProfiKomis: consignment branches
+-- filia.komis_fiks/komis_motonet: the customer numbers at MP that name a consignment branch; komis_zrodlo_id: its source branch, whose MPF
+-- supplier (dostawca_online 'M'), consignment PZD/PZ (komisowa 'T') and sales (pozmag_id_dost) the consignment jobs work on
+alter table filia add column if not exists komis_fiks varchar(20), add column if not exists komis_motonet varchar(20),
+    add column if not exists komis_zrodlo_id int references filia;

@@ -704,7 +704,7 @@ namespace SelroTro.MotoDB
         /// <summary>
         /// Ilość pozycji PZD p przyjęta już na nieanulowane PZ.
         /// </summary>
-        private const string Przyjeto = "coalesce((select sum(z.ilosc) from dokmag_pozycja z join dokument_magazynowy r using (dokmag_id) " +
+        internal const string Przyjeto = "coalesce((select sum(z.ilosc) from dokmag_pozycja z join dokument_magazynowy r using (dokmag_id) " +
             "where z.pozmag_id_zrodlo = p.pozmag_id and r.rodzaj = 'PZ' and r.status <> 'A'), 0)";
 
         /// <summary>

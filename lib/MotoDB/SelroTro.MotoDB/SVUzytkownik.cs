@@ -305,5 +305,16 @@ namespace SelroTro.MotoDB
         {
             return pole == "filia_nadrzedna" ? "nullif(@p" + nr + ", '')::int" : "@p" + nr;
         }
+
+        /// <summary>Filia komisowa o numerach klienta fiks i motonet (filia.komis_fiks, komis_motonet): jej skrót, id i filia źródłowa.</summary>
+        public bool CzyFiliaKomis(string fiks, string motonet, out string prefiks, out int filiaKomisId, out int filiaZrodloId)
+        {
+            string[] f = (_polaczenie.ZwrocWiersze("select skrot, filia_id, komis_zrodlo_id from filia where komis_fiks = @p0 and komis_motonet = @p1 " +
+                "and komis_zrodlo_id is not null", fiks, motonet).FirstOrDefault() ?? "|0|0").Split('|');
+            prefiks = f[0];
+            filiaKomisId = int.Parse(f[1]);
+            filiaZrodloId = int.Parse(f[2]);
+            return filiaKomisId != 0;
+        }
     }
 }

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSKomis.cs" Class="SelroTro.ProfiBiznesWS.WSKomis" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSProfiKomis.cs" Class="SelroTro.ProfiBiznesWS.WSProfiKomis" %>
