@@ -25,7 +25,7 @@ namespace SelroTro.ObiektyDanych
         {
             placeniePrzezKase = false;
             return niepobrane.Dokumenty.Select(numer => new SVDostawa().UtworzNowePzD(_polaczenie.ZwrocWiersze("select a.art_id || '|' || split_part(w, '|', 2) || '|' || " +
-                "split_part(w, '|', 3) || '|' from unnest(@p0::text[]) w join artykul a on a.prefiks || '.' || a.indeks = split_part(w, '|', 1)", ws.OdczytajFakture(numer)),
+                "split_part(w, '|', 3) || '|' from unnest(@p0::text[]) w join artykul a on a.prefiks || '.' || a.indeks = split_part(w, '|', 1)", new object[] { ws.OdczytajFakture(numer) }),
                 _kontrId, DateTime.Today, 1, 1, 0, DateTime.Today, null, 'N', 0, numer, 0, 0, 0, elektroniczny ? 'T' : 'N', CLOgolne.AktualnieWybranaFilia, 'P',
                 false, komis, false, false, false, null, out _).ToString()).ToArray();
         }
