@@ -1702,3 +1702,9 @@ insert into ustawienia (nazwa, wartosc) values ('kod_urzedu', '0000'), ('jpk_ema
 
 -- WSTerminal: stock-taking scans. remanent_migawka.lok_id: the location of a partial or consignment snapshot (null: a warehouse snapshot)
 alter table remanent_migawka add column if not exists lok_id int;
+
+-- WSKomis, WSProfiKomis: consignment branches
+-- filia.komis_fiks/komis_motonet: the customer numbers at MP that name a consignment branch; komis_zrodlo_id: its source branch, whose MPF
+-- supplier (dostawca_online 'M'), consignment PZD/PZ (komisowa 'T') and sales (pozmag_id_dost) the consignment jobs work on
+alter table filia add column if not exists komis_fiks varchar(20), add column if not exists komis_motonet varchar(20),
+    add column if not exists komis_zrodlo_id int references filia;
