@@ -19,6 +19,9 @@ namespace ProfiBiznesWS.Tests;
 /// </summary>
 public static class Soap
 {
+    /// <summary>Branch 1, which tests use for their warehouses and documents, exists even on a fresh database.</summary>
+    static Soap() => Sql("insert into filia (filia_id, skrot) values (1, 'F1') on conflict do nothing; select setval('filia_filia_id_seq', (select max(filia_id) from filia))");
+
     public static readonly string Url = Environment.GetEnvironmentVariable("PBWS_URL") ?? "http://127.0.0.1:8090";
     public static readonly string Src = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../src"));
     static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromMinutes(2) };
