@@ -1699,3 +1699,6 @@ alter table artykul add column if not exists oferowany char(1) not null default 
 
 -- WSImportEksport: JPK files (the tax office code KodUrzedu and the taxpayer's e-mail of the JPK headers; set the real ones)
 insert into ustawienia (nazwa, wartosc) values ('kod_urzedu', '0000'), ('jpk_email', '') on conflict do nothing;
+
+-- WSMotoKlient: the OptiSync program's result of a queue row (ImportLog: status 'T' synchronized, 'B' error with its message in blad)
+alter table optima_kolejka add column if not exists blad text;

@@ -1,4 +1,6 @@
 using System;
+using SelroTro.MotoDB.Import;
+using SelroTro.MotoDB.Import.Log;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 
 namespace SelroTro.MotoDB.OptiSync
@@ -30,5 +32,9 @@ namespace SelroTro.MotoDB.OptiSync
         {
             _polaczenie.WykonajPolecenie("insert into optima_kolejka (rodzaj, data) values ('R', @p0)", dateTime.Date);
         }
+
+        /// <summary>Wynik programu synchronizacji dla zlecenia: status 'T' zsynchronizowane, 'B' błąd (blad: komunikat); false gdy nie ma zlecenia.</summary>
+        public ImportLogResponse ImportLog(Log log) => new ImportLogResponse { Success = _polaczenie.WykonajPolecenie(
+            "update optima_kolejka set status = case when @p1 then 'T' else 'B' end, blad = @p2 where id = @p0", log.Id, log.Success, log.Message) > 0 };
     }
 }

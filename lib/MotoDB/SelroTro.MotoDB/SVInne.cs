@@ -22,5 +22,11 @@ namespace SelroTro.MotoDB
             return _polaczenie.ZwrocWartosc("select 1 from magazyn where nr_mag = @p0 and terminal = 'T'", nrMagazynu) != null;
         }
         #endregion
+
+        #region WSMotoKlient: test usługi
+        /// <summary>Test połączenia z bazą: nazwa bazy, czas serwera bazy, wersja schematu (ustawienia wersja_bazy).</summary>
+        public string[] TestWS() => (string[])_polaczenie.ZwrocWartosc("select array[current_database(), to_char(now(), 'YYYY-MM-DD HH24:MI:SS'), " +
+            "(select wartosc from ustawienia where nazwa = 'wersja_bazy')]");
+        #endregion
     }
 }

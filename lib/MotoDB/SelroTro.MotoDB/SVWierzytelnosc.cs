@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using SelroTro.MotoDB.Import;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
+using SelroTro.Ogolne.Dto.Payment;
 using SelroTro.Raporty.Models;
 
 namespace SelroTro.MotoDB
@@ -221,5 +223,11 @@ namespace SelroTro.MotoDB
                     Przeterminowane = (decimal)r["przeterminowane"], DniPoTerminie = (int)r["dni"]
                 }).ToList();
         }
+
+        #region WSMotoKlient: import spłat
+        /// <summary>Spłaty importowane (import 'T') wierzytelności o numerach dokumentów; odpowiedź wymienia numery bez wierzytelności.</summary>
+        public ImportPaymentsResponse ImportPayments(Payment[] payments) => new ImportPaymentsResponse { NotImported = payments
+            .Where(p => ZapiszSplateImport(ZwrocWierzIdDlaDokumentu(p.DocumentNumber), p.Amount, p.Amount, p.Date, false, 'T', 0) == ' ').Select(p => p.DocumentNumber).ToArray() };
+        #endregion
     }
 }

@@ -1,0 +1,7 @@
+namespace SelroTro.MotoDB.ProfiPowerReport
+{
+    public class GetProfiPowerReportResponse
+    {
+        public ProfiPowerValue[] ProfiPowerValues { get; set; }
+    }
+}
