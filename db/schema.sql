@@ -1708,3 +1708,6 @@ alter table remanent_migawka add column if not exists lok_id int;
 -- supplier (dostawca_online 'M'), consignment PZD/PZ (komisowa 'T') and sales (pozmag_id_dost) the consignment jobs work on
 alter table filia add column if not exists komis_fiks varchar(20), add column if not exists komis_motonet varchar(20),
     add column if not exists komis_zrodlo_id int references filia;
+
+-- WSMotoKlient: the OptiSync program's result of a queue row (ImportLog: status 'T' synchronized, 'B' error with its message in blad)
+alter table optima_kolejka add column if not exists blad text;
