@@ -1699,3 +1699,10 @@ alter table artykul add column if not exists oferowany char(1) not null default 
 
 -- WSImportEksport: JPK files (the tax office code KodUrzedu and the taxpayer's e-mail of the JPK headers; set the real ones)
 insert into ustawienia (nazwa, wartosc) values ('kod_urzedu', '0000'), ('jpk_email', '') on conflict do nothing;
+
+-- WSMotoKlient: stock & prices, online orders, credit limit. artykul.nr_motonet: the article's Motonet number; kontrahent.limit_kupiecki:
+-- the credit limit (used: unpaid receivables); dostawca_online rodzaj 'N': the parent branch's service that a branch's shortages are ordered
+-- from, 'G': the GP supplier; ws_log.potwierdzone: when an online order (RZ with its GUID in external_id) was confirmed
+alter table artykul add column if not exists nr_motonet varchar(20);
+alter table kontrahent add column if not exists limit_kupiecki numeric(12,2) not null default 0;
+alter table ws_log add column if not exists potwierdzone timestamp;

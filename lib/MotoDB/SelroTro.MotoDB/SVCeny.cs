@@ -145,5 +145,29 @@ namespace SelroTro.MotoDB
                 "and not exists (select 1 from kontrahent_grupa_rabatowa g where g.kontr_id = @p0 and g.nr_grupy = b.baza and g.min_marza is not null) order by b.baza",
                 kontr_id).Rows.Cast<DataRow>().Select(w => (int)w[0]).ToArray();
         }
+
+        #region WSMotoKlient: ceny i stany dla klienta
+        /// <summary>
+        /// Uzupełnia pozycje o artykuł o numerze Motonet, cenę kontrahenta dr i detaliczną (w jego walucie), VAT, stan głównego magazynu jego filii
+        /// i dostawcę artykułu; nieznany numer: stan -1.
+        /// </summary>
+        public void ZwrocCenyVatNew(List<Cls.CLZamowienie> lista, DataRow dr)
+        {
+            var a = new SVArtykul();
+            int k = Convert.ToInt32(dr["kontr_id"]), w = Convert.ToInt32(dr["nr_waluty"]), d = new SVKursyWalut().ZwrocWaluteDomyslna(),
+                m = new SVMagazyn().ZwrocGlownyMagazynFilii(dr["filia_id"] as int? ?? 0);
+            foreach (var z in lista)
+            {
+                string[] c = a.Wiersze("where a.nr_motonet = @p2", k, 'N', w, d, m, true, false, null, null, null, z.NrMotonet).FirstOrDefault()?.Split('|');
+                z.StanLokalnyPH = -1;
+                if (c == null)
+                    continue;
+                z.ArtId = int.Parse(c[0]); z.Prefiks = c[1]; z.Indeks = c[2]; z.Nazwa = c[3]; z.Vat = c[5]; z.Cena = c[6];
+                z.StanLokalnyPH = decimal.Parse(c[7], System.Globalization.CultureInfo.InvariantCulture);
+                z.CenaDetal = a.Wiersze("where a.art_id = @p2", 0, 'N', w, d, m, true, false, null, null, null, z.ArtId)[0].Split('|')[6];
+                z.DostawcaId = Convert.ToInt32(_polaczenie.ZwrocWartosc("select coalesce(min(kontr_id), 0) from artykul_dostawca where art_id = @p0", z.ArtId));
+            }
+        }
+        #endregion
     }
 }

@@ -772,5 +772,25 @@ namespace SelroTro.MotoDB
         {
             return _polaczenie.ZwrocTabele(sql, parametry).Rows.Cast<DataRow>().Select(w => Convert.ToInt32(w[0])).ToArray();
         }
+
+        #region WSMotoKlient: blokada i limit kupiecki
+        /// <summary>Powód blokady kontrahenta dla zamówień i cen online ("" gdy brak): nieaktywny albo zablokowany.</summary>
+        public string ZwrocBlokadeKontrahentaPH(DataRow dr, ref bool blokowac)
+        {
+            string b = dr["aktywny"].ToString() != "T" ? "Kontrahent nieaktywny" : dr["blokada"].ToString() == "T" ? "Kontrahent zablokowany" : "";
+            blokowac = b != "";
+            return b;
+        }
+
+        /// <summary>Limit kupiecki kontrahenta (limit_kupiecki) i jego wykorzystanie: niezapłacona część wierzytelności.</summary>
+        public bool ZwrocLimityKupieckie(DataRow dr, out decimal limit, out decimal wykorzystany)
+        {
+            DataRow w = _polaczenie.ZwrocTabele("select limit_kupiecki, coalesce((select sum(kwota - zaplacono) from wierzytelnosc where kontr_id = @p0), 0) as w " +
+                "from kontrahent where kontr_id = @p0", Convert.ToInt32(dr["kontr_id"])).Rows[0];
+            limit = (decimal)w[0];
+            wykorzystany = (decimal)w[1];
+            return true;
+        }
+        #endregion
     }
 }

@@ -143,5 +143,13 @@ namespace SelroTro.MotoDB
                 "from dokument d join waluta w using (nr_waluty) where d.dok_id = @p1",
                 wartosc, dokspId));
         }
+
+        #region WSMotoKlient: symbol waluty
+        /// <summary>Symbol waluty o numerze (null gdy jej nie ma).</summary>
+        public string ZwrocNazweWaluty(int nr_waluty)
+        {
+            return (string)_polaczenie.ZwrocWartosc("select symbol from waluta where nr_waluty = @p0", nr_waluty);
+        }
+        #endregion
     }
 }

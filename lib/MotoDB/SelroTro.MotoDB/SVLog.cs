@@ -89,5 +89,14 @@ namespace SelroTro.MotoDB
                 "values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8) returning log_id",
                 pytanie, odpowiedz, metoda, kontr_id, adres_ip, nr_przekierowanego, guid, uwagi, zrodlo));
         }
+
+        #region WSMotoKlient: potwierdzenie zamówienia
+        /// <summary>Oznacza zamówienie o GUID jako potwierdzone i zwraca wiersze jego odpowiedzi (pusto: nieznany GUID).</summary>
+        public List<string> PotwierdzZamowienie(string guid)
+        {
+            return _polaczenie.ZwrocWiersze("update ws_log set potwierdzone = now() where guid = @p0 and metoda like 'Zamow%' returning odpowiedz", guid)
+                .SelectMany(o => o.Split('\n')).ToList();
+        }
+        #endregion
     }
 }

@@ -1168,5 +1168,15 @@ namespace SelroTro.MotoDB
             return _polaczenie.ZwrocWiersze(ArtykulPoKodzie, nrMagazynu, lokalizacjaId, kodKreskowy).FirstOrDefault() ?? "";
         }
         #endregion
+
+        #region WSMotoKlient: stany filii
+        /// <summary>Stany artykułów pozycji w filiach ("skrot:stan;…", stan wolny od rezerwacji).</summary>
+        public void ZwrocStanNaMagazyniePHFilie(List<Cls.CLZamowienie> lista)
+        {
+            foreach (var z in lista.Where(z => z.ArtId > 0))
+                z.StanyFilii = string.Join(";", _polaczenie.ZwrocWiersze("select f.skrot || ':' || coalesce(sum(s.stan - s.stan_rezerwacji), 0)::float8 from filia f " +
+                    "join magazyn m on m.filia_id = f.filia_id left join stan_magazynowy s on s.nr_mag = m.nr_mag and s.art_id = @p0 group by f.filia_id order by f.filia_id", z.ArtId));
+        }
+        #endregion
     }
 }

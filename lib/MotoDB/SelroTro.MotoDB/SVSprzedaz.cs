@@ -1223,5 +1223,23 @@ namespace SelroTro.MotoDB
         }
 
         #endregion
+
+        #region WSMotoKlient: rezerwacje online
+        /// <summary>Zapisuje na RZ zamówienia online jego GUID (external_id) i uwagi.</summary>
+        public void OznaczRezerwacjeOnline(int rez_id, string guid, string uwagi)
+        {
+            _polaczenie.WykonajPolecenie("update dokument_magazynowy set external_id = @p1, uwagi = nullif(@p2, '') where dokmag_id = @p0", rez_id, guid, uwagi);
+        }
+
+        /// <summary>
+        /// Pozycje RZ kontrahenta z dnia data: "numer|status|nr_motonet|prefiks|indeks|ilosc|cena" (status 'N' złożona, inny: zrealizowana/zamknięta).
+        /// </summary>
+        public System.Collections.Generic.List<string> ZwrocRezerwacjeZlozoneZrealizowane(System.Data.DataRow dr, System.DateTime data)
+        {
+            return new System.Collections.Generic.List<string>(_polaczenie.ZwrocWiersze("select concat_ws('|', d.numer, d.status, a.nr_motonet, a.prefiks, a.indeks, p.ilosc::float8, p.cena) from dokument_magazynowy d " +
+                "join dokmag_pozycja p using (dokmag_id) join artykul a on a.art_id = p.art_id where d.rodzaj = 'RZ' and d.kontr_id = @p0 and d.data = @p1::date " +
+                "order by d.dokmag_id, p.pozmag_id", System.Convert.ToInt32(dr["kontr_id"]), data));
+        }
+        #endregion
     }
 }

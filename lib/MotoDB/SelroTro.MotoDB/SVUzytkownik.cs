@@ -305,5 +305,13 @@ namespace SelroTro.MotoDB
         {
             return pole == "filia_nadrzedna" ? "nullif(@p" + nr + ", '')::int" : "@p" + nr;
         }
+
+        #region WSMotoKlient: użytkownik po loginie
+        /// <summary>Numer użytkownika o loginie; 0 gdy go nie ma.</summary>
+        public int ZwrocIDUzytkownika(string login)
+        {
+            return (int?)_polaczenie.ZwrocWartosc("select uzyt_id from uzytkownik where login = @p0", login) ?? 0;
+        }
+        #endregion
     }
 }

@@ -338,5 +338,20 @@ namespace SelroTro.MotoDB
         }
 
         #endregion
+
+        #region WSMotoKlient: dostawcy online filii
+        /// <summary>Dostawca MPF filii (dostawca_online rodzaj 'M'): kontr_id, adres_ws1, adres_ws2, fiks, motonet, pin.</summary>
+        public DataTable ZwrocDostawceMPFGlowneNumery(int filia_id) => DostawcaOnline(filia_id, "M");
+
+        /// <summary>Dostawca GP filii (rodzaj 'G').</summary>
+        public DataTable ZwrocDostawceGP(int filia_id) => DostawcaOnline(filia_id, "G");
+
+        /// <summary>Aktywny dostawca online filii danego rodzaju ('N': usługa filii nadrzędnej).</summary>
+        internal DataTable DostawcaOnline(int filia_id, string rodzaj)
+        {
+            return _polaczenie.ZwrocTabele("select kontr_id, adres_ws1, adres_ws2, fiks, motonet, pin from dostawca_online where filia_id = @p0 and rodzaj = @p1 and aktywny = 'T'",
+                filia_id, rodzaj);
+        }
+        #endregion
     }
 }
