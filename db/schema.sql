@@ -1711,3 +1711,10 @@ alter table filia add column if not exists komis_fiks varchar(20), add column if
 
 -- WSMotoKlient: the OptiSync program's result of a queue row (ImportLog: status 'T' synchronized, 'B' error with its message in blad)
 alter table optima_kolejka add column if not exists blad text;
+
+-- WSMotoKlient: stock & prices, online orders, credit limit. artykul.nr_motonet: the article's Motonet number; kontrahent.limit_kupiecki:
+-- the credit limit (used: unpaid receivables); dostawca_online rodzaj 'N': the parent branch's service that a branch's shortages are ordered
+-- from, 'G': the GP supplier; ws_log.potwierdzone: when an online order (RZ with its GUID in external_id) was confirmed
+alter table artykul add column if not exists nr_motonet varchar(20);
+alter table kontrahent add column if not exists limit_kupiecki numeric(12,2) not null default 0;
+alter table ws_log add column if not exists potwierdzone timestamp;

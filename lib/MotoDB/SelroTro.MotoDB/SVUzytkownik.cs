@@ -316,5 +316,13 @@ namespace SelroTro.MotoDB
             filiaZrodloId = int.Parse(f[2]);
             return filiaKomisId != 0;
         }
+
+        #region WSMotoKlient: użytkownik po loginie
+        /// <summary>Numer użytkownika o loginie; 0 gdy go nie ma.</summary>
+        public int ZwrocIDUzytkownika(string login)
+        {
+            return (int?)_polaczenie.ZwrocWartosc("select uzyt_id from uzytkownik where login = @p0", login) ?? 0;
+        }
+        #endregion
     }
 }
