@@ -1346,5 +1346,51 @@ namespace SelroTro.MotoDB
                 "and m.braki = 'N' and @p0 in (0, m.kontr_id) and m.data between @p1::date and @p2::date and (not @p3 or a.regeneracja = 'T')", kontr_id, data_od, data_do, regeneracje);
         }
         #endregion
+
+        #region WSMotoKlient: numery i pozycje faktur, faktury dla kontrahenta jako dostawcy (PIN)
+        /// <summary>Numery wystawionych faktur (FA) kontrahenta z dnia; słownik dostaje numer → dok_id.</summary>
+        public System.Collections.Generic.List<string> ZwrocNumeryFaktur(DateTime data, decimal kontr_id, System.Collections.Generic.Dictionary<string, decimal> slownik)
+        {
+            foreach (DataRow w in _polaczenie.ZwrocTabele("select nr_dokumentu, dok_id from dokument where kontr_id = @p0 and data = @p1::date and typ = 'FA' " +
+                "and w_przygotowaniu = 'N' order by nr_dokumentu", kontr_id, data).Rows)
+                slownik[(string)w[0]] = (int)w[1];
+            return slownik.Keys.ToList();
+        }
+
+        /// <summary>Pozycje faktury dok_id (0: o numerze) jako prefiks.indeks|[nazwa|]ilosc|cena|vat.</summary>
+        public System.Collections.Generic.List<string> ZwrocPozycjeFaktury(string numer, decimal dok_id, bool nazwy)
+        {
+            return _polaczenie.ZwrocWiersze("select a.prefiks || '.' || a.indeks, " + (nazwy ? "coalesce(p.nazwa, a.nazwa), " : "") + "p.ilosc, p.cena, s.procent from dokument_pozycja p " +
+                "join dokument d on d.dok_id = p.dok_id join artykul a on a.art_id = p.art_id join stawka_vat s on s.nr_stawki = p.nr_stawki " +
+                "where case when @p1 = 0 then d.nr_dokumentu = @p0 else d.dok_id = @p1 end order by p.poz_id", numer, dok_id).ToList();
+        }
+
+        /// <summary>Faktury kontrahenta (z prawem pobierania faktur) bez potwierdzonego odbioru, nagłówki jak SVSerwis.</summary>
+        public DataTable ZwrocNoweFaktury(DataRow kontrahent, string ip)
+        {
+            return _polaczenie.ZwrocTabele(SVSerwis.Dok + "d.kontr_id = @p0 and d.typ = 'FA' and d.odbior_status is null and exists (select 1 from kontrahent " +
+                "where kontr_id = @p0 and pobieranie_faktur = 'T')" + SVSerwis.Grupa + " order by d.dok_id", kontrahent["kontr_id"]);
+        }
+
+        /// <summary>Nagłówek faktury o numerze dla kontrahenta o FIKS-ie, numerze Motonet i PIN-ie z prawem pobierania faktur.</summary>
+        public DataTable ZwrocDaneFakturyDostawcy(string numer, string motonet, string fiks, string pin)
+        {
+            return _polaczenie.ZwrocTabele(SVSerwis.Dok + "d.nr_dokumentu = @p0 and exists (select 1 from kontrahent where kontr_id = d.kontr_id and nr_motonet = @p1 " +
+                "and fiks = @p2 and pin = @p3 and pobieranie_faktur = 'T')" + SVSerwis.Grupa, numer, motonet, fiks, pin);
+        }
+
+        /// <summary>Pozycje faktury kontrahenta, kolumny jak SerwisPozycja.</summary>
+        public DataTable ZwrocPozycjeFakturyDostawcy(DataRow kontrahent, int dok_id)
+        {
+            return _polaczenie.ZwrocTabele(SVSerwis.PozDok + " and exists (select 1 from dokument where dok_id = @p0 and kontr_id = @p1) order by p.poz_id", dok_id, kontrahent["kontr_id"]);
+        }
+
+        /// <summary>Odbiór dokumentu kontrahenta o numerze: status ('W' odebrany), adres IP i czas.</summary>
+        public void PotwierdzenieOdbioruDokumentu(DataRow kontrahent, string numer, string ip, string status)
+        {
+            _polaczenie.WykonajPolecenie("update dokument set odbior_status = left(@p3, 1), odbior_ip = @p2, odbior_data = now() where kontr_id = @p0 and nr_dokumentu = @p1",
+                kontrahent["kontr_id"], numer, ip, status);
+        }
+        #endregion
     }
 }

@@ -1,0 +1,7 @@
+namespace SelroTro.MotoDB.Serwis.Korekty
+{
+    public class DajKorektaSzczegolyRequest : UwierzytelnienieZadanie
+    {
+        public int KorektaId { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelroTro.MotoDB.Serwis.Korekty
+{
+    public class DajKorektyZadanie : StronaZadanie
+    {
+    }
+}

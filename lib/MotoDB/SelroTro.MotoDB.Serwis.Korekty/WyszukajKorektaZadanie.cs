@@ -1,0 +1,7 @@
+namespace SelroTro.MotoDB.Serwis.Korekty
+{
+    public class WyszukajKorektaZadanie : UwierzytelnienieZadanie
+    {
+        public string NumerKorekty { get; set; }
+    }
+}

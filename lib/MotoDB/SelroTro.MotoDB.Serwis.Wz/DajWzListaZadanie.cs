@@ -1,0 +1,6 @@
+namespace SelroTro.MotoDB.Serwis.Wz
+{
+    public class DajWzListaZadanie : StronaZadanie
+    {
+    }
+}

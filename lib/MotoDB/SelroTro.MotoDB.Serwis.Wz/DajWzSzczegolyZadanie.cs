@@ -1,0 +1,7 @@
+namespace SelroTro.MotoDB.Serwis.Wz
+{
+    public class DajWzSzczegolyZadanie : UwierzytelnienieZadanie
+    {
+        public int WzId { get; set; }
+    }
+}
