@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
+using D = (string fiks, string mot, string[] fa, int fa1, string fk, int fk1, int wz1);
 
 namespace ProfiBiznesWS.Tests;
 
@@ -12,42 +13,44 @@ public class MotoKlientDokumentyTests
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string[] All(XElement e, string name) => e.Descendants(XName.Get(name, Ns)).Select(x => x.Value).ToArray();
     static string Sql(string sql) => Soap.Sql(sql);
+    static string Id(string d) => d.Split('|')[0];
 
-    /// <summary>A customer (fiks, motonet, pin 1234, invoice download), two FA of two lines each, a PG, a correction of the first FA and two WZ, the first one's line invoiced.</summary>
-    static (string fiks, string mot, string[] fa, int fa1, string fk, int fk1, int wz1) Dane(string pobieranie = "T")
+    /// <summary>A customer (pin 1234), two FA of two lines, a PG, a correction of the first FA and two WZ, the first one's line invoiced.</summary>
+    static D Dane(string pobieranie = "T")
     {
-        string fiks = Soap.Unique("F"), mot = Soap.Unique("M"), d = DateTime.Today.ToString("yyyy-MM-dd");
+        string fiks = Soap.Unique("F"), mot = Soap.Unique("M"), K = $"kontr_id from kontrahent where fiks = '{fiks}'";
         Sql($"insert into kontrahent (skrot, fiks, nr_motonet, pin, pobieranie_faktur) values ('{fiks}', '{fiks}', '{mot}', '1234', '{pobieranie}')");
-        string Dok(string typ, string kor = "null") => Sql($"insert into dokument (kontr_id, typ, nr_dokumentu, dok_id_korygowany, skonto) select kontr_id, '{typ}', '{Soap.Unique(typ + "/")}', {kor}, 10 " +
-            $"from kontrahent where fiks = '{fiks}' returning dok_id || '|' || nr_dokumentu");
-        string Poz(string dok, string extra = "") => Sql($"with a as (insert into artykul (prefiks, indeks, nazwa) values ('MK', '{Soap.Unique("")}', 'Art') returning art_id) " +
-            $"insert into dokument_pozycja (dok_id, art_id, ilosc, cena{extra}) select {dok.Split('|')[0]}, art_id, 2, 100{(extra == "" ? "" : ", 'I', (select min(poz_id) from dokument_pozycja where dok_id = " + dok.Split('|')[0] + ")")} from a returning poz_id");
+        string Dok(string typ, string kor = "null") => Sql($"insert into dokument (kontr_id, typ, nr_dokumentu, dok_id_korygowany, skonto) select kontr_id, '{typ}', '{Soap.Unique(typ + "/")}', {kor}, 10 from kontrahent where fiks = '{fiks}' returning dok_id || '|' || nr_dokumentu");
+        void Poz(string dok) => Sql($"with a as (insert into artykul (prefiks, indeks, nazwa) values ('MK', '{Soap.Unique("")}', 'Art') returning art_id) " +
+            $"insert into dokument_pozycja (dok_id, art_id, ilosc, cena) select {Id(dok)}, art_id, 2, 100 from a");
         var fa = new[] { Dok("FA"), Dok("FA") };
         foreach (var f in fa) { Poz(f); Poz(f); }
         Poz(Dok("PG"));
-        string fk = Dok("FK", fa[0].Split('|')[0]);
-        Sql($"update dokument_pozycja set ilosc = -1 where poz_id = {Poz(fk, ", korekta, poz_id_korygowana")}");
-        int Wz() => int.Parse(Sql($"with m as (insert into dokument_magazynowy (rodzaj, numer, kontr_id) select 'WZ', '{Soap.Unique("WZ/")}', kontr_id from kontrahent where fiks = '{fiks}' returning dokmag_id) " +
+        string fk = Dok("FK", Id(fa[0]));
+        Sql($"insert into dokument_pozycja (dok_id, art_id, ilosc, cena, korekta, poz_id_korygowana) select {Id(fk)}, art_id, -1, 100, 'I', poz_id from dokument_pozycja where dok_id = {Id(fa[0])} limit 1");
+        int Wz() => int.Parse(Sql($"with m as (insert into dokument_magazynowy (rodzaj, numer, kontr_id) select 'WZ', '{Soap.Unique("WZ/")}', {K} returning dokmag_id) " +
             "insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) select dokmag_id, art_id, 3, 50 from m, (select art_id from artykul where prefiks = 'MK' limit 2) a returning dokmag_id"));
         int wz1 = Wz(); Wz();
-        Sql($"update dokument_pozycja set pozmag_id = (select min(pozmag_id) from dokmag_pozycja where dokmag_id = {wz1}) where poz_id = (select min(poz_id) from dokument_pozycja where dok_id = {fa[1].Split('|')[0]})");
-        return (fiks, mot, fa.Select(f => f.Split('|')[1]).ToArray(), int.Parse(fa[0].Split('|')[0]), fk.Split('|')[1], int.Parse(fk.Split('|')[0]), wz1);
+        Sql($"update dokument_pozycja set pozmag_id = (select min(pozmag_id) from dokmag_pozycja where dokmag_id = {wz1}) where poz_id = (select min(poz_id) from dokument_pozycja where dok_id = {Id(fa[1])})");
+        return (fiks, mot, fa.Select(f => f.Split('|')[1]).ToArray(), int.Parse(Id(fa[0])), fk.Split('|')[1], int.Parse(Id(fk)), wz1);
     }
 
-    static string Kontr((string fiks, string mot, string[] fa, int fa1, string fk, int fk1, int wz1) d, string pin = "1234") =>
-        $"<motonet>{d.mot}</motonet><fiks>{d.fiks}</fiks><pin>{pin}</pin>";
+    static string Kontr(D d, string pin = "1234") => $"<motonet>{d.mot}</motonet><fiks>{d.fiks}</fiks><pin>{pin}</pin>";
 
-    static string Zadanie((string fiks, string mot, string[] fa, int fa1, string fk, int fk1, int wz1) d, string reszta = "") =>
-        $"<zadanie><Fiks>{d.fiks}</Fiks><NrMotonet>{d.mot}</NrMotonet><DataOd>2000-01-01</DataOd><DataDo>2100-01-01</DataDo><Offset>0</Offset><Limit>0</Limit>" +
-        $"<SortNazwa>numer</SortNazwa><SortKierunek>desc</SortKierunek>{reszta}</zadanie>";
+    static string Z(D d, string x) => $"<zadanie><Fiks>{d.fiks}</Fiks><NrMotonet>{d.mot}</NrMotonet>{x}</zadanie>";
+
+    static string Zadanie(D d, string reszta = "") => Z(d,
+        $"<DataOd>2000-01-01</DataOd><DataDo>2100-01-01</DataDo><Offset>0</Offset><Limit>0</Limit>" +
+        $"<SortNazwa>numer</SortNazwa><SortKierunek>desc</SortKierunek>{reszta}");
 
     [Fact]
     public void Job4_InvoiceNumbersAndLinesAsText()
     {
         var d = Dane();
-        var nr = Soap.Strings(Call("ZwrocNumeryFaktur", $"<fiks>{d.fiks}</fiks><nr_kontrahenta_motonet>{d.mot}</nr_kontrahenta_motonet><data>{DateTime.Today:yyyy-MM-dd}</data>"));
+        string K = $"<fiks>{d.fiks}</fiks><nr_kontrahenta_motonet>{d.mot}</nr_kontrahenta_motonet>";
+        var nr = Soap.Strings(Call("ZwrocNumeryFaktur", K + $"<data>{DateTime.Today:yyyy-MM-dd}</data>"));
         Assert.Equal(d.fa.OrderBy(n => n, StringComparer.Ordinal), nr);
-        var poz = Soap.Strings(Call("ZwrocPozycjeFaktury", $"<fiks>{d.fiks}</fiks><nr_kontrahenta_motonet>{d.mot}</nr_kontrahenta_motonet><numer_ksiegowy>{d.fa[0]}</numer_ksiegowy>"));
+        var poz = Soap.Strings(Call("ZwrocPozycjeFaktury", K + $"<numer_ksiegowy>{d.fa[0]}</numer_ksiegowy>"));
         Assert.Equal(2, poz.Length);
         Assert.Matches(@"^MK\.\w+\|Art\|2,000\|100,00\|23$", poz[0]);
     }
@@ -73,10 +76,10 @@ public class MotoKlientDokumentyTests
         var r = Call("DajFaktury", Zadanie(d, "<Status></Status>"));
         Assert.Equal("3", All(r, "IloscFaktur").Single());
         Assert.Equal(d.fa.OrderByDescending(n => n, StringComparer.Ordinal), All(r, "Numer").Where(n => n.StartsWith("FA/")));
-        var f = Call("DajFaktura", $"<zadanie><Fiks>{d.fiks}</Fiks><NrMotonet>{d.mot}</NrMotonet><FakturaId>{d.fa1}</FakturaId></zadanie>");
+        var f = Call("DajFaktura", Z(d, $"<FakturaId>{d.fa1}</FakturaId>"));
         Assert.Equal(("400.00", "492.00", 2), (All(f, "Netto")[0], All(f, "Brutto").Single(), f.Descendants(XName.Get("SerwisPozycja", Ns)).Count()));
-        Assert.Equal(d.fa[1], All(Call("WyszukajFaktura", $"<zadanie><Fiks>{d.fiks}</Fiks><NrMotonet>{d.mot}</NrMotonet><NumerFaktury>{d.fa[1]}</NumerFaktury></zadanie>"), "Numer").Single());
-        var x = Call("WyszukajFaktura", $"<zadanie><Fiks>{d.fiks}</Fiks><NrMotonet>{d.mot}</NrMotonet><NumerFaktury>{d.fk}</NumerFaktury></zadanie>");
+        Assert.Equal(d.fa[1], All(Call("WyszukajFaktura", Z(d, $"<NumerFaktury>{d.fa[1]}</NumerFaktury>")), "Numer").Single());
+        var x = Call("WyszukajFaktura", Z(d, $"<NumerFaktury>{d.fk}</NumerFaktury>"));
         Assert.Equal(("false", "Nie znaleziono FA"), (All(x, "Sukces").Single(), All(x, "Wiadomosc").Single()));
     }
 
@@ -86,9 +89,9 @@ public class MotoKlientDokumentyTests
         var d = Dane();
         var r = Call("DajKorekty", Zadanie(d));
         Assert.Equal(("1", d.fk, d.fa[0], "-100.00"), (All(r, "IloscKorekt").Single(), All(r, "Numer").Single(), All(r, "Powiazany").Single(), All(r, "Netto").Single()));
-        var k = Call("WyszukajKorekta", $"<zadanie><Fiks>{d.fiks}</Fiks><NrMotonet>{d.mot}</NrMotonet><NumerKorekty>{d.fk}</NumerKorekty></zadanie>");
+        var k = Call("WyszukajKorekta", Z(d, $"<NumerKorekty>{d.fk}</NumerKorekty>"));
         Assert.Equal(("-1.000", "-100.00"), (All(k, "Ilosc").Single(), All(k, "Netto")[1]));
-        Assert.Equal(d.fk, All(Call("DajKorekta", $"<zadanie><Fiks>{d.fiks}</Fiks><NrMotonet>{d.mot}</NrMotonet><KorektaId>{d.fk1}</KorektaId></zadanie>"), "Numer").Single());
+        Assert.Equal(d.fk, All(Call("DajKorekta", Z(d, $"<KorektaId>{d.fk1}</KorektaId>")), "Numer").Single());
         Assert.Equal("false", All(Call("DajKorekty", Zadanie(d).Replace(d.mot, "000000")), "Sukces").Single());
     }
 
@@ -98,7 +101,7 @@ public class MotoKlientDokumentyTests
         var d = Dane();
         var r = Call("DajWzLista", Zadanie(d).Replace("<Limit>0", "<Limit>1"));
         Assert.Equal(("2", 1, "300.00"), (All(r, "IloscWz").Single(), All(r, "Numer").Length, All(r, "Netto").Single()));
-        var w = Call("DajWzSzczegoly", $"<zadanie><Fiks>{d.fiks}</Fiks><NrMotonet>{d.mot}</NrMotonet><WzId>{d.wz1}</WzId></zadanie>");
+        var w = Call("DajWzSzczegoly", Z(d, $"<WzId>{d.wz1}</WzId>"));
         Assert.Single(w.Descendants(XName.Get("SerwisPozycja", Ns)));
     }
 
