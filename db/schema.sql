@@ -1718,3 +1718,8 @@ alter table optima_kolejka add column if not exists blad text;
 alter table artykul add column if not exists nr_motonet varchar(20);
 alter table kontrahent add column if not exists limit_kupiecki numeric(12,2) not null default 0;
 alter table ws_log add column if not exists potwierdzone timestamp;
+
+-- WSMotoKlient (mk-b): invoices, corrections and WZ for customers; odbior_*: the customer's receipt of a sales document it downloaded as a
+-- supplier's invoice (status 'W' received, its IP and time); payment methods paid by card (karta_platnicza) or cash (gotowka)
+alter table dokument add column if not exists odbior_status char(1), add column if not exists odbior_ip varchar(50), add column if not exists odbior_data timestamp;
+alter table sposob_platnosci add column if not exists karta_platnicza char(1) not null default 'N', add column if not exists gotowka char(1) not null default 'N';

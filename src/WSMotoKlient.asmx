@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSMotoKlient.cs" Class="SelroTro.ProfiBiznesWS.WSMotoKlient" %>
