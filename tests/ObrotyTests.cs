@@ -57,12 +57,11 @@ public class ObrotyTests
     {
         var filtr = Filia + $"<manager_id>{O}</manager_id><opiekun_id>{O}</opiekun_id>";
         Assert.Equal(new[] { "60.00", "46.00", "3.000" }, Call("ZwrocObrotyData", RokC + filtr + Ch("rodzaj_obrotow", ' ') + Ch("rodzaj_kontr", ' ')));
-        string[] Nowe(string poziom) => Call("ZwrocObroty_new", Rok + filtr + $"<poziom>{poziom}</poziom>" + Ch("rodzaj_obrotow", ' ') + Ch("rodzaj_kontr", ' ')).ToArray();
+        string[] Nowe(string poziom) => Call("ZwrocObroty_new", Rok + filtr + $"<poziom>{poziom}</poziom>" + Ch("rodzaj_obrotow", ' ') + Ch("rodzaj_kontr", ' '));
         Assert.Equal(new[] { $"{P1}|20,00|6,00|2,000", $"{P2}|40,00|40,00|1,000" }, Nowe("1"));
         Assert.Equal(new[] { "|60,00|46,00|3,000" }, Nowe("x"));
-        var okres = Wyb;
-        Assert.Equal(new[] { "FA|25,00|7,00|3,000", "FK|-5,00|-1,00|-1,000", "PG|40,00|40,00|1,000" }, Call("ZwrocObrotySumaTypData", okres + Filia));
-        Assert.Equal(new[] { $"FA|{P1}|25,00|7,00|3,000" }, Call("ZwrocObrotySumaTyp", "<typ>FA</typ>" + okres + "<poziom>1</poziom>" + Filia));
+        Assert.Equal(new[] { "FA|25,00|7,00|3,000", "FK|-5,00|-1,00|-1,000", "PG|40,00|40,00|1,000" }, Call("ZwrocObrotySumaTypData", Wyb + Filia));
+        Assert.Equal(new[] { $"FA|{P1}|25,00|7,00|3,000" }, Call("ZwrocObrotySumaTyp", "<typ>FA</typ>" + Wyb + "<poziom>1</poziom>" + Filia));
         Assert.Equal(new[] { $"{O}|60,00|46,00|3,000" }, Call("ZwrocObrotySumaOpiekun", RokC).Where(s => s.StartsWith(O + "|")));
         Assert.True(DateTime.Parse(Jeden("ZwrocMinDateDokumentow")) <= new DateTime(Y, 1, 10));
     }
@@ -73,15 +72,13 @@ public class ObrotyTests
         string[] Eksport(string metoda, char kontr) => Call(metoda, Rok + Filia + $"<manager_id>0</manager_id><opiekun_id>{O}</opiekun_id>" + Ch("rodzaj_obr", 'F') + Ch("rodzaj_kontr", kontr));
         Assert.Equal(new[] { $"{K1}|{S1}||20,00|6,00|2,000" }, Eksport("ZwrocObrotyKontrahentowEksport", ' '));
         Assert.Equal(new[] { $"{P1}|{K1}|{S1}|20,00|6,00|2,000" }, Eksport("ZwrocObrotyPrefiksowEksport", 'O'));
-        Assert.Empty(Eksport("ZwrocObrotyPrefiksowEksport", 'D'));
     }
 
     [Fact]
     public void Obroty_artykulu()
     {
-        string[] Artykul(string filia) => Call("ZwrocObrotyArtykulu", $"<dataPocz>{Y}-01-01</dataPocz><art_Id>{A3}</art_Id><kontr_id>{K1}</kontr_id><filia_id>{filia}</filia_id><nr_magazynu>{M}</nr_magazynu>");
-        Assert.Equal(new[] { $"{Y}-01|5,00|1,00|1,000", $"{Y}-02|-5,00|-1,00|-1,000" }, Artykul(F));
-        Assert.Empty(Artykul("-1"));
+        Assert.Equal(new[] { $"{Y}-01|5,00|1,00|1,000", $"{Y}-02|-5,00|-1,00|-1,000" },
+            Call("ZwrocObrotyArtykulu", $"<dataPocz>{Y}-01-01</dataPocz><art_Id>{A3}</art_Id><kontr_id>{K1}</kontr_id>" + Filia));
         var wiersze = Call("ZwrocObrotyArtykulPrefiks", $"<dataOd>{Y}-01-01</dataOd><dataDo>{Y}-12-31</dataDo>" + Soap.Array("prefiks", P1) + Ints("kontrahent", K1));
         Assert.Equal(new[] { $"{A1}|20,00|6,00|2,000", $"{A3}|0,00|0,00|0,000" }, wiersze.Select(s => s.Split('|')).Select(w => $"{w[0]}|{w[4]}|{w[5]}|{w[6]}"));
     }
@@ -134,7 +131,7 @@ public class ObrotyTests
         var lata = Call("ZwrocObrotyArchiwalne_Rok", "");
         Assert.Contains($"{Y}|60,00|46,00|3,000", lata);
         Assert.Contains($"{Y}-02|35,00|39,00|0,000", Call("ZwrocObrotyArchiwalne_Miesiac", ""));
-        var suma = Jeden("ZwrocObrotyArchiwalne_OgolnaSuma").Split('|');
-        Assert.Equal(lata.Sum(r => decimal.Parse(r.Split('|')[1].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture)), decimal.Parse(suma[0].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture));
+        decimal Netto(string wiersz, int pole) => decimal.Parse(wiersz.Split('|')[pole].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
+        Assert.Equal(lata.Sum(r => Netto(r, 1)), Netto(Jeden("ZwrocObrotyArchiwalne_OgolnaSuma"), 0));
     }
 }

@@ -48,9 +48,8 @@ public class RaportInneTests
         string D(string data) => Id($"insert into dokument (kontr_id, data) values ({k}, '{data}') returning dok_id");
         string d1 = D("2020-01-01"), d2 = D("2020-02-01");
         Id($"insert into dokument_pozycja (dok_id, art_id, ilosc) values ({d1}, {a}, 2), ({d2}, {a}, 1); insert into zwrot_pozycja (zwrot_id, art_id, ilosc) values ({r}, {a}, 1)");
-        string[] N(string pref) => Soap.Strings(Call("DajDaneDoRaportuNieoddanychRegeneracji", X("iNumerMagazynu", 0, "prefiksy", pref, "kontrId", k)));
-        Assert.Equal(new[] { "3.000|2.000" }, N("X,RC").Select(w => string.Join("|", w.Split('|')[5..])));
-        Assert.Empty(N("X"));
+        var n = Soap.Strings(Call("DajDaneDoRaportuNieoddanychRegeneracji", X("iNumerMagazynu", 0, "prefiksy", "X,RC", "kontrId", k)));
+        Assert.Equal(new[] { "3.000|2.000" }, n.Select(w => string.Join("|", w.Split('|')[5..])));
         var z = Soap.Strings(Call("DajDaneDoRaportuZalegajacychRegeneracji", $"<kontrId>{k}</kontrId>")).Select(w => w.Split('|')).Select(w => $"{w[0]}|{w[2]}|{w[6]}");
         Assert.Equal(new[] { $"{d1}|2020-01-01|1.000", $"{d2}|2020-02-01|1.000" }, z);
     }

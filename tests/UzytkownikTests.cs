@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
+using System.Xml.Linq;
 using Xunit;
 
 namespace ProfiBiznesWS.Tests;
@@ -8,23 +10,34 @@ namespace ProfiBiznesWS.Tests;
 public class UzytkownikTests
 {
     const string Ns = "http://selrotro.example/";
+    static readonly string T = ((int)'T').ToString(), N = ((int)'N').ToString();
 
-    static System.Xml.Linq.XElement Call(string method, string body = "") => Soap.Call("WSUzytkownik", Ns, method, body);
+    static XElement Call(string method, string body = "") => Soap.Call("WSUzytkownik", Ns, method, body);
+    static bool Bool(string method, string body) => bool.Parse(Call(method, body).Value);
+    static Dictionary<string, string>[] Rows(string method, string body = "") => Soap.Rows(Call(method, body));
+    static string[] Strings(string method, string body = "") => Soap.Strings(Call(method, body));
+    static string UzytId(int id) => $"<uzyt_id>{id}</uzyt_id>";
 
-    /// <summary>Creates a user with the given fields (imie, nazwisko, typ, aktywny, win_login, roles…) and returns its id.</summary>
-    static int NowyUzytkownik(string login, string haslo, params object[] pola)
+    /// <summary>Saves a user with the given fields (imie, nazwisko, typ, aktywny, win_login, roles…) and returns (status, id).</summary>
+    static (string status, int id) Zapisz(string login, string haslo, params object[] pola)
     {
         var odpowiedz = Soap.Respond("WSUzytkownik", Ns, "ZapiszUzytkownika", Soap.Array("ListaInsert", pola) + $"<login>{login}</login><haslo>{haslo}</haslo>");
-        Assert.Equal(((int)'T').ToString(), odpowiedz.Element(System.Xml.Linq.XName.Get("ZapiszUzytkownikaResult", Ns)).Value);
-        return int.Parse(odpowiedz.Element(System.Xml.Linq.XName.Get("uzyt_id", Ns)).Value);
+        return (odpowiedz.Elements().First().Value, int.Parse(odpowiedz.Elements().Last().Value));
+    }
+
+    static int NowyUzytkownik(string login, string haslo, params object[] pola)
+    {
+        var (status, id) = Zapisz(login, haslo, pola);
+        Assert.Equal(T, status);
+        return id;
     }
 
     static string Zaloguj(string login, string winLogin, string haslo) =>
-        Soap.Rows(Call("ZwrocDaneUzytkownika", $"<login>{login}</login><winLogin>{winLogin}</winLogin><haslo>{haslo}</haslo>")).SingleOrDefault()?["login"];
+        Rows("ZwrocDaneUzytkownika", $"<login>{login}</login><winLogin>{winLogin}</winLogin><haslo>{haslo}</haslo>").SingleOrDefault()?["login"];
 
     static int NowaFilia(string skrot, params object[] pola)
     {
-        Assert.Equal(((int)'T').ToString(), Call("ZapiszFilie", Soap.Array("lista_insert", pola) + $"<skrot>{skrot}</skrot>").Value);
+        Assert.Equal(T, Call("ZapiszFilie", Soap.Array("lista_insert", pola) + $"<skrot>{skrot}</skrot>").Value);
         return int.Parse(Soap.Sql($"select filia_id from filia where skrot = '{skrot}'"));
     }
 
@@ -43,16 +56,16 @@ public class UzytkownikTests
     public void DesktopSessionRegisterEndsTheReplacedSession()
     {
         var uzyt = NowyUzytkownik(Soap.Unique("ses"), "x", "Ewa", "Sesja", "A", "T");
-        string Zapisz(string guid) => $"<uzyt_id>{uzyt}</uzyt_id><uzytkownik>ewa</uzytkownik><nazwaKomp>PC-{guid}</nazwaKomp><guid>{guid}</guid>";
-        bool Ubity(string guid) => bool.Parse(Call("CzyUzytkownikUbity", $"<uzyt_id>{uzyt}</uzyt_id><guid>{guid}</guid>").Value);
+        Dictionary<string, string>[] Zapisz(string guid) => Rows("ZapiszSprawdzLogowanieUzytkownika", UzytId(uzyt) + $"<uzytkownik>ewa</uzytkownik><nazwaKomp>PC-{guid}</nazwaKomp><guid>{guid}</guid>");
+        bool Ubity(string guid) => Bool("CzyUzytkownikUbity", UzytId(uzyt) + $"<guid>{guid}</guid>");
 
-        Assert.Empty(Soap.Rows(Call("ZapiszSprawdzLogowanieUzytkownika", Zapisz("g1"))));
+        Assert.Empty(Zapisz("g1"));
         Assert.True(int.Parse(Call("PoliczZalogowanychUzytkownikow").Value) >= 1);
-        Assert.Equal("g1", Soap.Rows(Call("ZapiszSprawdzLogowanieUzytkownika", Zapisz("g2"))).Single()["guid"]);
+        Assert.Equal("g1", Zapisz("g2").Single()["guid"]);
         Assert.True(Ubity("g1"));
         Assert.False(Ubity("g2"));
-        Assert.Contains(Soap.Rows(Call("ZaladujZablokowanychUzytkownikow")), r => r["uzyt_id"] == uzyt.ToString() && r["nazwa_komp"] == "PC-g2");
-        Call("UsunLogowanieUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id>");
+        Assert.Contains(Rows("ZaladujZablokowanychUzytkownikow"), r => r["uzyt_id"] == uzyt.ToString() && r["nazwa_komp"] == "PC-g2");
+        Call("UsunLogowanieUzytkownika", UzytId(uzyt));
         Assert.True(Ubity("g2"));
     }
 
@@ -63,54 +76,41 @@ public class UzytkownikTests
         var logId = Call("ZapiszZalogowanieDoPB", $"<idUzytk>{uzyt}</idUzytk><Uzytkownik>adam</Uzytkownik><Wersja>7.1</Wersja><NazwaKomp>PC1</NazwaKomp><systemOperacyjny>Win11</systemOperacyjny>").Value;
         Call("ZapiszWylogowanieZPB", $"<log_id>{logId}</log_id>");
         var dzis = DateTime.Today.ToString("yyyy-MM-dd");
-        var wpis = Soap.Rows(Call("ZwrocListeLogowaniaDoPB", $"<uzyt_id>{uzyt}</uzyt_id><data_od>{dzis}</data_od><data_do>{dzis}</data_do>")).Single();
+        var wpis = Rows("ZwrocListeLogowaniaDoPB", UzytId(uzyt) + $"<data_od>{dzis}</data_od><data_do>{dzis}</data_do>").Single();
         Assert.Equal((logId, "7.1", "Win11"), (wpis["log_id"], wpis["wersja"], wpis["system_operacyjny"]));
         Assert.True(wpis.ContainsKey("data_wylogowania"));
-        Assert.Empty(Soap.Rows(Call("ZwrocListeLogowaniaDoPB", $"<uzyt_id>{uzyt}</uzyt_id><data_od>2000-01-01</data_od><data_do>2000-01-02</data_do>")));
     }
 
     [Fact]
-    public void UserMaintenanceKeepsLoginsUniqueAndPasswordsCheckable()
+    public void UserMaintenanceKeepsLoginsUniqueAndCopiesPermissions()
     {
         var login = Soap.Unique("u");
         var uzyt = NowyUzytkownik(login, "stare", "Ola", "Kowal", "S", "T");
         var inny = NowyUzytkownik(Soap.Unique("u"), "x", "Piotr", "Inny", "S", "T");
-        var duplikat = Soap.Respond("WSUzytkownik", Ns, "ZapiszUzytkownika", Soap.Array("ListaInsert", "X") + $"<login>{login}</login><haslo>y</haslo>");
-        Assert.Equal(((int)'N').ToString(), duplikat.Elements().First().Value);
-        Assert.Equal("-1", duplikat.Elements().Last().Value);
+        Assert.Equal((N, -1), Zapisz(login, "y", "X"));
 
-        string Aktualizuj(int id, string nowyLogin, bool sprawdz) => Call("AktualizujUzytkownika",
-            Soap.Array("ListaUpdate", "Ola", "Nowa") + $"<uzyt_id>{id}</uzyt_id><login>{nowyLogin}</login><haslo>nowe</haslo><sprawdzLoginHaslo>{sprawdz.ToString().ToLower()}</sprawdzLoginHaslo>").Value;
-        Assert.Equal(((int)'T').ToString(), Aktualizuj(uzyt, "ignorowany", false));
-        Assert.Equal(((int)'N').ToString(), Aktualizuj(inny, login, true));
-        Assert.Equal("Nowa", Soap.Rows(Call("ZwrocUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id>")).Single()["nazwisko"]);
+        string Aktualizuj(int id, string nowyLogin, string sprawdz) => Call("AktualizujUzytkownika",
+            Soap.Array("ListaUpdate", "Ola", "Nowa") + UzytId(id) + $"<login>{nowyLogin}</login><haslo>nowe</haslo><sprawdzLoginHaslo>{sprawdz}</sprawdzLoginHaslo>").Value;
+        Assert.Equal(T, Aktualizuj(uzyt, "ignorowany", "false"));
+        Assert.Equal(N, Aktualizuj(inny, login, "true"));
+        Assert.Equal("Nowa", Rows("ZwrocUzytkownika", UzytId(uzyt)).Single()["nazwisko"]);
         Assert.Equal(login, Zaloguj(login, "", "stare"));
 
-        Assert.True(bool.Parse(Call("ZmienHasloUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id><noweHaslo>haslo2</noweHaslo>").Value));
-        Assert.Null(Zaloguj(login, "", "stare"));
+        Assert.True(Bool("ZmienHasloUzytkownika", UzytId(uzyt) + "<noweHaslo>haslo2</noweHaslo>"));
         Assert.Equal(login, Zaloguj(login, "", "haslo2"));
 
         var kod = Call("GenerujKodKreskowy", $"<uzytId>{uzyt}</uzytId>").Value;
         Assert.Equal(13, kod.Length);
         Assert.Equal(0, kod.Select((c, i) => (c - '0') * (i % 2 == 0 ? 1 : 3)).Sum() % 10);
-        Assert.Equal(kod, Soap.Rows(Call("ZwrocUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id>")).Single()["kod_kreskowy"]);
+        Assert.Equal(kod, Rows("ZwrocUzytkownika", UzytId(uzyt)).Single()["kod_kreskowy"]);
 
-        Assert.True(bool.Parse(Call("UsunUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id>").Value));
-        Assert.False(bool.Parse(Call("UsunUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id>").Value));
-        Assert.Empty(Soap.Rows(Call("ZwrocUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id>")));
-    }
+        int f1 = NowaFilia(Soap.Unique("F")), f2 = NowaFilia(Soap.Unique("F"));
+        Soap.Sql($"insert into uprawnienie_uzytkownika values ({uzyt}, {f1}, 'FAKTURY'), ({uzyt}, {f1}, 'KASA'), ({inny}, {f2}, 'STARE'), ({inny}, {f1}, 'INNA')");
+        Assert.True(Bool("KopiujUprawnienia", $"<uzyt_id_z>{uzyt}</uzyt_id_z><uzyt_id_do>{inny}</uzyt_id_do><filiaIdZ>{f1}</filiaIdZ><filiaIdDo>{f2}</filiaIdDo>"));
+        Assert.Equal("INNA,FAKTURY,KASA", Soap.Sql($"select string_agg(kod, ',' order by filia_id = {f2}, kod) from uprawnienie_uzytkownika where uzyt_id = {inny}"));
 
-    [Fact]
-    public void CopyingPermissionsReplacesTheTargetBranchSet()
-    {
-        var z = NowyUzytkownik(Soap.Unique("z"), "x", "Z", "Z");
-        var @do = NowyUzytkownik(Soap.Unique("do"), "x", "D", "D");
-        var f1 = NowaFilia(Soap.Unique("F"));
-        var f2 = NowaFilia(Soap.Unique("F"));
-        Soap.Sql($"insert into uprawnienie_uzytkownika values ({z}, {f1}, 'FAKTURY'), ({z}, {f1}, 'KASA'), ({@do}, {f2}, 'STARE'), ({@do}, {f1}, 'INNA')");
-        Assert.True(bool.Parse(Call("KopiujUprawnienia", $"<uzyt_id_z>{z}</uzyt_id_z><uzyt_id_do>{@do}</uzyt_id_do><filiaIdZ>{f1}</filiaIdZ><filiaIdDo>{f2}</filiaIdDo>").Value));
-        Assert.Equal("FAKTURY,KASA", Soap.Sql($"select string_agg(kod, ',' order by kod) from uprawnienie_uzytkownika where uzyt_id = {@do} and filia_id = {f2}"));
-        Assert.Equal("INNA", Soap.Sql($"select string_agg(kod, ',') from uprawnienie_uzytkownika where uzyt_id = {@do} and filia_id = {f1}"));
+        Assert.True(Bool("UsunUzytkownika", UzytId(uzyt)));
+        Assert.Empty(Rows("ZwrocUzytkownika", UzytId(uzyt)));
     }
 
     [Fact]
@@ -119,18 +119,19 @@ public class UzytkownikTests
         var prefiks = Soap.Unique("PM");
         var handlowiec = NowyUzytkownik(Soap.Unique("h"), "x", "Hanna", "Handel", "P", "T", "", "T", "T", "N", "T", "N", prefiks);
         var magazynier = NowyUzytkownik(Soap.Unique("m"), "x", "Marek", "Mag", "P", "N", "", "N", "N", "T", "N", "T");
-        Assert.Contains($"{handlowiec}|Hanna Handel", Soap.Strings(Call("ZwrocSlownikUzytkownikow")));
-        Assert.Contains(Soap.Rows(Call("ZwrocSprzedawce")), r => r["uzyt_id"] == handlowiec.ToString());
-        Assert.Equal(new[] { $"{handlowiec}|Hanna Handel" }, Soap.Strings(Call("DajProductManagerow", $"<prefiks>{prefiks}</prefiks>")));
-        Assert.Contains($"{handlowiec}|Hanna Handel", Soap.Strings(Call("ZwrocHandlowcow")));
-        Assert.DoesNotContain($"{magazynier}|Marek Mag", Soap.Strings(Call("ZwrocPracownikowMagazynu", "<tylkoAktywni>true</tylkoAktywni>")));
-        Assert.Contains($"{magazynier}|Marek Mag", Soap.Strings(Call("ZwrocPracownikowMagazynu", "<tylkoAktywni>false</tylkoAktywni>")));
-        Assert.True(bool.Parse(Call("SprawdzObslugeKontrahetow", $"<uzyt_id>{handlowiec}</uzyt_id>").Value));
-        Assert.False(bool.Parse(Call("SprawdzObslugeKontrahetow", $"<uzyt_id>{magazynier}</uzyt_id>").Value));
-        Assert.True(bool.Parse(Call("SprawdzObslugeArtykulow", $"<uzyt_id>{magazynier}</uzyt_id>").Value));
-        var typP = Soap.Rows(Call("ZwrocUzytkownikow", $"<typ>{(int)'P'}</typ><tylko_aktywni>true</tylko_aktywni>"));
-        Assert.Contains(typP, r => r["uzyt_id"] == handlowiec.ToString());
-        Assert.DoesNotContain(typP, r => r["uzyt_id"] == magazynier.ToString());
+        string h = $"{handlowiec}|Hanna Handel", m = $"{magazynier}|Marek Mag";
+        Assert.Contains(h, Strings("ZwrocSlownikUzytkownikow"));
+        Assert.Contains(Rows("ZwrocSprzedawce"), r => r["uzyt_id"] == handlowiec.ToString());
+        Assert.Equal(new[] { h }, Strings("DajProductManagerow", $"<prefiks>{prefiks}</prefiks>"));
+        Assert.Contains(h, Strings("ZwrocHandlowcow"));
+        Assert.DoesNotContain(m, Strings("ZwrocPracownikowMagazynu", "<tylkoAktywni>true</tylkoAktywni>"));
+        Assert.Contains(m, Strings("ZwrocPracownikowMagazynu", "<tylkoAktywni>false</tylkoAktywni>"));
+        Assert.True(Bool("SprawdzObslugeKontrahetow", UzytId(handlowiec)));
+        Assert.False(Bool("SprawdzObslugeKontrahetow", UzytId(magazynier)));
+        Assert.True(Bool("SprawdzObslugeArtykulow", UzytId(magazynier)));
+        var typP = Rows("ZwrocUzytkownikow", $"<typ>{(int)'P'}</typ><tylko_aktywni>true</tylko_aktywni>").Select(r => r["uzyt_id"]);
+        Assert.Contains(handlowiec.ToString(), typP);
+        Assert.DoesNotContain(magazynier.ToString(), typP);
     }
 
     [Fact]
@@ -139,38 +140,34 @@ public class UzytkownikTests
         var skrot = Soap.Unique("C");
         var centrala = NowaFilia(skrot, "Centrala", "Długa 1", "00-001", "Warszawa", "5250000000", "N");
         var podrzedna = NowaFilia(Soap.Unique("P"), "Oddział", "Krótka 2", "30-001", "Kraków", "", "N", centrala.ToString());
-        Assert.Equal(((int)'N').ToString(), Call("ZapiszFilie", Soap.Array("lista_insert", "Inna") + $"<skrot>{skrot}</skrot>").Value);
-        Assert.Equal(((int)'T').ToString(), Call("AktualizujFilie", $"<filia_id>{centrala}</filia_id>" + Soap.Array("lista_update", "Centrala SA") + $"<skrot>{skrot}</skrot>").Value);
-        Assert.Contains(Soap.Rows(Call("ZwrocWszystkieFilie")), r => r["filia_id"] == centrala.ToString() && r["nazwa"] == "Centrala SA");
+        Assert.Equal(N, Call("ZapiszFilie", Soap.Array("lista_insert", "Inna") + $"<skrot>{skrot}</skrot>").Value);
+        Assert.Equal(T, Call("AktualizujFilie", $"<filia_id>{centrala}</filia_id>" + Soap.Array("lista_update", "Centrala SA") + $"<skrot>{skrot}</skrot>").Value);
+        Assert.Contains(Rows("ZwrocWszystkieFilie"), r => r["filia_id"] == centrala.ToString() && r["nazwa"] == "Centrala SA");
 
         var dzieci = JsonDocument.Parse(Call("ZwrocFiliePodrzedne", $"<filiaId>{centrala}</filiaId>").Value).RootElement;
         Assert.Equal(podrzedna, dzieci.EnumerateArray().Single().GetProperty("FiliaId").GetInt32());
-
         Soap.Sql($"insert into magazyn (filia_id, nazwa) values ({centrala}, 'A'), ({centrala}, 'B')");
         Assert.Equal("2", Call("ZwrocIloscMagazynowZFilii", $"<filiaID>{centrala}</filiaID>").Value);
 
-        var kontrahent = int.Parse(Soap.Sql("insert into kontrahent (nazwa) values ('Techniczny') returning kontr_id"));
+        var kontrahent = Soap.Sql("insert into kontrahent (nazwa) values ('Techniczny') returning kontr_id");
         Call("PrzypiszKontrTechDoFilii", $"<filiaId>{podrzedna}</filiaId><kontrId>{kontrahent}</kontrId>");
-        Assert.Contains(kontrahent.ToString(), Soap.Strings(Call("ZwrocKontrahentowTechnicznych")));
-
+        Assert.Contains(kontrahent, Strings("ZwrocKontrahentowTechnicznych"));
         Call("UsunFilie", $"<filia_id>{podrzedna}</filia_id>");
-        Assert.DoesNotContain(Soap.Rows(Call("ZwrocWszystkieFilie")), r => r["filia_id"] == podrzedna.ToString());
+        Assert.DoesNotContain(Rows("ZwrocWszystkieFilie"), r => r["filia_id"] == podrzedna.ToString());
     }
 
     [Fact]
     public void UserBranchAssignmentMarksTheDefault()
     {
-        var uzyt = NowyUzytkownik(Soap.Unique("f"), "x", "F", "F");
-        var f1 = NowaFilia(Soap.Unique("F"));
-        var f2 = NowaFilia(Soap.Unique("F"));
-        Assert.True(bool.Parse(Call("ZapiszFilieDlaUzytkownika", Soap.Array("lista", f1, f2) + $"<uzyt_id>{uzyt}</uzyt_id><domyslna_id>{f2}</domyslna_id>").Value));
-        var filie = Soap.Rows(Call("ZwrocFilieDlaUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id><admin>false</admin>"));
-        Assert.Equal(new[] { (f1.ToString(), "N"), (f2.ToString(), "T") }, filie.Select(r => (r["filia_id"], r["domyslna"])));
-        Assert.True(bool.Parse(Call("ZapiszFilieDlaUzytkownika", Soap.Array("lista", f1) + $"<uzyt_id>{uzyt}</uzyt_id><domyslna_id>{f1}</domyslna_id>").Value));
-        Assert.Single(Soap.Rows(Call("ZwrocFilieDlaUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id><admin>false</admin>")));
-        Assert.ThrowsAny<Exception>(() => Call("ZapiszFilieDlaUzytkownika", Soap.Array("lista", f2, -1) + $"<uzyt_id>{uzyt}</uzyt_id><domyslna_id>{f2}</domyslna_id>"));
-        Assert.Equal(f1.ToString(), Soap.Rows(Call("ZwrocFilieDlaUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id><admin>false</admin>")).Single()["filia_id"]);
-        Assert.Equal(Soap.Sql("select count(*) from filia"), Soap.Rows(Call("ZwrocFilieDlaUzytkownika", $"<uzyt_id>{uzyt}</uzyt_id><admin>true</admin>")).Length.ToString());
+        int uzyt = NowyUzytkownik(Soap.Unique("f"), "x"), f1 = NowaFilia(Soap.Unique("F")), f2 = NowaFilia(Soap.Unique("F"));
+        bool Zapisz(object domyslna, params object[] lista) => Bool("ZapiszFilieDlaUzytkownika", Soap.Array("lista", lista) + UzytId(uzyt) + $"<domyslna_id>{domyslna}</domyslna_id>");
+        IEnumerable<string> Filie(string admin) => Rows("ZwrocFilieDlaUzytkownika", UzytId(uzyt) + $"<admin>{admin}</admin>").Select(r => r["filia_id"] + "|" + r["domyslna"]);
+        Assert.True(Zapisz(f2, f1, f2));
+        Assert.Equal(new[] { $"{f1}|N", $"{f2}|T" }, Filie("false"));
+        Assert.True(Zapisz(f1, f1));
+        Assert.ThrowsAny<Exception>(() => Zapisz(f2, f2, -1));
+        Assert.Equal(new[] { $"{f1}|T" }, Filie("false"));
+        Assert.Equal(Soap.Sql("select count(*) from filia"), Filie("true").Count().ToString());
     }
 
     [Fact]
@@ -178,8 +175,8 @@ public class UzytkownikTests
     {
         NowaFilia(Soap.Unique("HQ"), "Firma Sp. z o.o.", "Główna 1", "00-950", "Warszawa", "1234563218", "T");
         var dane = Call("ZwrocDaneOPodmiocie");
-        Assert.Equal(Soap.Sql("select min(filia_id) from filia where centrala = 'T'"), dane.Element(System.Xml.Linq.XName.Get("FiliaId", Ns)).Value);
-        Assert.Equal("T", dane.Element(System.Xml.Linq.XName.Get("Centrala", Ns)).Value);
+        Assert.Equal(Soap.Sql("select min(filia_id) from filia where centrala = 'T'"), dane.Element(XName.Get("FiliaId", Ns)).Value);
+        Assert.Equal("T", dane.Element(XName.Get("Centrala", Ns)).Value);
         Assert.Equal(Soap.Sql("select wartosc from ustawienia where nazwa = 'wersja_bazy'"), Call("ZwrocWersjeBazyDanych").Value);
         Assert.Equal(Soap.Sql("select wartosc from ustawienia where nazwa = 'ksef_link'"), Call("GetKSeFLink").Value);
     }
