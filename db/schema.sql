@@ -1723,3 +1723,12 @@ alter table ws_log add column if not exists potwierdzone timestamp;
 -- supplier's invoice (status 'W' received, its IP and time); payment methods paid by card (karta_platnicza) or cash (gotowka)
 alter table dokument add column if not exists odbior_status char(1), add column if not exists odbior_ip varchar(50), add column if not exists odbior_data timestamp;
 alter table sposob_platnosci add column if not exists karta_platnicza char(1) not null default 'N', add column if not exists gotowka char(1) not null default 'N';
+
+-- WSInne: advances (poz_id 0: on the document), print templates, HTML prints, e-commerce settings
+create table if not exists zaliczka (zal_id serial primary key, dok_id int not null, rodzaj_dok varchar(5) not null, poz_id int not null,
+    kwota numeric(12,2) not null, data timestamp not null default now(), rozliczona char(1) not null default 'N');
+create table if not exists szablon_wydruku (typ varchar(5) primary key, nazwa varchar(99) not null, szablon text not null default '');
+insert into szablon_wydruku values ('F', 'Faktura'), ('P', 'Paragon') on conflict do nothing;
+alter table dokument add column if not exists html text;
+insert into ustawienia values ('wydruk_kopie', '1'), ('wydruk_stopka', ''), ('ecommerce',
+    '{"BaseLinkerToken": "", "BaseLinkerRunning": false, "AutomaticOrdering": false, "DiscountProfile": 0}') on conflict do nothing;

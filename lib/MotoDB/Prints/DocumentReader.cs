@@ -12,7 +12,7 @@ namespace Prints
     {
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
         private const string Sql = "select d.dok_id, d.typ, d.nr_dokumentu, d.data, (select coalesce(sum(p.ilosc * p.cena), 0) from dokument_pozycja p where p.dok_id = d.dok_id) netto " +
-            "from dokument d where d.kontr_id = @p0 and d.w_przygotowaniu = 'N' and ";
+            "from dokument d where coalesce(d.kontr_id, 0) = @p0 and d.w_przygotowaniu = 'N' and ";
 
         private static T Dokument<T>(DataRow w) where T : DocumentHeader, new() =>
             new T { Id = (int)w["dok_id"], Type = (string)w["typ"], Number = w["nr_dokumentu"] as string, Date = (DateTime)w["data"], NetValue = (decimal)w["netto"] };

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 
 namespace SelroTro.MotoDB
@@ -27,6 +28,16 @@ namespace SelroTro.MotoDB
         /// <summary>Test połączenia z bazą: nazwa bazy, czas serwera bazy, wersja schematu (ustawienia wersja_bazy).</summary>
         public string[] TestWS() => (string[])_polaczenie.ZwrocWartosc("select array[current_database(), to_char(now(), 'YYYY-MM-DD HH24:MI:SS'), " +
             "(select wartosc from ustawienia where nazwa = 'wersja_bazy')]");
+        #endregion
+
+        #region WSInne: dokumenty HTML, e-commerce
+        public string GetHtml(string documentId) => _polaczenie.ZwrocWartosc("select html from dokument where dok_id::text = @p0", documentId) as string;
+
+        public string GetDocumentNumber(string documentId) => _polaczenie.ZwrocWartosc("select nr_dokumentu from dokument where dok_id::text = @p0", documentId) as string;
+
+        public bool SprawdzAutomatyczneZamawianieBL() => (bool)_polaczenie.ZwrocWartosc("select wartosc::jsonb @> '{\"AutomaticOrdering\": true, \"BaseLinkerRunning\": true}' from ustawienia where nazwa = 'ecommerce'");
+
+        public List<string> ReturnEksternalServicesConfig() => new List<string>(_polaczenie.ZwrocWiersze("select 'BaseLinker' from ustawienia where nazwa = 'ecommerce' and wartosc::jsonb ->> 'BaseLinkerToken' <> ''"));
         #endregion
     }
 }

@@ -1,0 +1,9 @@
+namespace SelroTro.MotoCls.Printer.Models
+{
+    public class PrintLabelView
+    {
+        public int UserId { get; set; }
+        public int ArticleId { get; set; }
+        public string Barcode { get; set; }
+    }
+}
