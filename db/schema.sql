@@ -1723,3 +1723,9 @@ alter table ws_log add column if not exists potwierdzone timestamp;
 -- supplier's invoice (status 'W' received, its IP and time); payment methods paid by card (karta_platnicza) or cash (gotowka)
 alter table dokument add column if not exists odbior_status char(1), add column if not exists odbior_ip varchar(50), add column if not exists odbior_data timestamp;
 alter table sposob_platnosci add column if not exists karta_platnicza char(1) not null default 'N', add column if not exists gotowka char(1) not null default 'N';
+
+-- WSInne: BaseLinker: an article's shop product, variant base (parent_id), SKU and stock JSON; further contractor addresses (rodzaj 0 common, 1 invoice)
+create table if not exists artykul_baselinker (art_id int primary key references artykul on delete cascade, product_id int, parent_id int, sku text, stock_config text);
+create table if not exists kontrahent_adres (adres_id serial primary key, kontr_id int references kontrahent on delete cascade, rodzaj int, nazwa text, ulica text,
+    miejscowosc text, kod text, panstwo text);
+alter table kontrahent add column if not exists fakt_ulica varchar(100);

@@ -1,5 +1,6 @@
 using System.Linq;
 using SelroTro.MotoCls.Models.Contractor;
+using SelroTro.MotoCls.Models.Entities;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 
 namespace SelroTro.MotoDB.Kontrahent.Commands
@@ -54,5 +55,39 @@ namespace SelroTro.MotoDB.Kontrahent.Commands
                 CommonAddress = new ContractorAddress { Name = w[7], City = w[8], PostCode = w[9], CountryCode = w[10] },
                 InvoiceAddress = new ContractorAddress { Name = w[11], City = w[12], PostCode = w[13], CountryCode = w[14] } };
         }
+
+        #region WSInne: kontrahenci zamówień BaseLinkera (filia i waluta rezerwacji, blokada, adresy: wspólny, do faktury fakt_*, dalsze w kontrahent_adres)
+        public int[] GetContractorIdsByNip(string nip) => Idy("regexp_replace(nip, '[^0-9]', '', 'g') = regexp_replace(@p0, '[^0-9]', '', 'g')", nip);
+        public int[] GetContractorIdsByShortName(string skrot) => Idy("lower(skrot) = lower(@p0)", skrot);
+        public Contractor GetContractor(int id) => Wczytaj("kontr_id = @p0", id);
+        public ContractorExtendedInfo GetContractorExtendedInfo(Contractor c) => c == null ? null : _polaczenie.ZwrocTabele("select coalesce(filia_id, 0), nr_waluty from kontrahent " +
+            "where kontr_id = @p0", c.Id).Select().Select(w => new ContractorExtendedInfo { Contractor = c, BranchId = (int)w[0], CurrencyId = (int)w[1] }).First();
+        public ContractorExtendedInfo CreateNewContractorExtended(Contractor c) => GetContractorExtendedInfo(CreateNewContractor(c));
+
+        public ContractorLockInfo GetContractorLockInfo(int id)
+        {
+            bool b = false;
+            return _polaczenie.ZwrocTabele("select aktywny, blokada from kontrahent where kontr_id = @p0", id).Select()
+                .Select(w => new ContractorLockInfo { Message = new SVKontrahent().ZwrocBlokadeKontrahentaPH(w, ref b), Locked = b }).FirstOrDefault();
+        }
+
+        public int UpdateContractorAddress(AddressBase a, int kontr_id, AddressType t)
+        {
+            string f = t == AddressType.Invoice ? "fakt_" : "";
+            return _polaczenie.WykonajPolecenie($"update kontrahent set {(f == "" ? "adres_" : f)}nazwa = @p1, {f}ulica = @p2, {f}miejscowosc = @p3, {f}kod = @p4, {f}panstwo = @p5 " +
+                "where kontr_id = @p0", kontr_id, a.Name, a.Street, a.City, a.PostCode, a.CountryCode);
+        }
+
+        public AddressBase CreateNewAddress(AddressBase a, int kontr_id, AddressType t)
+        {
+            a.Id = (int)_polaczenie.ZwrocWartosc("insert into kontrahent_adres values (default, @p0, @p1, @p2, @p3, @p4, @p5, @p6) returning adres_id", kontr_id, (int)t,
+                a.Name, a.Street, a.City, a.PostCode, a.CountryCode);
+            return a;
+        }
+
+        public Contractor[] GetContractorsByDocumentNumbers(string[] numery) => numery.Select(n => Wczytaj("kontr_id in (select kontr_id from dokument where nr_dokumentu = @p0 " +
+            "union select kontr_id from dokument_magazynowy where numer = @p0)", n)).Where(c => c != null).ToArray();
+        private int[] Idy(string warunek, string p) => (int[])_polaczenie.ZwrocWartosc("select coalesce(array_agg(kontr_id), '{}') from kontrahent where " + warunek + _warunek, p);
+        #endregion
     }
 }

@@ -1,4 +1,6 @@
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
+using System.Linq;
+using PBR.Integrations.BaseLinker.Common.Entities;
 
 namespace SelroTro.MotoDB
 {
@@ -1240,6 +1242,25 @@ namespace SelroTro.MotoDB
                 "join dokmag_pozycja p using (dokmag_id) join artykul a on a.art_id = p.art_id where d.rodzaj = 'RZ' and d.kontr_id = @p0 and d.data = @p1::date " +
                 "order by d.dokmag_id, p.pozmag_id", System.Convert.ToInt32(dr["kontr_id"]), data));
         }
+        #endregion
+
+        #region WSInne: rezerwacje zamówień BaseLinkera
+        /// <summary>RZ zamówienia (external_id OrderId) w głównym magazynie filii: pozycje po SKU i cenie zamówienia; zablokowany kontrahent: tylko Error.</summary>
+        public OrderProcessingDetails CreateNewReservationFromBaselinkerOrder(MotoCls.Models.Contractor.ContractorExtendedInfo k, Order o, MotoCls.Models.Contractor.ContractorLockInfo l)
+        {
+            if (l?.Locked == true)
+                return new OrderProcessingDetails { ExternalId = o.OrderId, Error = l.Message };
+            int f = k.BranchId, w = k.CurrencyId, mag = new SVMagazyn().ZwrocGlownyMagazynFilii(f), rez = UtworzNowaRezerwacje(f, k.Contractor.Id, 'N', 0, 1, w, mag, 0, ' ', false);
+            OznaczRezerwacjeOnline(rez, o.OrderId, o.Comments);
+            foreach (var p in o.Products)
+                RezerwacjaArtykuluNaMagazynie(new PBR.Integrations.BaseLinker.DB.ProductDBCommands().GetProductsFromDB(new System.Collections.Generic.List<string> { p.Sku }).FirstOrDefault()?.Id ?? 0, mag, p.Quantity, true, false, 0, p.Price, p.Price, rez, w, 0, 'T', 0, ' ', null, f, null,
+                    0, false, true, p.Price, false, -1, false);
+            return GetReservationDetails(new[] { rez }, null)[0];
+        }
+
+        public OrderProcessingDetails[] GetReservationDetails(int[] dokmag_ids, string[] external_Ids) => _polaczenie.ZwrocTabele("select dokmag_id, numer, external_id from dokument_magazynowy " +
+            "where rodzaj = 'RZ' and (dokmag_id = any(@p0) or external_id = any(@p1))", dokmag_ids ?? new int[0], external_Ids ?? new string[0]).Select()
+            .Select(r => new OrderProcessingDetails { DocumentId = (int)r[0], DocumentNumber = r[1] as string, ExternalId = r[2] as string }).ToArray();
         #endregion
     }
 }

@@ -1,0 +1,6 @@
+namespace PBR.Integrations.BaseLinker.Common.Entities
+{
+    public class ArticleBaseLinker : ArticleBaseLinkerBase
+    {
+    }
+}

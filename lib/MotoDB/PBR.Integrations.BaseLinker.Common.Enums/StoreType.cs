@@ -1,0 +1,4 @@
+namespace PBR.Integrations.BaseLinker.Common.Enums
+{
+    public enum StoreType { Local, SelroTro, AlternativeProviders }
+}

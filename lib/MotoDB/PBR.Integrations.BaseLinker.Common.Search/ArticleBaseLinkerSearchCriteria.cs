@@ -1,0 +1,7 @@
+namespace PBR.Integrations.BaseLinker.Common.Search
+{
+    public class ArticleBaseLinkerSearchCriteria
+    {
+        public string Text { get; set; }
+    }
+}

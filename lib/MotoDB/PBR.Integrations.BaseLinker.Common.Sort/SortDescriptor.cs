@@ -1,0 +1,6 @@
+namespace PBR.Integrations.BaseLinker.Common.Sort
+{
+    public class SortDescriptor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace PBR.Integrations.BaseLinker.Parameters
+{
+    public class BaseLinkerOrdersRequestParams
+    {
+    }
+}

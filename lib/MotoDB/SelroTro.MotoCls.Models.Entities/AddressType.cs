@@ -1,0 +1,4 @@
+namespace SelroTro.MotoCls.Models.Entities
+{
+    public enum AddressType { Common, Invoice }
+}
