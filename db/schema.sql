@@ -1732,3 +1732,9 @@ insert into szablon_wydruku values ('F', 'Faktura'), ('P', 'Paragon') on conflic
 alter table dokument add column if not exists html text;
 insert into ustawienia values ('wydruk_kopie', '1'), ('wydruk_stopka', ''), ('ecommerce',
     '{"BaseLinkerToken": "", "BaseLinkerRunning": false, "AutomaticOrdering": false, "DiscountProfile": 0}') on conflict do nothing;
+
+-- WSInne: BaseLinker: an article's shop product, variant base (parent_id), SKU and stock JSON; further contractor addresses (rodzaj 0 common, 1 invoice)
+create table if not exists artykul_baselinker (art_id int primary key references artykul on delete cascade, product_id int, parent_id int, sku text, stock_config text);
+create table if not exists kontrahent_adres (adres_id serial primary key, kontr_id int references kontrahent on delete cascade, rodzaj int, nazwa text, ulica text,
+    miejscowosc text, kod text, panstwo text);
+alter table kontrahent add column if not exists fakt_ulica varchar(100);
