@@ -1723,3 +1723,18 @@ alter table ws_log add column if not exists potwierdzone timestamp;
 -- supplier's invoice (status 'W' received, its IP and time); payment methods paid by card (karta_platnicza) or cash (gotowka)
 alter table dokument add column if not exists odbior_status char(1), add column if not exists odbior_ip varchar(50), add column if not exists odbior_data timestamp;
 alter table sposob_platnosci add column if not exists karta_platnicza char(1) not null default 'N', add column if not exists gotowka char(1) not null default 'N';
+
+-- WSInne: settings, payment methods, MuPa scan, WMS. ustawienia keys are lower case (also logo_firmy/logo_wydrukow/logo_krd in Base64,
+-- modyfikator_ceny); system_operacyjny: the system of a client PC by its IP or host name; rodo_opt_in/out: contractors with/without
+-- zgoda_rodo; kontrahent.mupa 'T': a customer of the market's parcel store, mupa_skan: the scanned quantity of its WZ line
+alter table sposob_platnosci add column if not exists zadluzajacy bool, add column if not exists posrednik bool, add column if not exists kasa bool,
+    add column if not exists wydruk_eko bool, add column if not exists faktura bool, add column if not exists paragon bool, add column if not exists rozliczenia varchar(50),
+    add column if not exists korekta_fa bool, add column if not exists korekta_pg bool, add column if not exists natychmiast bool;
+create table if not exists system_operacyjny (komputer varchar(100) primary key, nazwa varchar(100) not null);
+alter table kontrahent add column if not exists zgoda_rodo char(1) not null default 'N', add column if not exists mupa char(1) not null default 'N';
+create materialized view if not exists rodo_opt_in as select kontr_id, skrot, nazwa from kontrahent where zgoda_rodo = 'T';
+create materialized view if not exists rodo_opt_out as select kontr_id, skrot, nazwa from kontrahent where zgoda_rodo <> 'T';
+create table if not exists mupa_skan (skan_id serial primary key, pozmag_id int not null unique references dokmag_pozycja on delete cascade, ilosc int not null,
+    uzyt_id int, data timestamp not null default now());
+create table if not exists wms_locations (id serial primary key, nr_mag int not null, nazwa varchar(50));
+alter table filia add column if not exists wms_rozdzielenie_wz char(1) not null default 'N', add column if not exists wms_obsluga_magazynowa char(1) not null default 'N';
