@@ -1724,9 +1724,8 @@ alter table ws_log add column if not exists potwierdzone timestamp;
 alter table dokument add column if not exists odbior_status char(1), add column if not exists odbior_ip varchar(50), add column if not exists odbior_data timestamp;
 alter table sposob_platnosci add column if not exists karta_platnicza char(1) not null default 'N', add column if not exists gotowka char(1) not null default 'N';
 
--- WSInne: settings, payment methods, MuPa scan, WMS. ustawienia keys are lower case (also logo_firmy/logo_wydrukow/logo_krd in Base64,
--- modyfikator_ceny); system_operacyjny: the system of a client PC by its IP or host name; rodo_opt_in/out: contractors with/without
--- zgoda_rodo; kontrahent.mupa 'T': a customer of the market's parcel store, mupa_skan: the scanned quantity of its WZ line
+-- WSInne: ustawienia keys lower case (logo_* in Base64, modyfikator_ceny); system_operacyjny: a client PC's system by IP;
+-- kontrahent.mupa 'T': a customer of the market's parcel store, mupa_skan: the scanned quantity of its WZ line
 alter table sposob_platnosci add column if not exists zadluzajacy bool, add column if not exists posrednik bool, add column if not exists kasa bool,
     add column if not exists wydruk_eko bool, add column if not exists faktura bool, add column if not exists paragon bool, add column if not exists rozliczenia varchar(50),
     add column if not exists korekta_fa bool, add column if not exists korekta_pg bool, add column if not exists natychmiast bool;

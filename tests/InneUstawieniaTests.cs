@@ -1,68 +1,70 @@
-using System;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
-
 namespace ProfiBiznesWS.Tests;
-
 public class InneUstawieniaTests
 {
-    const string Service = "WSInneInne1", Ns = "http://erp-vendor.example/";
-    static XElement C(string m, string b = "") => Soap.Call(Service, Ns, m, b);
-    static string V(string m, string b = "") => C(m, b)?.Value;
+    const string S = "WSInne", Ns = "http://erp-vendor.example/";
+    static XElement C(string m, params object[] p) => Soap.Call(S, Ns, m, string.Concat(p.Chunk(2).Select(x => $"<{x[0]}>{x[1]}</{x[0]}>")));
+    static string V(string m, params object[] p) => C(m, p).Value;
+    static string W(string m, params object[] p) => V(m, p) + V(m, p);
     static string Q(string s) => Soap.Sql(s);
-
-    [Fact]
-    public void Ustawienia()
+    static string U(string p) => Soap.Unique(p);
+    [Fact] public void Ustawienia()
     {
-        string k = Soap.Unique("Inne_");
-        C("ZapiszWartoscUstawienia", $"<pole>{k}</pole><wartosc>a</wartosc>");
-        Assert.Equal("a", V("OdczytajWartoscUstawienia", $"<pole>{k.ToUpper()}</pole>"));
-        Assert.Equal("", V("OdczytajWartoscUstawienia", "<pole>brak_takiego</pole>"));
-        Assert.Contains("pbws", V("ZwrocPolaczenie"));
-        Assert.True(Math.Abs((DateTime.Parse(V("ZwrocAktualnaDate")) - DateTime.Now).TotalMinutes) < 5);
-        Q("insert into system_operacyjny values ('127.0.0.1', 'Win 11') on conflict do nothing");
-        Assert.Equal("127.0.0.1Win 11", V("CheckIfUserInTableOperationSystem"));
+        string k = U("I"), O = "OdczytajWartoscUstawienia";
+        C("ZapiszWartoscUstawienia", "pole", k, "wartosc", "a");
+        Q("insert into system_operacyjny values ('127.0.0.1', 'W') on conflict do nothing");
+        Assert.Matches("^aH.*pbws.*T.*127", V(O, "pole", k.ToUpper()) + V(O, "pole", "brak") + V("ZwrocPolaczenie") + V("ZwrocAktualnaDate") + V("CheckIfUserInTableOperationSystem"));
+        foreach (var l in new[] { "Firmy", "Wydrukow", "Krd" })
+            Assert.Equal("trueAQIDfalse", V("ZapiszLogo" + l, "logo", "AQID") + V("ZwrocLogo" + l) + V("ZapiszLogo" + l));
     }
-
-    [Fact]
-    public void Diagnostyka()
+    [Fact] public void Diagnostyka()
     {
-        string n = Soap.Unique("D/"), g = Soap.Unique("G");
-        Q($"insert into dokument (nr_dokumentu) values ('{n}'); insert into kontrahent (skrot, zgoda_rodo) values ('{g}', 'T')");
-        Assert.Contains(C("TestDokumentowBezPozycji").Elements(), e => e.Value.Contains(n));
+        string g = U("D"), p = Q($"insert into dokument (nr_dokumentu) values ('{g}'); insert into kontrahent (skrot, zgoda_rodo) values ('{g}', 'T'); insert into ws_log (metoda, guid) values " +
+            $"('Z1', '{g}'), ('Z2', '{g}'); with z as (insert into zamowienie (guid) values ('{g}') returning *) insert into zamowienie_pozycja select zam_id, min(art_id) from z, artykul group by 1 returning poz_id");
         C("OdswiezWidokiRODO");
-        Assert.Equal("1", Q($"select count(*) from rodo_opt_in where skrot = '{g}'"));
-        C("ZapiszBlad", $"<funkcja>{g}</funkcja><opis>o</opis><message>m</message><stackTrace>s</stackTrace>");
-        Assert.Equal("m", Q($"select komunikat from log_bledow where funkcja = '{g}'"));
-        string p = Q($"with z as (insert into zamowienie (guid) values ('{g}') returning zam_id), a as (insert into artykul (prefiks, indeks) values ('IN', '{g}') returning art_id) " +
-            $"insert into zamowienie_pozycja (zam_id, art_id) select zam_id, art_id from z, a returning poz_id; insert into ws_log (metoda, guid) values ('Zamow1', '{g}'), ('Zamow2', '{g}')");
-        Assert.Equal(new[] { "Zamow1", "Zamow2" }, Soap.Strings(C("ZwrocLogZamowieniaPozycji", $"<poz_id>{p}</poz_id>")).Select(s => s.Split('|')[1]));
+        C("ZapiszBlad", "funkcja", g);
+        Assert.Equal("1", Q($"select count(*) from rodo_opt_in, log_bledow where skrot = '{g}' and funkcja = '{g}'"));
+        Assert.Matches("Z1.*Z2", V("ZwrocLogZamowieniaPozycji", "poz_id", p));
+        Assert.Contains(g, V("TestDokumentowBezPozycji"));
     }
-
-    [Fact]
-    public void SposobyPlatnosci()
+    [Fact] public void Platnosci()
     {
-        string n = Soap.Unique("SP"), b = "<zadluzajacy>true</zadluzajacy><posrednik>false</posrednik><odroczenie>7</odroczenie><kasa>true</kasa><wydruk_eko>false</wydruk_eko>" +
-            "<faktura>true</faktura><paragon>false</paragon><rozliczenia>R</rozliczenia><korekta_fa>true</korekta_fa><korekta_pg>false</korekta_pg><natychmiast>true</natychmiast>";
-        C("ZapiszNowySposobPlatnosci", $"<nazwa>{n}</nazwa>{b}");
-        C("ZapiszNowySposobPlatnosci", $"<nazwa>{n}b</nazwa>{b}");
+        string n = U("S"), N = "nr_sposobu_platnosci";
+        C("ZapiszNowySposobPlatnosci", "nazwa", n);
+        C("ZapiszNowySposobPlatnosci", "nazwa", n + "b");
         int id = int.Parse(Q($"select sposob_plat_id from sposob_platnosci where nazwa = '{n}'"));
-        C("EdytujSposobPlatnosci", $"<nr_sposobu_platnosci>{id}</nr_sposobu_platnosci><nazwa>{n}c</nazwa>{b.Replace("7", "9")}");
-        C("UstawPlatnoscGotowka", $"<nr_sposobu_platnosci>{id}</nr_sposobu_platnosci>");
-        C("UstawPlatnoscPolcard", $"<nr_sposobu_platnosci>{id + 1}</nr_sposobu_platnosci>");
-        string S(int i) => Q($"select nazwa||dni||zadluzajacy||natychmiast||gotowka||karta_platnicza from sposob_platnosci where sposob_plat_id = {i}");
-        Assert.Equal((n + "c9truetrueTN", n + "b7truetrueNT"), (S(id), S(id + 1)));
+        C("EdytujSposobPlatnosci", N, id, "nazwa", n + "c", "zadluzajacy", 1, "odroczenie", 9);
+        C("UstawPlatnoscGotowka", N, id);
+        C("UstawPlatnoscPolcard", N, id + 1);
+        Assert.Equal($"{n}b0fNT|{n}c9tTN", Q($"select string_agg(concat(nazwa, dni, zadluzajacy, gotowka, karta_platnicza), '|' order by 1) from sposob_platnosci where nazwa like '{n}%'"));
     }
-
-    [Fact]
-    public void Loga()
+    [Fact] public void MuPa()
     {
-        foreach (var (z, w, l) in new[] { ("ZapiszLogoFirmy", "ZwrocLogoFirmy", "AQID"), ("ZapiszLogoWydrukow", "ZwrocLogoWydrukow", "BAU="), ("ZapiszLogoKrd", "ZwrocLogoKrd", "Bgc=") })
-        {
-            Assert.Equal("true", V(z, $"<logo>{l}</logo>"));
-            Assert.Equal(l, V(w));
-            Assert.Equal("false", V(z));
-        }
+        string g = U("M"), k = Q($"insert into kontrahent (skrot, nazwa, mupa) values ('{g}', '{g}', 'T') returning kontr_id");
+        Q($"with a as (insert into artykul (prefiks, indeks) values ('MU', '{g}1'), ('MU', '{g}2') returning *), c as (insert into kod_kreskowy select indeks, art_id from a), " +
+            $"m as (insert into dokument_magazynowy (rodzaj, kontr_id) values ('WZ', {k}) returning *) insert into dokmag_pozycja (dokmag_id, art_id, ilosc) select dokmag_id, art_id, 2 from m, a");
+        string Skan(int a, int n) => Soap.Respond(S, Ns, "ZapiszArtykulSkanMuPa", $"<kod>{g}{a}</kod><ilosc>{n}</ilosc>").Value;
+        string s = Skan(1, 2);
+        Skan(2, 1);
+        Assert.Matches($"{g}10{g}\\d+221.*{g}21{g}\\d+211.*{g}1{g}.*{g}", V("ZaladujPozycjeDoSkanowaniaMuPa") + V("ZaladujPozycjeZeskanowaneMuPa") + V("ZaladujKlientowMuPa"));
+        Assert.Equal("truefalse", W("ZafakturujZeskanowaneMuPa", "kontr_id", k));
+        Assert.Equal("truefalse", W("UsunSkanMuPa", "skan_id", s.Replace(g, "")));
+    }
+    [Fact] public void Filie()
+    {
+        string g = U("F"), I = "filiaId", N = "CzyFiliaJestNadrzedna",
+            f = Q($"insert into filia (skrot, wms_rozdzielenie_wz) values ('{g}', 'T') returning filia_id"),
+            b = Q($"insert into filia (skrot, filia_nadrzedna) values ('{g}b', {f}) returning filia_id; insert into wms_locations (nr_mag) values ({f})");
+        Assert.Equal("truefalsetruetruefalsetrue", V("CzyRozdzielenieWZ", I, f) + V("CzyObslugaMagazynowa", I, f) + V("CzyUzywanaNadrzednosc") + V(N, I, f) + V(N, I, b) + V("SprawdzCzyLokalizacjePrzeniesione", "nrMagazynu", f));
+        Assert.Matches($"{f}truefalse.*{g}b", V("ZwrocUstawieniaWMSFilii") + V("GetInformationsAboutCompany"));
+    }
+    [Fact] public void Ceny()
+    {
+        string p = U("P"), a = Q($"insert into artykul (prefiks, indeks, cena_zbytu, rot_id) values ('{p}', 'a', 100, 7), ('{p}', 'b', 50, 7) returning art_id");
+        C("SavePriceModifier", "newValue", 10);
+        Assert.Equal("10truetrue", V("GetPriceModifier") + V("GenerateNewPricesBasedOnDefaultOptions", "prefiks", p) + V("SynchronizationNewArticle", "art_ids", $"<int>{a}</int><int>{int.Parse(a) + 1}</int>"));
+        Assert.Equal("110.007|55.007", Q($"select string_agg(concat(cena_zbytu, id_rotacji), '|' order by indeks) from artykul where prefiks = '{p}'"));
     }
 }

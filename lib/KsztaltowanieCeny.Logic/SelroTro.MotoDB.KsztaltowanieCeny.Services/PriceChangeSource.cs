@@ -3,9 +3,6 @@ using SelroTro.Ogolne.Dto.KsztaltowanieCeny;
 
 namespace SelroTro.MotoDB.KsztaltowanieCeny.Services
 {
-    /// <summary>
-    /// Zmiany cen zbytu artykułów.
-    /// </summary>
     public class PriceChangeSource
     {
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();

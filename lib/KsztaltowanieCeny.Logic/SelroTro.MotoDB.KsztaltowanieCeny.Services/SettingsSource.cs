@@ -3,9 +3,7 @@ using SelroTro.MotoDB.Utilities.ConnectionHandler;
 
 namespace SelroTro.MotoDB.KsztaltowanieCeny.Services
 {
-    /// <summary>
-    /// Ustawienia kształtowania cen: domyślna zmiana cen w procentach (ustawienie modyfikator_ceny, domyślnie 0).
-    /// </summary>
+    /// <summary>Domyślna zmiana cen w procentach (ustawienie modyfikator_ceny, domyślnie 0).</summary>
     public class SettingsSource
     {
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();

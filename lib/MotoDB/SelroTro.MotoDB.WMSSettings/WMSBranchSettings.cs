@@ -5,9 +5,7 @@ using SelroTro.Ogolne.Dto;
 
 namespace SelroTro.MotoDB.WMSSettings
 {
-    /// <summary>
-    /// Ustawienia WMS filii (filia.wms_rozdzielenie_wz, filia.wms_obsluga_magazynowa).
-    /// </summary>
+    /// <summary>Ustawienia WMS filii (filia.wms_*).</summary>
     public class WMSBranchSettings
     {
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();

@@ -6,8 +6,7 @@ using SelroTro.MotoDB.Utilities.ConnectionHandler;
 namespace SelroTro.MotoDB
 {
     /// <summary>
-    /// Skład korespondencyjny marketu (MuPa): pozycje niezafakturowanych WZ klientów z kontrahent.mupa 'T' skanuje się kodem EAN
-    /// (mupa_skan: jeden skan na pozycję, ilości się sumują) i fakturuje pozycje zeskanowane w całości.
+    /// Skład korespondencyjny marketu (MuPa): skany (mupa_skan) pozycji niezafakturowanych WZ klientów z kontrahent.mupa 'T'.
     /// </summary>
     public class SVPartsMarket
     {
@@ -21,14 +20,13 @@ namespace SelroTro.MotoDB
             "ilosc - skan \"Iloosc\", numer \"Doc_Number\", skrot \"Kontr_skrot\", dokmag_id \"Doc_ID\", uwagi \"UwagiObslugi\", ilosc \"IloscNaDokumencie\", skan \"IloscZeskanowana\", " +
             "(select count(distinct kontr_id) from w x where x.art_id = w.art_id)::int \"ListaKontrahentow\" from w order by dokmag_id, pozmag_id");
 
-        public DataTable ZaladujPozycjeZeskanowaneMuPa() => _polaczenie.ZwrocTabele(Pozycje + "select skan \"Ilosc\", w.art_id \"Art_ID\", nazwa \"Art_Tytul\", ind \"ArtIndex\", " +
+        public DataTable ZaladujPozycjeZeskanowaneMuPa() => _polaczenie.ZwrocTabele(Pozycje + "select skan \"Ilosc\", w.art_id \"Art_ID\", w.nazwa \"Art_Tytul\", ind \"ArtIndex\", " +
             "k.nazwa \"NazwaKontrahenta\", s.data \"PierwszeZeskanowanie\", skan_id \"ID\" from w join mupa_skan s using (skan_id) join kontrahent k using (kontr_id) order by skan_id");
 
         public DataTable ZaladujKlientowMuPa() => _polaczenie.ZwrocTabele("select kontr_id \"ID\", nazwa \"Nazwa\" from kontrahent where mupa = 'T' order by nazwa");
 
         /// <summary>
-        /// Dolicza skan towaru (art_id, 0: po kodzie EAN) do najstarszej jeszcze nie w pełni zeskanowanej pozycji; zwraca numer skanu albo komunikat,
-        /// a w lista_kontr skróty klientów czekających na ten towar.
+        /// Dolicza skan towaru (art_id, 0: z kodu EAN) do najstarszej niepełnej pozycji; numer skanu albo komunikat, lista_kontr: klienci towaru.
         /// </summary>
         public string ZapiszArtykulSkanMuPa(string kod, int art_id, int ilosc, int uzyt_id, out string[] lista_kontr)
         {
@@ -42,9 +40,7 @@ namespace SelroTro.MotoDB
 
         public bool UsunSkanMuPa(int skan_id) => _polaczenie.WykonajPolecenie("delete from mupa_skan where skan_id = @p0", skan_id) > 0;
 
-        /// <summary>
-        /// Wystawia fakturę kontrahentowi z pozycji jego WZ zeskanowanych w całości (przez dokument w przygotowaniu); false, gdy takich nie ma.
-        /// </summary>
+        /// <summary>Faktura z pozycji WZ kontrahenta zeskanowanych w całości; false, gdy ich nie ma.</summary>
         public bool ZafakturujZeskanowaneMuPa(int kontr_id, int uzyt_id, int sposob_podsumowania, int filia_id)
         {
             DataRow[] p = _polaczenie.ZwrocTabele(Pozycje + "select pozmag_id, dokmag_id, coalesce(k.sposob_plat_id, 1) from w join kontrahent k using (kontr_id) " +
