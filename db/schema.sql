@@ -1738,3 +1738,17 @@ create table if not exists artykul_baselinker (art_id int primary key references
 create table if not exists kontrahent_adres (adres_id serial primary key, kontr_id int references kontrahent on delete cascade, rodzaj int, nazwa text, ulica text,
     miejscowosc text, kod text, panstwo text);
 alter table kontrahent add column if not exists fakt_ulica varchar(100);
+
+-- WSInne: ustawienia keys lower case (logo_* in Base64, modyfikator_ceny); system_operacyjny: a client PC's system by IP;
+-- kontrahent.mupa 'T': a customer of the market's parcel store, mupa_skan: the scanned quantity of its WZ line
+alter table sposob_platnosci add column if not exists zadluzajacy bool, add column if not exists posrednik bool, add column if not exists kasa bool,
+    add column if not exists wydruk_eko bool, add column if not exists faktura bool, add column if not exists paragon bool, add column if not exists rozliczenia varchar(50),
+    add column if not exists korekta_fa bool, add column if not exists korekta_pg bool, add column if not exists natychmiast bool;
+create table if not exists system_operacyjny (komputer varchar(100) primary key, nazwa varchar(100) not null);
+alter table kontrahent add column if not exists zgoda_rodo char(1) not null default 'N', add column if not exists mupa char(1) not null default 'N';
+create materialized view if not exists rodo_opt_in as select kontr_id, skrot, nazwa from kontrahent where zgoda_rodo = 'T';
+create materialized view if not exists rodo_opt_out as select kontr_id, skrot, nazwa from kontrahent where zgoda_rodo <> 'T';
+create table if not exists mupa_skan (skan_id serial primary key, pozmag_id int not null unique references dokmag_pozycja on delete cascade, ilosc int not null,
+    uzyt_id int, data timestamp not null default now());
+create table if not exists wms_locations (id serial primary key, nr_mag int not null, nazwa varchar(50));
+alter table filia add column if not exists wms_rozdzielenie_wz char(1) not null default 'N', add column if not exists wms_obsluga_magazynowa char(1) not null default 'N';
