@@ -1723,3 +1723,11 @@ alter table ws_log add column if not exists potwierdzone timestamp;
 -- supplier's invoice (status 'W' received, its IP and time); payment methods paid by card (karta_platnicza) or cash (gotowka)
 alter table dokument add column if not exists odbior_status char(1), add column if not exists odbior_ip varchar(50), add column if not exists odbior_data timestamp;
 alter table sposob_platnosci add column if not exists karta_platnicza char(1) not null default 'N', add column if not exists gotowka char(1) not null default 'N';
+
+-- WSInne: online suppliers (uprawnienia: bit mask of actions, dane_polaczenia: FTP adres|login|haslo), interfaces, log
+alter table dostawca_online add column if not exists priorytet int not null default 0, add column if not exists uprawnienia int not null default 0,
+    add column if not exists dane_polaczenia text;
+alter table kontrahent add column if not exists konfiguracja_dostawcy text;
+create table if not exists interfejs_dostawcy (nr_interfejsu int primary key, nazwa text);
+create table if not exists dostawca_komunikat (id serial primary key, nr_interfejsu int, metoda text, zadanie text, odpowiedz text, blad text,
+    guid text, pbr_id int, czas timestamp default now());

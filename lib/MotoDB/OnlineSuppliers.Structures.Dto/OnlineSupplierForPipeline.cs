@@ -1,0 +1,6 @@
+namespace OnlineSuppliers.Structures.Dto
+{
+    public class OnlineSupplierForPipeline : Models.OnlineSupplierDBO
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace OnlineSuppliers.Structures.Models
+{
+    public class OnlineSupplierInterfaceDBO
+    {
+        public int nr_interfejsu { get; set; }
+        public string nazwa { get; set; }
+    }
+}
