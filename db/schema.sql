@@ -1752,3 +1752,11 @@ create table if not exists mupa_skan (skan_id serial primary key, pozmag_id int 
     uzyt_id int, data timestamp not null default now());
 create table if not exists wms_locations (id serial primary key, nr_mag int not null, nazwa varchar(50));
 alter table filia add column if not exists wms_rozdzielenie_wz char(1) not null default 'N', add column if not exists wms_obsluga_magazynowa char(1) not null default 'N';
+
+-- WSInne: online suppliers (uprawnienia: bit mask of actions, dane_polaczenia: FTP adres|login|haslo), interfaces, log
+alter table dostawca_online add column if not exists priorytet int not null default 0, add column if not exists uprawnienia int not null default 0,
+    add column if not exists dane_polaczenia text;
+alter table kontrahent add column if not exists konfiguracja_dostawcy text;
+create table if not exists interfejs_dostawcy (nr_interfejsu int primary key, nazwa text);
+create table if not exists dostawca_komunikat (id serial primary key, nr_interfejsu int, metoda text, zadanie text, odpowiedz text, blad text,
+    guid text, pbr_id int, czas timestamp default now());
