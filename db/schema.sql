@@ -1723,3 +1723,10 @@ alter table ws_log add column if not exists potwierdzone timestamp;
 -- supplier's invoice (status 'W' received, its IP and time); payment methods paid by card (karta_platnicza) or cash (gotowka)
 alter table dokument add column if not exists odbior_status char(1), add column if not exists odbior_ip varchar(50), add column if not exists odbior_data timestamp;
 alter table sposob_platnosci add column if not exists karta_platnicza char(1) not null default 'N', add column if not exists gotowka char(1) not null default 'N';
+
+-- WSInne: bonus thresholds (prefixes and discount groups as arrays) and their bonus invoices; article categories and attributes (at most one an article)
+create table if not exists bonus_prog (id serial primary key, kontr_id int references kontrahent on delete cascade, data_od date, data_do date, prog numeric(12,2), procent numeric(5,2), prefiksy text[], bazy int[]);
+create table if not exists bonus_faktura (id serial primary key, prog_id int unique references bonus_prog on delete cascade, kontr_id int, obrot numeric(12,2), premia numeric(12,2), data date default current_date);
+create table if not exists kategoria (kat_id serial primary key, nazwa varchar(100));
+create table if not exists atrybut (atr_id serial primary key, kat_id int references kategoria on delete cascade, nazwa varchar(100));
+create table if not exists artykul_atrybut (art_id int primary key references artykul on delete cascade, atr_id int references atrybut on delete cascade);

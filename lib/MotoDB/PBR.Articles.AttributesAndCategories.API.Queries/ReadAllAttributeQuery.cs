@@ -1,0 +1,4 @@
+namespace PBR.Articles.AttributesAndCategories.API.Queries
+{
+    public class ReadAllAttributeQuery {  }
+}
