@@ -1,4 +1,4 @@
 namespace PBR.Articles.AttributesAndCategories.API.Commands
 {
-    public class CreateAttributeCommand { public string Name; public int CategoryId; public CreateAttributeCommand(string n, int k, int? oldId) { Name = n; CategoryId = k; } }
+    public class CreateAttributeCommand { public string Name; public int CategoryId; public CreateAttributeCommand(string n, int k, int? _) { Name = n; CategoryId = k; } }
 }

@@ -3,7 +3,6 @@ using SelroTro.MotoDB.Utilities.ConnectionHandler;
 
 namespace PBR.Articles.AttributesAndCategories.API.Handlers
 {
-    /// <summary>Atrybuty artykułów; usunięcie atrybutu odłącza go od artykułów.</summary>
     public class ArticleAttributeCommandHandler
     {
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();

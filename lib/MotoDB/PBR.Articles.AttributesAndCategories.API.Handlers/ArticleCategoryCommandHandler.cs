@@ -3,7 +3,6 @@ using SelroTro.MotoDB.Utilities.ConnectionHandler;
 
 namespace PBR.Articles.AttributesAndCategories.API.Handlers
 {
-    /// <summary>Kategorie artykułów; usunięcie kategorii usuwa jej atrybuty.</summary>
     public class ArticleCategoryCommandHandler
     {
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();

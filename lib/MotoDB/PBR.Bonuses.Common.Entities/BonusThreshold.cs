@@ -2,7 +2,7 @@ using System;
 
 namespace PBR.Bonuses.Common.Entities
 {
-    /// <summary>Próg premii: obrót w prefiksach i grupach rabatowych od DateFrom do DateTo co najmniej Threshold daje Percent procent premii.</summary>
+    /// <summary>Obrót od DateFrom do DateTo w prefiksach i grupach rabatowych co najmniej Threshold daje Percent procent premii.</summary>
     public class BonusThreshold
     {
         public int Id { get; set; }
