@@ -1760,3 +1760,10 @@ alter table kontrahent add column if not exists konfiguracja_dostawcy text;
 create table if not exists interfejs_dostawcy (nr_interfejsu int primary key, nazwa text);
 create table if not exists dostawca_komunikat (id serial primary key, nr_interfejsu int, metoda text, zadanie text, odpowiedz text, blad text,
     guid text, pbr_id int, czas timestamp default now());
+
+-- WSInne: bonus thresholds (prefixes and discount groups as arrays) and their bonus invoices; article categories and attributes (at most one an article)
+create table if not exists bonus_prog (id serial primary key, kontr_id int references kontrahent on delete cascade, data_od date, data_do date, prog numeric(12,2), procent numeric(5,2), prefiksy text[], bazy int[]);
+create table if not exists bonus_faktura (id serial primary key, prog_id int unique references bonus_prog on delete cascade, kontr_id int, obrot numeric(12,2), premia numeric(12,2), data date default current_date);
+create table if not exists kategoria (kat_id serial primary key, nazwa varchar(100));
+create table if not exists atrybut (atr_id serial primary key, kat_id int references kategoria on delete cascade, nazwa varchar(100));
+create table if not exists artykul_atrybut (art_id int primary key references artykul on delete cascade, atr_id int references atrybut on delete cascade);
