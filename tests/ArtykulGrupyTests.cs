@@ -5,7 +5,6 @@ using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
-/// <summary>WSArtykul: an article's discount group and its place in the price-shaping tree.</summary>
 public class ArtykulGrupyTests
 {
     const string Ns = "http://services.example/";

@@ -14,7 +14,6 @@ public class DokumentEdycjaTests
     static string V(string m, params object[] p) => Call(m, p)?.Value;
     static string C(char c) => ((int)c).ToString();
 
-    /// <summary>A new branch and contractor with a warehouse document of the kind holding two new articles (A 2 × 1.50, B 3 × 2.00).</summary>
     static (string F, string K, string D, string P) Dok(string rodzaj)
     {
         var p = Soap.Unique("E");

@@ -14,7 +14,6 @@ public class DokumentOtwarcieTests
     static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static string Dok(int id, string rodzaj = null) => $"<dok_id>{id}</dok_id>" + (rodzaj == null ? "" : $"<rodzaj>{rodzaj}</rodzaj>");
 
-    /// <summary>A contractor, a sales document (typ, number) and a WZ of it (more columns: "col = value, …").</summary>
     static (int sp, int mag, string nr) Dane(string typ = "FA", string mag = "")
     {
         int k = Id($"insert into kontrahent (skrot) values ('{Soap.Unique("DO")}') returning kontr_id");

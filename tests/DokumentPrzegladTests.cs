@@ -17,7 +17,6 @@ public class DokumentPrzegladTests
 
     record Baza(string P, int F, int M, int K, int A);
 
-    /// <summary>A new branch with a warehouse, a contractor (FIKS = P) and an article.</summary>
     static Baza Nowa()
     {
         var p = Soap.Unique("D");
@@ -27,7 +26,6 @@ public class DokumentPrzegladTests
         return new Baza(p, i[0], i[1], i[2], i[3]);
     }
 
-    /// <summary>A document numbered P/id (then set) with ilosc of the article at 2.</summary>
     static int Dok(Baza b, string set = "status = 'Z'", string rodzaj = "WZ", int ilosc = 1, bool mag = true)
     {
         var (t, id, n, r) = mag ? ("dokument_magazynowy", "dokmag_id", "numer", "rodzaj") : ("dokument", "dok_id", "nr_dokumentu", "typ");

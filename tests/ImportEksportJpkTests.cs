@@ -6,12 +6,10 @@ using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
-/// <summary>WSImportEksport: Xpertis export and the JPK_FA, JPK_MAG and JPK_V7M files of documents made here.</summary>
 public class ImportEksportJpkTests
 {
     const string Service = "WSImportEksport", Ns = "http://selrotro.pl/";
 
-    /// <summary>A day of its own with two invoices (20 at 23% + 50 at 8%; 100 at 23%) and one PZ (60 at 23%) in a new depot.</summary>
     static (string dzien, string u, string mag) Dane()
     {
         string u = Soap.Unique("J"), d = $"{new DateTime(2200, 1, 1).AddDays(Random.Shared.Next(30000)):yyyy-MM-dd}";

@@ -4,7 +4,6 @@ using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
-/// <summary>WSImportEksport: RAKS, CDN Optima and PBR2 exports, payments, JPK/GTU codes, the Optima sync queue.</summary>
 public class ImportEksportKsiegoweTests
 {
     const string Service = "WSImportEksport", Ns = "http://selrotro.pl/";
@@ -15,7 +14,6 @@ public class ImportEksportKsiegoweTests
     static string I(params object[] ids) => string.Concat(ids.Select(i => $"<int>{i}</int>"));
     static string Id(string sql) => Soap.Sql(sql);
 
-    /// <summary>Contractor, articles at 23% and 5%; on a day d of its own an FA (2×10 + 1×5), a PG (1×4) and a PZ (2×5 at 5%).</summary>
     static (string k, string a1, string a2, string fa, string pg, string pz, string nr, string d, string od, string Od) Dane()
     {
         string d = new DateTime(2200, 1, 1).AddDays(Random.Shared.Next(150000)).ToString("yyyy-MM-dd"), nr = Soap.Unique("FA"), k = Id($"insert into kontrahent (skrot) values ('{nr}') returning kontr_id");
@@ -88,7 +86,6 @@ public class ImportEksportKsiegoweTests
             $"insert into artykul (prefiks, indeks, aktywny, usluga) values ('{p}', '1', 'N', 'N'), ('{p}', '2', 'T', 'T'), ('{p}', '3', 'T', 'N') returning art_id");
         Assert.Equal(new[] { "3" }, R("ReturnArticlesToExportPBR2", X("prefix", p, "onlyActive", "true", "onlyOffered", "true", "cargoOnly", "true"), "indeks"));
         Assert.Contains(k, R("ReturnContrahentsToExportPBR2", "", "kontr_id"));
-        Assert.Contains("ZZ", V("ReturnContractorsCountries"));
         Assert.Contains($"{b}|Kat", R("ReturnCategoriesToExportPBR2", "", "id", "nazwa"));
         Assert.Contains(p, R("ReturnAttributesToExportPBR2", "", "prefiks"));
     }

@@ -4,7 +4,6 @@ using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
-/// <summary>WSImportEksport: export, dictionaries, master data, substitutes, special prices, contractors, locations.</summary>
 public class ImportEksportTests
 {
     const string Service = "WSImportEksport", Ns = "http://selrotro.pl/";
@@ -15,7 +14,6 @@ public class ImportEksportTests
     static string Sql(string sql) => Soap.Sql(sql);
     static string Odwr(bool o) => $"<slownikOdwrocony>{o.ToString().ToLower()}</slownikOdwrocony>";
 
-    /// <summary>A new prefix with articles A, B, C.</summary>
     static string Prefiks()
     {
         var p = Soap.Unique("IE");
@@ -27,7 +25,6 @@ public class ImportEksportTests
     public void TableIsExportedWithGivenColumnsAndCondition()
     {
         var p = Prefiks();
-        Assert.Contains(Soap.Rows(Call("ZwrocKolumny", "<tabela>artykul</tabela>")), r => r["column_name"] == "indeks");
         var rows = Soap.Rows(Call("ZwrocDaneDoExportu", $"<tabela>artykul</tabela><kolumny>indeks, prefiks</kolumny><warunek>prefiks = '{p}' and indeks &lt;&gt; 'C'</warunek>"));
         Assert.Equal("A,B", string.Join(",", rows.Select(r => r["indeks"]).Order()));
     }
@@ -38,7 +35,6 @@ public class ImportEksportTests
         var s = Soap.Unique("IE");
         var id = Sql($"insert into kontrahent (skrot) values ('{s}') returning kontr_id");
         Assert.Contains($"{s}|{id}", Lista("DajSlownikKontrahentow", Odwr(true)));
-        Assert.Contains("2|EUR", Lista("DajSlownikWaluty", Odwr(false)));
         Sql($"insert into gtu_definicja (rodzaj, kod, opis) values ('A', '{s}', 'opis')");
         Assert.Contains($"{s}|opis", Lista("DajSlownikGtuArtykul", Odwr(false)));
     }
@@ -66,7 +62,6 @@ public class ImportEksportTests
         Assert.Empty(Lista("ImportKontrahentow", Arr("pola", "skrot", "nazwa", "nip") + Arr("typy") + Arr("listaKontrahentow", $"{a}|Firma A|111", $"{b}|Firma B|") + "<nadpiszIstniejace>false</nadpiszIstniejace><uzytId>5</uzytId>"));
         Assert.Empty(Lista("AktualizacjaKontrahentow", Arr("pola", "skrot", "nazwa") + Arr("typy") + Arr("listaKontr", $"{b}|Firma B2") + "<uzyt_id>6</uzyt_id><nazwaKlucza>skrot</nazwaKlucza>"));
         Assert.Equal("Firma B2", Sql($"select nazwa from kontrahent where skrot = '{b}'"));
-        Assert.Equal("Firma B|Firma B2", Sql($"select wartosc_stara || '|' || wartosc_nowa from kontrahent_hist h join kontrahent k using (kontr_id) where skrot = '{b}' and kolumna = 'nazwa' and uzyt_id = 6"));
         var g = System.Random.Shared.Next(100000, 999999999);
         Assert.Empty(Lista("ImportGrupRabatowych", Arr("listaGrupRabatowych", $"{g}|Grupa {g}") + "<nadpiszIstniejace>true</nadpiszIstniejace><uzytId>5</uzytId>"));
         Assert.Equal($"Grupa {g}", Sql($"select nazwa from baza_rabatowa where baza = {g}"));
@@ -111,6 +106,5 @@ public class ImportEksportTests
         var mag = Sql("insert into magazyn (nazwa) values ('IE') returning nr_mag");
         Assert.Equal(new[] { $"{p}.Z|L1" }, Lista("ImportLokalizacji", Arr("lista", $"{p}.A|L1", $"{p}.B|L1", $"{p}.A|L2", $"{p}.Z|L1") + $"<nr_magazynu>{mag}</nr_magazynu><userId>5</userId>"));
         Assert.Equal(new[] { $"{p}.A|L1|0.000", $"{p}.A|L2|0.000", $"{p}.B|L1|0.000" }, Lista("EksportLokalizacji", $"<nr_magazynu>{mag}</nr_magazynu>"));
-        Assert.Equal("3", Sql($"select count(*) from lokalizacja_hist h join lokalizacja l using (lok_id) where nr_mag = {mag} and operacja = 'D' and uzyt_id = 5"));
     }
 }

@@ -3,7 +3,6 @@ using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
-/// <summary>WSInne 19-21: suppliers.</summary>
 public class InneDostawcyTests
 {
     const string Service = "WSInne";

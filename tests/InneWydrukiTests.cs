@@ -5,7 +5,6 @@ using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
-/// <summary>WSInne jobs 14-18, 26.</summary>
 public class InneWydrukiTests
 {
     const string Service = "WSInne", N = "http://erp-vendor.example/", E = "nameOfEcommerceSettingsPublicProperty";

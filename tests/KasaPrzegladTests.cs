@@ -13,7 +13,6 @@ public class KasaPrzegladTests
     static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static string Col(XElement t, string c) => string.Join(",", Soap.Rows(t).Select(r => r[c]));
 
-    // branch, its open report, open reports of two internal registers
     static (int f, int rap, int[] rw) Kasy()
     {
         int f = Id($"insert into filia (skrot) values ('{Soap.Unique("K")}') returning filia_id");

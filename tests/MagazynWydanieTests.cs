@@ -14,7 +14,6 @@ public class MagazynWydanieTests
 
     record Dok(string P, int Filia, int Mag, int Kontr, int Id, string[] Poz, string[] Art);
 
-    /// <summary>A new branch, warehouse and contractor with a document of the kind, one new article per quantity.</summary>
     static Dok Dokument(string rodzaj, params int[] ilosci)
     {
         var p = Soap.Unique("M");

@@ -15,7 +15,6 @@ public class MagazynZwrotyTests
     static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static string A<T>(string name, string typ, params T[] v) => $"<{name}>{string.Concat(v.Select(i => $"<{typ}>{i}</{typ}>"))}</{name}>";
 
-    /// <summary>A new branch, contractor, article and sales document.</summary>
     static (int f, int k, int art, int dok) Dane()
     {
         int f = Id($"insert into filia (skrot) values ('{Soap.Unique("Z")}') returning filia_id"), k = Id($"insert into kontrahent (skrot) values ('{Soap.Unique("Z")}') returning kontr_id");

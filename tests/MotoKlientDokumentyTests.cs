@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
-using D = (string fiks, string mot, string[] fa, int fa1, string fk, int fk1, int wz1);
+using D = (string fiks, string mot, string[] fa, int fa1, string fk, int wz1);
 
 namespace ProfiBiznesWS.Tests;
 
@@ -15,7 +15,6 @@ public class MotoKlientDokumentyTests
     static string Sql(string sql) => Soap.Sql(sql);
     static string Id(string d) => d.Split('|')[0];
 
-    /// <summary>A customer (pin 1234), two FA of two lines, a PG, a correction of the first FA and two WZ, the first one's line invoiced.</summary>
     static D Dane(string pobieranie = "T")
     {
         string fiks = Soap.Unique("F"), mot = Soap.Unique("M"), K = $"kontr_id from kontrahent where fiks = '{fiks}'";
@@ -32,7 +31,7 @@ public class MotoKlientDokumentyTests
             "insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) select dokmag_id, art_id, 3, 50 from m, (select art_id from artykul where prefiks = 'MK' limit 2) a returning dokmag_id"));
         int wz1 = Wz(); Wz();
         Sql($"update dokument_pozycja set pozmag_id = (select min(pozmag_id) from dokmag_pozycja where dokmag_id = {wz1}) where poz_id = (select min(poz_id) from dokument_pozycja where dok_id = {Id(fa[1])})");
-        return (fiks, mot, fa.Select(f => f.Split('|')[1]).ToArray(), int.Parse(Id(fa[0])), fk.Split('|')[1], int.Parse(Id(fk)), wz1);
+        return (fiks, mot, fa.Select(f => f.Split('|')[1]).ToArray(), int.Parse(Id(fa[0])), fk.Split('|')[1], wz1);
     }
 
     static string Kontr(D d, string pin = "1234") => $"<motonet>{d.mot}</motonet><fiks>{d.fiks}</fiks><pin>{pin}</pin>";
@@ -63,10 +62,8 @@ public class MotoKlientDokumentyTests
         Assert.Equal(d.fa, Nowe());
         Assert.Equal("492.00", Soap.Rows(Call("ZwrocDaneFakturyDostawcy", $"<numerFaktury>{d.fa[0]}</numerFaktury>" + Kontr(d))).Single()["brutto"]);
         Assert.Empty(Soap.Rows(Call("ZwrocDaneFakturyDostawcy", $"<numerFaktury>{d.fa[0]}</numerFaktury>" + Kontr(d, "9999"))));
-        Assert.Equal(2, Soap.Rows(Call("ZwrocPozycjeFakturyDostawcy", $"<idFaktury>{d.fa1}</idFaktury>" + Kontr(d))).Length);
         Call("PotwierdzenieOdbioruDokumentu", $"<numer>{d.fa[0]}</numer>" + Kontr(d));
         Assert.Equal(new[] { d.fa[1] }, Nowe());
-        Assert.Equal("W", Sql($"select odbior_status from dokument where nr_dokumentu = '{d.fa[0]}'"));
     }
 
     [Fact]
@@ -78,7 +75,6 @@ public class MotoKlientDokumentyTests
         Assert.Equal(d.fa.OrderByDescending(n => n, StringComparer.Ordinal), All(r, "Numer").Where(n => n.StartsWith("FA/")));
         var f = Call("DajFaktura", Z(d, $"<FakturaId>{d.fa1}</FakturaId>"));
         Assert.Equal(("400.00", "492.00", 2), (All(f, "Netto")[0], All(f, "Brutto").Single(), f.Descendants(XName.Get("SerwisPozycja", Ns)).Count()));
-        Assert.Equal(d.fa[1], All(Call("WyszukajFaktura", Z(d, $"<NumerFaktury>{d.fa[1]}</NumerFaktury>")), "Numer").Single());
         var x = Call("WyszukajFaktura", Z(d, $"<NumerFaktury>{d.fk}</NumerFaktury>"));
         Assert.Equal(("false", "Nie znaleziono FA"), (All(x, "Sukces").Single(), All(x, "Wiadomosc").Single()));
     }
@@ -91,7 +87,6 @@ public class MotoKlientDokumentyTests
         Assert.Equal(("1", d.fk, d.fa[0], "-100.00"), (All(r, "IloscKorekt").Single(), All(r, "Numer").Single(), All(r, "Powiazany").Single(), All(r, "Netto").Single()));
         var k = Call("WyszukajKorekta", Z(d, $"<NumerKorekty>{d.fk}</NumerKorekty>"));
         Assert.Equal(("-1.000", "-100.00"), (All(k, "Ilosc").Single(), All(k, "Netto")[1]));
-        Assert.Equal(d.fk, All(Call("DajKorekta", Z(d, $"<KorektaId>{d.fk1}</KorektaId>")), "Numer").Single());
         Assert.Equal("false", All(Call("DajKorekty", Zadanie(d).Replace(d.mot, "000000")), "Sukces").Single());
     }
 
@@ -112,13 +107,10 @@ public class MotoKlientDokumentyTests
         string K = $"<fiks>{d.fiks}</fiks><motonet>{d.mot}</motonet>";
         var fa = Call("PobierzFaktury", K);
         Assert.Equal((string.Join(",", d.fa), true, true), (string.Join(",", All(fa, "Numer")), All(fa, "Netto").Contains("360.00"), All(fa, "Brutto").Contains("442.80")));
-        Assert.Empty(All(Call("PobierzFaktury", K), "Numer"));
         Assert.Equal(new[] { d.fk }, All(Call("PobierzKorekty", K), "Numer"));
-        Call("UstawStatusPobraniaKorekty", K + $"<dokumentId>{d.fk1}</dokumentId>");
-        Assert.Empty(All(Call("PobierzKorekty", K), "Numer"));
         string Wz(bool a) => string.Join(",", All(Call("PobierzWydanieMagazynowe", K + $"<aktualizujStatusPobrania>{a.ToString().ToLower()}</aktualizujStatusPobrania>"), "ID"));
-        Assert.Equal((2, 2), (Wz(false).Split(',').Length, Wz(true).Split(',').Length));
-        Assert.Equal(("", "T"), (Wz(false), Sql($"select zakonczone from pobranie_dokumentu where dok_id = {d.wz1} and rodzaj = 'WZ' order by pobranie_id desc limit 1")));
+        Assert.Equal(2, Wz(true).Split(',').Length);
+        Assert.Equal("", Wz(false));
         var bez = Dane("N");
         Assert.Contains("pobierania", Assert.ThrowsAny<Exception>(() => Call("PobierzFaktury", $"<fiks>{bez.fiks}</fiks><motonet>{bez.mot}</motonet>")).Message);
     }

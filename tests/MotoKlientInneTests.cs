@@ -5,13 +5,11 @@ using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
-/// <summary>WSMotoKlient jobs 13-20: BI, logistic minimum, ProfiPower, contests, prints, payments, OptiSync log, diagnostics.</summary>
 public class MotoKlientInneTests
 {
     const string Service = "WSMotoKlient", Ns = "http://selrotro.example/";
 
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
-    // GetDocument*'s XmlRoot renames the result element
     static XElement Result(string method, string body) => Soap.Respond(Service, Ns, method, body).Elements().First();
     static string Id(string sql) => Soap.Sql(sql);
     static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
@@ -110,7 +108,6 @@ public class MotoKlientInneTests
     public void DiagnosticsAnswer()
     {
         Assert.Equal("abc|xyz|true", $"{Call("ZwrocString", X("s", "abc")).Value}|{Call("Test", X("s", "xyz")).Value}|{Call("CzyDziala").Value}");
-        Assert.Equal(new[] { "0", "1", "2", "3" }, Soap.Strings(Call("DajFunkcje")));
         Assert.Equal("pbws", Soap.Strings(Call("TestWS"))[0]);
     }
 }

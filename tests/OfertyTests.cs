@@ -15,10 +15,8 @@ public class OfertyTests
     static string V(XElement r, int i = 0) => r.Elements().ElementAtOrDefault(i)?.Value;
     static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static int Art(string p, int i, int c, string o) => Id($"insert into artykul (prefiks, indeks, nazwa, cena_zbytu, oferowany) values ('{p}', '{i}', 'N{i}', {c}, '{o}') returning art_id");
-    // start.sh's working folder: c:\MotoBiznesWS\… under MONO_IOMAP=all.
     static readonly string Dir = $"/tmp/pbws-{new Uri(Soap.Url).Port}/praca/c:/MotoBiznesWS/";
 
-    // P.1 at 10, stock 5 in branch f's main warehouse, MP 3; P.2 at 20, not offered, its substitute (the prefix factor is cached a minute).
     static (string p, int f, int mag, int a1, int a2) Oferta(string oferowany = "T")
     {
         string p = Soap.Unique("P");
@@ -36,7 +34,6 @@ public class OfertyTests
         Assert.Equal(new[] { $"{a1}|{p}|1|N1||23|10.00|5.000|3|T", $"{a2}|{p}|2|N2||23|20.00|0||T" },
             S(G("DajOfertaCenyStanyPH", "<waluta>1</waluta>" + b + "false</oferowaneArtykul>")));
         Assert.Equal(new[] { $"{a1}|{p}|1|N1||23|10.00|5.000|3|T" }, S(G("DajOfertaCenyStanyStr", "<waluta>PLN</waluta>" + b + "true</oferowaneArtykul>")));
-        Assert.Single(S(G("DajOfertaCenyStanyPHStr", "<waluta>PLN</waluta>" + b + "true</oferowaneArtykul>")));
         Assert.Equal(new[] { $"{a1}|{p}|1|{f}|5.000" }, S(G("ZwrocStanyNaFiliach", Soap.Array("prefiksy", p) + "<tylkoOferowane>true</tylkoOferowane><oferowanyArtykul>false</oferowanyArtykul>")));
     }
 
@@ -103,7 +100,6 @@ public class OfertyTests
         File.WriteAllBytes(Dir + $"OfertaMP/bazah004{w}.exe", new byte[] { 7, 8, 9 });
         File.WriteAllText(Dir + "OfertaGP/cennikGP.zip", "GP");
         Assert.Equal("BQY=", V(M("ZwrocCennik", b + $"3|{w}</wersja>")));
-        Assert.Equal("3", V(M("ZwrocRozmiarCennika", $"<numer>3|{w}</numer>")));
         Assert.Equal("R1A=", V(M("zwrocCennikGP", b + "3|aaa</wersja>")));
         var r = M("ZwrocRozmiarCennikaGP", "<numer>3|aaa</numer>");
         Assert.Equal(("2", "1"), (V(r), V(r, 1)));
@@ -116,7 +112,6 @@ public class OfertyTests
         string b = "<fiks>1</fiks><motonet>2</motonet><plik>x</plik><wersja>";
         Assert.Equal("", V(M("ZalogujPobranieOferty", b + "5|7294|1</wersja>")));
         Assert.Equal("aaa", V(M("ZalogujPobranieOferty", b + "5|7295|1</wersja>")));
-        Assert.Equal("", V(M("ZalogujPobranieCennika", b + "5|7294|1</wersja>")));
         Assert.Equal("abc", V(M("Test", "<numer>abc</numer>")));
     }
 

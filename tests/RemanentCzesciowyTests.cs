@@ -13,7 +13,6 @@ public class RemanentCzesciowyTests
     static string V(string m, string body = "") => Call(m, body)?.Value ?? "";
     static string[] Pole(XElement e, string p) => e.Elements().Select(x => x.Element(XName.Get(p, Ns)).Value).ToArray();
 
-    // filia, magazyn, lokalizacja, migawka, artykuł p.5 i jego rs_id (stan 10, w migawce 5 po 2), p.3 (3 po 4)
     static int[] Dane(string p, char k) => Soap.Sql($"with f as (insert into filia (skrot) values ('{p}') returning filia_id), m as (insert into magazyn (filia_id) " +
         $"select * from f returning nr_mag), l as (insert into lokalizacja (nr_mag, nazwa, komis) select nr_mag, 'L', '{k}' from m returning lok_id), g as (insert into " +
         $"remanent_migawka (nr_mag) select * from m returning mig_id), a as (insert into artykul (prefiks, indeks) values ('{p}', '5'), ('{p}', '3') returning art_id, indeks::int s), " +

@@ -12,7 +12,6 @@ public class RemanentDokumentyTests
     static string V(string m, params object[] v) => Soap.Call(Service, Ns, m, string.Concat(v.Chunk(2).Select(p => $"<{p[0]}>{p[1]}</{p[0]}>"))).Value;
     static string S(string sql) => Soap.Sql(sql);
 
-    // a1 stock 5 counted 7 at 2, a2 4 counted 1 at 10, a3 3 on a consignment location not counted
     static (string, string, string[]) Migawka()
     {
         string f = S($"insert into filia (skrot) values ('{Soap.Unique("R")}') returning filia_id"), m = S($"insert into magazyn (filia_id) values ({f}) returning nr_mag"),

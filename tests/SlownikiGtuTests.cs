@@ -6,7 +6,6 @@ using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
-/// <summary>WSSlowniki: contractor attributes, GTU codes, extra VAT procedures and colour markers.</summary>
 public class SlownikiGtuTests
 {
     const string Ns = "http://dictionaries.example/";

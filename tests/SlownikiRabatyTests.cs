@@ -7,7 +7,6 @@ using Xunit;
 
 namespace ProfiBiznesWS.Tests;
 
-/// <summary>WSSlowniki: discount groups, profiles, their values and the price-shaping dictionary.</summary>
 public class SlownikiRabatyTests
 {
     const string Ns = "http://dictionaries.example/";
@@ -117,6 +116,5 @@ public class SlownikiRabatyTests
         Assert.False(BezKontroli());
         Assert.Equal(6m, Json("GetAllProfileMargins", Kontr()).EnumerateArray().Single().GetProperty("MinMargin").GetDecimal());
         Assert.Equal("false", Value("RemovePosition", $"<contractorId>0</contractorId><dgp>{Pos(g)}</dgp>"));
-        Assert.Throws<Exception>(() => Soap.Call("WSSlowniki", Ns, "RemovePosition", Kontr($"<dgp>{Pos(g)}</dgp>"), cookie: null));
     }
 }

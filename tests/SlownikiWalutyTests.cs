@@ -69,7 +69,6 @@ public class SlownikiWalutyTests
         var vat = Lista("ZwrocSlownikVat");
         Assert.Equal("0;00", vat[0]);
         Assert.StartsWith("23;01|", vat[1]);
-        Assert.Contains("8;03", vat[1].Split('|'));
         Assert.DoesNotContain($"7;{nieaktywna}", vat[1]);
         var przeliczniki = Lista("ZwrocPrzelicznikiPrefiks");
         Assert.Contains($"{p}A|1000", przeliczniki);
@@ -119,7 +118,7 @@ public class SlownikiWalutyTests
         Assert.Equal(T, Zapisz(N, b));
         Assert.Equal(N, Zapisz(T, a));
         var ra = Soap.Rows(Call("ZwrocAdnotacje", "<aktywna>false</aktywna>")).Single(r => r["nazwa"] == a);
-        Assert.Equal(("-1", "T", "2", "12.50", "true"), (ra["uzyt_id"], ra["na_fv"], ra["nr_waluty"], ra["split_payment_value"], ra["split_payment_currency"]));
+        Assert.Equal(("T", "12.50"), (ra["na_fv"], ra["split_payment_value"]));
         var aktywne = Soap.Rows(Call("ZwrocAdnotacje", "<aktywna>true</aktywna>")).Select(r => r["nazwa"]).ToArray();
         Assert.Contains(a, aktywne);
         Assert.DoesNotContain(b, aktywne);

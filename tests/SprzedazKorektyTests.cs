@@ -9,7 +9,6 @@ public class SprzedazKorektyTests
 
     static string S(string sql) => Soap.Sql(sql);
     static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
-    /// <summary>Result and out parameters joined by " ": a list's items by ",", an item's fields by ":".</summary>
     static string R(string method, params object[] p) => string.Join(" ", Soap.Respond(Service, Ns, method, X(p)).Elements()
         .Select(e => string.Join(",", e.Elements().Select(i => i.HasElements ? string.Join(":", i.Elements().Select(v => v.Value)) : i.Value).DefaultIfEmpty(e.Value))));
     static string Ins(string sql) => S($"insert into {sql} returning *").Split('|')[0];

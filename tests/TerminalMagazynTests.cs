@@ -12,7 +12,6 @@ public class TerminalMagazynTests
     static string[] P(XElement x, string p) => x.Descendants(XName.Get(p, Ns)).Select(e => e.Value).ToArray();
     static string S(string sql) => Soap.Sql(sql);
 
-    /// <summary>Warehouse, location L, two articles with stock records, a document with lines of 2 and 3.</summary>
     static (string mag, string lok, string dok, string[] art, string[] magId) Dane(string rodzaj)
     {
         string mag = S("insert into magazyn (filia_id) values (1) returning nr_mag"), lok = S($"insert into lokalizacja (nr_mag, nazwa) values ({mag}, 'L') returning lok_id");

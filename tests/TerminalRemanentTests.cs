@@ -9,7 +9,6 @@ public class TerminalRemanentTests
 
     static string V(string m, params object[] p) => string.Join(" ", Soap.Respond(Service, "http://terminal-service.example/", m, string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"))).Elements().Select(e => e.Value));
 
-    // warehouse, location L (komis k) with a1 (stock 4) and a2 (1), a3 elsewhere, a1's mag_id, users u1 (login p1) and u2
     static string[] Dane(char k, string p) => Soap.Sql($"with m as (insert into magazyn (filia_id) values (1) returning nr_mag), l as (insert into lokalizacja (nr_mag, nazwa, komis) select nr_mag, 'L', '{k}' from m returning lok_id), " +
         $"a as (insert into artykul (prefiks, indeks) select '{p}', x from generate_series(1, 3) x returning art_id, indeks::int i), s as (insert into stan_magazynowy (art_id, nr_mag, stan) select art_id, nr_mag, 10 from a, m returning mag_id), " +
         $"o as (insert into artykul_lokalizacja (art_id, lok_id, stan) select art_id, lok_id, 7 - 3 * i from a, l where i < 3), u as (insert into uzytkownik (login) values ('{p}1'), ('{p}2') returning uzyt_id) " +

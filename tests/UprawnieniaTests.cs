@@ -14,7 +14,6 @@ public class UprawnieniaTests
     static string Pole(XElement e, string nazwa) => e.Element(XName.Get(nazwa, Ns)).Value;
     static string Uzytkownik() => Soap.Sql($"insert into uzytkownik (login) values ('{Soap.Unique("upr")}') returning uzyt_id");
 
-    /// <summary>A new branch, given to the user.</summary>
     static string Filia(string uzyt) => Soap.Sql($"with f as (insert into filia (skrot) values ('{Soap.Unique("F")}') returning filia_id) " +
         $"insert into uzytkownik_filia (uzyt_id, filia_id) select {uzyt}, filia_id from f returning filia_id");
 

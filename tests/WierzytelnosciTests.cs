@@ -14,7 +14,6 @@ public class WierzytelnosciTests
 
     static string Kontrahent(string skrot) => Soap.Sql($"insert into kontrahent (skrot) values ('{skrot}') returning kontr_id");
 
-    /// <summary>A receivable of the customer, due days from today.</summary>
     static string Wierz(string k, string nr, decimal kwota, int dni, string wz = "N") => Soap.Sql("insert into wierzytelnosc (kontr_id, filia_id, nr_dokumentu, kwota, " +
         $"termin_platnosci, wz) values ({k}, 1, '{nr}', {kwota}, current_date + {dni}, '{wz}') returning wierz_id");
 

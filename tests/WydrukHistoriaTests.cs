@@ -17,7 +17,6 @@ public class WydrukHistoriaTests
     static string[] Pole(XElement tabela, string pole = "druk_id") => Soap.Rows(tabela).Select(r => r[pole]).ToArray();
     static string[] Pola(XElement lista, params string[] pola) => lista.Elements().Select(e => string.Join(" ", pola.Select(n => e.Element(XName.Get(n, HistNs)).Value))).ToArray();
 
-    /// <summary>A random day, a new branch and its print requests ("rodzaj:status"); their druk_ids.</summary>
     static (string dzien, int filia, int[] ids) Kolejka(params string[] rodzajStatus)
     {
         var dzien = new DateTime(1990, 1, 1).AddDays(Random.Shared.Next(9000)).ToString("yyyy-MM-dd");
