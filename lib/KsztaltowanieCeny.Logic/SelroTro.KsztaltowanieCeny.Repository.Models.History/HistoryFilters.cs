@@ -1,0 +1,12 @@
+namespace SelroTro.KsztaltowanieCeny.Repository.Models.History
+{
+    /// <summary>
+    /// Filtr historii cen (puste - wszystko).
+    /// </summary>
+    public class HistoryFilters
+    {
+        public System.DateTime? DateFrom { get; set; }
+        public System.DateTime? DateTo { get; set; }
+        public int UserID { get; set; }
+    }
+}

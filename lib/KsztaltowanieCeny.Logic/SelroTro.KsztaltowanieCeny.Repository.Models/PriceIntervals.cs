@@ -1,0 +1,14 @@
+namespace SelroTro.KsztaltowanieCeny.Repository.Models
+{
+    /// <summary>
+    /// Przedział cenowy (przedzial_cenowy) pod rotacją ParentID.
+    /// </summary>
+    public class PriceIntervals
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public decimal? PriceFrom { get; set; }
+        public decimal? PriceTo { get; set; }
+        public int? ParentID { get; set; }
+    }
+}
