@@ -1724,7 +1724,7 @@ alter table ws_log add column if not exists potwierdzone timestamp;
 alter table dokument add column if not exists odbior_status char(1), add column if not exists odbior_ip varchar(50), add column if not exists odbior_data timestamp;
 alter table sposob_platnosci add column if not exists karta_platnicza char(1) not null default 'N', add column if not exists gotowka char(1) not null default 'N';
 
--- WSInne: price-shaping tree (parent links), discount ranges, quotation groups (grupa_notowan), price history (historia_ceny)
+-- WSInne: price-shaping tree parents, discount ranges, quotation groups, price history, next discount group number
 alter table podgrupa_rabatowa add column if not exists nr_grupy int references baza_rabatowa on delete cascade;
 alter table rotacja add column if not exists id_podgrupy int references podgrupa_rabatowa on delete cascade;
 alter table przedzial_cenowy add column if not exists id_rotacji int references rotacja on delete cascade;
@@ -1733,3 +1733,5 @@ create table if not exists zakres_rabatu (id serial primary key, nr_grupy int no
 create table if not exists grupa_notowan (id serial primary key, nazwa varchar(100) not null, art_id int not null unique references artykul on delete cascade, nr_grupy int);
 create table if not exists historia_ceny (id serial primary key, zmiana varchar(50) not null, art_id int not null references artykul on delete cascade,
     cena_stara numeric(12,2), cena_nowa numeric(12,2), uzyt_id int, data timestamp not null default now(), cofnieta char(1) not null default 'N', cofnal int);
+create or replace function nastepna_baza() returns int language sql as 'select coalesce(max(baza), 0) + 1 from baza_rabatowa';
+alter table baza_rabatowa alter column baza set default nastepna_baza();

@@ -1,8 +1,5 @@
 namespace SelroTro.KsztaltowanieCeny.Repository.Models.History
 {
-    /// <summary>
-    /// Filtr historii cen (puste - wszystko).
-    /// </summary>
     public class HistoryFilters
     {
         public System.DateTime? DateFrom { get; set; }

@@ -1,8 +1,5 @@
 namespace SelroTro.KsztaltowanieCeny.Repository.Models.History
 {
-    /// <summary>
-    /// Zmiana cen w skrócie: data, użytkownik, liczba artykułów.
-    /// </summary>
     public class HistorySimple
     {
         public string ChangeID { get; set; }

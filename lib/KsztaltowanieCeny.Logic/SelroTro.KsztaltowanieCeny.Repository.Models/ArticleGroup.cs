@@ -1,8 +1,5 @@
 namespace SelroTro.KsztaltowanieCeny.Repository.Models
 {
-    /// <summary>
-    /// Artykuł w grupie notowań Name (grupa_notowan); ParentID - grupa rabatowa.
-    /// </summary>
     public class ArticleGroup
     {
         public int ID { get; set; }

@@ -1,8 +1,5 @@
 namespace SelroTro.KsztaltowanieCeny.Repository.Models
 {
-    /// <summary>
-    /// Zakres rabatu pozycji drzewa kształtowania cen (zakres_rabatu).
-    /// </summary>
     public class DiscountRange
     {
         public int ID { get; set; }

@@ -1,8 +1,5 @@
 namespace SelroTro.KsztaltowanieCeny.Repository.Models
 {
-    /// <summary>
-    /// Nowa cena zbytu artykułu w zmianie ChangeID.
-    /// </summary>
     public class PriceGeneratorDictionary
     {
         public int ArticleID { get; set; }

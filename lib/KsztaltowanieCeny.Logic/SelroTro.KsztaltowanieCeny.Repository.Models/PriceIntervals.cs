@@ -1,8 +1,5 @@
 namespace SelroTro.KsztaltowanieCeny.Repository.Models
 {
-    /// <summary>
-    /// Przedział cenowy (przedzial_cenowy) pod rotacją ParentID.
-    /// </summary>
     public class PriceIntervals
     {
         public int ID { get; set; }

@@ -1,8 +1,5 @@
 namespace SelroTro.KsztaltowanieCeny.Repository.Models
 {
-    /// <summary>
-    /// Rotacja (rotacja) pod podgrupą ParentID.
-    /// </summary>
     public class Rotation
     {
         public int ID { get; set; }

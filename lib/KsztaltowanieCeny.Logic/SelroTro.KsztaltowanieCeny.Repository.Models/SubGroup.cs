@@ -1,8 +1,5 @@
 namespace SelroTro.KsztaltowanieCeny.Repository.Models
 {
-    /// <summary>
-    /// Podgrupa rabatowa (podgrupa_rabatowa) pod grupą rabatową ParentID.
-    /// </summary>
     public class SubGroup
     {
         public int ID { get; set; }

@@ -3,16 +3,11 @@ using SelroTro.Ogolne.Dto.KsztaltowanieCeny;
 
 namespace SelroTro.MotoDB.KsztaltowanieCeny.Services
 {
-    /// <summary>
-    /// Zmiany cen zbytu artykułów.
-    /// </summary>
     public class PriceChangeSource
     {
         #region Nowe ceny (WSInne 13)
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
-        /// <summary>
-        /// Zmienia ceny zbytu artykułów prefiksu filtra (pusty - wszystkich) o PriceModifier %.
-        /// </summary>
+        /// <summary>Zmienia ceny zbytu o PriceModifier %.</summary>
         public void SaveNewPrices(FiltersDTO filter) => _polaczenie.WykonajPolecenie("update artykul set cena_zbytu = round(cena_zbytu * (1 + @p1 / 100), 2) where coalesce(@p0, '') in ('', prefiks)", filter.Prefix, filter.PriceModifier);
         #endregion
     }

@@ -1,8 +1,5 @@
 namespace SelroTro.Ogolne.Dto.KsztaltowanieCeny
 {
-    /// <summary>
-    /// Artykuł kształtowania cen.
-    /// </summary>
     public class ArticleDTO
     {
         public int ArticleID { get; set; }

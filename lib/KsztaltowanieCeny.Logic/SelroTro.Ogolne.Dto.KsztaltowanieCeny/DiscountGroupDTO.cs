@@ -1,8 +1,5 @@
 namespace SelroTro.Ogolne.Dto.KsztaltowanieCeny
 {
-    /// <summary>
-    /// Grupa rabatowa (baza_rabatowa).
-    /// </summary>
     public class DiscountGroupDTO
     {
         public int ID { get; set; }

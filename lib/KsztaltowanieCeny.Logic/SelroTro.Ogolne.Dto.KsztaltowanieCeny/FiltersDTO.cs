@@ -1,8 +1,5 @@
 namespace SelroTro.Ogolne.Dto.KsztaltowanieCeny
 {
-    /// <summary>
-    /// Filtr artykułów (pusty prefiks - wszystkie) i zmiana ceny o PriceModifier %.
-    /// </summary>
     public class FiltersDTO
     {
         public string Prefix { get; set; }

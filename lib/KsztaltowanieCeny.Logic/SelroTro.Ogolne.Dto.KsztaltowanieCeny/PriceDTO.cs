@@ -1,8 +1,5 @@
 namespace SelroTro.Ogolne.Dto.KsztaltowanieCeny
 {
-    /// <summary>
-    /// Ceny i stan artykułu w magazynie.
-    /// </summary>
     public class PriceDTO
     {
         public int ArticleID { get; set; }
