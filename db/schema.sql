@@ -1767,3 +1767,15 @@ create table if not exists bonus_faktura (id serial primary key, prog_id int uni
 create table if not exists kategoria (kat_id serial primary key, nazwa varchar(100));
 create table if not exists atrybut (atr_id serial primary key, kat_id int references kategoria on delete cascade, nazwa varchar(100));
 create table if not exists artykul_atrybut (art_id int primary key references artykul on delete cascade, atr_id int references atrybut on delete cascade);
+
+-- WSInne: price-shaping tree parents, discount ranges, quotation groups, price history, next discount group number
+alter table podgrupa_rabatowa add column if not exists nr_grupy int references baza_rabatowa on delete cascade;
+alter table rotacja add column if not exists id_podgrupy int references podgrupa_rabatowa on delete cascade;
+alter table przedzial_cenowy add column if not exists id_rotacji int references rotacja on delete cascade;
+create table if not exists zakres_rabatu (id serial primary key, nr_grupy int not null, id_podgrupy int not null default 0, id_rotacji int not null default 0,
+    id_przedzialu int not null default 0, rabat_od numeric(9,2), rabat_do numeric(9,2), unique (nr_grupy, id_podgrupy, id_rotacji, id_przedzialu));
+create table if not exists grupa_notowan (id serial primary key, nazwa varchar(100) not null, art_id int not null unique references artykul on delete cascade, nr_grupy int);
+create table if not exists historia_ceny (id serial primary key, zmiana varchar(50) not null, art_id int not null references artykul on delete cascade,
+    cena_stara numeric(12,2), cena_nowa numeric(12,2), uzyt_id int, data timestamp not null default now(), cofnieta char(1) not null default 'N', cofnal int);
+create or replace function nastepna_baza() returns int language sql as 'select coalesce(max(baza), 0) + 1 from baza_rabatowa';
+alter table baza_rabatowa alter column baza set default nastepna_baza();
