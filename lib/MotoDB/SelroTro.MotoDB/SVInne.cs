@@ -10,11 +10,11 @@ namespace SelroTro.MotoDB
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
 
         /// <summary>
-        /// Wartość ustawienia o podanej nazwie z tabeli ustawienia; "" gdy go nie ma.
+        /// Wartość ustawienia o podanej nazwie (bez względu na wielkość liter) z tabeli ustawienia; "" gdy go nie ma.
         /// </summary>
         public string OdczytajWartoscUstawienia(string nazwa)
         {
-            return Convert.ToString(_polaczenie.ZwrocWartosc("select wartosc from ustawienia where nazwa = @p0", nazwa));
+            return Convert.ToString(_polaczenie.ZwrocWartosc("select wartosc from ustawienia where nazwa = lower(@p0)", nazwa));
         }
 
         #region WSTerminal: obsługa terminali

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSInne.asmx.cs" Class="SelroTro.ProfiBiznesWS.WSInne" %>
