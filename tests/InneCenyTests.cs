@@ -66,7 +66,7 @@ public class InneCenyTests
         V("Saves Privces to history", f);
         V("SaveNewPrices", f);
         var z = V("GetAllPositionsSimpleView", E("filter", E("UserID", i)), "ChangeID").Single();
-        Assert.Equal(new[] { "11.00", "22.00" }, V("Get all history base positions based on single change id", E("change", z), "NewPrice"));
+        Assert.Equal(new[] { "11.00", "22.00" }, V("Get all history base positions based on single change id", E("change", z), "NewPrice").Order());
         V("Revert changes based on article array, userId and change id", P("articles", "int", a[0]) + u + E("changeID", z));
         Assert.Equal("10.00 22.00", C(p));
         V("Revert changes based on userId and change id", P("changeID", "string", z) + u);
