@@ -47,14 +47,14 @@ public class InneCenyTests
     public void ArticlesAndQuotationGroups()
     {
         var p = Soap.Unique("Q"); var a = Arts(p); var f = E("filters", E("Prefix", p));
-        Soap.Sql($"insert into stan_magazynowy (art_id, nr_mag, stan) values ({a[0]}, 77, 4)");
+        Soap.Sql($"insert into stan_magazynowy (art_id, nr_mag, stan) values ({a[0]}, -77, 4)");
         Assert.Equal(a, V("AllPositionsArticle", f, "ArticleID"));
         V("CreateNewArticleGroup", P("position", "ArticleGroup", a.Select(x => E("ArticleID", x) + E("Name", p) + E("ParentID", 1)).ToArray()));
         Assert.Equal(a, V("GetAssignedArticles", E("position", p), "ArticleID"));
         V("RemovePositions", P("ids", "int", a[1]) + E("name", p));
         Assert.Equal(new[] { a[1] }, V("GetNotAssignedArticles", f, "ArticleID"));
         Assert.Contains(p, V("Get all articles group based on id", E("idOfParent", 1), "Name"));
-        Assert.Equal(new[] { "4.000" }, V("GetArticleByID", P("articleId", "int", a) + E("warehouseID", 77) + E("position", p), "Stock"));
+        Assert.Equal(new[] { "4.000" }, V("GetArticleByID", P("articleId", "int", a) + E("warehouseID", -77) + E("position", p), "Stock"));
         Assert.Contains(V("ListOfArticlesRotations", "", "string"), x => x.StartsWith(a[0] + "|"));
     }
 

@@ -19,8 +19,9 @@ namespace ProfiBiznesWS.Tests;
 /// </summary>
 public static class Soap
 {
-    /// <summary>Branch 1, which tests use for their warehouses and documents, exists even on a fresh database.</summary>
-    static Soap() => Sql("insert into filia (filia_id, skrot) values (1, 'F1') on conflict do nothing; select setval('filia_filia_id_seq', (select max(filia_id) from filia))");
+    /// <summary>Branch 1 and warehouse 1, which tests use as given, exist even on a fresh database, so no test's own gets their numbers.</summary>
+    static Soap() => Sql("insert into filia (filia_id, skrot) values (1, 'F1') on conflict do nothing; select setval('filia_filia_id_seq', (select max(filia_id) from filia)); " +
+        "insert into magazyn (nr_mag, filia_id) values (1, 1) on conflict do nothing; select setval('magazyn_nr_mag_seq', (select max(nr_mag) from magazyn))");
 
     public static readonly string Url = Environment.GetEnvironmentVariable("PBWS_URL") ?? "http://127.0.0.1:8090";
     public static readonly string Src = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../src"));
