@@ -116,8 +116,8 @@ public class KontrahentTests
         var filieIds = filie.Select(f => f.ToString());
         Assert.Equal(filieIds, Strings("GetSubContrahents", $"<contrahentId>{centrala}</contrahentId>"));
         Assert.Equal(centrala.ToString(), Value("GetCentral", KontrId(filie[0])));
-        Assert.Equal(filieIds, Strings("UpdateSubContrahentsFiks", $"<ids><int>{filie[0]}</int><int>{filie[1]}</int></ids><newFiks>{fiks}</newFiks>"));
-        Assert.Equal(filieIds.Prepend(centrala.ToString()), Strings("ZwrocFilieKontrahentaFIKS", $"<kontr_id>{fiks}</kontr_id>").Where(i => int.Parse(i) >= centrala));
+        Assert.Equal(filieIds, Strings("UpdateSubContrahentsFiks", $"<ids><int>{filie[0]}</int><int>{filie[1]}</int></ids><newFiks>{fiks}</newFiks>").OrderBy(int.Parse));
+        Assert.Equal(filieIds.Prepend(centrala.ToString()), Strings("ZwrocFilieKontrahentaFIKS", $"<kontr_id>{fiks}</kontr_id>").Where(i => int.Parse(i) >= centrala).OrderBy(int.Parse));
         Assert.True(Bool("DeleteSubContrahents", $"<centralId>{centrala}</centralId>"));
         Assert.Empty(Strings("GetSubContrahents", $"<contrahentId>{centrala}</contrahentId>"));
     }
