@@ -1,8 +1,7 @@
-using System;
-using System.Data;
 using System.Linq;
 using OnlineSuppliers.Structures.Models;
 using SelroTro.MotoDB;
+using SelroTro.MotoDB.Exports.Accounting.Jpk;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 
 namespace ProfiBiznesRynkowy.OnlineSuppliers.Infrastructure.Repositories
@@ -16,8 +15,7 @@ namespace ProfiBiznesRynkowy.OnlineSuppliers.Infrastructure.Repositories
             Interfejs = "with k as (update kontrahent set nr_interfejsu = @p12 where kontr_id = @p0) ";
 
         /// <summary>Wiersze zapytania jako obiekty T (właściwości nazwane jak kolumny).</summary>
-        internal static T[] Mapuj<T>(string sql, params object[] p) where T : new() => new SimpleConnectionHandler().ZwrocTabele(sql, p).Rows.Cast<DataRow>().Select(w =>
-        { T o = new T(); foreach (var c in typeof(T).GetProperties()) if (w[c.Name] != DBNull.Value) c.SetValue(o, Convert.ChangeType(w[c.Name], c.PropertyType)); return o; }).ToArray();
+        internal static T[] Mapuj<T>(string sql, params object[] p) where T : new() => MapowanieWierszy.Lista<T>(new SimpleConnectionHandler().ZwrocTabele(sql, p)).ToArray();
 
         private void Zapisz(string sql, OnlineSupplierDBO s) => _polaczenie.WykonajPolecenie(Interfejs + sql, s.kontr_id, s.filia_id, s.rodzaj, s.adres_ws1, s.adres_ws2, s.fiks,
             s.motonet, s.pin, s.aktywny, s.priorytet, s.uprawnienia, s.dane_polaczenia, s.nr_interfejsu, s.dos_id);

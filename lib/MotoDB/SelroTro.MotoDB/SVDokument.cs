@@ -341,14 +341,6 @@ namespace SelroTro.MotoDB
             return _polaczenie.ZwrocTabele("select distinct num_id from numeracja order by 1").Rows.Cast<DataRow>().Select(w => (int)w[0]).ToArray();
         }
 
-        /// <summary>
-        /// Kolejny numer dokumentu rodzaju (F, P, R, T, A, WZ, …) w rejestrze filii (funkcja bazy nastepny_numer).
-        /// </summary>
-        public string NastepnyNumer(string rodzaj, int filia_id)
-        {
-            return (string)_polaczenie.ZwrocWartosc("select nastepny_numer(@p0, @p1)", rodzaj, filia_id);
-        }
-
         private const string DoDruku = "insert into kolejka_wydruku (dok_id, rodzaj, stacja, filia_id, uzyt_id, pdf, parametry) ";
 
         /// <summary>
