@@ -54,7 +54,7 @@ public class ReklamacjeTests
     [Fact]
     public void ReplacementWzdCopiesTheDocumentAndLinksTheComplaint()
     {
-        string k = Kontr(), a = Art(), b = Art(), w = Ins("dokument_magazynowy", "rodzaj, kontr_id, nr_mag, numer", $"'WZD', {k}, 7, 'W1'");
+        string k = Kontr(), a = Art(), b = Art(), w = Ins("dokument_magazynowy", "rodzaj, kontr_id, nr_mag, numer", $"'WZD', {k}, 1, 'W1'");
         Sql($"insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) values ({w}, {a}, 2, 10), ({w}, {b}, 1, 5)");
         string Wzd(object src, string druk) => Call("UtworzNowyDokWzDTylkoDlaReg", "originalWzD", src, "positionReg", 44, "positionArt", b, "userId", 3, "stacja", "PC", "wydrukFizyczny", druk, "filiaId", 1)?.Value;
         string n = Wzd(w, "T");

@@ -70,7 +70,7 @@ public class WydrukHistoriaTests
         Art("ResetTotalState", $"<locationID>{lok}</locationID><userID>5</userID>");
         Art("RemoveArticlesFromLocation", $"<locationID>{lok}</locationID><userID>6</userID>");
         Assert.Equal(new[] { $"{p} Z 4.000 5", $"{p} U 0.000 6" }, Pola(Historia("ListOfArticleHistory", $"<artId>{a}</artId>"), "Location", "Operation", "Stock", "UserId"));
-        Soap.Sql($"insert into stan_magazynowy values ({a}, {mag}, 5), ({a}, {mag + 1}, 1)");
+        Soap.Sql($"insert into stan_magazynowy values ({a}, {mag}, 5), ({a}, 1, 1)");
         Soap.Sql($"update stan_magazynowy set stan = 3 where art_id = {a}");
         Assert.Equal(new[] { "0.000 5.000", "5.000 3.000" }, Pola(Historia("ListOfArticleCountHistory", $"<artId>{a}</artId><magazynId>{mag}</magazynId>"), "StockBefore", "StockAfter"));
     }
