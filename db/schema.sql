@@ -696,7 +696,6 @@ create table if not exists zamowienie_pozycja (
 );
 
 -- WSArtykul: article lists, lookup and maintenance (regeneration flag, last changer, record version, prefix.index lookups)
-alter table artykul add column if not exists regeneracja char(1) not null default 'N';
 alter table artykul add column if not exists zmienil int;
 alter table artykul add column if not exists record_update int not null default 0;
 create index if not exists artykul_prefiks_indeks on artykul ((prefiks || '.' || indeks));
@@ -889,17 +888,12 @@ alter table dokument_magazynowy add column if not exists nr_waluty int not null 
 alter table kolejka_wydruku add column if not exists priorytet int not null default 0;
 alter table kolejka_wydruku add column if not exists parametry text;
 -- zwroty 'T': the warehouse's returns location
-alter table lokalizacja add column if not exists zwroty char(1) not null default 'N';
 
 -- WSMagazyn: warehouses (main, terminal and active flags), article stock data, terminal-app versions, terminal locks of documents
 alter table magazyn add column if not exists skrot varchar(20);
 alter table magazyn add column if not exists glowny char(1) not null default 'N';
 alter table magazyn add column if not exists terminal char(1) not null default 'N';
 alter table magazyn add column if not exists aktywny char(1) not null default 'T';
-alter table stan_magazynowy add column if not exists mag_id serial unique;
-alter table stan_magazynowy add column if not exists cena_zak_fifo numeric(12,2);
-alter table stan_magazynowy add column if not exists cena_zak_ostatnia numeric(12,2);
-alter table stan_magazynowy add column if not exists cena_zak_srednia numeric(12,2);
 alter table stan_magazynowy add column if not exists stan_rezerwacji numeric(12,3) not null default 0;
 alter table stan_magazynowy add column if not exists stan_wz numeric(12,3) not null default 0;
 alter table stan_magazynowy add column if not exists stan_max numeric(12,3) not null default 0;
@@ -1069,11 +1063,10 @@ create or replace function nastepny_numer(r text, f int) returns text language s
 $$;
 -- header fields of sales (dokument) and warehouse documents; wydrukow: printed copies; zmienil: the last editor;
 -- dod_sposob_plat_id/dod_wartosc: the additional payment method of a sales document and its amount
-alter table dokument add column if not exists skonto numeric(12,2) not null default 0, add column if not exists sposob_plat_id int,
-    add column if not exists termin_platnosci date, add column if not exists uwagi text, add column if not exists drukowanie_uwag char(1) not null default 'N',
+alter table dokument add column if not exists termin_platnosci date,
     add column if not exists nr_faktora int, add column if not exists tytul_korekty_id int, add column if not exists tytul_korekty text,
     add column if not exists pochodzenie_korekty text, add column if not exists nr_fak_dostawcy varchar(50), add column if not exists data_transakcji date,
-    add column if not exists pomijany_rotacja char(1) not null default 'N', add column if not exists wydrukow int not null default 0,
+    add column if not exists pomijany_rotacja char(1) not null default 'N',
     add column if not exists zmienil int, add column if not exists dod_sposob_plat_id int, add column if not exists dod_wartosc numeric(12,2);
 -- komisowa: consignment WZ; zbiorcze_wydanie 'T': part of a multi-issue; odbior_osobisty 'T': collected by the customer
 alter table dokument_magazynowy add column if not exists sposob_plat_id int, add column if not exists termin_platnosci date,
@@ -1105,12 +1098,6 @@ create table if not exists kontrahent_dostawa (
 -- WSDokument: article turnover, document browser, customer's documents and WZ reports
 -- uwagi: the remarks; wydrukow: copies printed (0: not printed yet); skonto: the early-payment discount (%); docelowo: where a WZ
 -- goes; external_id: the web shop's id (an RZ with one is an internet reservation); rezerwacja.reklamowa 'T': a complaint reservation
-alter table dokument add column if not exists uwagi text;
-alter table dokument add column if not exists wydrukow int not null default 0;
-alter table dokument add column if not exists skonto numeric(12,2) not null default 0;
-alter table dokument_magazynowy add column if not exists uwagi text;
-alter table dokument_magazynowy add column if not exists wydrukow int not null default 0;
-alter table dokument_magazynowy add column if not exists docelowo varchar(10);
 alter table dokument_magazynowy add column if not exists external_id varchar(100);
 alter table rezerwacja add column if not exists reklamowa char(1) not null default 'N';
 
@@ -1119,9 +1106,7 @@ alter table rezerwacja add column if not exists reklamowa char(1) not null defau
 -- currency rate; kontr_skrot, fiks: the supplier as the PZ names it; zmienil: the last changer; pozmag_id_zrodlo: the PZ
 -- position that a supplier-return (ZD) or PZ-correction (PZK, ilosc: the change) position refers to
 alter table dokument_magazynowy add column if not exists skanowal int, add column if not exists kurs numeric(12,4) not null default 1,
-    add column if not exists docelowo varchar(10), add column if not exists kontr_skrot varchar(40), add column if not exists fiks varchar(20),
-    add column if not exists zmienil int;
-alter table dokument add column if not exists zmienil int;
+    add column if not exists kontr_skrot varchar(40), add column if not exists fiks varchar(20);
 alter table dokmag_pozycja add column if not exists pozmag_id_zrodlo int references dokmag_pozycja on delete set null;
 create table if not exists skanowanie_wz (
     pozmag_id int not null references dokmag_pozycja on delete cascade,
@@ -1227,9 +1212,9 @@ alter table dokmag_pozycja add column if not exists docelowo varchar(10), add co
 -- dokmag_pozycja: rabat (%), nr_stawki (VAT), nazwa (the name printed), sztywna_cena 'T' (fixed price), docelowo, uwagi, specjalna,
 -- niezwracalny, lada 'T' (collected at the counter), kaucja 'T' (a deposit position), zmienil (the last editor; kept in the history)
 alter table dokmag_pozycja add column if not exists rabat numeric(9,2) not null default 0, add column if not exists nr_stawki int not null default 1,
-    add column if not exists nazwa varchar(200), add column if not exists sztywna_cena char(1) not null default 'N', add column if not exists docelowo varchar(10),
+    add column if not exists nazwa varchar(200), add column if not exists sztywna_cena char(1) not null default 'N',
     add column if not exists uwagi text, add column if not exists specjalna char(1) not null default 'N', add column if not exists niezwracalny char(1) not null default 'N',
-    add column if not exists lada char(1) not null default 'N', add column if not exists kaucja char(1) not null default 'N', add column if not exists zmienil int;
+    add column if not exists lada char(1) not null default 'N', add column if not exists kaucja char(1) not null default 'N';
 -- poz_id_korygowana: the position that a correction position corrects; korekta 'I' (ilosc: the change of quantity, cena: the price)
 -- or 'C' (cena: the change of price, ilosc: the quantity after the correction)
 alter table dokument_pozycja add column if not exists rabat numeric(9,2) not null default 0, add column if not exists nazwa varchar(200),
@@ -1301,23 +1286,18 @@ create or replace trigger dokument_pozycja_stan after insert or delete or update
 alter table dokument_magazynowy add column if not exists koszyk char(1) not null default 'N', add column if not exists id_tabeli_kursu int,
     add column if not exists wyslana_mailem char(1) not null default 'N';
 -- RZ lines: nazwa the changed name, cena_pln, cena_bez_wyp the price without clearance, cena_zakupu, drukuj_gtu 'T', poz_id_reg the linked regeneration line
-alter table dokmag_pozycja add column if not exists rabat numeric(9,2) not null default 0, add column if not exists nazwa varchar(200),
-    add column if not exists sztywna_cena char(1) not null default 'N', add column if not exists docelowo varchar(10), add column if not exists uwagi text,
-    add column if not exists lada char(1) not null default 'N', add column if not exists zmienil int, add column if not exists cena_pln numeric(12,2),
+alter table dokmag_pozycja add column if not exists cena_pln numeric(12,2),
     add column if not exists cena_bez_wyp numeric(12,2), add column if not exists cena_zakupu numeric(12,2), add column if not exists drukuj_gtu char(1) not null default 'N',
     add column if not exists zest_id int, add column if not exists poz_id_reg int;
 -- pending items of a reservation (dokmag_id: RZ or RZO) in its warehouse; dostepna 'T': free stock covers it (AnalizujStatusOczekujacych)
-alter table pozycja_oczekujaca add column if not exists art_id int references artykul on delete cascade,
-    add column if not exists dokmag_id int references dokument_magazynowy on delete set null, add column if not exists nr_mag int, add column if not exists filia_id int,
+alter table pozycja_oczekujaca add column if not exists dokmag_id int references dokument_magazynowy on delete set null, add column if not exists nr_mag int,
     add column if not exists uwagi text, add column if not exists specjalna char(1) not null default 'N', add column if not exists dostepna char(1) not null default 'N',
     add column if not exists data timestamp not null default now();
 
 -- WSSprzedaz: proformas, deposit and credit notes, reports and deletion logs, stock-taking entries
 -- a proforma is a dokument of typ 'PF' numbered in the register kind 'PF'; kurs, id_tabeli: its currency rate and rate table;
 -- dokument_pozycja: rabat (%), nazwa (the name printed), sztywna_cena 'T' (fixed price)
-alter table dokument add column if not exists kurs numeric(12,4) not null default 1, add column if not exists id_tabeli int;
-alter table dokument_pozycja add column if not exists rabat numeric(9,2) not null default 0, add column if not exists nazwa varchar(200),
-    add column if not exists sztywna_cena char(1) not null default 'N';
+alter table dokument add column if not exists id_tabeli int;
 -- deposit notes: rodzaj 'NKO' charges the deposit of deposit articles sold (the issue of a sales document with deposit positions
 -- should write it); zwrocona 'T': the article came back; a credit note (rodzaj as the client names it, NKU) credits returned NKO
 -- positions (nota_poz_id_zrodlo), each once; nr_dostawcy: the supplier's number of the note
@@ -1372,7 +1352,6 @@ create table if not exists pozycja_przyg_skasowana (
 -- WSSprzedaz: deleting WZs and WZ positions, corrections, "-R" documents
 -- deleted WZ positions are kept by the trigger in dokmag_pozycja_usunieta (powod: the reason given); kurs, id_tabeli_kursu: the
 -- currency rate of a sales document and its rate table; dokument_magazynowy.rodzaj '-R': the stock-taking minus (goods found missing), open 'N'
-alter table dokument add column if not exists kurs numeric(12,4) not null default 1, add column if not exists id_tabeli_kursu int;
 
 -- WSDostawa: prices and margins, logistic minimum
 -- artykul.cena_bazowa: the article's base price; dokmag_pozycja.cena_zbytu: a PZD line's sale price (UstawMarzeDlaDOstawy: purchase
@@ -1477,8 +1456,7 @@ alter table dokument_magazynowy add column if not exists wartosc numeric(12,2), 
     add column if not exists zerowy_vat char(1) not null default 'N', add column if not exists wz_komis char(1) not null default 'N',
     add column if not exists kontrola_detalu char(1) not null default 'N', add column if not exists marza_narzut char(1) not null default 'N',
     add column if not exists numer_ksef varchar(100), add column if not exists w_trakcie_przyjecia char(1) not null default 'N';
-alter table dokmag_pozycja add column if not exists ilosc_w_dostawie numeric(12,3), add column if not exists cena_zbytu numeric(12,2),
-    add column if not exists cena_bazowa numeric(12,2);
+alter table dokmag_pozycja add column if not exists ilosc_w_dostawie numeric(12,3);
 -- WSZamowienie: order headers (user, guid, status and its date, special flag, customer ordered for, notes) and lines (warehouse,
 -- price, status, source, quantities ordered/sent/confirmed/from MP, substitute article); edit locks are blokada_dokumentu rows of rodzaj 'ZAM'
 alter table zamowienie add column if not exists uzyt_id int, add column if not exists guid varchar(50), add column if not exists status int not null default 0,
@@ -1629,7 +1607,6 @@ create table if not exists remanent_skan (rskan_id serial primary key, rs_id int
     art_id int not null, kod varchar(50), ilosc numeric(12,3) not null, uzyt_id int, lok_id int, czas timestamp not null default now());
 create table if not exists remanent_bledny_kod (id serial primary key, art_id int, kod varchar(50), uzyt_id int, powod text, nr_mag int,
     czas timestamp not null default now());
-alter table dokmag_pozycja add column if not exists sztywna_cena char(1) not null default 'N';
 
 -- WSObroty: turnover pre-computed per contractor, branch, warehouse and day (FKN_TabObrotow; ZapiszWartoscTabObrotow,
 -- GenerateTurnoversForDate with uzyt_id the generating user, PodsumujWartoscObotow), regeneration ('R') and service ('U')
