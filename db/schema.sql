@@ -1097,14 +1097,13 @@ create table if not exists kontrahent_dostawa (
 
 -- WSDokument: article turnover, document browser, customer's documents and WZ reports
 -- uwagi: the remarks; wydrukow: copies printed (0: not printed yet); skonto: the early-payment discount (%); docelowo: where a WZ
--- goes; external_id: the web shop's id (an RZ with one is an internet reservation); rezerwacja.reklamowa 'T': a complaint reservation
-alter table dokument_magazynowy add column if not exists external_id varchar(100);
-alter table rezerwacja add column if not exists reklamowa char(1) not null default 'N';
+-- goes; external_id: the web shop's id (an RZ with one is an internet reservation); reklamowa 'T': a complaint reservation
+alter table dokument_magazynowy add column if not exists external_id varchar(100), add column if not exists reklamowa char(1) not null default 'N';
 
 -- WSDokument: WZ scan check, WZ invoicing and splitting, change of contractor, sources of supplier returns
 -- skanowanie_wz: the quantities scanned on WZ positions (a row per scan); skanowal: who finished the WZ scan; kurs: the
 -- currency rate; kontr_skrot, fiks: the supplier as the PZ names it; zmienil: the last changer; pozmag_id_zrodlo: the PZ
--- position that a supplier-return (ZD) or PZ-correction (PZK, ilosc: the change) position refers to
+-- position that a supplier-return (WZD) or PZ-correction (PZK, ilosc: the change) position refers to
 alter table dokument_magazynowy add column if not exists skanowal int, add column if not exists kurs numeric(12,4) not null default 1,
     add column if not exists kontr_skrot varchar(40), add column if not exists fiks varchar(20);
 alter table dokmag_pozycja add column if not exists pozmag_id_zrodlo int references dokmag_pozycja on delete set null;

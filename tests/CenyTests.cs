@@ -12,7 +12,6 @@ public class CenyTests
 
     static XElement Call(string method, string body = "") => Soap.Call("WSCeny", Ns, method, body);
     static string Value(string method, string body = "") => Call(method, body).Value;
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string Id(string sql) => Soap.Sql(sql);
     static string Waluta(string s, string kurs, string mp = "null") =>
         Id($"insert into waluta (nr_waluty, symbol, kurs, nr_waluty_mp) select max(nr_waluty) + 1, '{s}', {kurs}, {mp} from waluta returning nr_waluty");

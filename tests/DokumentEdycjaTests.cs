@@ -43,11 +43,13 @@ public class DokumentEdycjaTests
     public void PrintingTurnsAReservationIntoAWzQueuesRequestsAndCountsCopies()
     {
         var d = Dok("RZ");
+        Soap.Sql($"update dokument_magazynowy set nr_mag = 1 where dokmag_id = {d.D}; insert into stan_magazynowy (art_id, nr_mag, stan_rezerwacji) " +
+            $"select art_id, 1, ilosc from dokmag_pozycja where dokmag_id = {d.D}");
         string Utworz() => Soap.Respond(Service, Ns, "WydrukujUtworzWZ", X(new object[] { "dokmag_id", d.D, "filia_id", d.F, "drukuj_fizycznie_wz", "true", "rodzaj_wydruku", "WZC" }))
             .Elements().Aggregate("", (s, e) => s + e.Value + ";");
         var r = Utworz().Split(';');
         Assert.Equal($"{d.P}.0|A|2.000|1.50\n{d.P}.1|B|3.000|2.00", r[0]);
-        Assert.Equal("-1;", Utworz());
+        Assert.Equal(("-1;", "0"), (Utworz(), Soap.Sql($"select sum(stan_rezerwacji)::int from stan_magazynowy where art_id in (select art_id from dokmag_pozycja where dokmag_id = {d.D})")));
         var numer = V("ZmienStanWydrukuDokDrukPdf", "dok_id", r[1], "mag_sp", "true", "wydruk_niewydruk", "true", "filia_id", d.F, "drukPdf", 'N');
         Assert.Equal($"{numer}|2|WZCN,WZN", Soap.Sql("select concat_ws('|', numer, wydrukow, (select string_agg(rodzaj || pdf, ',' order by druk_id) " +
             $"from kolejka_wydruku where filia_id = {d.F})) from dokument_magazynowy where dokmag_id = {r[1]} and numer like 'WZ/%'"));

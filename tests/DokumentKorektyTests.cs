@@ -32,7 +32,8 @@ public class DokumentKorektyTests
     [Fact]
     public void PreparedCorrectionsMakeCollectiveCorrection()
     {
-        int k = Kontr(), m = Id("insert into magazyn (nazwa) values ('DK') returning nr_mag"), a = Art(), fa = Dok("kontr_id", $"{k}");
+        int k = Kontr(), m = Id("insert into magazyn (nazwa) values ('DK') returning nr_mag"), a = Art(), fa = Dok("kontr_id, nr_dokumentu", $"{k}, 'F1'");
+        S($"insert into wierzytelnosc (kontr_id, nr_dokumentu, kwota, termin_platnosci) values ({k}, 'F1', 50, now())");
         int lok = Id($"insert into lokalizacja (nr_mag, nazwa, zwroty) values ({m}, 'ZWROTY', 'T') returning lok_id");
         int Kor() => Dok("kontr_id, typ, nr_mag, dok_id_korygowany, w_przygotowaniu", $"{k}, 'FK', {m}, {fa}, 'T'");
         int k1 = Kor(), k2 = Kor();
@@ -42,7 +43,8 @@ public class DokumentKorektyTests
             .Elements().Select(e => string.Join(" ", e.Descendants().Where(d => !d.HasElements).Select(d => d.Value).DefaultIfEmpty(e.Value))).ToArray();
         var g = Generuj();
         Assert.Equal(new[] { "true", $"{a} 3.000 {lok} ZWROTY", "-20.00", g[3], S($"select nr_dokumentu from dokument where dok_id = {g[3]} and typ = 'FKZ'") }, g);
-        Assert.Equal(("false", $"{g[3]},{g[3]}"), (Generuj()[0], S($"select string_agg(dok_id_zbiorczy::text, ',') from dokument where dok_id in ({k1}, {k2})")));
+        Assert.Equal(("false", $"{g[3]},{g[3]}", "25.40"), (Generuj()[0], S($"select string_agg(dok_id_zbiorczy::text, ',') from dokument where dok_id in ({k1}, {k2})"),
+            S($"select kwota from wierzytelnosc where kontr_id = {k}")));
     }
 
     [Fact]

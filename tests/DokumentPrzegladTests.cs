@@ -44,6 +44,7 @@ public class DokumentPrzegladTests
         Dok(b, rodzaj: "PZ", ilosc: 10); Dok(b, ilosc: 3); Dok(b, "status = 'A'", ilosc: 4);
         Assert.Equal(new[] { "10.000", "-3.000" }, Call("GetDocumentTurnoverInfos", X("fromDate", Dzis, "toDate", Dzis, "branchId", b.F,
             "depotId", b.M, "articleId", b.A)).Elements().Select(e => e.Elements().First(x => x.Name.LocalName == "Quantity").Value));
+        Fa(b, "w_przygotowaniu = 'T'");
         var fa = Fa(b);
         string[] Pozycje(string pref) => Soap.Strings(Call("ZwrocPozycjeDokumentuRaportPrefiksObroty", X("idDok", fa, "pref", pref, "data", Dzis)));
         Assert.EndsWith($"|{b.P}.1||3.000|2.00|6.00000|3.000", Assert.Single(Pozycje(b.P)));
@@ -68,13 +69,14 @@ public class DokumentPrzegladTests
     public void CustomersDocumentsListApprovedWzReservationsAndWaitingLines()
     {
         var (a, c) = (Nowa(), Nowa());
-        var wz = Id(Dok(a), Dok(c));
-        Dok(a, "status = 'N'");
+        var wz = Id(Dok(a), Dok(c), Dok(a, "status = 'N'"));
+        Dok(a, "status = 'A'");
         var k = new[] { a.K, c.K };
         string[] Wz(int obsluga) => Pole(Call("ZaladujDokumentyWZKontrahenta", X("kontr_id", k, "obsluga_id", obsluga)));
         Assert.Equal(wz, Wz(0).OrderBy(int.Parse));
         Assert.Empty(Wz(2));
-        var rez = Soap.Sql($"insert into rezerwacja (kontr_id, indeks, termin) select unnest(array[{a.K}, {c.K}]), 'R', now() returning rez_id");
+        var rez = Dok(a, "status = 'N'", "RZ");
+        Dok(c, "status = 'N'", "RZ"); Dok(a, rodzaj: "RZ");
         Call("UstawRezerwacjaReklamowa", X("rez_id", rez, "rek", true));
         Assert.Equal(new[] { "T", "N" }, Pole(Call("ZaladujRezerwacjeKontrahenta", X("kontr_id", k, "obsluga_id", 0)), "reklamowa"));
     }

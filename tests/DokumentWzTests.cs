@@ -9,7 +9,6 @@ public class DokumentWzTests
     const string Service = "WSDokument", Ns = "http://selrotro.example/";
 
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string Ints(string name, params object[] i) => $"<{name}>{string.Concat(i.Select(x => $"<int>{x}</int>"))}</{name}>";
     static string[] Pole(XElement tabela, string pole) => Soap.Rows(tabela).Select(r => r[pole]).ToArray();
     static string Kontr(string nip = "") => Soap.Sql($"insert into kontrahent (skrot, nip) values ('{Soap.Unique("DW")}', '{nip}') returning kontr_id");
@@ -62,7 +61,7 @@ public class DokumentWzTests
     {
         string s = Kontr(), a = Art(), r = Art(), pz1 = Dok("PZ", s), pz2 = Dok("PZ", s), p1 = Poz(pz1, a, 10), p2 = Poz(pz2, a, 5), pr = Poz(pz2, r, 3);
         Soap.Sql($"insert into regeneracja (reg_id, artzr_id) values ({r}, {a})");
-        Poz(Dok("ZD", s), a, 4, p1);
+        Poz(Dok("WZD", s), a, 4, p1);
         Poz(Dok("PZK", s), a, -5, p2);
         string[] Zrodla(object art, string reg) => Soap.Rows(Call("ZwrocDokumentyPZDoZwrotu", X("art_id", art, "kontr_id", s, "nr_mag", 0, "regeneracja", reg,
             "zwrotMM", "false"))).Select(w => w["pozmag_id"] + ":" + w["do_zwrotu"]).ToArray();

@@ -10,7 +10,6 @@ public class DostawaBrakiTests
 
     static XElement R(string method, params object[] p) => Soap.Respond(Service, Ns, method, X(p));
     static string V(string method, params object[] p) => R(method, p).Elements().First().Value;
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string Id(string sql, string id = "dokmag_id") => Soap.Sql(sql + " returning " + id);
     static string Art() => Id($"insert into artykul (prefiks, indeks) values ('DB', '{Soap.Unique("I")}')", "art_id");
     static string Dok(string rodzaj, object k, object m) => Id($"insert into dokument_magazynowy (rodzaj, kontr_id, filia_id, nr_mag) values ('{rodzaj}', {k}, 1, {m})");
@@ -45,6 +44,8 @@ public class DostawaBrakiTests
         string Zwrot(object art, object poz, object ilosc) => V("UtworzPozycjeZwrotu", "art_id", art, "pozzr_id", poz, "dataPz", "2024-01-01", "ilosc", ilosc, "cena", 7, "nr_stawki_vat", 1, "uzyt_id", 7, "nr_mag", m, "dokWZD_id", wzd);
         Zwrot(a, pa, 3); Zwrot(b, Poz(pz, b, 5), 1);
         Assert.Equal("-1 2 4", Zwrot(a, pa, 3) + " " + Stany(m, a, b));
+        string fa = Id($"with d as (insert into dokument (kontr_id, filia_id, w_przygotowaniu) values ({k}, 1, 'T') returning dok_id) insert into dokument_pozycja (dok_id, art_id, ilosc, cena) select dok_id, {a}, 1, 10 from d", "dok_id");
+        Assert.Equal("F 12.30", Soap.Sql($"select left(nr_dokumentu, 1) || ' ' || kwota from wierzytelnosc where kontr_id = {k} and {V("ZapiszDokumentZwrotu", "doksp_id_przyg", fa, "stacja", "S", "wydruk_fiz", "true")} = {fa}"));
     }
 
     [Fact]
@@ -54,10 +55,10 @@ public class DostawaBrakiTests
         var (k, m) = Dostawca(a);
         string pp = Poz(Dok("PZ", k, m), a, 5), wzd = Dok("WZD", k, m), zt = Dok("ZT", k, m);
         Poz(zt, b, 2);
-        V("UtworzPozycjeZwrotu", "art_id", a, "pozzr_id", pp, "dataPz", "2024-01-01", "ilosc", 5, "cena", 5, "nr_stawki_vat", 1, "uzyt_id", 7, "nr_mag", m, "dokWZD_id", wzd);
+        V("UtworzPozycjeZwrotu", "art_id", a, "pozzr_id", pp, "dataPz", "2024-01-01", "ilosc", 5, "cena", 5, "nr_stawki_vat", 1, "uzyt_id", 7, "nr_mag", m, "dokWZD_id", wzd, "dokZt_id", zt);
         Assert.Equal("true", V("ZapiszDokumentZamianyTowarowej", "dokwzd_id", wzd, "dokzt_id", zt, "uzyt_id", 7, "stacja", "S1", "filia_id", 1, "kontrZr_id", k, "kontrDoc_id", k, "nr_magazynu", m,
             "nr_waluty", 1, "aktualizacja_stanow", "true", "aktualizacja_cenZak", "true", "aktualizacja_zamowien", 78, "w_przygotowaniu", "false"));
         string Usun() => V("UsunDokumentZT", "dokZT_id", zt, "dokWzD_id", wzd);
-        Assert.Equal("0 2 true 5 0 false", $"{Stany(m, a, b)} {Usun()} {Stany(m, a, b)} {Usun()}");
+        Assert.Equal("5 2 true 5 0 false", $"{Stany(m, a, b)} {Usun()} {Stany(m, a, b)} {Usun()}");
     }
 }

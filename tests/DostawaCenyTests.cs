@@ -9,7 +9,6 @@ public class DostawaCenyTests
     const string Service = "WSDostawa", Ns = "http://service.example/";
 
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string Id(string sql) => Soap.Sql(sql);
     static string Kontr() => Id($"insert into kontrahent (skrot) values ('{Soap.Unique("DC")}') returning kontr_id");
     static string Dok(string rodzaj, object k, string status = "N") => Id($"insert into dokument_magazynowy (rodzaj, kontr_id, status) values ('{rodzaj}', {k}, '{status}') returning dokmag_id");

@@ -9,12 +9,11 @@ public class DostawaPrzegladTests
     const string Service = "WSDostawa", Ns = "http://service.example/";
 
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string[] Pole(XElement wynik, string pole) => wynik.Descendants().Where(e => e.Name.LocalName == pole).Select(e => e.Value).ToArray();
     static string Id(string sql) => Soap.Sql(sql);
     static string Art() => Id($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("DP")}', 'X') returning art_id");
     static string Kontr() => Id($"insert into kontrahent (skrot) values ('{Soap.Unique("DP")}') returning kontr_id");
-    static string Dok(string rodzaj, object k) => Id($"insert into dokument_magazynowy (rodzaj, kontr_id, filia_id, nr_mag, numer) values ('{rodzaj}', {k}, {k}, {k}, '{Soap.Unique(rodzaj)}') returning dokmag_id");
+    static string Dok(string rodzaj, object k) => Id($"insert into dokument_magazynowy (rodzaj, kontr_id, filia_id, nr_mag, numer) values ('{rodzaj}', {k}, 1, 1, '{Soap.Unique(rodzaj)}') returning dokmag_id");
     static string Poz(object dok, object art, object ilosc, object zrodlo = null) => Id("insert into dokmag_pozycja (dokmag_id, art_id, ilosc, " +
         $"cena, pozmag_id_zrodlo) values ({dok}, {art}, {ilosc}, 10, {zrodlo ?? "null"}) returning pozmag_id");
 
@@ -44,7 +43,7 @@ public class DostawaPrzegladTests
         string k = Kontr(), a = Art(), pzd = Dok("PZD", k);
         Poz(Dok("PZ", k), a, 3, Poz(pzd, a, 8)); Poz(pzd, Art(), 2);
         string[] Przyjete(object mag) => Pole(Call("GetAllPositionsOfPzDDocuments", X("documentId", pzd, "nrMagazynu", mag)), "IloscPrzyjeta");
-        Assert.Equal(new[] { "3.000", "0" }, Przyjete(k));
+        Assert.Equal(new[] { "3.000", "0" }, Przyjete(1));
         Assert.Empty(Przyjete(0));
     }
 

@@ -10,7 +10,6 @@ public class DostawaSkanowanieTests
     const string Service = "WSDostawa", Ns = "http://service.example/";
 
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string Ints(string name, params object[] ids) => $"<{name}>{string.Concat(ids.Select(i => $"<int>{i}</int>"))}</{name}>";
     static string[] Pole(XElement tabela, string pole) => Soap.Rows(tabela).Select(r => r[pole]).ToArray();
     static string Id(string sql) => Soap.Sql(sql);

@@ -9,7 +9,6 @@ public class DostawaTests
     const string Service = "WSDostawa", Ns = "http://service.example/";
 
     static XElement Odp(string method, string body) => Soap.Respond(Service, Ns, method, body);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string Ints(string name, params object[] i) => $"<{name}>{string.Concat(i.Select(v => $"<int>{v}</int>"))}</{name}>";
     static string Id(string sql) => Soap.Sql(sql);
     static string Art() => Id($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("DS")}', 'X') returning art_id");

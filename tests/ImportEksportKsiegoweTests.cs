@@ -10,7 +10,6 @@ public class ImportEksportKsiegoweTests
 
     static string V(string m, string b = "") => Soap.Call(Service, Ns, m, b)?.Value;
     static string[] R(string m, string b, params string[] c) => Soap.Rows(Soap.Call(Service, Ns, m, b)).Select(r => string.Join("|", c.Select(k => r[k]))).ToArray();
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string I(params object[] ids) => string.Concat(ids.Select(i => $"<int>{i}</int>"));
     static string Id(string sql) => Soap.Sql(sql);
 

@@ -104,7 +104,7 @@ public class ImportEksportTests
     {
         var p = Prefiks();
         var mag = Sql("insert into magazyn (nazwa) values ('IE') returning nr_mag");
-        Assert.Equal(new[] { $"{p}.Z|L1" }, Lista("ImportLokalizacji", Arr("lista", $"{p}.A|L1", $"{p}.B|L1", $"{p}.A|L2", $"{p}.Z|L1") + $"<nr_magazynu>{mag}</nr_magazynu><userId>5</userId>"));
-        Assert.Equal(new[] { $"{p}.A|L1|0.000", $"{p}.A|L2|0.000", $"{p}.B|L1|0.000" }, Lista("EksportLokalizacji", $"<nr_magazynu>{mag}</nr_magazynu>"));
+        Assert.Equal(new[] { $"{p}.Z|L1" }, Lista("ImportLokalizacji", Arr("lista", $"{p}.A|L1|5", $"{p}.B|L1", $"{p}.A|L2|3", $"{p}.Z|L1") + $"<nr_magazynu>{mag}</nr_magazynu><userId>5</userId>"));
+        Assert.Equal(new[] { $"{p}.A|L1|5.000", $"{p}.A|L2|3.000", $"{p}.B|L1|0.000" }, Lista("EksportLokalizacji", $"<nr_magazynu>{mag}</nr_magazynu>"));
     }
 }

@@ -7,7 +7,6 @@ public class InneDostawcyTests
 {
     const string Service = "WSInne";
     static string C(string m, params object[] p) => Soap.Call(Service, "http://erp-vendor.example/", m, p.Length == 1 ? $"{p[0]}" : X(p))?.Value;
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string S(string q) => Soap.Sql(q);
     static (string, string, int) K() { var s = Soap.Unique("OS"); int i = s.GetHashCode() >>> 1; return (S($"insert into kontrahent (skrot, nr_interfejsu) values ('{s}', {i}) returning kontr_id"), s, i); }
 

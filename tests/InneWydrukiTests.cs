@@ -9,7 +9,6 @@ public class InneWydrukiTests
 {
     const string Service = "WSInne", N = "http://erp-vendor.example/", E = "nameOfEcommerceSettingsPublicProperty";
     static XElement C(string method, params object[] p) => Soap.Call(Service, N, method, X(p));
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string V(XElement e, string n) => string.Join("|", e.Descendants().Where(d => d.Name.LocalName == n).Select(d => d.Value));
     static string R() => Random.Shared.Next(1000000, 9999999) + "";
     static string Art() => Soap.Sql($"insert into artykul (prefiks, indeks, nazwa) values ('IW', '{R()}', 'A&B') returning art_id");

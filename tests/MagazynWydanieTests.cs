@@ -8,7 +8,6 @@ namespace ProfiBiznesWS.Tests;
 public class MagazynWydanieTests
 {
     static XElement Call(string method, string body) => Soap.Call("WSMagazyn", "http://warehouse-service.example/", method, body);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string[] Pole(XElement tabela, string pole = "pozmag_id") => Soap.Rows(tabela).Select(r => r[pole]).ToArray();
     static readonly string Dzis = X("dataOd", DateTime.Today.ToString("s"), "dataDo", DateTime.Today.ToString("s"));
 

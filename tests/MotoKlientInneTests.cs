@@ -12,7 +12,6 @@ public class MotoKlientInneTests
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static XElement Result(string method, string body) => Soap.Respond(Service, Ns, method, body).Elements().First();
     static string Id(string sql) => Soap.Sql(sql);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string V(XElement e, string name) => e.Descendants().First(d => d.Name.LocalName == name).Value;
     static string[] Vs(XElement e, string item, params string[] cols) => e.Descendants().Where(d => d.Name.LocalName == item).Select(i => string.Join("|", cols.Select(c => V(i, c)))).ToArray();
     static (string k, string auth) Kontr()

@@ -5,7 +5,7 @@ using Xunit;
 namespace ProfiBiznesWS.Tests;
 
 /// <summary>Sales of its own far-past year, branch, warehouse, caretaker and manager: FA (A1 regeneration 2×10 margin 3, A3 1×5
-/// margin 1) and FK (A3 -1×5 margin 1) of K1, PG of K2 (service A2 40 margin 40), and a draft and a proforma that don't count.</summary>
+/// at purchase price 2) and FK (A3 -1×5, the same) of K1, PG of K2 (service A2 40 margin 40), and a draft and a proforma that don't count.</summary>
 public class ObrotyTests
 {
     const string Ns = "http://selrotro.pl/";
@@ -22,7 +22,7 @@ public class ObrotyTests
         $"values ('{typ}', {k}, '{Y}-{data}', {F}, {M}, '{przyg}') returning dok_id) insert into dokument_pozycja (dok_id, art_id, ilosc, cena, marza) select d.dok_id, v.* from d, (values {poz}) v");
     static string Dokumenty()
     {
-        Dok("FA", K1, "01-10", $"({A1}, 2, 10, 3), ({A3}, 1, 5, 1)"); Dok("FK", K1, "02-07", $"({A3}, -1, 5, 1)"); Dok("PG", K2, "02-05", $"({A2}, 1, 40, 40)");
+        Dok("FA", K1, "01-10", $"({A1}, 2, 10, 3), ({A3}, 1, 5, null)"); Dok("FK", K1, "02-07", $"({A3}, -1, 5, null::int)"); Dok("PG", K2, "02-05", $"({A2}, 1, 40, 40)");
         Dok("FA", K2, "02-06", $"({A3}, 100, 1, 1)", "T"); Dok("PF", K1, "02-06", $"({A3}, 100, 1, 1)");
         return $"<dataPocz>{Y}-01-01</dataPocz><dataKon>{Y}-12-31</dataKon>";
     }
@@ -48,7 +48,7 @@ public class ObrotyTests
     {
         Assert.Equal(new[] { $"{P1}|20,00|6,00|2,000", $"{P2}|40,00|40,00|1,000" }, Call("ZwrocObrotySumaPrefiksy", Soap.Array("prefiks", P1, P2) + Rok + Filia + $"<opiekun_id>{O}</opiekun_id>" + Ch("rodzaj_obr", ' ') + Ch("rodzaj_kontr", ' ')));
         var okres = Wyb + Filia;
-        Assert.Equal(new[] { $"{P1}|FA|25,00|7,00|3,000", $"{P1}|FK|-5,00|-1,00|-1,000" }, Call("ZwrocObrotySumaTypPrefiks", Soap.Array("prefiks", P1) + okres));
+        Assert.Equal(new[] { $"{P1}|FA|25,00|9,00|3,000", $"{P1}|FK|-5,00|-3,00|-1,000" }, Call("ZwrocObrotySumaTypPrefiks", Soap.Array("prefiks", P1) + okres));
         Assert.Equal(3, Call("ZwrocObrotySumaTypPrefiks", "<prefiks/>" + okres).Length);
     }
 
@@ -60,8 +60,8 @@ public class ObrotyTests
         string[] Nowe(string poziom) => Call("ZwrocObroty_new", Rok + filtr + $"<poziom>{poziom}</poziom>" + Ch("rodzaj_obrotow", ' ') + Ch("rodzaj_kontr", ' '));
         Assert.Equal(new[] { $"{P1}|20,00|6,00|2,000", $"{P2}|40,00|40,00|1,000" }, Nowe("1"));
         Assert.Equal(new[] { "|60,00|46,00|3,000" }, Nowe("x"));
-        Assert.Equal(new[] { "FA|25,00|7,00|3,000", "FK|-5,00|-1,00|-1,000", "PG|40,00|40,00|1,000" }, Call("ZwrocObrotySumaTypData", Wyb + Filia));
-        Assert.Equal(new[] { $"FA|{P1}|25,00|7,00|3,000" }, Call("ZwrocObrotySumaTyp", "<typ>FA</typ>" + Wyb + "<poziom>1</poziom>" + Filia));
+        Assert.Equal(new[] { "FA|25,00|9,00|3,000", "FK|-5,00|-3,00|-1,000", "PG|40,00|40,00|1,000" }, Call("ZwrocObrotySumaTypData", Wyb + Filia));
+        Assert.Equal(new[] { $"FA|{P1}|25,00|9,00|3,000" }, Call("ZwrocObrotySumaTyp", "<typ>FA</typ>" + Wyb + "<poziom>1</poziom>" + Filia));
         Assert.Equal(new[] { $"{O}|60,00|46,00|3,000" }, Call("ZwrocObrotySumaOpiekun", RokC).Where(s => s.StartsWith(O + "|")));
         Assert.True(DateTime.Parse(Jeden("ZwrocMinDateDokumentow")) <= new DateTime(Y, 1, 10));
     }
@@ -77,7 +77,7 @@ public class ObrotyTests
     [Fact]
     public void Obroty_artykulu()
     {
-        Assert.Equal(new[] { $"{Y}-01|5,00|1,00|1,000", $"{Y}-02|-5,00|-1,00|-1,000" },
+        Assert.Equal(new[] { $"{Y}-01|5,00|3,00|1,000", $"{Y}-02|-5,00|-3,00|-1,000" },
             Call("ZwrocObrotyArtykulu", $"<dataPocz>{Y}-01-01</dataPocz><art_Id>{A3}</art_Id><kontr_id>{K1}</kontr_id>" + Filia));
         var wiersze = Call("ZwrocObrotyArtykulPrefiks", $"<dataOd>{Y}-01-01</dataOd><dataDo>{Y}-12-31</dataDo>" + Soap.Array("prefiks", P1) + Ints("kontrahent", K1));
         Assert.Equal(new[] { $"{A1}|20,00|6,00|2,000", $"{A3}|0,00|0,00|0,000" }, wiersze.Select(s => s.Split('|')).Select(w => $"{w[0]}|{w[4]}|{w[5]}|{w[6]}"));
@@ -116,7 +116,7 @@ public class ObrotyTests
     [Fact]
     public void Obroty_przeliczone()
     {
-        Assert.Equal(new[] { $"{K1}|{F}|{M}|{Y}-01-10|25,00|7,00|3,000" }, Call("GenerateTurnoversForDate", $"<date>{Y}-01-10</date><userId>5</userId><branchId>{F}</branchId><depotId>{M}</depotId>"));
+        Assert.Equal(new[] { $"{K1}|{F}|{M}|{Y}-01-10|25,00|9,00|3,000" }, Call("GenerateTurnoversForDate", $"<date>{Y}-01-10</date><userId>5</userId><branchId>{F}</branchId><depotId>{M}</depotId>"));
         Assert.Equal("5", Soap.Sql($"select uzyt_id from obroty_dzien where kontr_id = {K1} and data = '{Y}-01-10'"));
         Assert.Equal("true", Jeden("ZapiszWartoscTabObrotow", $"<kontr_id>{K2}</kontr_id>{Filia}<data>{Y}-05-05</data>" + Soap.Array("wart_dzien", "12,5", "3", "1")));
         Assert.Equal("true", Jeden("PodsumujWartoscObotow", $"<dataOd>{Y}-02-01</dataOd><dataDo>{Y}-02-28</dataDo>"));
@@ -130,7 +130,7 @@ public class ObrotyTests
     {
         var lata = Call("ZwrocObrotyArchiwalne_Rok", "");
         Assert.Contains($"{Y}|60,00|46,00|3,000", lata);
-        Assert.Contains($"{Y}-02|35,00|39,00|0,000", Call("ZwrocObrotyArchiwalne_Miesiac", ""));
+        Assert.Contains($"{Y}-02|35,00|37,00|0,000", Call("ZwrocObrotyArchiwalne_Miesiac", ""));
         decimal Netto(string wiersz, int pole) => decimal.Parse(wiersz.Split('|')[pole].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
         Assert.Equal(lata.Sum(r => Netto(r, 1)), Netto(Jeden("ZwrocObrotyArchiwalne_OgolnaSuma"), 0));
     }

@@ -9,7 +9,6 @@ public class PozycjeDostawyTests
     const string Service = "WSPozycje", Ns = "http://vendor.example/";
 
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string[] Pole(XElement tabela, string pole) => Soap.Rows(tabela).Select(r => r[pole]).ToArray();
     static string Id(string sql) => Soap.Sql(sql);
     static string Art() => Id($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("PD")}', 'X') returning art_id");

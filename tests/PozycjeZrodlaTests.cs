@@ -9,7 +9,6 @@ public class PozycjeZrodlaTests
     const string Service = "WSPozycje", Ns = "http://vendor.example/";
 
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string[] Pole(XElement lista, string pole) => lista.Elements().Select(e => e.Element(XName.Get(pole, Ns))?.Value).ToArray();
     static string Sql(string s) => Soap.Sql(s);
     static string Kontr() => Sql($"insert into kontrahent (skrot) values ('{Soap.Unique("PZ")}') returning kontr_id");

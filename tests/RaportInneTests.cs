@@ -15,7 +15,6 @@ public class RaportInneTests
     static string[] Rows(string method, string body, string key, string id, params string[] cols) =>
         Soap.Rows(Call(method, body)).Where(r => r[key] == id).Select(r => string.Join("|", cols.Select(c => r.GetValueOrDefault(c)))).ToArray();
     static string Id(string sql) => Soap.Sql(sql);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     const string Od = "2031-03-01", Do = "2031-03-31";
     static string Kontr(string cols = "", string vals = "") => Id($"insert into kontrahent (skrot, fiks{cols}) values ('{Soap.Unique("RC")}', '{Soap.Unique("F")}'{vals}) returning kontr_id");
     static string Art(string cols = "", string vals = "") => Id($"insert into artykul (prefiks, indeks, nazwa{cols}) values ('RC', '{Soap.Unique("I")}', 'N'{vals}) returning art_id");

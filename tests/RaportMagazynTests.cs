@@ -22,10 +22,10 @@ public class RaportMagazynTests
         var (a1, a2) = (Art(p, "1"), Art(p, "2"));
         var d = Sql($"insert into dokument (typ, uzyt_id) values ('FA', {u}) returning dok_id; insert into dokument (typ, uzyt_id, w_przygotowaniu) values ('FA', {u}, 'T')");
         var wz = Sql($"insert into dokument_magazynowy (rodzaj, uzyt_id, filia_id) values ('WZ', {u}, 1) returning dokmag_id");
-        Sql($"insert into dokument_pozycja (dok_id, art_id, ilosc, cena, marza) values ({d}, {a1}, 2, 10, 3), ({d}, {a2}, 1, 5, 1); insert into dokmag_pozycja " +
+        Sql($"insert into dokument_pozycja (dok_id, art_id, ilosc, cena, marza) values ({d}, {a1}, 2, 10, 3), ({d}, {a2}, 1, 5, null); insert into dokmag_pozycja " +
             $"(dokmag_id, art_id, ilosc, cena) values ({wz}, {a1}, 4, 10); insert into wydanie (dokmag_id, uzyt_id, status, czas_statusu) values ({wz}, {u}, 2, now())");
         string Q(int id) => $"<query><DateFrom>{D}</DateFrom><DateTo>{D}</DateTo><BranchId>0</BranchId><UserId>{id}</UserId></query>";
-        Assert.Matches($@"^{u}\|u\w+\|1\|25\.00\|7\.00$", Assert.Single(Soap.Strings(Call("RaportObrotyPracownikow", Q(int.Parse(u))))));
+        Assert.Matches($@"^{u}\|u\w+\|1\|25\.00\|9\.00$", Assert.Single(Soap.Strings(Call("RaportObrotyPracownikow", Q(int.Parse(u))))));
         var ix = Call("RaportObrotyPracownikowIndeksy", $"<data_od>{D}</data_od><data_do>{D}</data_do><tryb>0</tryb><wz_nieprzypisane>true</wz_nieprzypisane>" +
             $"<wz_przypisane>false</wz_przypisane><korekty>false</korekty><filia_id>0</filia_id><prefiks>{p}</prefiks><uzyt_id>{u}</uzyt_id>").Elements();
         Assert.Equal(new[] { "6.000", "1.000" }, ix.Select(e => e.Element(XName.Get("Ilosc", Ns)).Value));

@@ -1,3 +1,4 @@
+global using static ProfiBiznesWS.Tests.Soap;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -71,6 +72,9 @@ public static class Soap
     public static Dictionary<string, string>[] Rows(XElement result) =>
         result.Descendants().Where(e => e.Name.LocalName == "diffgram").Elements().Elements()
             .Select(r => r.Elements().ToDictionary(c => c.Name.LocalName, c => c.Value)).ToArray();
+
+    /// <summary>Parameter elements from name, value pairs.</summary>
+    public static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
 
     /// <summary>XML elements of a string array parameter.</summary>
     public static string Array(string name, params object[] items) =>

@@ -45,10 +45,13 @@ public class SprzedazDokumentyTests
     {
         string k = Kontr(), m = S("insert into magazyn default values returning nr_mag"), wz = Wz(k, m), d = Draft(k, 70);
         Poz(wz, Art(m), 2); Poz(wz, Art(m), 1);
+        S($"insert into procedury_vat_kontrahent values ({k}, false, false, false, true)");
         Sp("PodepnijPozycjeDokMagDoSp", d, "dokmag_id_lista", I(wz), "zdejmij_ze_stanu", "true");
         string W() => string.Join(" ", Call("WystawDokumentSpWydrukDoPdf", "doksp_id_przyg", d, "kurs", 1, "stacja", "S", "wydruk_zf", "ZF", "drukPdf", "T", "data_sprzedazy", Do).Elements().Select(e => e.Value));
         Assert.Equal(($"{d} false", "0 true Dokument jest już wystawiony."), (W(), W()));
-        Assert.Equal("F 36.90 2030-01-01 T ZF", S($"select concat_ws(' ', left(d.nr_dokumentu, 1), w.kwota, w.termin_platnosci, (select pdf || ' ' || parametry from kolejka_wydruku where dok_id = {d} and rodzaj = 'FA')) " +
+        Assert.Equal($"F 36.90 2030-01-01 T ZF {m} T", S($"select concat_ws(' ', left(d.nr_dokumentu, 1), w.kwota, w.termin_platnosci, (select pdf || ' ' || parametry from kolejka_wydruku where dok_id = {d} and rodzaj = 'FA'), d.nr_mag, d.mpp) " +
             $"from dokument d join wierzytelnosc w using (nr_dokumentu) where d.dok_id = {d}"));
+        Call("AnulujDokumentSp", "doksp_id_anul", d, "numer", S($"select nr_dokumentu from dokument where dok_id = {d}"), "kontr_id", k, "utworz_rezerwacje", "true");
+        Assert.Equal("3", S($"select sum(stan_rezerwacji)::int from stan_magazynowy where nr_mag = {m}"));
     }
 }

@@ -8,7 +8,6 @@ public class SprzedazKorektyTests
     const string Service = "WSSprzedaz", Ns = "http://erp-service.example/";
 
     static string S(string sql) => Soap.Sql(sql);
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string R(string method, params object[] p) => string.Join(" ", Soap.Respond(Service, Ns, method, X(p)).Elements()
         .Select(e => string.Join(",", e.Elements().Select(i => i.HasElements ? string.Join(":", i.Elements().Select(v => v.Value)) : i.Value).DefaultIfEmpty(e.Value))));
     static string Ins(string sql) => S($"insert into {sql} returning *").Split('|')[0];
@@ -34,12 +33,13 @@ public class SprzedazKorektyTests
         string k = Ins($"kontrahent (skrot) values ('{Soap.Unique("SK")}')"), nr = Soap.Unique("FA");
         Lok(out string m);
         string fa = Ins($"dokument (kontr_id, nr_dokumentu, nr_mag) values ({k}, '{nr}', {m})"), pa = Ins($"dokument_pozycja (dok_id, art_id, ilosc, cena) values ({fa}, {Art()}, 5, 10)");
-        string pb = Ins($"dokument_pozycja (dok_id, art_id, ilosc, cena) values ({fa}, {Art()}, 2, 10)") + S($"insert into wierzytelnosc (kontr_id, nr_dokumentu, kwota, termin_platnosci) values ({k}, '{nr}', 70, now()) returning ''");
+        string pb = Ins($"dokument_pozycja (dok_id, art_id, ilosc, cena) values ({fa}, {Art()}, 2, 10)") + S($"insert into wierzytelnosc (kontr_id, nr_dokumentu, kwota, termin_platnosci) values ({k}, '{nr}', 86.10, now()) returning ''");
         string kor = R("UtworzDokumentKorektaPrzygot", "drukowanie_uwag", 78, "termin_plat", "2030-01-01", "data_fakt_dost", "2030-01-01", "doksp_id_koryg", fa, "kontr_id", k, "nr_waluty", 1, "tytul_korekty", "zwrot");
         string Importuj(params string[] w) => R("ImportujPozycjeKorekty", "doksp_id", fa, "listapoz", string.Concat(w.Select(x => $"<string>{x}</string>")), "doksp_id_kor", kor);
         Assert.Equal(($"{pb}|-3", ""), (Importuj($"{pb}|-3"), Importuj($"{pa}|-2", $"{pb}|-1")));
         R("WystawKorekte", "doksp_id_przyg", kor, "stacja", "S", "korektyZbiorcze", "false");
-        Assert.Equal("40.00", S($"select kwota from wierzytelnosc where nr_dokumentu = '{nr}'"));
+        string Kwota() => S($"select kwota from wierzytelnosc where nr_dokumentu = '{nr}'");
+        Assert.Equal("49.20 true 0.00", $"{Kwota()} {R("WystawKorekteNaCalosc", "doksp_id_fa", fa, "termin_plat", "2030-01-01")} {Kwota()}");
     }
 
     [Fact]

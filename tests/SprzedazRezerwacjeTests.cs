@@ -11,7 +11,6 @@ public class SprzedazRezerwacjeTests
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
     static string V(string method, params object[] p) => Call(method, X(p)).Value;
     static string[] L(string method, params object[] p) => Soap.Strings(Call(method, X(p)));
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string Sql(string sql) => Soap.Sql(sql);
     static string Kontr() => Sql($"insert into kontrahent (skrot) values ('{Soap.Unique("RZ")}') returning kontr_id");
     static string Mag() => Sql("insert into magazyn (nazwa) values ('RZ') returning nr_mag");

@@ -49,6 +49,7 @@ public class TerminalRemanentTests
         V("ResetScanPartialInventory", u);
         Assert.Equal("1 1", S(2, 6) + " " + S(4, 2));
         V("FinishLocalizationPartialInventory", "userId", d[6], "localizationId", d[1]);
-        Assert.Equal("+R2.000|10.000,12.000,12.000", Soap.Sql($"select (select distinct rodzaj || ilosc from dokument_magazynowy join dokmag_pozycja using (dokmag_id) where nr_mag = {d[0]}) || '|' || string_agg(stan || '', ',' order by stan) from stan_magazynowy where nr_mag = {d[0]}"));
+        Assert.Equal("+R2.000|10.000,12.000,12.000|1.000,2.000,6.000", Soap.Sql($"select (select distinct rodzaj || ilosc from dokument_magazynowy join dokmag_pozycja using (dokmag_id) where nr_mag = {d[0]}) || '|' || string_agg(stan || '', ',' order by stan) " +
+            $"|| (select '|' || string_agg(stan || '', ',' order by stan) from artykul_lokalizacja where lok_id = {d[1]}) from stan_magazynowy where nr_mag = {d[0]}"));
     }
 }

@@ -10,7 +10,6 @@ public class TrasyDostawyTests
 
     static XElement Wynik(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string Call(string method, string body = "") => Wynik(method, body).Value;
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string V(XElement e, string n) => e.Element(XName.Get(n, Ns))?.Value;
     static string Id(string sql) => Soap.Sql(sql);
     static string Trasa() => Id($"insert into trasa (symbol, nazwa) values ('{Soap.Unique("TR")}', 'T') returning tr_id");

@@ -11,7 +11,6 @@ public class ZamowienieDostawcyTests
 
     static string Call(string method, params object[] p) => Soap.Call(Service, Ns, method, X(p)).Value;
     static Dictionary<string, string>[] Rows(string method, params object[] p) => Soap.Rows(Soap.Call(Service, Ns, method, X(p)));
-    static string X(params object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static string Id(string sql) => Soap.Sql(sql);
     static string Art() => Id($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("ZD")}', 'X') returning art_id");
     static string Kontr() => Id($"insert into kontrahent (skrot) values ('{Soap.Unique("ZD")}') returning kontr_id");

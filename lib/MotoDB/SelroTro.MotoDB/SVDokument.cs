@@ -209,7 +209,7 @@ namespace SelroTro.MotoDB
         /// <summary>
         /// Wystawia przygotowane korekty lista_kor kontrahenta (numery "FK/id") i, przy korektyZbiorcze, łączy je w korektę zbiorczą
         /// numerem z rejestru 'A' (jak wystawione korekty) z formą płatności i kwotą kasy. Podaje wartość korekt w PLN (po kursie waluty nr_waluty) oraz zwrócone artykuły
-        /// z lokalizacją zwrotów magazynu korekty. False, gdy któraś z listy nie jest przygotowaną korektą kontrahenta.
+        /// z lokalizacją zwrotów magazynu korekty; ich brutto zmienia wierzytelności. False, gdy któraś z listy nie jest przygotowaną korektą kontrahenta.
         /// </summary>
         public bool GenerujZbiorczaRynek(int kontr_id, int sposob_podsumowania, int uzyt_id, int filia_id, int nr_waluty, int[] lista_kor, int nrSposobuPlatnosci,
             decimal wartoscKasy, bool korektyZbiorcze, out MotoCls.LokalizacjaZwroty[] listaLokalizacjaZwroty, out decimal wartoscPln, out int dokspIdFkz, out string numerFkz)
@@ -217,7 +217,9 @@ namespace SelroTro.MotoDB
             DataRow w = _polaczenie.ZwrocTabele("with n as (select nextval(pg_get_serial_sequence('dokument', 'dok_id'))::int as id), " +
                 "k as (update dokument set w_przygotowaniu = 'N', nr_dokumentu = nastepny_numer('A', filia_id), dok_id_zbiorczy = case when @p6 then n.id end from n " +
                 "where dok_id = any(@p0) and kontr_id = @p1 and dok_id_korygowany is not null and w_przygotowaniu = 'T' and (select count(*) from dokument where dok_id = any(@p0) " +
-                "and kontr_id = @p1 and dok_id_korygowany is not null and w_przygotowaniu = 'T') = (select count(distinct x) from unnest(@p0) x) returning dok_id), " +
+                "and kontr_id = @p1 and dok_id_korygowany is not null and w_przygotowaniu = 'T') = (select count(distinct x) from unnest(@p0) x) returning dok_id, dok_id_korygowany), " +
+                "w as (update wierzytelnosc w set kwota = w.kwota + " + SVSprzedaz.Brutto("dokument_pozycja") + " where p.dok_id in (select dok_id from k where dok_id_korygowany = d.dok_id)) " +
+                "from dokument d where d.dok_id in (select dok_id_korygowany from k) and w.kontr_id = d.kontr_id and w.nr_dokumentu = d.nr_dokumentu), " +
                 "f as (insert into dokument (dok_id, kontr_id, nr_dokumentu, typ, nr_waluty, filia_id, uzyt_id, sposob_plat_id, wartosc_kasy) " +
                 "select id, @p1, nastepny_numer('A', @p3), 'FKZ', @p4, @p3, @p2, @p5, @p7 from n where @p6 and exists (select 1 from k) returning dok_id, nr_dokumentu) " +
                 "select (select count(*) from k) as n, coalesce((select dok_id from f), 0) as dok_id, coalesce((select nr_dokumentu from f), '') as numer, " +
@@ -369,7 +371,7 @@ namespace SelroTro.MotoDB
 
         /// <summary>
         /// WZ do wydruku: z otwartego dokumentu innego rodzaju (np. RZ) nowa WZ z jego pozycjami i numerem z rejestru (dokument
-        /// dostaje status 'Z'), WZ bez zmian. Z drukuj_fizycznie_wz zlecenie wydruku (rodzaj_wydruku, domyślnie WZ) i egzemplarz
+        /// dostaje status 'Z', RZ zwalnia rezerwacje), WZ bez zmian. Z drukuj_fizycznie_wz zlecenie wydruku (rodzaj_wydruku, domyślnie WZ) i egzemplarz
         /// w wydrukow. Zwraca pozycje "prefiks.indeks|nazwa|ilosc|cena" w wierszach; bez WZ null i dokmag_new = -1.
         /// </summary>
         public string WydrukujUtworzWZ(int dokmag_id, int uzyt_id, string stacja, int filia_id, bool drukuj_fizycznie_wz, string rodzaj_wydruku, int sposob_podsumowania, out int dokmag_new)
@@ -382,6 +384,7 @@ namespace SelroTro.MotoDB
                 "w as (select dokmag_id from n union all select dokmag_id from s where rodzaj = 'WZ'), " +
                 "z as (update dokument_magazynowy set status = case when rodzaj = 'WZ' then status else 'Z' end, " +
                 "wydrukow = wydrukow + case when @p4 and rodzaj = 'WZ' then 1 else 0 end where dokmag_id = @p0 and exists (select 1 from w)), " +
+                SVSprzedaz.Rezerwuj("select p.art_id, p.zest_id, s.nr_mag, -p.ilosc as ilosc from s join dokmag_pozycja p using (dokmag_id) where s.rodzaj = 'RZ' and s.status = 'N'") + ", " +
                 "k as (" + DoDruku + "select dokmag_id, coalesce(nullif(@p5, ''), 'WZ'), @p2, @p3, @p1, 'N', null from w where @p4) " +
                 "select dokmag_id, (select string_agg(concat_ws('|', a.prefiks || '.' || a.indeks, a.nazwa, p.ilosc, p.cena), chr(10) order by p.pozmag_id) " +
                 "from dokmag_pozycja p join artykul a on a.art_id = p.art_id where p.dokmag_id = @p0) from w",
@@ -675,13 +678,14 @@ namespace SelroTro.MotoDB
 
         /// <summary>
         /// Pozycje dokumentu sprzedaży idDok z artykułami prefiksu pref ("" wszystkie): "poz_id|prefiks.indeks|nazwa|ilosc|cena|wartosc|obrot",
-        /// obrot: ilość artykułu na dokumentach sprzedaży kontrahenta od daty data.
+        /// obrot: ilość artykułu w obrotach kontrahenta (jak SVObroty) od daty data.
         /// </summary>
         public string[] ZwrocPozycjeDokumentuRaportPrefiksObroty(int idDok, string pref, DateTime data)
         {
             return _polaczenie.ZwrocWiersze("select array_to_string(array[p.poz_id::text, a.prefiks || '.' || a.indeks, a.nazwa, p.ilosc::text, p.cena::text, " +
                 "(p.ilosc * p.cena)::text, (select coalesce(sum(o.ilosc), 0) from dokument_pozycja o join dokument s using (dok_id) " +
-                "where o.art_id = p.art_id and s.kontr_id = d.kontr_id and s.data >= @p2::date)::text], '|', '') " +
+                "where o.art_id = p.art_id and s.kontr_id = d.kontr_id and s.data >= @p2::date and s.w_przygotowaniu = 'N' and s.typ <> 'PF' and not exists (select from " +
+                "dokument_anulowany x where x.rodzaj_dok = 3 and x.dok_id = s.dok_id))::text], '|', '') " +
                 "from dokument d join dokument_pozycja p using (dok_id) join artykul a using (art_id) where d.dok_id = @p0 and @p1 in ('', a.prefiks) order by p.poz_id",
                 idDok, pref ?? "", data);
         }
@@ -785,23 +789,23 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Zatwierdzone (status Z) WZ kontrahentów z ich dokumentem sprzedaży; obsluga_id: obsługa kontrahenta (0: każda).
+        /// Nieanulowane WZ kontrahentów z ich dokumentem sprzedaży; obsluga_id: obsługa kontrahenta (0: każda).
         /// </summary>
         public DataTable ZwrocDokumentyWZ(int[] kontr_id, int obsluga_id)
         {
             return _polaczenie.ZwrocTabele("select d.dokmag_id, d.numer, d.data, d.kontr_id, k.skrot, d.filia_id, d.nr_mag, d.docelowo, d.uwagi, d.doksp_id, " +
                 "s.nr_dokumentu as nr_faktury, " + Wartosc + " as wartosc from dokument_magazynowy d join kontrahent k on k.kontr_id = d.kontr_id " +
-                "left join dokument s on s.dok_id = d.doksp_id where d.rodzaj = 'WZ' and d.status = 'Z' and d.kontr_id = any(@p0) and @p1 in (0, k.obsluga_id) " +
+                "left join dokument s on s.dok_id = d.doksp_id where d.rodzaj = 'WZ' and d.status <> 'A' and d.kontr_id = any(@p0) and @p1 in (0, k.obsluga_id) " +
                 "order by d.data desc, d.dokmag_id desc", kontr_id ?? new int[0], obsluga_id);
         }
 
         /// <summary>
-        /// Rezerwacje kontrahentów; obsluga_id: obsługa kontrahenta (0: każda).
+        /// Otwarte RZ kontrahentów (rez_id: dokmag_id); obsluga_id: obsługa kontrahenta (0: każda).
         /// </summary>
         public DataTable ZaladujRezerwacjeKontrahenta(int[] kontr_id, int obsluga_id)
         {
-            return _polaczenie.ZwrocTabele("select r.*, k.skrot from rezerwacja r join kontrahent k on k.kontr_id = r.kontr_id " +
-                "where r.kontr_id = any(@p0) and @p1 in (0, k.obsluga_id) order by r.termin, r.rez_id", kontr_id ?? new int[0], obsluga_id);
+            return _polaczenie.ZwrocTabele("select d.dokmag_id as rez_id, d.*, k.skrot from dokument_magazynowy d join kontrahent k on k.kontr_id = d.kontr_id " +
+                "where d.rodzaj = 'RZ' and d.status = 'N' and d.kontr_id = any(@p0) and @p1 in (0, k.obsluga_id) order by d.data, d.dokmag_id", kontr_id ?? new int[0], obsluga_id);
         }
 
         /// <summary>
@@ -824,7 +828,7 @@ namespace SelroTro.MotoDB
 
         public void UstawRezerwacjaReklamowa(int rez_id, bool rek)
         {
-            _polaczenie.WykonajPolecenie("update rezerwacja set reklamowa = @p1 where rez_id = @p0", rez_id, rek ? "T" : "N");
+            _polaczenie.WykonajPolecenie("update dokument_magazynowy set reklamowa = @p1 where dokmag_id = @p0 and rodzaj = 'RZ'", rez_id, rek ? "T" : "N");
         }
 
         /// <summary>
@@ -1022,9 +1026,9 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Ilość pozycji p, którą można jeszcze zwrócić: po korektach PZK, bez zwróconej na ZD.
+        /// Ilość pozycji p, którą można jeszcze zwrócić: po korektach PZK, bez zwróconej na WZD.
         /// </summary>
-        private static readonly string DoZwrotu = "p.ilosc + " + IloscPowiazana("PZK") + " - " + IloscPowiazana("ZD") + " as do_zwrotu";
+        private static readonly string DoZwrotu = "p.ilosc + " + IloscPowiazana("PZK") + " - " + IloscPowiazana("WZD") + " as do_zwrotu";
 
         /// <summary>
         /// Pozycje artykułu (przy regeneracja także jego artykułu źródłowego) na nieanulowanych PZ dostawcy (przy zwrotMM: na MM)

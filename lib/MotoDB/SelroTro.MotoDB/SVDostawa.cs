@@ -426,12 +426,17 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Pozycja zwrotu na WZD dokWZD_id towaru z pozycji PZ pozzr_id (0: bez źródła); zdejmuje go ze stanu magazynu WZD. Zwraca jej id, -1 gdy się nie da.
+        /// Pozycja zwrotu na WZD dokWZD_id towaru z pozycji PZ pozzr_id (0: bez źródła); zdejmuje go ze stanu magazynu WZD, a w zamianie
+        /// towarowej dokZt_id ten sam towar przychodzi pozycją ZT. Zwraca jej id, -1 gdy się nie da.
         /// </summary>
         public int UtworzPozycjeZwrotu(int art_id, int pozzr_id, DateTime dataPz, decimal ilosc, decimal cena, int nr_stawki_vat, int uzyt_id, int nr_mag, int dokWZD_id,
             string tryb, int kontr_id, int dokZt_id)
         {
-            return DodajPozycjeWzd(dokWZD_id, art_id, pozzr_id, ilosc, cena, nr_stawki_vat, uzyt_id, null);
+            int poz = DodajPozycjeWzd(dokWZD_id, art_id, pozzr_id, ilosc, cena, nr_stawki_vat, uzyt_id, null);
+            if (poz > 0)
+                _polaczenie.WykonajPolecenie("insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena, nr_stawki, zmienil) select dokmag_id, @p1, @p2, @p3, @p4, @p5 " +
+                    "from dokument_magazynowy where dokmag_id = @p0 and rodzaj = 'ZT'", dokZt_id, art_id, ilosc, cena, nr_stawki_vat, uzyt_id);
+            return poz;
         }
 
         /// <summary>
@@ -484,14 +489,19 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Wystawia dokument sprzedaży w przygotowaniu (numer z rejestru jego typu) i zleca jego wydruk; zwraca jego id, -1 gdy go nie ma.
+        /// Wystawia dokument sprzedaży w przygotowaniu po jego kursie (WystawDokumentSp, bez wydruk_fiz PDF); zwraca jego id, -1 gdy go nie ma.
         /// </summary>
         public int ZapiszDokumentZwrotu(int doksp_id_przyg, int uzyt_id, string stacja, int sposob_pods, bool wydruk_fiz)
         {
-            return (int?)_polaczenie.ZwrocWartosc("with d as (update dokument set w_przygotowaniu = 'N', nr_dokumentu = nastepny_numer(typ, filia_id), zmienil = @p1, " +
-                "wydrukow = wydrukow + 1 where dok_id = @p0 and w_przygotowaniu = 'T' returning *), k as (insert into kolejka_wydruku (dok_id, rodzaj, stacja, filia_id, " +
-                "uzyt_id, pdf) select dok_id, typ, @p2, filia_id, @p1, case when @p3 then 'N' else 'T' end from d) select dok_id from d",
-                doksp_id_przyg, uzyt_id, (object)stacja ?? DBNull.Value, wydruk_fiz) ?? -1;
+            DataRow d = _polaczenie.ZwrocTabele("select kurs, coalesce(id_tabeli_kursu, 0) from dokument where dok_id = @p0", doksp_id_przyg).Rows.Cast<DataRow>().FirstOrDefault();
+            try
+            {
+                return d == null ? -1 : new SVSprzedaz().WystawDokumentSp(doksp_id_przyg, (decimal)d[0], (int)d[1], sposob_pods, uzyt_id, stacja, null, wydruk_fiz ? "N" : "T", DateTime.Today, 0);
+            }
+            catch (Ogolne.Exceptions.BusinessLogicException)
+            {
+                return -1;
+            }
         }
 
         /// <summary>

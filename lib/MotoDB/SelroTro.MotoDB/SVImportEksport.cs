@@ -170,16 +170,16 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Wiersze "prefiks.indeks|lokalizacja": kładzie artykuły na lokalizacjach magazynu (brakujące zakłada; historia 'D');
+        /// Wiersze "prefiks.indeks|lokalizacja[|stan]": kładzie artykuły na lokalizacjach magazynu ze stanem (brakujące zakłada; historia 'D');
         /// zwraca wiersze z nieznanym artykułem lub bez lokalizacji.
         /// </summary>
         public string[] ImportLokalizacji(string[] lista, int nr_magazynu, int userId)
         {
-            return _polaczenie.ZwrocWiersze("with r as (select w, a.art_id, split_part(w, '|', 2) l from unnest(@p0) w left join artykul a on a.prefiks || '.' || a.indeks = split_part(w, '|', 1)), " +
+            return _polaczenie.ZwrocWiersze("with r as (select w, a.art_id, split_part(w, '|', 2) l, coalesce(nullif(split_part(w, '|', 3), '')::numeric, 0) s from unnest(@p0) w left join artykul a on a.prefiks || '.' || a.indeks = split_part(w, '|', 1)), " +
                 "n as (insert into lokalizacja (nr_mag, nazwa) select distinct @p1, l from r where art_id is not null and l <> '' on conflict do nothing returning lok_id, nazwa), " +
-                "k as (select distinct r.art_id, coalesce(n.lok_id, x.lok_id) lok_id from r left join n on n.nazwa = r.l left join lokalizacja x on x.nr_mag = @p1 and x.nazwa = r.l where art_id is not null and l <> ''), " +
-                "i as (insert into artykul_lokalizacja (art_id, lok_id) select * from k on conflict do nothing returning art_id, lok_id), " +
-                "h as (insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, lok_id, 0, @p2, 'D' from i) " +
+                "k as (select distinct on (1, 2) r.art_id, coalesce(n.lok_id, x.lok_id) lok_id, s from r left join n on n.nazwa = r.l left join lokalizacja x on x.nr_mag = @p1 and x.nazwa = r.l where art_id is not null and l <> ''), " +
+                "i as (insert into artykul_lokalizacja (art_id, lok_id, stan) select * from k on conflict (art_id, lok_id) do update set stan = excluded.stan returning art_id, lok_id, stan), " +
+                "h as (insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, lok_id, stan, @p2, 'D' from i) " +
                 "select w from r where art_id is null or l = ''", lista, nr_magazynu, userId);
         }
 

@@ -24,7 +24,7 @@ namespace SelroTro.MotoDB
 
         /// <summary>Zapytanie obrotów z parametrami Filtr (@p0…@p12), pogrupowanych według klucza (pusty - jeden wiersz sum).</summary>
         private static string Sql(string klucz, string warunek = "") => "select " + (klucz == "" ? "" : klucz + ", ") +
-            "round(coalesce(sum(p.ilosc * p.cena * d.kurs), 0), 2), round(coalesce(sum(p.ilosc * p.marza * d.kurs) filter (where @p10 or a.usluga = 'N'), 0), 2), coalesce(sum(p.ilosc), 0) " +
+            "round(coalesce(sum(p.ilosc * p.cena * d.kurs), 0), 2), round(coalesce(sum(" + SVRaport.Marza + " * d.kurs) filter (where @p10 or a.usluga = 'N'), 0), 2), coalesce(sum(p.ilosc), 0) " +
             "from dokument d join dokument_pozycja p on p.dok_id = d.dok_id join artykul a on a.art_id = p.art_id left join kontrahent k on k.kontr_id = d.kontr_id " +
             "where d.w_przygotowaniu = 'N' and d.typ <> 'PF' and d.data between @p0 and @p1 and @p2 in (0, d.filia_id) and @p3 in (0, d.nr_mag) and @p4 in (0, a.manager_id) " +
             "and @p5 in (0, k.obsluga_id) and (@p6 not in (70, 80) or ascii(d.typ) = @p6) and (@p7 not in (68, 79, 83) or ascii(k.rodzaj) = @p7) " +

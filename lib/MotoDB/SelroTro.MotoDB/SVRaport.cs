@@ -285,8 +285,8 @@ namespace SelroTro.MotoDB
         /// <summary>Obroty wystawiających (FA, PG, FK bez szkiców): uzyt_id|login|liczba_dok|netto|marza.</summary>
         public string[] RaportObrotyPracownikow(UserTurnoverReportRepositoryQueryParams q)
         {
-            return _polaczenie.ZwrocWiersze("select u.uzyt_id, u.login, count(distinct d.dok_id), round(sum(p.ilosc * p.cena), 2)::text, round(sum(p.ilosc * coalesce(p.marza, 0)), 2)::text " +
-                "from dokument d join dokument_pozycja p on p.dok_id=d.dok_id join uzytkownik u on u.uzyt_id=d.uzyt_id where d.typ in ('FA', 'PG', 'FK') " +
+            return _polaczenie.ZwrocWiersze("select u.uzyt_id, u.login, count(distinct d.dok_id), round(sum(p.ilosc * p.cena), 2)::text, round(sum(" + Marza + "), 2)::text " +
+                "from dokument d join dokument_pozycja p on p.dok_id=d.dok_id join artykul a on a.art_id = p.art_id join uzytkownik u on u.uzyt_id=d.uzyt_id where d.typ in ('FA', 'PG', 'FK') " +
                 "and d.w_przygotowaniu='N' and d.data between @p0::date and @p1::date and (@p2=0 or d.filia_id=@p2) and (@p3=0 or d.uzyt_id=@p3) " +
                 "group by u.uzyt_id order by u.login", q.DateFrom, q.DateTo, q.BranchId, q.UserId);
         }

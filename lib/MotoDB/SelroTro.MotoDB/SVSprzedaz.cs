@@ -91,7 +91,7 @@ namespace SelroTro.MotoDB
         /// <summary>
         /// Pozycje dokumentów magazynowych rodzajMag trafiają na dokument sprzedaży (pozmag_id, stawka VAT artykułu; przy zdejmij_ze_stanu
         /// ze_stanu 'T', co zdejmuje ich ilość ze stanu magazynu dokumentu); dokument magazynowy, którego wszystkie pozycje są już
-        /// na dokumentach sprzedaży, dostaje doksp_id. False, gdy nic nie podpięto.
+        /// na dokumentach sprzedaży, dostaje doksp_id, a dokument sprzedaży jego magazyn. False, gdy nic nie podpięto.
         /// </summary>
         private bool Podepnij(int[] dokmag_id_lista, int[] poz_id_lista, int doksp_id, bool zdejmij_ze_stanu, string rodzajMag)
         {
@@ -100,6 +100,7 @@ namespace SelroTro.MotoDB
                 "and m.rodzaj = @p4 and m.status <> 'A' and m.doksp_id is null and " + PozycjaWolna + "), " +
                 "i as (insert into dokument_pozycja (dok_id, art_id, ilosc, cena, nr_stawki, pozmag_id, ze_stanu) select @p0, w.art_id, w.ilosc, w.cena, a.nr_stawki, " +
                 "w.pozmag_id, case when @p3 then 'T' else 'N' end from w join artykul a on a.art_id = w.art_id), " +
+                "s as (update dokument set nr_mag = m.nr_mag from dokument_magazynowy m where dok_id = @p0 and m.dokmag_id = (select max(dokmag_id) from w)), " +
                 "m as (update dokument_magazynowy m set doksp_id = @p0 where dokmag_id in (select dokmag_id from w) and not exists (select 1 from dokmag_pozycja p " +
                 "where p.dokmag_id = m.dokmag_id and p.pozmag_id not in (select pozmag_id from w) and " + PozycjaWolna + ")) select count(*) from w",
                 doksp_id, dokmag_id_lista, poz_id_lista, zdejmij_ze_stanu, rodzajMag) > 0;
@@ -259,7 +260,7 @@ namespace SelroTro.MotoDB
 
         /// <summary>
         /// Wystawia dokument w przygotowaniu (FA/PG z pozycjami): numer z rejestru 'F' albo 'P', data dziś, data sprzedaży, kurs, kontrahent
-        /// kontrId (0: bez zmiany), paragon oznaczony jako fiskalny; wierzytelność na wartość brutto z terminem dokumentu (gdy nie późniejszy
+        /// kontrId (0: bez zmiany), paragon oznaczony jako fiskalny, mpp jak u kontrahenta; wierzytelność na wartość brutto z terminem dokumentu (gdy nie późniejszy
         /// niż dziś: dziś plus dni sposobu płatności) i zlecenie wydruku (parametry wydruk_zf, PDF przy drukPdf "T"). Zwraca id dokumentu.
         /// </summary>
         public int WystawDokumentSp(int doksp_id_przyg, decimal kurs, int id_tabeli_kursu, int sposob_podsumowania, int uzyt_id, string stacja, string wydruk_zf,
@@ -267,11 +268,11 @@ namespace SelroTro.MotoDB
         {
             object id = _polaczenie.ZwrocWartosc("with d as (update dokument set w_przygotowaniu = 'N', nr_dokumentu = nastepny_numer(case typ when 'PG' then 'P' else 'F' end, " +
                 "filia_id), data = current_date, data_sprzedazy = @p7, kurs = @p1, id_tabeli_kursu = @p2, kontr_id = coalesce(nullif(@p8, 0), kontr_id), zmienil = @p3, " +
-                "fiskalny = case when typ = 'PG' then 'T' else fiskalny end, wydrukow = wydrukow + 1 where dok_id = @p0 and w_przygotowaniu = 'T' and typ in ('FA', 'PG') " +
+                "fiskalny = case when typ = 'PG' then 'T' else fiskalny end, mpp = case when (select mpp from procedury_vat_kontrahent where kontr_id = coalesce(nullif(@p8, 0), " +
+                "dokument.kontr_id)) then 'T' else 'N' end, wydrukow = wydrukow + 1 where dok_id = @p0 and w_przygotowaniu = 'T' and typ in ('FA', 'PG') " +
                 "and dok_id_korygowany is null and exists (select 1 from dokument_pozycja where dok_id = @p0) returning *), " +
                 "w as (insert into wierzytelnosc (kontr_id, filia_id, nr_dokumentu, kwota, termin_platnosci, sposob_plat_id) select d.kontr_id, d.filia_id, d.nr_dokumentu, " +
-                "(select sum(round(p.ilosc * p.cena * (100 + coalesce(v.procent, 0)) / 100, 2)) from dokument_pozycja p left join stawka_vat v on v.nr_stawki = p.nr_stawki " +
-                "where p.dok_id = d.dok_id), case when d.termin_platnosci > current_date then d.termin_platnosci else current_date + coalesce(s.dni, 0) end, d.sposob_plat_id " +
+                Brutto("dokument_pozycja") + " where p.dok_id = d.dok_id), case when d.termin_platnosci > current_date then d.termin_platnosci else current_date + coalesce(s.dni, 0) end, d.sposob_plat_id " +
                 "from d left join sposob_platnosci s on s.sposob_plat_id = d.sposob_plat_id), " +
                 "k as (insert into kolejka_wydruku (dok_id, rodzaj, stacja, filia_id, uzyt_id, pdf, parametry) select dok_id, typ, @p4, filia_id, @p3, " +
                 "case when @p6 = 'T' then 'T' else 'N' end, @p5 from d) select dok_id from d",
@@ -280,6 +281,14 @@ namespace SelroTro.MotoDB
                 throw new Ogolne.Exceptions.BusinessLogicException(SprawszCzyDokumentJestJuzWystawiony(doksp_id_przyg) > 0
                     ? "Dokument jest już wystawiony." : "Nie ma dokumentu w przygotowaniu z pozycjami.");
             return (int)id;
+        }
+
+        /// <summary>
+        /// Podzapytanie wartości brutto pozycji p z pozycje, bez warunku i nawiasu.
+        /// </summary>
+        internal static string Brutto(string pozycje)
+        {
+            return "(select sum(round(p.ilosc * p.cena * (100 + coalesce(v.procent, 0)) / 100, 2)) from " + pozycje + " p left join stawka_vat v on v.nr_stawki = p.nr_stawki";
         }
 
         /// <summary>
@@ -293,7 +302,7 @@ namespace SelroTro.MotoDB
         /// <summary>
         /// Anuluje wystawioną FA/PG o numerze kontrahenta (dokument_anulowany rodzaj_dok 3 z uwagami) i usuwa jej wierzytelność. Poza
         /// faktura_paragonowa (faktura do paragonu: towar zostaje sprzedany) anuluje też jej WZ i oddaje zdjęty stan; z utworz_rezerwacje
-        /// towar z każdej WZ trafia na nową RZ. Zwraca id nowych RZ albo anulowanych WZ, null gdy nie anulowano; lokalizacjaZwroty:
+        /// towar z każdej WZ trafia na nową RZ (zarezerwowany). Zwraca id nowych RZ albo anulowanych WZ, null gdy nie anulowano; lokalizacjaZwroty:
         /// artykuły z WZ wracające na lokalizację zwrotów ich magazynu (bez rezerwacji).
         /// </summary>
         public int[] AnulujDokumentSp(int doksp_id_anul, string numer, int kontr_id, string uwagi, int sposob_podsumowania, int filia_id, int uzyt_id,
@@ -307,10 +316,11 @@ namespace SelroTro.MotoDB
                 "(select x.dokmag_id from dokmag_pozycja x join dokument_pozycja y on y.pozmag_id = x.pozmag_id where y.dok_id in (select dok_id from d))) returning *), " +
                 "a as (insert into dokument_anulowany (rodzaj_dok, dok_id, uzyt_id, uwagi) select 1, dokmag_id, @p3, @p4 from z on conflict do nothing), " +
                 "n as (select nextval(pg_get_serial_sequence('dokument_magazynowy', 'dokmag_id'))::int as id, z.* from z where @p5), " +
-                "r as (insert into dokument_magazynowy (dokmag_id, rodzaj, numer, filia_id, nr_mag, kontr_id, uzyt_id, nr_waluty, kurs, docelowo) " +
+                "g as (insert into dokument_magazynowy (dokmag_id, rodzaj, numer, filia_id, nr_mag, kontr_id, uzyt_id, nr_waluty, kurs, docelowo) " +
                 "select id, 'RZ', nastepny_numer('R', filia_id), filia_id, nr_mag, kontr_id, @p3, nr_waluty, kurs, docelowo from n), " +
-                "q as (insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) select n.id, x.art_id, x.ilosc, x.cena from n join dokmag_pozycja x on x.dokmag_id = n.dokmag_id) " +
-                "select case when not exists (select 1 from d) then null when @p5 then array(select id from n order by id) else array(select dokmag_id from z order by 1) end",
+                "q as (insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) select n.id, x.art_id, x.ilosc, x.cena from n join dokmag_pozycja x on x.dokmag_id = n.dokmag_id " +
+                "returning *), " + Rezerwuj("select q.art_id, q.zest_id, n.nr_mag, q.ilosc from q join n on n.id = q.dokmag_id") +
+                " select case when not exists (select 1 from d) then null when @p5 then array(select id from n order by id) else array(select dokmag_id from z order by 1) end",
                 doksp_id_anul, numer, kontr_id, uzyt_id, uwagi, utworz_rezerwacje, faktura_paragonowa);
             System.Data.DataTable t = _polaczenie.ZwrocTabele("select p.art_id, sum(p.ilosc) as ilosc, coalesce(l.lok_id, 0) as lok_id, l.nazwa from dokument_pozycja p " +
                 "join dokmag_pozycja x on x.pozmag_id = p.pozmag_id join dokument_magazynowy m on m.dokmag_id = x.dokmag_id left join lateral (select lok_id, nazwa " +
@@ -445,7 +455,7 @@ namespace SelroTro.MotoDB
         /// <summary>
         /// CTE "r": zmienia stan_rezerwacji o ilości z zapytania (art_id, zest_id, nr_mag, ilosc); pozycja zestawu (zest_id) zmienia stany jego składników.
         /// </summary>
-        private static string Rezerwuj(string pozycje)
+        internal static string Rezerwuj(string pozycje)
         {
             return "r as (insert into stan_magazynowy (art_id, nr_mag, stan_rezerwacji) select coalesce(z.art_id, p.art_id), p.nr_mag, sum(p.ilosc * coalesce(z.ilosc, 1)) " +
                 "from (" + pozycje + ") p left join zestaw z on z.zest_id = p.zest_id group by 1, 2 " +
@@ -1137,7 +1147,7 @@ namespace SelroTro.MotoDB
         }
 
         /// <summary>
-        /// Przygotowana korekta z pozycjami dostaje numer z rejestru 'A' i datę, jej wartość zmienia wierzytelność korygowanego dokumentu,
+        /// Przygotowana korekta z pozycjami dostaje numer z rejestru 'A' i datę, jej wartość brutto zmienia wierzytelność korygowanego dokumentu,
         /// przy drukuj idzie do kolejki wydruków. Zwraca numer i jej id; "" i -1, gdy to nie przygotowana korekta z pozycjami.
         /// </summary>
         private string Wystaw(int doksp_id, int uzyt_id, string stacja, bool drukuj, out int doksp_id_new)
@@ -1145,7 +1155,7 @@ namespace SelroTro.MotoDB
             System.Data.DataTable t = _polaczenie.ZwrocTabele("with k as (update dokument set w_przygotowaniu = 'N', nr_dokumentu = nastepny_numer('A', filia_id), " +
                 "data = current_date, zmienil = @p1 where dok_id = @p0 and dok_id_korygowany is not null and w_przygotowaniu = 'T' and exists (select 1 from dokument_pozycja " +
                 "where dok_id = @p0) returning dok_id, nr_dokumentu, typ, filia_id, dok_id_korygowany), w as (update wierzytelnosc w set kwota = w.kwota + " +
-                "(select sum(ilosc * cena) from dokument_pozycja where dok_id = @p0) from k join dokument d on d.dok_id = k.dok_id_korygowany " +
+                Brutto("dokument_pozycja") + " where p.dok_id = @p0) from k join dokument d on d.dok_id = k.dok_id_korygowany " +
                 "where w.kontr_id = d.kontr_id and w.nr_dokumentu = d.nr_dokumentu), q as (insert into kolejka_wydruku (dok_id, rodzaj, stacja, filia_id, uzyt_id) " +
                 "select dok_id, typ, @p2, filia_id, @p1 from k where @p3) select dok_id, nr_dokumentu from k", doksp_id, uzyt_id, stacja, drukuj);
             doksp_id_new = t.Rows.Count > 0 ? (int)t.Rows[0][0] : -1;
@@ -1165,7 +1175,7 @@ namespace SelroTro.MotoDB
                 "k as (insert into dokument (dok_id, kontr_id, nr_dokumentu, typ, nr_waluty, filia_id, nr_mag, uzyt_id, dok_id_korygowany, nr_faktora, sposob_plat_id, " +
                 "termin_platnosci, tytul_korekty, uwagi, pochodzenie_korekty) select n.id, kontr_id, nastepny_numer('A', filia_id), 'FK', nr_waluty, filia_id, nr_mag, @p7, " +
                 "dok_id, @p1, @p2, @p3, @p4, @p5, @p6 from f, n returning dok_id), p as (insert into dokument_pozycja (dok_id, art_id, ilosc, cena, nr_stawki) " +
-                "select n.id, art_id, -ilosc, cena, nr_stawki from n, r), w as (update wierzytelnosc w set kwota = w.kwota - (select sum(ilosc * cena) from r) from f " +
+                "select n.id, art_id, -ilosc, cena, nr_stawki from n, r), w as (update wierzytelnosc w set kwota = w.kwota - " + Brutto("r") + ") from f " +
                 "where exists (select 1 from n) and w.kontr_id = f.kontr_id and w.nr_dokumentu = f.nr_dokumentu) select count(*) from k",
                 doksp_id_fa, nr_faktora, nr_sposobu_plat, termin_plat, tytul, uwagi, pochodzenie, uzyt_id) > 0;
         }

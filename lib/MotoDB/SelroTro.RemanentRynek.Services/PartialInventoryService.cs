@@ -11,7 +11,7 @@ namespace SelroTro.RemanentRynek.Services
     {
         private readonly IConnectionHandler _polaczenie = new SimpleConnectionHandler();
 
-        /// <summary>Różnice policzonych pozycji lokalizacji idą na zamknięte +R/-R i do stanu; jej migawka i stan znikają.</summary>
+        /// <summary>Różnice policzonych pozycji lokalizacji idą na zamknięte +R/-R i do stanu, policzone ilości na lokalizację (historia 'S'); jej migawka i stan znikają.</summary>
         public void ClosePartialInventory(ClosePartialInventoryDTO c)
         {
             _polaczenie.WykonajPolecenie("with r as (select art_id, r.nr_mag, policzono - stan d, cena, filia_id, case when policzono > stan then '+R' else '-R' end k " +
@@ -20,6 +20,8 @@ namespace SelroTro.RemanentRynek.Services
                 "from (select distinct k, filia_id, nr_mag from r) x returning dokmag_id, rodzaj), p as (insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena, nazwa) " +
                 "select dokmag_id, r.art_id, abs(d), cena, nazwa from r join dk on rodzaj = k join artykul a on a.art_id = r.art_id), s as (insert into stan_magazynowy (art_id, nr_mag, stan) " +
                 "select art_id, nr_mag, d from r on conflict (art_id, nr_mag) do update set stan = stan_magazynowy.stan + excluded.stan), " +
+                "l as (update artykul_lokalizacja a set stan = r.policzono from remanent_snapshot r where r.lok_id = @p0 and a.lok_id = r.lok_id and a.art_id = r.art_id " +
+                "and r.policzono is not null returning a.*), h as (insert into lokalizacja_hist (art_id, lok_id, stan, uzyt_id, operacja) select art_id, lok_id, stan, @p1, 'S' from l), " +
                 "u as (delete from remanent_snapshot where lok_id = @p0) delete from remanent_lokalizacja where lok_id = @p0", c.LocalisationId, c.UserId);
         }
 
