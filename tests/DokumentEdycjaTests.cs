@@ -9,7 +9,6 @@ public class DokumentEdycjaTests
 {
     const string Service = "WSDokument", Ns = "http://selrotro.example/", D0 = "2030-01-31T00:00:00";
 
-    static string X(object[] p) => string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"));
     static XElement Call(string m, params object[] p) => Soap.Call(Service, Ns, m, X(p));
     static string V(string m, params object[] p) => Call(m, p)?.Value;
     static string C(char c) => ((int)c).ToString();

@@ -9,7 +9,7 @@ public class PozycjeEdycjaTests
 {
     const string Service = "WSPozycje", Ns = "http://vendor.example/";
 
-    static XElement R(string method, params object[] p) => Soap.Respond(Service, Ns, method, string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>")));
+    static XElement R(string method, params object[] p) => Soap.Respond(Service, Ns, method, X(p));
     static string V(string method, params object[] p) => R(method, p).Elements().First().Value;
     static string L(XElement e, int skip = 0) => string.Join(" ", e.Descendants().Where(d => !d.HasElements).Skip(skip).Select(d => d.Value));
     static string S(string sql) => Soap.Sql(sql);

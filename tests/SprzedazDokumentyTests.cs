@@ -8,7 +8,7 @@ public class SprzedazDokumentyTests
 {
     const string Service = "WSSprzedaz", Ns = "http://erp-service.example/", Do = "2030-01-01";
 
-    static XElement Call(string method, params object[] p) => Soap.Call(Service, Ns, method, string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>")));
+    static XElement Call(string method, params object[] p) => Soap.Call(Service, Ns, method, X(p));
     static string V(string method, params object[] p) => Call(method, p)?.Value;
     static string I(params object[] i) => string.Concat(i.Select(x => $"<int>{x}</int>"));
     static string S(string sql) => Soap.Sql(sql);

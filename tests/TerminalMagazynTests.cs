@@ -8,7 +8,7 @@ public class TerminalMagazynTests
 {
     const string Ns = "http://terminal-service.example/";
 
-    static XElement C(string m, params object[] p) => Soap.Call("WSTerminal", Ns, m, string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>")));
+    static XElement C(string m, params object[] p) => Soap.Call("WSTerminal", Ns, m, X(p));
     static string[] P(XElement x, string p) => x.Descendants(XName.Get(p, Ns)).Select(e => e.Value).ToArray();
     static string S(string sql) => Soap.Sql(sql);
 

@@ -7,7 +7,7 @@ public class TerminalRemanentTests
 {
     const string Service = "WSTerminal";
 
-    static string V(string m, params object[] p) => string.Join(" ", Soap.Respond(Service, "http://terminal-service.example/", m, string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>"))).Elements().Select(e => e.Value));
+    static string V(string m, params object[] p) => string.Join(" ", Soap.Respond(Service, "http://terminal-service.example/", m, X(p)).Elements().Select(e => e.Value));
 
     static string[] Dane(char k, string p) => Soap.Sql($"with m as (insert into magazyn (filia_id) values (1) returning nr_mag), l as (insert into lokalizacja (nr_mag, nazwa, komis) select nr_mag, 'L', '{k}' from m returning lok_id), " +
         $"a as (insert into artykul (prefiks, indeks) select '{p}', x from generate_series(1, 3) x returning art_id, indeks::int i), s as (insert into stan_magazynowy (art_id, nr_mag, stan) select art_id, nr_mag, 10 from a, m returning mag_id), " +

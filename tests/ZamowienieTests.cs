@@ -8,7 +8,7 @@ public class ZamowienieTests
 {
     const string Service = "WSZamowienie", Ns = "http://services.example/";
 
-    static XElement Call(string method, params object[] p) => Soap.Call(Service, Ns, method, string.Concat(p.Chunk(2).Select(c => $"<{c[0]}>{c[1]}</{c[0]}>")));
+    static XElement Call(string method, params object[] p) => Soap.Call(Service, Ns, method, X(p));
     static string Id(string sql) => Soap.Sql(sql);
     static string Art() => Id($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("ZA")}', 'X') returning art_id");
     static string Kontr() => Id($"insert into kontrahent (skrot) values ('{Soap.Unique("ZA")}') returning kontr_id");
