@@ -684,8 +684,7 @@ namespace SelroTro.MotoDB
         {
             return _polaczenie.ZwrocWiersze("select array_to_string(array[p.poz_id::text, a.prefiks || '.' || a.indeks, a.nazwa, p.ilosc::text, p.cena::text, " +
                 "(p.ilosc * p.cena)::text, (select coalesce(sum(o.ilosc), 0) from dokument_pozycja o join dokument s using (dok_id) " +
-                "where o.art_id = p.art_id and s.kontr_id = d.kontr_id and s.data >= @p2::date and s.w_przygotowaniu = 'N' and s.typ <> 'PF' and not exists (select from " +
-                "dokument_anulowany x where x.rodzaj_dok = 3 and x.dok_id = s.dok_id))::text], '|', '') " +
+                "where o.art_id = p.art_id and s.kontr_id = d.kontr_id and s.data >= @p2::date and " + SVObroty.Wystawiony("s") + ")::text], '|', '') " +
                 "from dokument d join dokument_pozycja p using (dok_id) join artykul a using (art_id) where d.dok_id = @p0 and @p1 in ('', a.prefiks) order by p.poz_id",
                 idDok, pref ?? "", data);
         }

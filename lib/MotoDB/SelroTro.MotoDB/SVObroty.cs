@@ -22,14 +22,18 @@ namespace SelroTro.MotoDB
         private const string NaDzien = " on conflict (kontr_id, filia_id, nr_mag, data) do update set uzyt_id = excluded.uzyt_id, netto = excluded.netto, marza = excluded.marza, ilosc = excluded.ilosc";
         private const string Magazyn = "select coalesce(sum(netto), 0), coalesce(sum(ilosc), 0) from magazyn_wartosc where @p1 in (0, filia_id) and @p2 in (0, nr_mag) and data ";
 
+        /// <summary>Warunek na wystawiony dokument sprzedaży d (bez projektów, proform i anulowanych).</summary>
+        internal static string Wystawiony(string d) => d + ".w_przygotowaniu = 'N' and " + d + ".typ <> 'PF' and not exists (select from dokument_anulowany x " +
+            "where x.rodzaj_dok = 3 and x.dok_id = " + d + ".dok_id)";
+
         /// <summary>Zapytanie obrotów z parametrami Filtr (@p0…@p12), pogrupowanych według klucza (pusty - jeden wiersz sum).</summary>
         private static string Sql(string klucz, string warunek = "") => "select " + (klucz == "" ? "" : klucz + ", ") +
             "round(coalesce(sum(p.ilosc * p.cena * d.kurs), 0), 2), round(coalesce(sum(" + SVRaport.Marza + " * d.kurs) filter (where @p10 or a.usluga = 'N'), 0), 2), coalesce(sum(p.ilosc), 0) " +
             "from dokument d join dokument_pozycja p on p.dok_id = d.dok_id join artykul a on a.art_id = p.art_id left join kontrahent k on k.kontr_id = d.kontr_id " +
-            "where d.w_przygotowaniu = 'N' and d.typ <> 'PF' and d.data between @p0 and @p1 and @p2 in (0, d.filia_id) and @p3 in (0, d.nr_mag) and @p4 in (0, a.manager_id) " +
+            "where " + Wystawiony("d") + " and d.data between @p0 and @p1 and @p2 in (0, d.filia_id) and @p3 in (0, d.nr_mag) and @p4 in (0, a.manager_id) " +
             "and @p5 in (0, k.obsluga_id) and (@p6 not in (70, 80) or ascii(d.typ) = @p6) and (@p7 not in (68, 79, 83) or ascii(k.rodzaj) = @p7) " +
             "and (array_remove(@p8, 0) = '{}' or d.kontr_id = any(@p8)) and (array_remove(@p9, '') = '{}' or a.prefiks = any(@p9)) and @p11 in ('', d.typ) " +
-            "and not exists (select from dokument_anulowany x where x.rodzaj_dok = 3 and x.dok_id = d.dok_id) " + warunek +
+            warunek +
             (klucz == "" ? "" : " group by " + klucz + " order by " + klucz);
 
         /// <summary>Parametry zapytania Sql; inny - @p12.</summary>
