@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using SelroTro.KsztaltowanieCeny.Repository.Models.History;
 using SelroTro.KsztaltowanieCeny.Repository.Services.Branches;
 using SelroTro.MotoDB.Exports.Accounting.Jpk;

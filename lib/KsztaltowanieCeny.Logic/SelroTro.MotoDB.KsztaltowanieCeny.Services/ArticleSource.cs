@@ -1,4 +1,3 @@
-using System.Linq;
 using SelroTro.MotoDB.Exports.Accounting.Jpk;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 using SelroTro.Ogolne.Dto.KsztaltowanieCeny;

@@ -1,6 +1,5 @@
 using AutoMapper;
 using ProfiBiznesRynkowy.Integracje.Exports.Accounting.Jpk.Invoices;
-using ProfiBiznesRynkowy.Integracje.Exports.Accounting.Xpertis.Queries;
 using SelroTro.MotoDB.Exports.Accounting.Jpk;
 using SelroTro.Ogolne.Integracje.Accounting.Xpertis;
 using SelroTro.Ogolne.Integracje.Accounting.Xpertis.Repositories;

@@ -1,4 +1,3 @@
-using System.Xml.Serialization;
 
 namespace ProfiBiznesRynkowy.Integrations.Jpk.Definitions.Xml
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using SelroTro.MotoDB.Exports.Accounting.Jpk;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 using SelroTro.Ogolne.Integracje.Accounting.Jpk;
 using ProfiBiznesRynkowy.Integrations.Jpk.Definitions.Queries;

@@ -12,11 +12,6 @@ namespace SelroTro.MotoDB.Exports.Accounting.Jpk
     {
         private readonly IConnectionHandler _polaczenie;
 
-        public MainBranchRepository()
-        {
-            _polaczenie = new SimpleConnectionHandler();
-        }
-
         public MainBranchRepository(IDbConnection polaczenie)
         {
             _polaczenie = new SimpleConnectionHandler(polaczenie);

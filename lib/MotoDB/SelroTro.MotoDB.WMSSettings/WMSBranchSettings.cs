@@ -1,4 +1,3 @@
-using System.Data;
 using System.Linq;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 using SelroTro.Ogolne.Dto;

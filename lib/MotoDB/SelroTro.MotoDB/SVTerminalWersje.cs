@@ -1,7 +1,5 @@
 using System;
-using System.Data;
 using System.IO;
-using System.Linq;
 using SelroTro.MotoDB.Utilities.ConnectionHandler;
 
 namespace SelroTro.MotoDB

@@ -5,10 +5,6 @@ namespace SelroTro.Ogolne.Models.Documents
     /// </summary>
     public class DocAnnotation
     {
-        public DocAnnotation()
-        {
-        }
-
         public DocAnnotation(char aktywna, string nazwa, string tekst, char naFV, char naWZ, char naFAEx, char naFP, int nrWaluty,
             bool sprawdzNazwe, string skonterm, int adnId, int kontrId, int uzytId, char przedprocesowe, char przypomnienie,
             char taxfreeStopka, decimal splitPaymentValue, bool splitPaymentCurrency, bool splitPaymentPLN)
