@@ -1007,9 +1007,8 @@ namespace SelroTro.ProfiBiznesWS
             IConnectionHandler conn = new SimpleConnectionHandler();
             DiscoutGroupContractorValue discoutGroup = new DiscoutGroupContractorValue(conn);
 
-            // The profile argument is not passed on; the call always uses 0. jsondgp goes to the
-            // service as a JSON string.
-            return discoutGroup.GetContractorDiscoutByArticleId(contractorId, 0, jsondgp);
+            // jsondgp goes to the service as a JSON string.
+            return discoutGroup.GetContractorDiscoutByArticleId(contractorId, profile, jsondgp);
         }
 
         /// <summary>

@@ -1194,6 +1194,8 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public bool AktualizujPriorytetWz(int priorytetId, int kolejnosc, string nazwa, string opis)
         {
+            if (!SprawdzAutoryzacje())
+                return false;
 
             return new SVDokument().AktualizujPriorytetWz(priorytetId, kolejnosc, nazwa, opis);
         }
@@ -1201,6 +1203,8 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public int ZapiszPriorytet(int kolejnosc, string nazwa, string opis)
         {
+            if (!SprawdzAutoryzacje())
+                return -1;
             return new SVDokument().ZapiszPriorytet(kolejnosc, nazwa, opis);
         }
 
@@ -1213,18 +1217,24 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public bool UsunPriorytetWz(int priorytetId)
         {
+            if (!SprawdzAutoryzacje())
+                return false;
             return new SVDokument().UsunPriorytetWz(priorytetId);
         }
 
         [WebMethod]
         public void AktualizujPrioryrtetIdWz(int dokmagId, int priorytetId)
         {
+            if (!SprawdzAutoryzacje())
+                return;
             new SVDokument().AktualizujPrioryrtetIdWz(dokmagId, priorytetId);
         }
 
         [WebMethod]
         public void OznaczWzJakoZeskanowany(int dokmagId, int uzytId)
         {
+            if (!SprawdzAutoryzacje())
+                return;
             new SVDokument().OznaczWzJakoZeskanowany(dokmagId, uzytId);
         }
 
@@ -1240,6 +1250,8 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public void ZapiszFilieMagazynDocelowy(int dokspId, int filiaId, int nrMagazynu)
         {
+            if (!SprawdzAutoryzacje())
+                return;
             new MaterialMovmentBase().ZapiszFilieMagazynDocelowy(dokspId, filiaId, nrMagazynu);
         }
 
@@ -1300,6 +1312,8 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public void DoliczArtykulNaLiscieZeskanowanychPozycjiWz(int pozId, decimal ilosc, int uzytId)
         {
+            if (!SprawdzAutoryzacje())
+                return;
             new SVDokument().DoliczArtykulNaLiscieZeskanowanychPozycjiWz(pozId, ilosc, uzytId);
         }
 
@@ -1314,24 +1328,32 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public void UstawStatusMagazynowyWz(int dokmagId, int status)
         {
+            if (!SprawdzAutoryzacje())
+                return;
             new SVDokument().UstawStatusMagazynowyWz(dokmagId, status);
         }
 
         [WebMethod]
         public void UsunBrakiMagazynowe(UsunBrakiMagazynoweCommand command)
         {
+            if (!SprawdzAutoryzacje())
+                return;
             new SVDokument().UsunBrakiMagazynowe(command);
         }
 
         [WebMethod]
         public WydrukDataDto ZwrocDaneDlaEtykietyWz(string numerWz)
         {
+            if (!SprawdzAutoryzacje())
+                return null;
             return new SVDokument().ZwrocDaneDlaEtykietyWz(numerWz);
         }
 
         [WebMethod]
         public void UstawNajblizszaDostawe(int kontrahentId, int dokumentMagazynowyId, Boolean odbiorOsobisty)
         {
+            if (!SprawdzAutoryzacje())
+                return;
             new SVDokument().UstawNajblizszaTrase(kontrahentId, dokumentMagazynowyId, odbiorOsobisty);
         }
 

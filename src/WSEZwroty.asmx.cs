@@ -49,7 +49,7 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public bool ZgloszenieZwrotu(int idPozycji, double iloscDoZwrotu)
         {
-            if (idPozycji > 1 || iloscDoZwrotu <= 0)
+            if (idPozycji < 1 || iloscDoZwrotu <= 0)
             {
                 throw new ArgumentException("idPozycji jest mniejsza od 1 lub ilość do zwortu jest mniejsza od 0");
             }
@@ -89,7 +89,7 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public bool ZglosReklamacje(int idPozycji, double iloscDoZwrotu)
         {
-            if (idPozycji > 1 || iloscDoZwrotu <= 0)
+            if (idPozycji < 1 || iloscDoZwrotu <= 0)
             {
                 throw new ArgumentException("idPozycji jest mniejsza od 1 lub ilość do zwortu jest mniejsza od 0");
             }

@@ -356,12 +356,16 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public string[] ZwrocDaneKontrahentaWgSkrotu(string[] skroty)
         {
+            if (!SprawdzAutoryzacje())
+                return null;
             return (new SVImportEksport().ZwrocDaneKontrahentaWgSkrotu(skroty));
         }
 
         [WebMethod]
         public string ZwrocDaneTeleadresowe(int kontrId)
         {
+            if (!SprawdzAutoryzacje())
+                return null;
             return (new SVImportEksport().ZwrocDaneTeleadresowe(kontrId));
         }
 

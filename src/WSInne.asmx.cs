@@ -481,6 +481,10 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public bool GenerateNewPricesBasedOnDefaultOptions(String prefiks)
         {
+            if (!SprawdzAutoryzacje())
+            {
+                return false;
+            }
             MotoDB.KsztaltowanieCeny.Services.SettingsSource ss = new MotoDB.KsztaltowanieCeny.Services.SettingsSource();
             decimal priceModifier = ss.GetPriceModifier();
             Ogolne.Dto.KsztaltowanieCeny.FiltersDTO _filter = new Ogolne.Dto.KsztaltowanieCeny.FiltersDTO();
@@ -500,6 +504,10 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public bool SynchronizationNewArticle(int[] art_ids)
         {
+            if (!SprawdzAutoryzacje())
+            {
+                return false;
+            }
             var service = new MotoDB.KsztaltowanieCeny.Services.Synchronization.SynchronizeArticleGroup.SynchronizeArticleGroupExternal();
 
             if (service.SynchronizeArticleGroupProcess(art_ids))
@@ -1169,7 +1177,7 @@ namespace SelroTro.ProfiBiznesWS
         #endregion
 
         [WebMethod]
-        public void RemoveSavedArticleGroupPositions(List<KsztaltowanieCeny.Repository.Models.ArticleGroup> result, List<KsztaltowanieCeny.Repository.Models.ArticleGroup> alreadySavedInDB)
+        public List<KsztaltowanieCeny.Repository.Models.ArticleGroup> RemoveSavedArticleGroupPositions(List<KsztaltowanieCeny.Repository.Models.ArticleGroup> result, List<KsztaltowanieCeny.Repository.Models.ArticleGroup> alreadySavedInDB)
         {
             if (!SprawdzAutoryzacje())
             {
@@ -1186,6 +1194,8 @@ namespace SelroTro.ProfiBiznesWS
                     continue;
                 }
             }
+
+            return result;
         }
         #region History
         /// <summary>
@@ -2017,6 +2027,10 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public void CreateHTMLDocumentAndSaveToDB(int docId, string type)
         {
+            if (!SprawdzAutoryzacje())
+            {
+                return;
+            }
             var prints = new Prints.DocumentAbstractFactory(docId, type, "", "R", false);
 
             if (!prints.Error)

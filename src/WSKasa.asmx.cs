@@ -329,6 +329,8 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public DataTable ZwrocDostepneKasyWewFilii(int filia_id)
         {
+            if (!SprawdzAutoryzacje())
+                return null;
             SVKasa kasa = new SVKasa();
 
             return kasa.ZwrocDostepneKasyWewFilii(filia_id);

@@ -18,12 +18,18 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public int ZwrocNrWaluty(int nrWaluryKontrMp, out string symbol)
         {
+            symbol = null;
+            if (!SprawdzAutoryzacje())
+                return 0;
             return new SVMCOnlineCennik().ZwrocNrWaluty(nrWaluryKontrMp, out symbol);
         }
 
         [WebMethod]
         public string[] ZwrocCennikOferte(int nrWalutyKontr, string walutaKontr, bool czyCennik, out string[] listaBledow)
         {
+            listaBledow = null;
+            if (!SprawdzAutoryzacje())
+                return null;
             return new SVMCOnlineCennik().ZwrocCennikOferte(nrWalutyKontr, walutaKontr, czyCennik, out listaBledow);
         }
 

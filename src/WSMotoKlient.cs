@@ -736,7 +736,7 @@ namespace SelroTro.ProfiBiznesWS
                 }
 
                 SVDokument dokument = new SVDokument();
-                ret = dokument.ZwrocPozycjeFaktury(numer_ksiegowy, id_do, nazwy);
+                ret = dokument.ZwrocPozycjeFaktury(numer_ksiegowy, id_do, nazwy, drKontrahent);
 
                 WebServiceLogger.ZapiszPytanieWsLog(numer_ksiegowy, "", int.Parse(drKontrahent["kontr_id"].ToString()), "ZwrocPozycje", "", "");
             }
@@ -943,8 +943,8 @@ namespace SelroTro.ProfiBiznesWS
 
             var czyFaktura = serwis.CzyFaktura(zadanie.FakturaId);
 
-            var fakturaNaglowek = czyFaktura ? serwis.ZwrocNaglowekFaktury(zadanie.FakturaId) : serwis.ZwrocNaglowekFakturyBinding(zadanie.FakturaId);
-            var fakturaPozycje = czyFaktura ? serwis.ZwrocPozycjeFaktury(zadanie.FakturaId) : serwis.ZwrocPozycjeFakturyBinding(zadanie.FakturaId);
+            var fakturaNaglowek = czyFaktura ? serwis.ZwrocNaglowekFaktury(zadanie.FakturaId, kontrahent) : serwis.ZwrocNaglowekFakturyBinding(zadanie.FakturaId, kontrahent);
+            var fakturaPozycje = czyFaktura ? serwis.ZwrocPozycjeFaktury(zadanie.FakturaId, kontrahent) : serwis.ZwrocPozycjeFakturyBinding(zadanie.FakturaId, kontrahent);
 
             return new MotoDB.Serwis.Faktury.FakturaSzczegolyOdpowiedz
             {
@@ -970,8 +970,8 @@ namespace SelroTro.ProfiBiznesWS
                 return new MotoDB.Serwis.Faktury.FakturaSzczegolyOdpowiedz { Sukces = false, Wiadomosc = "Nie znaleziono FA" };
 
             var czyFaktura = serwis.CzyFaktura(idFaktury);
-            var fakturaNaglowek = czyFaktura ? serwis.ZwrocNaglowekFaktury(idFaktury) : serwis.ZwrocNaglowekFakturyBinding(idFaktury);
-            var fakturaPozycje = czyFaktura ? serwis.ZwrocPozycjeFaktury(idFaktury) : serwis.ZwrocPozycjeFakturyBinding(idFaktury);
+            var fakturaNaglowek = czyFaktura ? serwis.ZwrocNaglowekFaktury(idFaktury, kontrahent) : serwis.ZwrocNaglowekFakturyBinding(idFaktury, kontrahent);
+            var fakturaPozycje = czyFaktura ? serwis.ZwrocPozycjeFaktury(idFaktury, kontrahent) : serwis.ZwrocPozycjeFakturyBinding(idFaktury, kontrahent);
 
             return new MotoDB.Serwis.Faktury.FakturaSzczegolyOdpowiedz
             {
@@ -1012,8 +1012,8 @@ namespace SelroTro.ProfiBiznesWS
 
             var serwis = new SVSerwis();
 
-            var korektaNaglowek = serwis.ZwrocNaglowekKorekty(zadanie.KorektaId);
-            var korektaPozycje = serwis.ZwrocPozycjeKorekty(zadanie.KorektaId);
+            var korektaNaglowek = serwis.ZwrocNaglowekKorekty(zadanie.KorektaId, kontrahent);
+            var korektaPozycje = serwis.ZwrocPozycjeKorekty(zadanie.KorektaId, kontrahent);
 
             return new MotoDB.Serwis.Korekty.KorektaSzczegolyOdpowiedz
             {
@@ -1038,8 +1038,8 @@ namespace SelroTro.ProfiBiznesWS
             if (idKorekty == 0)
                 return new MotoDB.Serwis.Korekty.KorektaSzczegolyOdpowiedz { Sukces = false, Wiadomosc = "Nie znaleziono korekty" };
 
-            var korektaNaglowek = serwis.ZwrocNaglowekKorekty(idKorekty);
-            var korektaPozycje = serwis.ZwrocPozycjeKorekty(idKorekty);
+            var korektaNaglowek = serwis.ZwrocNaglowekKorekty(idKorekty, kontrahent);
+            var korektaPozycje = serwis.ZwrocPozycjeKorekty(idKorekty, kontrahent);
 
             return new MotoDB.Serwis.Korekty.KorektaSzczegolyOdpowiedz
             {
@@ -1081,8 +1081,8 @@ namespace SelroTro.ProfiBiznesWS
 
             var serwis = new SVSerwis();
 
-            var wz = serwis.DajWzSzczegolyNaglowek(zadanie.WzId);
-            var pozycje = serwis.DajWzSzczegolyPozycje(zadanie.WzId);
+            var wz = serwis.DajWzSzczegolyNaglowek(zadanie.WzId, kontrahent);
+            var pozycje = serwis.DajWzSzczegolyPozycje(zadanie.WzId, kontrahent);
 
             return new MotoDB.Serwis.Wz.DajWzSzczegolyOdpowiedz
             {
@@ -1347,6 +1347,9 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public ImportPaymentsResponse ImportPayments(Requests.AuthRequest authRequest, Payment[] payments)
         {
+            if (new Credentials.AuthorizationMethod().ContractorBasicAuth(authRequest.Fiks, authRequest.Motonet) == null)
+                return null;
+
             var importPayments = new SVWierzytelnosc();
 
             var response = importPayments.ImportPayments(payments);
@@ -1357,6 +1360,9 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public ImportLogResponse ImportLog(Requests.AuthRequest authRequest, Log log)
         {
+            if (new Credentials.AuthorizationMethod().ContractorBasicAuth(authRequest.Fiks, authRequest.Motonet) == null)
+                return null;
+
             var service = new OptiSyncService();
             var response = service.ImportLog(log);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Web.Services;
 using SelroTro.MotoDB;
 
@@ -24,7 +25,7 @@ namespace SelroTro.ProfiBiznesWS
                     throw new Exception("Nieprawidłowy numer autoryzacyjny: " + wersja);
                 }
                 wersja = wersjatab[0];
-                waluta = wersjatab[1];
+                waluta = Path.GetFileName(wersjatab[1]);
                 if (waluta == "aaa")
                     waluta = "PLN";
                 string sciezka;
@@ -66,7 +67,7 @@ namespace SelroTro.ProfiBiznesWS
                     throw new Exception("Nieprawidłowy numer autoryzacyjny: " + numer);
                 }
                 numer = numertab[0];
-                waluta = numertab[1];
+                waluta = Path.GetFileName(numertab[1]);
                 if (waluta == "aaa")
                     waluta = "PLN";
                 string sciezka;
@@ -98,7 +99,7 @@ namespace SelroTro.ProfiBiznesWS
                     throw new Exception("Nieprawidłowy numer autoryzacyjny: " + numer);
                 }
                 numer = numertab[0];
-                waluta = numertab[1];
+                waluta = Path.GetFileName(numertab[1]);
                 if (waluta == "aaa")
                     waluta = "PLN";
                 string sciezka;
@@ -116,7 +117,7 @@ namespace SelroTro.ProfiBiznesWS
             {
                 WebServiceLogger.ZapiszWLoguBlad("ZwrocRozmiarOferty", string.Empty, ex);
             }
-            return cache.ZwrocPlikCzesc(numer_paczki);
+            return cache?.ZwrocPlikCzesc(numer_paczki);
         }
 
         /// <summary>
@@ -252,7 +253,7 @@ namespace SelroTro.ProfiBiznesWS
                     throw new Exception("Nieprawidłowy numer autoryzacyjny: " + numer);
                 }
                 numer = numertab[0];
-                waluta = numertab[1];
+                waluta = Path.GetFileName(numertab[1]);
                 if (waluta == "aaa")
                     waluta = "PLN";
                 string sciezka;

@@ -62,15 +62,9 @@ namespace SelroTro.ProfiBiznesWS
 
                     SelroTro.ObiektyDanych.CLDostawcaOnLine dostawca =  SelroTro.ObiektyDanych.CLDostawcaOnLine.ZwrocDostawceMPF(idFiliaZrodlo);
 
-                    SelroTro.UslugiZewnetrzne.CLDostawcaKomisMP ws = 
-                        new SelroTro.UslugiZewnetrzne.CLDostawcaKomisMP(dostawca.WS1, dostawca.WS2, dostawca.KomisFiks, dostawca.KomisMotonet, dostawca.KomisPin);
-
-                    SelroTro.UslugiZewnetrzne.CLDostawcaFakturaMP wsFaktur = 
-                        new SelroTro.UslugiZewnetrzne.CLDostawcaFakturaMP(dostawca.WS1, dostawca.WS2, dostawca.KomisFiks, dostawca.KomisMotonet, dostawca.KomisPin);
-
-                    if (ws.ZwrocAktywnyAdresWS() == "aaa")
+                    if (dostawca == null)
                     {
-                        tekst = "Wystąpił błąd podczas zgłaszania sprzedaży komisowej - WS w MP nie odpowiada";
+                        tekst = "Wystąpił błąd podczas zgłaszania sprzedaży komisowej - brak dostawcy dla filii";
 
                         sw.AppendFormat("{0} {1}", DateTime.Now, tekst);
 
@@ -83,9 +77,15 @@ namespace SelroTro.ProfiBiznesWS
                         return log.ToArray();
                     }
 
-                    if (dostawca == null)
+                    SelroTro.UslugiZewnetrzne.CLDostawcaKomisMP ws = 
+                        new SelroTro.UslugiZewnetrzne.CLDostawcaKomisMP(dostawca.WS1, dostawca.WS2, dostawca.KomisFiks, dostawca.KomisMotonet, dostawca.KomisPin);
+
+                    SelroTro.UslugiZewnetrzne.CLDostawcaFakturaMP wsFaktur = 
+                        new SelroTro.UslugiZewnetrzne.CLDostawcaFakturaMP(dostawca.WS1, dostawca.WS2, dostawca.KomisFiks, dostawca.KomisMotonet, dostawca.KomisPin);
+
+                    if (ws.ZwrocAktywnyAdresWS() == "aaa")
                     {
-                        tekst = "Wystąpił błąd podczas zgłaszania sprzedaży komisowej - brak dostawcy dla filii";
+                        tekst = "Wystąpił błąd podczas zgłaszania sprzedaży komisowej - WS w MP nie odpowiada";
 
                         sw.AppendFormat("{0} {1}", DateTime.Now, tekst);
 
@@ -175,15 +175,9 @@ namespace SelroTro.ProfiBiznesWS
                     SelroTro.ObiektyDanych.CLDostawcaOnLine dostawca = 
                         SelroTro.ObiektyDanych.CLDostawcaOnLine.ZwrocDostawceMPF(filiaZrodloId);
 
-                    SelroTro.UslugiZewnetrzne.CLDostawcaKomisMP ws = 
-                        new SelroTro.UslugiZewnetrzne.CLDostawcaKomisMP(dostawca.WS1, dostawca.WS2, dostawca.KomisFiks, dostawca.KomisMotonet, dostawca.KomisPin);
-
-                    SelroTro.UslugiZewnetrzne.CLDostawcaFakturaMP wsFaktur = 
-                        new SelroTro.UslugiZewnetrzne.CLDostawcaFakturaMP(dostawca.WS1, dostawca.WS2, dostawca.KomisFiks, dostawca.KomisMotonet, dostawca.KomisPin);
-
-                    if (ws.ZwrocAktywnyAdresWS() == "aaa")
+                    if (dostawca == null)
                     {
-                        tekst = "Wystąpił błąd podczas pobierania faktur - WS w MP nie odpowiada";
+                        tekst = "Wystąpił błąd podczas pobierania faktur - brak dostawcy dla filii";
 
                         sw.AppendFormat("{0} {1}", DateTime.Now, tekst);
 
@@ -196,9 +190,15 @@ namespace SelroTro.ProfiBiznesWS
                         return log.ToArray();
                     }
 
-                    if (dostawca == null)
+                    SelroTro.UslugiZewnetrzne.CLDostawcaKomisMP ws = 
+                        new SelroTro.UslugiZewnetrzne.CLDostawcaKomisMP(dostawca.WS1, dostawca.WS2, dostawca.KomisFiks, dostawca.KomisMotonet, dostawca.KomisPin);
+
+                    SelroTro.UslugiZewnetrzne.CLDostawcaFakturaMP wsFaktur = 
+                        new SelroTro.UslugiZewnetrzne.CLDostawcaFakturaMP(dostawca.WS1, dostawca.WS2, dostawca.KomisFiks, dostawca.KomisMotonet, dostawca.KomisPin);
+
+                    if (ws.ZwrocAktywnyAdresWS() == "aaa")
                     {
-                        tekst = "Wystąpił błąd podczas pobierania faktur - brak dostawcy dla filii";
+                        tekst = "Wystąpił błąd podczas pobierania faktur - WS w MP nie odpowiada";
 
                         sw.AppendFormat("{0} {1}", DateTime.Now, tekst);
 
@@ -552,6 +552,7 @@ namespace SelroTro.ProfiBiznesWS
 
                 if (klucz != 5894783)
                 {
+                    sukces = false;
                     WpiszDoLogu(log, "Błędny klucz");
                     return log.ToArray();
                 }
@@ -564,6 +565,7 @@ namespace SelroTro.ProfiBiznesWS
 
                 if (u.CzyFiliaKomis(fiks, motonet, out prefixFiliaKomis, out filiaKomisIdTmp, out filiaZrodloIdTmp) == false)
                 {
+                    sukces = false;
                     WpiszDoLogu(log, "Brak wybranej filii komisowej");
                     return log.ToArray();
                 }
@@ -585,6 +587,7 @@ namespace SelroTro.ProfiBiznesWS
                     string wsAktywnyAdres = (new SelroTro.UslugiZewnetrzne.CLDostawcaKomisMP(dostawca.WS1, dostawca.WS2, dostawca.KomisFiks, dostawca.KomisMotonet, dostawca.KomisPin)).ZwrocAktywnyAdresWS();
                     if (wsAktywnyAdres == "aaa")
                     {
+                        sukces = false;
                         tekst = "Wystąpił błąd podczas usuwania pozycji z komisu - WS w MP nie odpowiada";
 
                         sw.AppendFormat("{0} {1}", DateTime.Now, tekst);
@@ -625,6 +628,8 @@ namespace SelroTro.ProfiBiznesWS
             }
             catch (Exception ex)
             {
+                sukces = false;
+
                 log.Add("Wystąpił wyjątek podczas usuwania pozycji komisu");
                 log.Add(ex.Message);
                 log.Add(ex.StackTrace);

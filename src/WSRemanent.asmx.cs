@@ -365,6 +365,8 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public ResultReportData ZwrocDaneRaportKonfiguracja(InputEOIYReportData data)
         {
+            if (!SprawdzAutoryzacje())
+                return null;
             var z= new EndOfInventoryYearDataGenerator(data).GetDataForReport();
             return z;
         }

@@ -826,7 +826,7 @@ namespace SelroTro.ProfiBiznesWS
         {
             listaLokalizacjaZwrot = null;
             if(!SprawdzAutoryzacje())
-                return 1;
+                return -1;
 
             SVSprzedaz sv = new SVSprzedaz();
             return
@@ -847,7 +847,7 @@ namespace SelroTro.ProfiBiznesWS
         public int UtworzNowaRezerwacjeWKoszyku(int filia_id, int kontr_id, char drukowanie_uwag, int uzyt_id, decimal kurs, int nr_waluty, int nr_magazynu, int id_tabeli_kursu, char docelowo, bool odbiorOsobisty, string trasa, int dostawaId, int trasaId)
         {
             if (!SprawdzAutoryzacje())
-                return 1;
+                return -1;
 
             var sv = new SVKoszyk();
             return sv.UtworzNowaRezerwacjeWKoszyku(filia_id, kontr_id, drukowanie_uwag, uzyt_id, kurs, nr_waluty,

@@ -196,17 +196,17 @@ namespace SelroTro.ProfiBiznesWS
             var _svMagazyn = new SVMagazyn();
             string kodSkan = kodKreskowy;
             string prefiksAmentum = null;
-            if (kodKreskowy.Contains("MP"))
+            if (kodKreskowy.StartsWith("MP"))
             {
                 prefiksAmentum = "MP";
             }
-            else if (kodKreskowy.Contains("PBR"))
+            else if (kodKreskowy.StartsWith("PBR"))
             {
                 prefiksAmentum = "PBR";
             }
             if (!string.IsNullOrEmpty(prefiksAmentum))
             {
-                kodSkan = kodSkan.Replace(prefiksAmentum, "");
+                kodSkan = kodSkan.Substring(prefiksAmentum.Length);
             }
             return _svMagazyn.ZwrocPrefiksIndeksDlaKodKreskowy(kodSkan, nrMagazynu);
         }
@@ -245,17 +245,17 @@ namespace SelroTro.ProfiBiznesWS
             var _svMagazyn = new SVMagazyn();
             string kodSkan = kodKreskowy;
             string prefiksAmentum = null;
-            if (kodKreskowy.Contains("MP"))
+            if (kodKreskowy.StartsWith("MP"))
             {
                 prefiksAmentum = "MP";
             }
-            else if (kodKreskowy.Contains("PBR"))
+            else if (kodKreskowy.StartsWith("PBR"))
             {
                 prefiksAmentum = "PBR";
             }
             if (!string.IsNullOrEmpty(prefiksAmentum))
             {
-                kodSkan = kodSkan.Replace(prefiksAmentum, "");
+                kodSkan = kodSkan.Substring(prefiksAmentum.Length);
             }
             return _svMagazyn.ZwrocDaneArtykuluDlaKodKreskowy(nrMAgazynu, lokalizacjaId, kodSkan);
         }

@@ -49,7 +49,7 @@ namespace SelroTro.ProfiBiznesWS
 
         [WebMethod]
         public void AktualizujNadplateKontrahenta(int KontrId, decimal nadplata, char typ)
-        { if (!SprawdzAutoryzacje()) return; SVWierzytelnosc svw = new SVWierzytelnosc(); svw.AktualizujNadplateKontrahenta(KontrId, nadplata, 'N'); }
+        { if (!SprawdzAutoryzacje()) return; SVWierzytelnosc svw = new SVWierzytelnosc(); svw.AktualizujNadplateKontrahenta(KontrId, nadplata, typ); }
 
         [WebMethod]
         public void ZapiszNadplateKontrahenta(int KontrId, decimal Wplacono)

@@ -21,6 +21,7 @@ namespace SelroTro.ProfiBiznesWS
         [WebMethod]
         public int ZwrocIloscZamowien(char status, int filiaId, bool iSpecjalne)
         {
+            if (!SprawdzAutoryzacje()) return -1;
             SVZamowienie svz = new SVZamowienie();
             return svz.ZwrocIloscZamowien(status, filiaId, iSpecjalne);
         }

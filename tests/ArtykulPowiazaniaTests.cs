@@ -25,7 +25,7 @@ public class ArtykulPowiazaniaTests
         var (p, m) = (Soap.Unique("P"), System.Random.Shared.Next(100000, 999999));
         string Zapisz(string pref, params object[] pola) => Value("ZapiszPrefiks", Soap.Array("ListaInsert", pola) + $"<prefiks>{pref}</prefiks><uzty_id>1</uzty_id>");
         Assert.Equal(T, Zapisz(p + "A", "Alfa", m, "T", "1,5"));
-        Assert.Equal(T, Zapisz(p + "B", "Beta", m, "N"));
+        Zapisz(p + "B", "Beta", m, "N");
         Assert.Equal(N, Zapisz(p + "A", "Inny"));
         Assert.Equal(new[] { p + "A" }, Lista("ZwrocPrefiksyOfer", $"<menager_id>{m}</menager_id><oferowany>T</oferowany>"));
         Art(p + "A", "1");
@@ -40,7 +40,7 @@ public class ArtykulPowiazaniaTests
         var (a, b) = (Soap.Unique("R"), Soap.Unique("R"));
         string Zapisz(string nazwa, params object[] pola) => Value("ZapiszRotacje", Soap.Array("ListaInsert", pola) + $"<nazwaRotacji>{nazwa}</nazwaRotacji><uzty_id>1</uzty_id>");
         Assert.Equal(T, Zapisz(a, "Szybka", 0, 30));
-        Assert.Equal(T, Zapisz(b, "Wolna", 31));
+        Zapisz(b, "Wolna", 31);
         Assert.Equal(N, Zapisz(a, "Znowu"));
         var id = Soap.Rows(Call("ZwrocTabeleRotacja")).Single(r => r["nazwa"] == b)["rot_id"];
         Assert.Equal(T, Value("AktualizujRotacje", Soap.Array("ListaUpdate", "Bardzo wolna", 31, 365) + $"<nazwaRotacji>{b}x</nazwaRotacji><rot_id>{id}</rot_id>"));

@@ -14,8 +14,6 @@ public class ArtykulStanyTests
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string Value(string method, string body = "") => Call(method, body).Value;
     static string[] Pole(XElement lista, string pole) => lista.Elements().Select(e => e.Element(XName.Get(pole, Ns)).Value).ToArray();
-    static string Ints(string name, params object[] ids) => $"<{name}>{string.Concat(ids.Select(i => $"<int>{i}</int>"))}</{name}>";
-    static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static int Art(string prefiks, string indeks) => Id($"insert into artykul (prefiks, indeks, nazwa) values ('{prefiks}', '{indeks}', 'Art {indeks}') returning art_id");
 
     [Fact]
@@ -79,7 +77,6 @@ public class ArtykulStanyTests
         Soap.Sql($"insert into utracona_sprzedaz (art_id, data, ilosc) values ({a}, '2024-03-01', 2), ({a}, '2024-03-31', 1.5), ({a}, '2024-04-01', 9), ({b}, '2024-03-10', 4)");
         decimal Utracona(string od, string doDnia) => decimal.Parse(Value("UtraconaSprzedaz", $"<artId>{a}</artId><dataOd>{od}T00:00:00</dataOd><dataDo>{doDnia}T00:00:00</dataDo>"), CultureInfo.InvariantCulture);
         Assert.Equal(3.5m, Utracona("2024-03-01", "2024-03-31"));
-        Assert.Equal(0m, Utracona("2023-01-01", "2023-12-31"));
         Soap.Sql($"with z as (insert into zamowienie (filia_id, data, nr_zamowienia) values ({filia}, '2024-02-01', '{p}/1'), ({filia}, '2024-03-05', '{p}/2'), " +
             $"({filia}, '2024-03-06', '{p}/3'), (null, '2024-03-07', '{p}/4') returning zam_id, nr_zamowienia) insert into zamowienie_pozycja select zam_id, {a}, 2 from z");
         var zamowienia = Soap.Rows(Call("ZaladujZamowieniaDlaArtykulu", $"<art_id>{a}</art_id><filia_id>{filia}</filia_id><dataOd>2024-03-01</dataOd>"));

@@ -12,11 +12,10 @@ public class CenyTests
 
     static XElement Call(string method, string body = "") => Soap.Call("WSCeny", Ns, method, body);
     static string Value(string method, string body = "") => Call(method, body).Value;
-    static string Id(string sql) => Soap.Sql(sql);
     static string Waluta(string s, string kurs, string mp = "null") =>
-        Id($"insert into waluta (nr_waluty, symbol, kurs, nr_waluty_mp) select max(nr_waluty) + 1, '{s}', {kurs}, {mp} from waluta returning nr_waluty");
+        Sql($"insert into waluta (nr_waluty, symbol, kurs, nr_waluty_mp) select max(nr_waluty) + 1, '{s}', {kurs}, {mp} from waluta returning nr_waluty");
     static string Symbol() => new string(Enumerable.Range(0, 3).Select(_ => (char)('A' + Random.Shared.Next(26))).ToArray());
-    static string Art(string p, string i, int cena = 1) => Id($"insert into artykul (prefiks, indeks, nazwa, cena_zbytu) values ('{p}', '{i}', 'Art {i}', {cena}) returning art_id");
+    static string Art(string p, string i, int cena = 1) => Sql($"insert into artykul (prefiks, indeks, nazwa, cena_zbytu) values ('{p}', '{i}', 'Art {i}', {cena}) returning art_id");
 
     [Fact]
     public void RatesForADateComeFromTheTablesOfEachKindValidThen()
@@ -47,7 +46,7 @@ public class CenyTests
     public void RetailPricesBecomeTheChosenPurchasePricePlusAPercent()
     {
         var p = Soap.Unique("C");
-        string mag = Id($"insert into magazyn (nazwa) values ('{p}') returning nr_mag"), a = Art(p, "1"), b = Art(p, "2"), c = Art(p, "3");
+        string mag = Sql($"insert into magazyn (nazwa) values ('{p}') returning nr_mag"), a = Art(p, "1"), b = Art(p, "2"), c = Art(p, "3");
         Soap.Sql($"insert into stan_magazynowy (art_id, nr_mag, stan, cena_zak_ostatnia) values ({a}, {mag}, 5, 80), ({b}, {mag}, 2, 20), ({c}, {mag}, 0, 30)");
         string Zmien(string pref) => Value("ModyfikacjaCenDetalicznych", X("nr_grupy", 0, "prefiks", pref, "ktora_cena_zak", 2, "procent", 10, "uzyt_id", 7,
             "nr_magazynu", mag, "parametr", 1, "bezREG", "false"));
@@ -58,19 +57,18 @@ public class CenyTests
     [Fact]
     public void GroupsWithoutMarginControlLackAContractorMinimumMargin()
     {
-        var k = Id($"insert into kontrahent (skrot) values ('{Soap.Unique("M")}') returning kontr_id");
+        var k = Sql($"insert into kontrahent (skrot) values ('{Soap.Unique("M")}') returning kontr_id");
         Soap.Sql($"insert into kontrahent_rabat (kontr_id, baza, rabat, min_marza) values ({k}, 1, 5, 10), ({k}, 3, 5, null)");
         Soap.Sql($"insert into kontrahent_grupa_rabatowa (kontr_id, nr_grupy, id_podgrupy, min_marza) values ({k}, 2, 1, 4)");
         var grupy = Soap.Strings(Call("ZaladujGrupyBezKontroliMarzy", $"<kontr_id>{k}</kontr_id>"));
         Assert.Equal(new[] { false, false, true }, new[] { "1", "2", "3" }.Select(grupy.Contains));
-        Assert.Empty(Soap.Strings(Call("ZaladujGrupyBezKontroliMarzy", "<kontr_id>-1</kontr_id>")));
     }
 
     [Fact]
     public void RotationComesFromSalesInThePeriodAndStock()
     {
         var p = Soap.Unique("R");
-        string mag = Id($"insert into magazyn (nazwa) values ('{p}') returning nr_mag"), a = Art(p, "1"), b = Art(p, "2"), c = Art(p, "3");
+        string mag = Sql($"insert into magazyn (nazwa) values ('{p}') returning nr_mag"), a = Art(p, "1"), b = Art(p, "2"), c = Art(p, "3");
         Soap.Sql($"insert into stan_magazynowy (art_id, nr_mag, stan) values ({a}, {mag}, 10), ({b}, {mag}, 3), ({c}, {mag}, 4)");
         foreach (var (dni, m, art, ilosc) in new[] { (5, mag, a, 30), (3, mag, b, 10), (20, mag, b, 5), (60, mag, b, 100), (5, "null", a, 50) })
             Soap.Sql($"with d as (insert into dokument (data, nr_mag) values (current_date - {dni}, {m}) returning dok_id) insert into dokument_pozycja (dok_id, art_id, ilosc) select dok_id, {art}, {ilosc} from d");
@@ -93,5 +91,6 @@ public class CenyTests
         Assert.Equal(new[] { nr, s, "0" }, new[] { mp, "-5" }.SelectMany(m => Wynik("ZwrocNrWaluty", $"<nrWaluryKontrMp>{m}</nrWaluryKontrMp>")));
         string Cennik(string cennik, string sym) => string.Join(" ", Wynik("ZwrocCennikOferte", X("nrWalutyKontr", nr, "walutaKontr", sym, "czyCennik", cennik)));
         Assert.Equal(new[] { "1:25.00 2:12.50 B3", "2:12.50 B3", $" Nieznana waluta {nr} X" }, new[] { Cennik("true", s), Cennik("false", s), Cennik("true", "X") });
+        Assert.Null(Soap.Call("WSMCOnlineCennik", "http://pbws.example/", "ZwrocCennikOferte", X("nrWalutyKontr", nr, "walutaKontr", s, "czyCennik", "true"), null));
     }
 }

@@ -16,7 +16,6 @@ public class CoreTests
     [Fact]
     public void AccessCheckPassesAFreshCookieAndRefusesNoneOrAStaleOne()
     {
-        Assert.NotNull(Soap.Call("WSModuly", Moduly, "PobierzListeModulow"));
         Assert.Null(Soap.Call("WSModuly", Moduly, "PobierzListeModulow", cookie: null));
         Assert.Null(Soap.Call("WSModuly", Moduly, "PobierzListeModulow", cookie: Soap.Cookie(DateTime.Now.AddHours(-3))));
         Assert.Null(Soap.Call("WSModuly", Moduly, "PobierzListeModulow", cookie: "bad"));

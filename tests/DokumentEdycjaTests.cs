@@ -11,6 +11,7 @@ public class DokumentEdycjaTests
 
     static XElement Call(string m, params object[] p) => Soap.Call(Service, Ns, m, X(p));
     static string V(string m, params object[] p) => Call(m, p)?.Value;
+    static string N(string m, params object[] p) => Soap.Call(Service, Ns, m, X(p), null)?.Value;
     static string C(char c) => ((int)c).ToString();
 
     static (string F, string K, string D, string P) Dok(string rodzaj)
@@ -52,6 +53,7 @@ public class DokumentEdycjaTests
         var numer = V("ZmienStanWydrukuDokDrukPdf", "dok_id", r[1], "mag_sp", "true", "wydruk_niewydruk", "true", "filia_id", d.F, "drukPdf", 'N');
         Assert.Equal($"{numer}|2|WZCN,WZN", Soap.Sql("select concat_ws('|', numer, wydrukow, (select string_agg(rodzaj || pdf, ',' order by druk_id) " +
             $"from kolejka_wydruku where filia_id = {d.F})) from dokument_magazynowy where dokmag_id = {r[1]} and numer like 'WZ/%'"));
+        Assert.Null(N("ZwrocDaneDlaEtykietyWz", "numerWz", numer));
     }
 
     [Fact]
@@ -74,10 +76,12 @@ public class DokumentEdycjaTests
         var pr = V("ZapiszPriorytet", "kolejnosc", 1, "nazwa", d.P, "opis", "");
         string Wz(string m, params object[] p) => V(m, new object[] { "dokmag_id", d.D, "uwagi", "U", "drukowanie_uwag", C('T'), "uzyt_id", 5,
             "zbiorcze_wydanie", C('N') }.Concat(p).ToArray());
-        string Stan() => Soap.Sql($"select concat_ws('|', uwagi, komisowa, specjalna, priorytet_id, trasa_odbior) from dokument_magazynowy where dokmag_id = {d.D}");
+        string Stan() => Soap.Sql($"select concat_ws('|', uwagi, komisowa, specjalna, priorytet_id, trasa_odbior, nullif(odbior_osobisty, 'N'), (select status from wydanie where dokmag_id = {d.D})) " +
+            $"from dokument_magazynowy where dokmag_id = {d.D}");
         Assert.Equal("true", Wz("EdytujDokumentWZ", "czy_wz_komisowa", "T", "priorytetId", pr));
         Assert.Equal($"U|T|N|{pr}", Stan());
         Assert.Equal("true", Wz("EdytujDokumentMagazynowyWKoszyku", "specjalna", "true", "trasaOdbior", "R1"));
+        N("UstawStatusMagazynowyWz", "dokmagId", d.D, "status", 2); N("UstawNajblizszaDostawe", "kontrahentId", d.K, "dokumentMagazynowyId", d.D, "odbiorOsobisty", "true");
         Assert.Equal("U|T|T|R1", Stan());
         Soap.Sql($"update dokument_magazynowy set status = 'A' where dokmag_id = {d.D}");
         Assert.Equal("false", Wz("EdytujDokumentWZ"));
@@ -93,6 +97,8 @@ public class DokumentEdycjaTests
         Assert.Equal("-1|false|true", Zapisz(3, "A") + "|" + Zmien("A") + "|" + Zmien("C"));
         Assert.Equal(new[] { d.P + "A", d.P + "C" }, Call("ZwrocPriorytetyWz").Elements().Select(e => e.Element(XName.Get("Nazwa", Ns)).Value).Where(n => n.StartsWith(d.P)));
         Call("AktualizujPrioryrtetIdWz", "dokmagId", d.D, "priorytetId", a);
+        object[] q = { "dokmagId", d.D, "priorytetId", b, "kolejnosc", 3, "nazwa", d.P + "N", "opis", "" };
+        Assert.Equal("|-1|false|false", string.Join("|", new[] { "AktualizujPrioryrtetIdWz", "ZapiszPriorytet", "AktualizujPriorytetWz", "UsunPriorytetWz" }.Select(m => N(m, q))));
         string Uzywany(string id) => V("SprawdzCzyPriorytetUzywany", "priorytetId", id);
         Assert.Equal("true|false", Uzywany(a) + "|" + Uzywany(b));
         Assert.Equal("false|true", V("UsunPriorytetWz", "priorytetId", a) + "|" + V("UsunPriorytetWz", "priorytetId", b));

@@ -11,7 +11,6 @@ public class DokumentOtwarcieTests
 
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string V(string method, string body = "") => Call(method, body)?.Value;
-    static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static string Dok(int id, string rodzaj = null) => $"<dok_id>{id}</dok_id>" + (rodzaj == null ? "" : $"<rodzaj>{rodzaj}</rodzaj>");
 
     static (int sp, int mag, string nr) Dane(string typ = "FA", string mag = "")

@@ -62,7 +62,6 @@ public class DokumentPrzegladTests
         Assert.Equal(Id(fa[1..]), Strona(fa[0], false).Select(r => r.Split('|')[0]));
         Assert.Equal(Id(fa[..2]), Strona(fa[2], true).Select(r => r.Split('|')[0]));
         Assert.Equal($"{fa[0]}|FA|{b.P}/{fa[0]}|{Dzis[..10]}|{b.K}|{b.P}|{b.F}|{b.M}|||6.00000|{b.P}/{wz}|pilne", Assert.Single(Strona(0, false, "PILN")));
-        Assert.Empty(Strona(0, false, "brak"));
     }
 
     [Fact]

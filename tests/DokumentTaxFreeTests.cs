@@ -12,7 +12,6 @@ public class DokumentTaxFreeTests
     static XElement R(string method, string body = "") => Soap.Respond(Service, Ns, method, body);
     static string V(string method, string body = "") => Soap.Call(Service, Ns, method, body).Value;
     static string[] L(string method, string body = "") => Soap.Strings(Soap.Call(Service, Ns, method, body));
-    static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static int Dok(string typ, string nr, string data = "now()") => Id($"insert into dokument (typ, nr_dokumentu, data) values ('{typ}', '{nr}', {data}) returning dok_id");
 
     [Fact]

@@ -9,7 +9,6 @@ public class DokumentWzTests
     const string Service = "WSDokument", Ns = "http://selrotro.example/";
 
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
-    static string Ints(string name, params object[] i) => $"<{name}>{string.Concat(i.Select(x => $"<int>{x}</int>"))}</{name}>";
     static string[] Pole(XElement tabela, string pole) => Soap.Rows(tabela).Select(r => r[pole]).ToArray();
     static string Kontr(string nip = "") => Soap.Sql($"insert into kontrahent (skrot, nip) values ('{Soap.Unique("DW")}', '{nip}') returning kontr_id");
     static string Art() => Soap.Sql($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("DW")}', 'X') returning art_id");
@@ -24,9 +23,13 @@ public class DokumentWzTests
         string k = Kontr(), wz = Dok("WZ", k), a = Poz(wz, Art(), 5), b = Poz(wz, Art(), 2), pz = Poz(Dok("PZ", k), Art(), 1);
         foreach (var (poz, q) in new[] { (a, "2"), (a, "1.5"), (b, "1"), (pz, "1") })
             Call("DoliczArtykulNaLiscieZeskanowanychPozycjiWz", X("pozId", poz, "ilosc", q, "uzytId", 4));
+        foreach (var m in new[] { "DoliczArtykulNaLiscieZeskanowanychPozycjiWz", "OznaczWzJakoZeskanowany" })
+            Soap.Call(Service, Ns, m, X("pozId", a, "ilosc", 9, "uzytId", 4, "dokmagId", wz), null);
         Assert.Equal(new[] { $"{a}3.500", $"{b}1.000", $"{pz}0" }, Call("ZwrocIloscZeskanowanychDlaPozycjiWz", Ints("pozycjeWz", a, b, pz)).Elements().Select(e => e.Value));
+        string Skan() => Call("SprawdzCzySkanowany", X("dokmagId", wz)).Value;
+        Assert.Equal("false", Skan());
         Call("OznaczWzJakoZeskanowany", X("dokmagId", wz, "uzytId", 7));
-        Assert.Equal("true", Call("SprawdzCzySkanowany", X("dokmagId", wz)).Value);
+        Assert.Equal("true", Skan());
     }
 
     [Fact]

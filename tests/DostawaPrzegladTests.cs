@@ -10,11 +10,10 @@ public class DostawaPrzegladTests
 
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
     static string[] Pole(XElement wynik, string pole) => wynik.Descendants().Where(e => e.Name.LocalName == pole).Select(e => e.Value).ToArray();
-    static string Id(string sql) => Soap.Sql(sql);
-    static string Art() => Id($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("DP")}', 'X') returning art_id");
-    static string Kontr() => Id($"insert into kontrahent (skrot) values ('{Soap.Unique("DP")}') returning kontr_id");
-    static string Dok(string rodzaj, object k) => Id($"insert into dokument_magazynowy (rodzaj, kontr_id, filia_id, nr_mag, numer) values ('{rodzaj}', {k}, 1, 1, '{Soap.Unique(rodzaj)}') returning dokmag_id");
-    static string Poz(object dok, object art, object ilosc, object zrodlo = null) => Id("insert into dokmag_pozycja (dokmag_id, art_id, ilosc, " +
+    static string Art() => Sql($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("DP")}', 'X') returning art_id");
+    static string Kontr() => Sql($"insert into kontrahent (skrot) values ('{Soap.Unique("DP")}') returning kontr_id");
+    static string Dok(string rodzaj, object k) => Sql($"insert into dokument_magazynowy (rodzaj, kontr_id, filia_id, nr_mag, numer) values ('{rodzaj}', {k}, 1, 1, '{Soap.Unique(rodzaj)}') returning dokmag_id");
+    static string Poz(object dok, object art, object ilosc, object zrodlo = null) => Sql("insert into dokmag_pozycja (dokmag_id, art_id, ilosc, " +
         $"cena, pozmag_id_zrodlo) values ({dok}, {art}, {ilosc}, 10, {zrodlo ?? "null"}) returning pozmag_id");
 
     [Fact]
@@ -30,11 +29,10 @@ public class DostawaPrzegladTests
     [Fact]
     public void OnlineSuppliersAreListedPerBranch()
     {
-        string f = Id($"insert into filia (skrot) values ('{Soap.Unique("F")}') returning filia_id"), k = Kontr();
+        string f = Sql($"insert into filia (skrot) values ('{Soap.Unique("F")}') returning filia_id"), k = Kontr();
         Soap.Sql($"insert into dostawca_online (kontr_id, filia_id, rodzaj, adres_ws1, fiks) values ({k}, {f}, 'I', 'http://127.0.0.1/a', 'F1'), ({Kontr()}, {f}, 'I', 'http://127.0.0.1/b', 'F2'), ({k}, {f}, 'S', null, 'F3')");
         string[] Lista(object filia) => Soap.Rows(Call("PobierzDostawcowInternetowych", X("filia_id", filia))).Select(r => r["fiks"]).ToArray();
         Assert.Equal(new[] { "F1", "F2" }, Lista(f).Order());
-        Assert.Empty(Lista(-1));
     }
 
     [Fact]

@@ -10,15 +10,13 @@ public class DostawaSkanowanieTests
     const string Service = "WSDostawa", Ns = "http://service.example/";
 
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
-    static string Ints(string name, params object[] ids) => $"<{name}>{string.Concat(ids.Select(i => $"<int>{i}</int>"))}</{name}>";
     static string[] Pole(XElement tabela, string pole) => Soap.Rows(tabela).Select(r => r[pole]).ToArray();
-    static string Id(string sql) => Soap.Sql(sql);
-    static string Kontr() => Id($"insert into kontrahent (skrot) values ('{Soap.Unique("DS")}') returning kontr_id");
-    static string Art(string indeks) => Id($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("DS")}', '{indeks}') returning art_id");
-    static string Pzd(object k) => Id($"insert into dokument_magazynowy (rodzaj, kontr_id, filia_id, numer) values ('PZD', {k}, {k}, '{Soap.Unique("PZD")}') returning dokmag_id");
-    static string Poz(object dok, object art, int ilosc) => Id($"insert into dokmag_pozycja (dokmag_id, art_id, ilosc) values ({dok}, {art}, {ilosc}) returning pozmag_id");
+    static string Kontr() => Sql($"insert into kontrahent (skrot) values ('{Soap.Unique("DS")}') returning kontr_id");
+    static string Art(string indeks) => Sql($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("DS")}', '{indeks}') returning art_id");
+    static string Pzd(object k) => Sql($"insert into dokument_magazynowy (rodzaj, kontr_id, filia_id, numer) values ('PZD', {k}, {k}, '{Soap.Unique("PZD")}') returning dokmag_id");
+    static string Poz(object dok, object art, int ilosc) => Sql($"insert into dokmag_pozycja (dokmag_id, art_id, ilosc) values ({dok}, {art}, {ilosc}) returning pozmag_id");
     static string[] Skanuj(object art, string kod, int ilosc, object dost, bool potwierdz = false) => Soap.Strings(Call("SkanujPozycjeDostawy",
-        X("prefiks", art == null ? "" : Id($"select prefiks from artykul where art_id = {art}"), "indeks", "I", "kodKreskowy", kod, "iloscSkanowana", ilosc,
+        X("prefiks", art == null ? "" : Sql($"select prefiks from artykul where art_id = {art}"), "indeks", "I", "kodKreskowy", kod, "iloscSkanowana", ilosc,
         "dostawaId", dost, "magUzytId", 0, "sposob_podsumowania", 0, "komis", "false", "potwierdzDostawe", potwierdz.ToString().ToLower())));
 
     [Fact]
@@ -43,7 +41,7 @@ public class DostawaSkanowanieTests
         Call("UstawStatusSkanowanieZbiorczeDostaw", X("dokstId", d2));
         Assert.DoesNotContain(int.Parse(d1), Kolejka());
         Assert.DoesNotContain(int.Parse(d2), Kolejka());
-        Assert.Equal("N T", Id($"select string_agg(skanowany, ' ' order by dokmag_id) from dokument_magazynowy where dokmag_id in ({d1}, {d2})"));
+        Assert.Equal("N T", Sql($"select string_agg(skanowany, ' ' order by dokmag_id) from dokument_magazynowy where dokmag_id in ({d1}, {d2})"));
     }
 
     [Fact]
@@ -55,7 +53,7 @@ public class DostawaSkanowanieTests
         Call("ConfirmDeliverySaveExternalEndpoint", X("json", $"[\"{url}\"]", "contractorID", k, "branchId", k));
         Assert.Equal(($"[\"{url}\"]", "[]"), (Adresy(k), Adresy(0)));
         Skanuj(a, "", 3, d, true);
-        var numer = Id($"select numer from dokument_magazynowy where dokmag_id = {d}");
+        var numer = Sql($"select numer from dokument_magazynowy where dokmag_id = {d}");
         var potwierdzenie = File.ReadAllLines("/tmp/pbws-test-confirm.log").Single(l => l.Contains(numer));
         Assert.Contains("\"ilosc\" : 3.000, \"zeskanowano\" : 3.000", potwierdzenie);
     }

@@ -11,7 +11,6 @@ public class ImportEksportTests
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string[] Lista(string method, string body = "") => Soap.Strings(Call(method, body));
     static string Arr(string name, params string[] items) => Soap.Array(name, items);
-    static string Sql(string sql) => Soap.Sql(sql);
     static string Odwr(bool o) => $"<slownikOdwrocony>{o.ToString().ToLower()}</slownikOdwrocony>";
 
     static string Prefiks()
@@ -97,6 +96,7 @@ public class ImportEksportTests
         var id = Sql($"insert into kontrahent (skrot, nazwa, kod, miejscowosc, telefon) values ('{a}', 'Firma', '00-001', 'Warszawa', '123'), ('{b}', 'Druga', null, null, null) returning kontr_id");
         Assert.Equal(2, Lista("ZwrocDaneKontrahentaWgSkrotu", Arr("skroty", a, b, "brak")).Length);
         Assert.Equal("Firma|||00-001|Warszawa|PL|123|", Call("ZwrocDaneTeleadresowe", $"<kontrId>{id}</kontrId>").Value);
+        Assert.Null(Soap.Call(Service, Ns, "ZwrocDaneTeleadresowe", $"<kontrId>{id}</kontrId>", null) ?? Soap.Call(Service, Ns, "ZwrocDaneKontrahentaWgSkrotu", Arr("skroty", a), null));
     }
 
     [Fact]

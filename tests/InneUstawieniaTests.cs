@@ -1,11 +1,10 @@
-using System.Linq;
 using System.Xml.Linq;
 using Xunit;
 namespace ProfiBiznesWS.Tests;
 public class InneUstawieniaTests
 {
     const string S = "WSInne", Ns = "http://erp-vendor.example/";
-    static XElement C(string m, params object[] p) => Soap.Call(S, Ns, m, string.Concat(p.Chunk(2).Select(x => $"<{x[0]}>{x[1]}</{x[0]}>")));
+    static XElement C(string m, params object[] p) => Soap.Call(S, Ns, m, X(p));
     static string V(string m, params object[] p) => C(m, p).Value;
     static string W(string m, params object[] p) => V(m, p) + V(m, p);
     static string Q(string s) => Soap.Sql(s);
@@ -65,6 +64,7 @@ public class InneUstawieniaTests
         string p = U("P"), a = Q($"insert into artykul (prefiks, indeks, cena_zbytu, rot_id) values ('{p}', 'a', 100, 7), ('{p}', 'b', 50, 7) returning art_id");
         C("SavePriceModifier", "newValue", 10);
         Assert.Equal("10truetrue", V("GetPriceModifier") + V("GenerateNewPricesBasedOnDefaultOptions", "prefiks", p) + V("SynchronizationNewArticle", "art_ids", $"<int>{a}</int><int>{int.Parse(a) + 1}</int>"));
+        Assert.Equal("falsefalse", Soap.Call(S, Ns, "GenerateNewPricesBasedOnDefaultOptions", X("prefiks", p), null).Value + Soap.Call(S, Ns, "SynchronizationNewArticle", X("art_ids", $"<int>{a}</int>"), null).Value);
         Assert.Equal("110.007|55.007", Q($"select string_agg(concat(cena_zbytu, id_rotacji), '|' order by indeks) from artykul where prefiks = '{p}'"));
     }
 }

@@ -68,6 +68,8 @@ public class InneWydrukiTests
             $"insert into dokument_pozycja (dok_id, art_id, ilosc, cena) select dok_id, {a}, 2, 5 from d returning dok_id");
         string d1 = Dok("FA"), d2 = Dok("PG");
         object[] p = { "docId", d1, "type", "FA", "showInRealTime", "true" };
+        Soap.Call(Service, N, "CreateHTMLDocumentAndSaveToDB", X("docId", d1, "type", "FA"), null);
+        Assert.Equal("", Soap.Sql($"select html from dokument where dok_id = {d1}"));
         Assert.Contains($"FA {n}</h1>", C("CreateDocumentHtml", p).Value);
         C("CreateHTMLDocumentAndSaveToDB", "docId", d2, "type", "PG");
         Assert.Contains("<td>A&amp;B</td>", C("GetHtml", "documentId", d2).Value);

@@ -10,7 +10,6 @@ public class KasaPrzegladTests
     const string Service = "WSKasa", Ns = "http://ws.example/";
 
     static XElement Kasa(string method, string body) => Soap.Call(Service, Ns, method, body);
-    static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static string Col(XElement t, string c) => string.Join(",", Soap.Rows(t).Select(r => r[c]));
 
     static (int f, int rap, int[] rw) Kasy()

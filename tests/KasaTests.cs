@@ -50,6 +50,7 @@ public class KasaTests
         Assert.Equal(("true", "true", "false"), (Dodaj(a), Dodaj(b), Dodaj(a)));
         string[] Kasy() => Kol("ZwrocDostepneKasyWewFilii", $"<filia_id>{f}</filia_id>", "nazwa");
         Assert.Equal(new[] { a, b }, Kasy());
+        Assert.Null(Soap.Call(Service, Ns, "ZwrocDostepneKasyWewFilii", $"<filia_id>{f}</filia_id>", null));
         var id = Kol("ZwrocKaseDlaPC", $"<pc_id>{pc}</pc_id>", "kasawew_id").First();
         Assert.Equal("true", Value("EdytujKaseWewnetrzna", $"<kasa_id>{id}</kasa_id><nazwa>C{a}</nazwa><PC_ID>X{pc}</PC_ID>"));
         Assert.Contains("C" + a, Kasy());

@@ -11,8 +11,6 @@ public class MagazynLokalizacjeTests
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string Value(string method, string body = "") => Call(method, body).Value;
     static string[] Pole(XElement lista, string pole) => lista.Elements().Select(e => e.Element(XName.Get(pole, Ns)).Value).ToArray();
-    static string Ints(string name, params object[] ids) => $"<{name}>{string.Concat(ids.Select(i => $"<int>{i}</int>"))}</{name}>";
-    static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static int Art(string p, string indeks) => Id($"insert into artykul (prefiks, indeks) values ('{p}', '{indeks}') returning art_id");
 
     [Fact]

@@ -12,7 +12,6 @@ public class MagazynZwrotyTests
 
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string V(string method, string body) => Call(method, body).Value;
-    static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static string A<T>(string name, string typ, params T[] v) => $"<{name}>{string.Concat(v.Select(i => $"<{typ}>{i}</{typ}>"))}</{name}>";
 
     static (int f, int k, int art, int dok) Dane()

@@ -12,7 +12,6 @@ public class MotoKlientDokumentyTests
 
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string[] All(XElement e, string name) => e.Descendants(XName.Get(name, Ns)).Select(x => x.Value).ToArray();
-    static string Sql(string sql) => Soap.Sql(sql);
     static string Id(string d) => d.Split('|')[0];
 
     static D Dane(string pobieranie = "T")
@@ -52,6 +51,8 @@ public class MotoKlientDokumentyTests
         var poz = Soap.Strings(Call("ZwrocPozycjeFaktury", K + $"<numer_ksiegowy>{d.fa[0]}</numer_ksiegowy>"));
         Assert.Equal(2, poz.Length);
         Assert.Matches(@"^MK\.\w+\|Art\|2,000\|100,00\|23$", poz[0]);
+        var o = Dane();
+        Assert.Empty(Soap.Strings(Call("ZwrocPozycjeFaktury", $"<fiks>{o.fiks}</fiks><nr_kontrahenta_motonet>{o.mot}</nr_kontrahenta_motonet><numer_ksiegowy>{d.fa[0]}</numer_ksiegowy>")));
     }
 
     [Fact]
@@ -74,6 +75,7 @@ public class MotoKlientDokumentyTests
         Assert.Equal("3", All(r, "IloscFaktur").Single());
         Assert.Equal(d.fa.OrderByDescending(n => n, StringComparer.Ordinal), All(r, "Numer").Where(n => n.StartsWith("FA/")));
         var f = Call("DajFaktura", Z(d, $"<FakturaId>{d.fa1}</FakturaId>"));
+        Assert.Empty(All(Call("DajFaktura", Z(Dane(), $"<FakturaId>{d.fa1}</FakturaId>")), "Ilosc"));
         Assert.Equal(("400.00", "492.00", 2), (All(f, "Netto")[0], All(f, "Brutto").Single(), f.Descendants(XName.Get("SerwisPozycja", Ns)).Count()));
         var x = Call("WyszukajFaktura", Z(d, $"<NumerFaktury>{d.fk}</NumerFaktury>"));
         Assert.Equal(("false", "Nie znaleziono FA"), (All(x, "Sukces").Single(), All(x, "Wiadomosc").Single()));
@@ -87,6 +89,7 @@ public class MotoKlientDokumentyTests
         Assert.Equal(("1", d.fk, d.fa[0], "-100.00"), (All(r, "IloscKorekt").Single(), All(r, "Numer").Single(), All(r, "Powiazany").Single(), All(r, "Netto").Single()));
         var k = Call("WyszukajKorekta", Z(d, $"<NumerKorekty>{d.fk}</NumerKorekty>"));
         Assert.Equal(("-1.000", "-100.00"), (All(k, "Ilosc").Single(), All(k, "Netto")[1]));
+        Assert.Empty(All(Call("DajKorekta", Z(Dane(), $"<KorektaId>{All(k, "Id").Single()}</KorektaId>")), "Ilosc"));
         Assert.Equal("false", All(Call("DajKorekty", Zadanie(d).Replace(d.mot, "000000")), "Sukces").Single());
     }
 
@@ -98,6 +101,7 @@ public class MotoKlientDokumentyTests
         Assert.Equal(("2", 1, "300.00"), (All(r, "IloscWz").Single(), All(r, "Numer").Length, All(r, "Netto").Single()));
         var w = Call("DajWzSzczegoly", Z(d, $"<WzId>{d.wz1}</WzId>"));
         Assert.Single(w.Descendants(XName.Get("SerwisPozycja", Ns)));
+        Assert.Empty(All(Call("DajWzSzczegoly", Z(Dane(), $"<WzId>{d.wz1}</WzId>")), "Ilosc"));
     }
 
     [Fact]
@@ -106,7 +110,7 @@ public class MotoKlientDokumentyTests
         var d = Dane();
         string K = $"<fiks>{d.fiks}</fiks><motonet>{d.mot}</motonet>";
         var fa = Call("PobierzFaktury", K);
-        Assert.Equal((string.Join(",", d.fa), true, true), (string.Join(",", All(fa, "Numer")), All(fa, "Netto").Contains("360.00"), All(fa, "Brutto").Contains("442.80")));
+        Assert.Equal((string.Join(",", d.fa), true, true), (string.Join(",", All(fa, "Numer")), All(fa, "Netto").Contains("360.00") && All(fa, "Netto").Contains("180.00"), All(fa, "Brutto").Contains("442.80")));
         Assert.Equal(new[] { d.fk }, All(Call("PobierzKorekty", K), "Numer"));
         string Wz(bool a) => string.Join(",", All(Call("PobierzWydanieMagazynowe", K + $"<aktualizujStatusPobrania>{a.ToString().ToLower()}</aktualizujStatusPobrania>"), "ID"));
         Assert.Equal(2, Wz(true).Split(',').Length);

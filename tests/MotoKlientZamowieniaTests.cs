@@ -10,17 +10,16 @@ public class MotoKlientZamowieniaTests
     const string Service = "WSMotoKlient", Ns = "http://selrotro.example/";
     static XElement C(string m, string b) => Soap.Call(Service, Ns, m, b);
     static string[] S(string m, string b) => Soap.Strings(C(m, b));
-    static string Id(string sql) => Soap.Sql(sql);
 
     static (string p, string k, string fk, string mk, string m1, string m2, string f) Dane(int waluta = 1)
     {
         string p = Soap.Unique("K"), m1 = p + "1", m2 = p + "2";
-        string f = Id($"insert into filia (skrot) values ('{p}') returning filia_id"), f2 = Id($"insert into filia (skrot) values ('{p}2') returning filia_id");
-        string g = Id($"insert into magazyn (filia_id, glowny) values ({f}, 'T') returning nr_mag"), g2 = Id($"insert into magazyn (filia_id, glowny) values ({f2}, 'T') returning nr_mag");
-        string a1 = Id($"insert into artykul (prefiks, indeks, nazwa, cena_zbytu, nr_motonet) values ('{p}', '1', 'N1', 10, '{m1}') returning art_id");
-        string a2 = Id($"insert into artykul (prefiks, indeks, nazwa, cena_zbytu, nr_motonet) values ('{p}', '2', 'N2', 20, '{m2}') returning art_id");
-        string k = Id($"insert into kontrahent (skrot, fiks, nr_motonet, filia_id, nr_waluty) values ('{p}', '{p}', '{p}', {f}, {waluta}) returning kontr_id");
-        string s = Id($"insert into kontrahent (skrot, fiks, nr_motonet, filia_id) values ('{p}2', '{p}2', '{p}2', {f2}) returning kontr_id");
+        string f = Sql($"insert into filia (skrot) values ('{p}') returning filia_id"), f2 = Sql($"insert into filia (skrot) values ('{p}2') returning filia_id");
+        string g = Sql($"insert into magazyn (filia_id, glowny) values ({f}, 'T') returning nr_mag"), g2 = Sql($"insert into magazyn (filia_id, glowny) values ({f2}, 'T') returning nr_mag");
+        string a1 = Sql($"insert into artykul (prefiks, indeks, nazwa, cena_zbytu, nr_motonet) values ('{p}', '1', 'N1', 10, '{m1}') returning art_id");
+        string a2 = Sql($"insert into artykul (prefiks, indeks, nazwa, cena_zbytu, nr_motonet) values ('{p}', '2', 'N2', 20, '{m2}') returning art_id");
+        string k = Sql($"insert into kontrahent (skrot, fiks, nr_motonet, filia_id, nr_waluty) values ('{p}', '{p}', '{p}', {f}, {waluta}) returning kontr_id");
+        string s = Sql($"insert into kontrahent (skrot, fiks, nr_motonet, filia_id) values ('{p}2', '{p}2', '{p}2', {f2}) returning kontr_id");
         string url = $"{Soap.Url}/{Service}.asmx";
         Soap.Sql($"insert into stan_magazynowy values ({a1}, {g}, 5), ({a2}, {g}, 1), ({a2}, {g2}, 3); insert into artykul_dostawca values ({a2}, {s}, 'X');" +
             $"insert into dostawca_online (kontr_id, filia_id, rodzaj, adres_ws1, adres_ws2, fiks, motonet) values ({s}, {f}, 'M', 'http://127.0.0.1:1/x', '{url}', '{p}2', '{p}2')," +

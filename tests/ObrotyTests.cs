@@ -29,7 +29,6 @@ public class ObrotyTests
     static readonly string RokC = Rok.Replace("dataKon", "dataKonc"), Wyb = Rok.Replace("dataPocz", "WybranaDataPocz").Replace("dataKon", "WybranaDataKon");
     static string Jeden(string method, string body = "") => Soap.Call("WSObroty", Ns, method, body).Value;
     static string[] Call(string method, string body) => Soap.Strings(Soap.Call("WSObroty", Ns, method, body));
-    static string Ints(string n, params string[] v) => $"<{n}>{string.Concat(v.Select(i => $"<int>{i}</int>"))}</{n}>";
     static string Ch(string n, char c) => $"<{n}>{(int)c}</{n}>";
 
     [Fact]

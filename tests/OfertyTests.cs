@@ -13,7 +13,6 @@ public class OfertyTests
     static XElement M(string m, string b = "") => Soap.Respond("WSMotoOferta", Ns, m, b);
     static string[] S(XElement r, int i = 0) => Soap.Strings(r.Elements().ElementAt(i));
     static string V(XElement r, int i = 0) => r.Elements().ElementAtOrDefault(i)?.Value;
-    static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static int Art(string p, int i, int c, string o) => Id($"insert into artykul (prefiks, indeks, nazwa, cena_zbytu, oferowany) values ('{p}', '{i}', 'N{i}', {c}, '{o}') returning art_id");
     static readonly string Dir = $"/tmp/pbws-{new Uri(Soap.Url).Port}/praca/c:/MotoBiznesWS/";
 

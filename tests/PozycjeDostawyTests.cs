@@ -10,19 +10,18 @@ public class PozycjeDostawyTests
 
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
     static string[] Pole(XElement tabela, string pole) => Soap.Rows(tabela).Select(r => r[pole]).ToArray();
-    static string Id(string sql) => Soap.Sql(sql);
-    static string Art() => Id($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("PD")}', 'X') returning art_id");
-    static string Dok(string rodzaj, object k, string status = "N") => Id("insert into dokument_magazynowy (rodzaj, kontr_id, filia_id, status, numer) " +
+    static string Art() => Sql($"insert into artykul (prefiks, indeks) values ('{Soap.Unique("PD")}', 'X') returning art_id");
+    static string Dok(string rodzaj, object k, string status = "N") => Sql("insert into dokument_magazynowy (rodzaj, kontr_id, filia_id, status, numer) " +
         $"values ('{rodzaj}', {k}, {k}, '{status}', '{Soap.Unique(rodzaj)}') returning dokmag_id");
-    static string Poz(object dok, object art, object ilosc, object zrodlo = null) => Id("insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena, " +
+    static string Poz(object dok, object art, object ilosc, object zrodlo = null) => Sql("insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena, " +
         $"pozmag_id_zrodlo) values ({dok}, {art}, {ilosc}, 10, {zrodlo ?? "null"}) returning pozmag_id");
-    static string Kontr() => Id($"insert into kontrahent (skrot) values ('{Soap.Unique("PD")}') returning kontr_id");
+    static string Kontr() => Sql($"insert into kontrahent (skrot) values ('{Soap.Unique("PD")}') returning kontr_id");
 
     [Fact]
     public void PendingPositionsAreListedAndOnlyUnreceivedOnesRemoved()
     {
         string k = Kontr(), a = Art(), pa = Poz(Dok("PZ", k), a, 3);
-        string Oczek(string poz = "null") => Id($"insert into pozycja_oczekujaca (kontr_id, filia_id, indeks, art_id, ilosc, pozmag_id) values ({k}, {k}, 'X', {a}, 2, {poz}) returning poz_id");
+        string Oczek(string poz = "null") => Sql($"insert into pozycja_oczekujaca (kontr_id, filia_id, indeks, art_id, ilosc, pozmag_id) values ({k}, {k}, 'X', {a}, 2, {poz}) returning poz_id");
         string o1 = Oczek(), o2 = Oczek(), o3 = Oczek(pa);
         string[] Lista() => Pole(Call("ZaladujPozycjeOczekujace", X("kontr_id", k, "filia_id", k)), "poz_id");
         Assert.Equal(new[] { o1, o2 }, Lista());
@@ -43,13 +42,13 @@ public class PozycjeDostawyTests
     [Fact]
     public void MmPositionsAreAddedAndEditedWithinStock()
     {
-        string a = Art(), b = Art(), mag = Id("insert into magazyn (nazwa) values ('MM') returning nr_mag"), mm = Id("insert into dokument (typ, w_przygotowaniu) values ('MM', 'T') returning dok_id");
+        string a = Art(), b = Art(), mag = Sql("insert into magazyn (nazwa) values ('MM') returning nr_mag"), mm = Sql("insert into dokument (typ, w_przygotowaniu) values ('MM', 'T') returning dok_id");
         Soap.Sql($"insert into stan_magazynowy (art_id, nr_mag, stan) values ({a}, {mag}, 5), ({b}, {mag}, 2)");
         string Stworz(object art, int ilosc) => Call("StworzPozycjeMM", X("doksp_id", mm, "art_id", art, "nr_magazynu", mag, "ilosc", ilosc, "cena", 10, "nr_stawki_vat", 1, "uzyt_id", 7, "sposob_podsumowania", 0)).Value;
         string pa = Stworz(a, 3);
         Stworz(b, 2);
         Assert.Equal("", Stworz(a, 3));
         Soap.Respond(Service, Ns, "EdytujPozycjeMM", X("doksp_id", mm, "poz_id", pa, "art_id", a, "nr_magazynu", mag, "ilosc_przed", 3, "ilosc_po", 5, "cena", 12, "nr_stawki_vat", 2, "uzyt_id", 7));
-        Assert.Equal("5.000 12.00 2,2.000 10.00 1", Id($"select string_agg(concat_ws(' ', ilosc, cena, nr_stawki), ',' order by poz_id) from dokument_pozycja where dok_id = {mm}"));
+        Assert.Equal("5.000 12.00 2,2.000 10.00 1", Sql($"select string_agg(concat_ws(' ', ilosc, cena, nr_stawki), ',' order by poz_id) from dokument_pozycja where dok_id = {mm}"));
     }
 }

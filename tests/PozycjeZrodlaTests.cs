@@ -10,7 +10,6 @@ public class PozycjeZrodlaTests
 
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string[] Pole(XElement lista, string pole) => lista.Elements().Select(e => e.Element(XName.Get(pole, Ns))?.Value).ToArray();
-    static string Sql(string s) => Soap.Sql(s);
     static string Kontr() => Sql($"insert into kontrahent (skrot) values ('{Soap.Unique("PZ")}') returning kontr_id");
     static string Art(string prefiks, string flaga = "aktywny") => Sql($"insert into artykul (prefiks, indeks, cena_zakupu, {flaga}) values ('{prefiks}', '{Soap.Unique("I")}', 4, 'T') returning art_id");
     static string Dok(object k) => Sql($"insert into dokument (kontr_id, typ, filia_id) values ({k}, 'FA', 1) returning dok_id");

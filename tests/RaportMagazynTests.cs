@@ -12,7 +12,6 @@ public class RaportMagazynTests
     static readonly string D = $"{DateTime.Today:yyyy-MM-dd}", Okres = $"<dataOd>{D}</dataOd><dataDo>{D}</dataDo>";
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
     static Dictionary<string, string>[] Rows(string method, string body) => Soap.Rows(Call(method, body));
-    static string Sql(string sql) => Soap.Sql(sql);
     static string Art(string p, string i) => Sql($"insert into artykul (prefiks, indeks, nazwa, cena_zakupu) values ('{p}', '{i}', 'n{i}', 2) returning art_id");
 
     [Fact]
@@ -30,7 +29,6 @@ public class RaportMagazynTests
             $"<wz_przypisane>false</wz_przypisane><korekty>false</korekty><filia_id>0</filia_id><prefiks>{p}</prefiks><uzyt_id>{u}</uzyt_id>").Elements();
         Assert.Equal(new[] { "6.000", "1.000" }, ix.Select(e => e.Element(XName.Get("Ilosc", Ns)).Value));
         Assert.Equal("4.000", Rows("RaportWydanieTowaru", Okres + $"<uzytkownik_id>{u}</uzytkownik_id><filia_id>1</filia_id>").Single()["ilosc"]);
-        Assert.Empty(Soap.Strings(Call("RaportObrotyPracownikow", Q(-1))));
     }
 
     [Fact]

@@ -10,7 +10,6 @@ public class ReklamacjeTests
     const string Service = "WSReklamacje", Ns = "http://parts-service.example/";
 
     static XElement Call(string m, params object[] p) => Soap.Call(Service, Ns, m, X(p));
-    static string Sql(string s) => Soap.Sql(s);
     static string Ins(string t, string c, string v) => Sql($"insert into {t} ({c}) values ({v}) returning 1 * {t.Split('_')[0] switch { "kontrahent" => "kontr_id", "artykul" => "art_id", "uzytkownik" => "uzyt_id", _ => "dokmag_id" }}");
     static string Kontr(string fiks = null) => Ins("kontrahent", "skrot, fiks", $"'{Soap.Unique("RK")}', '{fiks}'");
     static string Art() => Ins("artykul", "prefiks, indeks, nazwa", $"'{Soap.Unique("R")}', 'X', 'Tarcza'");

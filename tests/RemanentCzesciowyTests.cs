@@ -40,6 +40,7 @@ public class RemanentCzesciowyTests
         Zamknij(d[2]);
         decimal[] Raport(int y) => Call("ZwrocDaneRaportKonfiguracja", $"<data><Year>{y}</Year><BranchId>{d[0]}</BranchId><WarehouseId>0</WarehouseId></data>").Elements().Select(e => decimal.Parse(e.Value)).ToArray();
         Assert.Equal(new[] { 6m, 0m, 44m, 0m, 0m, 44m }, Raport(DateTime.Now.Year).Concat(Raport(DateTime.Now.Year - 1)));
+        Assert.Null(Soap.Call(Service, Ns, "ZwrocDaneRaportKonfiguracja", "<data/>", null));
     }
 
     [Fact]

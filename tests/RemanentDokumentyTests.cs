@@ -9,14 +9,13 @@ public class RemanentDokumentyTests
     const string Service = "WSRemanent", Ns = "http://inventory-services.example/";
 
     static string[] L(string m, string b) => Soap.Strings(Soap.Call(Service, Ns, m, b));
-    static string V(string m, params object[] v) => Soap.Call(Service, Ns, m, string.Concat(v.Chunk(2).Select(p => $"<{p[0]}>{p[1]}</{p[0]}>"))).Value;
-    static string S(string sql) => Soap.Sql(sql);
+    static string V(string m, params object[] v) => Soap.Call(Service, Ns, m, X(v)).Value;
 
     static (string, string, string[]) Migawka()
     {
-        string f = S($"insert into filia (skrot) values ('{Soap.Unique("R")}') returning filia_id"), m = S($"insert into magazyn (filia_id) values ({f}) returning nr_mag"),
-            l = S($"insert into lokalizacja (nr_mag, nazwa, komis) values ({m}, 'K', 'T') returning lok_id"), g = S($"insert into remanent_migawka (nr_mag, filia_id) values ({m}, {f}) returning mig_id");
-        return (f, m, new[] { "5, 7, 2, null", "4, 1, 10, null", $"3, null, 1, {l}" }.Select(r => S($"with a as (insert into artykul (prefiks, indeks) values ('RB', '{Soap.Unique("")}') returning art_id), " +
+        string f = Sql($"insert into filia (skrot) values ('{Soap.Unique("R")}') returning filia_id"), m = Sql($"insert into magazyn (filia_id) values ({f}) returning nr_mag"),
+            l = Sql($"insert into lokalizacja (nr_mag, nazwa, komis) values ({m}, 'K', 'T') returning lok_id"), g = Sql($"insert into remanent_migawka (nr_mag, filia_id) values ({m}, {f}) returning mig_id");
+        return (f, m, new[] { "5, 7, 2, null", "4, 1, 10, null", $"3, null, 1, {l}" }.Select(r => Sql($"with a as (insert into artykul (prefiks, indeks) values ('RB', '{Soap.Unique("")}') returning art_id), " +
             $"s as (insert into stan_magazynowy (art_id, nr_mag, stan) select art_id, {m}, {r[0]} from a) insert into remanent_snapshot (mig_id, art_id, nr_mag, stan, policzono, cena, lok_id) " +
             $"select {g}, art_id, {m}, {r} from a returning art_id")).ToArray());
     }
@@ -40,6 +39,6 @@ public class RemanentDokumentyTests
         string Zamknij(string r) => V("ZamknijMinusRemRyn", "dok_id", L("ZaladujPlusyMinusyRyn", $"<rodzaj>{r}</rodzaj><filia_id>{f}</filia_id>").Single().Split('|')[0], "uzyt_id", 0,
             "sposob_podsumowania", 0, "filia_id", f, "remanentKomisu", "false");
         Assert.Equal(("true", "false", "-1", "-1", "7.000 1.000"), (Utworz(), Utworz(), V("UtworzPustyDokRemRyn", "rodzaj", "X", "nr_waluty", 1, "nr_magazynu", m, "filia_id", f, "uzyt_id", 0),
-            Zamknij("+R") == Zamknij("-R") ? "" : Zamknij("+R"), S($"select string_agg(stan::text, ' ' order by art_id) from stan_magazynowy where art_id in ({a[0]}, {a[1]})")));
+            Zamknij("+R") == Zamknij("-R") ? "" : Zamknij("+R"), Sql($"select string_agg(stan::text, ' ' order by art_id) from stan_magazynowy where art_id in ({a[0]}, {a[1]})")));
     }
 }

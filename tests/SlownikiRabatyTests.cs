@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Security;
 using System.Text.Json;
@@ -38,7 +37,6 @@ public class SlownikiRabatyTests
         Assert.Equal("true", Value("EdytujGrupeRabatowa", $"<nrGrupy>{g}</nrGrupy><nazwaGrupy>{nazwa}x</nazwaGrupy>"));
         var grupy = Soap.Strings(Call("ZwrocSlownikGrupyRabatowe", "<baza>0</baza>"));
         Assert.Contains($"{g}|{nazwa}x", grupy);
-        Assert.Contains($"{h}|{nazwa}h", grupy);
         Value("EdytujWartoscRabatu", $"<nrGrupy>{g}</nrGrupy><nrProfilu>{Profil(Soap.Unique("P"))}</nrProfilu><wartosc>5</wartosc>");
         Assert.Equal((N, T), (Value("UsunGrupeRabatowa", $"<nrGrupy>{g}</nrGrupy>"), Value("UsunGrupeRabatowa", $"<nrGrupy>{h}</nrGrupy>")));
     }

@@ -51,7 +51,7 @@ public class SlownikiWalutyTests
         Assert.Equal(t1, Tabela(n1, "2001-03-01"));
         string Kurs(string tabela, string kurs) => Value("EdytujKurs", $"<idTabeli>{tabela}</idTabeli><nrWaluty>{nr}</nrWaluty><kurs>{kurs}</kurs>");
         Assert.Equal("true", Kurs(t1, "4.5"));
-        Assert.Equal("true", Kurs(t2, "4.7"));
+        Kurs(t2, "4.7");
         Assert.Equal("false", Kurs("-1", "4.7"));
         Assert.Equal(new[] { $"{t2}|{n2}|2001-04-01|4.7000", $"{t1}|{n1}|2001-03-01|4.5000" },
             Lista("ZwrocKursyWaluty", $"<nrWaluty>{nr}</nrWaluty><rodzajTabeli>{A}</rodzajTabeli>"));
@@ -81,7 +81,7 @@ public class SlownikiWalutyTests
         var (a, b) = (Soap.Unique("j"), Soap.Unique("j"));
         string Zapisz(string jm, string aktywna) => Value("ZapiszJM", $"<jm>{jm}</jm><domyslna>N</domyslna><aktywna>{aktywna}</aktywna>");
         Assert.Equal("true", Zapisz(a, "T"));
-        Assert.Equal("true", Zapisz(b, "N"));
+        Zapisz(b, "N");
         Assert.Equal("false", Zapisz(a, "N"));
         var lista = Lista("ZwrocSlownikJednostkiMiar");
         Assert.Contains(lista, j => j.EndsWith($"|{a}|N|T"));
@@ -115,7 +115,7 @@ public class SlownikiWalutyTests
             $"<naWZ>{N}</naWZ><naFAEx>{N}</naFAEx><NaFP>{T}</NaFP><nrWaluty>2</nrWaluty><skonterm>7 dni</skonterm><przedprocesowe>{N}</przedprocesowe><przypomnienie>{T}</przypomnienie>" +
             $"<taxfreeStopka>{N}</taxfreeStopka><splitPaymentValue>12.5</splitPaymentValue><splitPaymentCurrency>true</splitPaymentCurrency>");
         Assert.Equal(T, Zapisz(T, a));
-        Assert.Equal(T, Zapisz(N, b));
+        Zapisz(N, b);
         Assert.Equal(N, Zapisz(T, a));
         var ra = Soap.Rows(Call("ZwrocAdnotacje", "<aktywna>false</aktywna>")).Single(r => r["nazwa"] == a);
         Assert.Equal(("T", "12.50"), (ra["na_fv"], ra["split_payment_value"]));

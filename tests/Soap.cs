@@ -80,6 +80,9 @@ public static class Soap
     public static string Array(string name, params object[] items) =>
         $"<{name}>{string.Concat(items.Select(i => $"<string>{i}</string>"))}</{name}>";
 
+    /// <summary>XML elements of an int array parameter.</summary>
+    public static string Ints(string name, params object[] ids) => $"<{name}>{string.Concat(ids.Select(i => $"<int>{i}</int>"))}</{name}>";
+
     /// <summary>Runs SQL in the service's database through psql and returns the first column of the first row.</summary>
     public static string Sql(string sql)
     {
@@ -91,6 +94,8 @@ public static class Soap
         Assert.Equal(0, process.ExitCode);
         return output.Split('\n')[0];
     }
+
+    public static int Id(string sql) => int.Parse(Sql(sql));
 
     public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
 }

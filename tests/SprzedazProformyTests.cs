@@ -11,12 +11,10 @@ public class SprzedazProformyTests
 
     static XElement Call(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string V(string method, string body) => Call(method, body).Value;
-    static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static int Kontr() => Id($"insert into kontrahent (skrot) values ('{Soap.Unique("SP")}') returning kontr_id");
     static int Art() => Id($"insert into artykul (prefiks, indeks, cena_zbytu) values ('SP', '{Soap.Unique("")}', 10) returning art_id");
     static int Mag(string rodzaj, int k) => Id($"insert into dokument_magazynowy (rodzaj, kontr_id, numer, data) values ('{rodzaj}', {k}, '{rodzaj}/{k}', current_date) returning dokmag_id");
     static void Poz(int d, int a, int ilosc) => Soap.Sql($"insert into dokmag_pozycja (dokmag_id, art_id, ilosc, cena) values ({d}, {a}, {ilosc}, 4)");
-    static string S(string sql) => Soap.Sql(sql);
     static string X(string names, params object[] v) => string.Concat(names.Split(' ').Select((n, i) => $"<{n}>{v[i]}</{n}>"));
     static string Ints(string name, params int[] v) => $"<{name}>{string.Concat(v.Select(i => $"<int>{i}</int>"))}</{name}>";
     static readonly string Dzis = DateTime.Today.ToString("yyyy-MM-dd");
@@ -30,7 +28,7 @@ public class SprzedazProformyTests
             d, Art(), k, 0, ilosc, "9.5", 5, 1, 1, 0, "inna", 0, 84, "true", 78));
         Assert.Equal("-1", Nowa(fa, 1));
         Nowa(pf, 2); Nowa(pf, 3);
-        Assert.Equal("inna T 2.000,inna T 3.000", S($"select string_agg(concat_ws(' ', nazwa, sztywna_cena, ilosc), ',' order by poz_id) from dokument_pozycja where dok_id = {pf}"));
+        Assert.Equal("inna T 2.000,inna T 3.000", Sql($"select string_agg(concat_ws(' ', nazwa, sztywna_cena, ilosc), ',' order by poz_id) from dokument_pozycja where dok_id = {pf}"));
     }
 
     [Fact]
@@ -49,7 +47,7 @@ public class SprzedazProformyTests
     {
         int k = Kontr(), a = Art(), rz = Mag("RZ", k);
         Poz(rz, a, 1); Poz(rz, a, 2);
-        S($"insert into dokmag_skasowany (dokmag_id, rodzaj, numer, kontr_id) values ({rz}, 'RZ', 'RZ/1', {k})");
+        Sql($"insert into dokmag_skasowany (dokmag_id, rodzaj, numer, kontr_id) values ({rz}, 'RZ', 'RZ/1', {k})");
         int Raport(char rodzaj) => Soap.Strings(Call("RaportRezerwacji", X("data_od rodzaj kontr_id posrednik", Dzis, (int)rodzaj, k, "false"))).Length;
         Assert.Equal((2, 0), (Raport('N'), Raport('Z')));
         Assert.StartsWith($"{rz}|RZ/1|", Soap.Strings(Call("ZaladujSkasowaneRezerwacje", X("kontr_id data_skas_od data_skas_do filia_id nr_obslugi", k, Dzis, Dzis, 0, 0))).Single());
@@ -59,12 +57,12 @@ public class SprzedazProformyTests
     public void StockTakingEntryMovesStock()
     {
         int a = Art(), m = Id("insert into magazyn (nazwa) values ('SP') returning nr_mag"), dok = Mag("R-", Kontr());
-        S($"insert into stan_magazynowy (art_id, nr_mag, stan) values ({a}, {m}, 10)");
+        Sql($"insert into stan_magazynowy (art_id, nr_mag, stan) values ({a}, {m}, 10)");
         string Zmien(int poz, int przed, int po) => string.Join(" ", Soap.Strings(Call("UpdateStockTakingDocumentEntryStocks", X("articleId entryId depotId quantityBefore quantityAfter " +
             "unitPrice userId summaryType branchId bookingId currencyId isFixedPrice name", a, poz, m, przed, po, "2.5", 0, 0, 0, dok, 1, 84, "n"))));
         string nowa = Zmien(0, 0, 3), id = nowa.Split(' ')[0];
         Assert.Equal(($"{id} 3.000 7.000", $"{id} 5.000 5.000", "", "5.000 T n 5.000"), (nowa, Zmien(int.Parse(id), 3, 5), Zmien(int.Parse(id), 3, 1),
-            S($"select concat_ws(' ', ilosc, sztywna_cena, nazwa, (select stan from stan_magazynowy where art_id = {a} and nr_mag = {m})) from dokmag_pozycja where pozmag_id = {id}")));
+            Sql($"select concat_ws(' ', ilosc, sztywna_cena, nazwa, (select stan from stan_magazynowy where art_id = {a} and nr_mag = {m})) from dokmag_pozycja where pozmag_id = {id}")));
     }
 
     [Fact]

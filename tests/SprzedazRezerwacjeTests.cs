@@ -11,7 +11,6 @@ public class SprzedazRezerwacjeTests
     static XElement Call(string method, string body) => Soap.Call(Service, Ns, method, body);
     static string V(string method, params object[] p) => Call(method, X(p)).Value;
     static string[] L(string method, params object[] p) => Soap.Strings(Call(method, X(p)));
-    static string Sql(string sql) => Soap.Sql(sql);
     static string Kontr() => Sql($"insert into kontrahent (skrot) values ('{Soap.Unique("RZ")}') returning kontr_id");
     static string Mag() => Sql("insert into magazyn (nazwa) values ('RZ') returning nr_mag");
     static string Art(object mag, int stan) => Sql($"with a as (insert into artykul (prefiks, indeks) values ('{Soap.Unique("RZ")}', 'X') returning art_id), " +

@@ -12,7 +12,6 @@ public class TerminalTests
     static string V(string method, string body = "") => Call(method, body).Elements().First().Value;
     static string[] S(string method, string body = "") => Soap.Strings(Call(method, body).Elements().First());
     static string[] Obj(XElement r, params string[] f) => r.Elements().Select(e => string.Join("|", f.Select(n => e.Element(XName.Get(n, r.Name.NamespaceName))?.Value))).ToArray();
-    static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static int Art(string p, string i, string kod = null) => Id($"with a as (insert into artykul (prefiks, indeks, nazwa) values ('{p}', '{i}', 'N{i}') returning art_id), k as (insert into kod_kreskowy select '{kod}', art_id from a where {kod != null}) select art_id from a");
 
     [Fact]

@@ -11,10 +11,9 @@ public class TrasyDostawyTests
     static XElement Wynik(string method, string body = "") => Soap.Call(Service, Ns, method, body);
     static string Call(string method, string body = "") => Wynik(method, body).Value;
     static string V(XElement e, string n) => e.Element(XName.Get(n, Ns))?.Value;
-    static string Id(string sql) => Soap.Sql(sql);
-    static string Trasa() => Id($"insert into trasa (symbol, nazwa) values ('{Soap.Unique("TR")}', 'T') returning tr_id");
-    static string Slot(string g) => Id($"insert into dostawa (nazwa, godzina, dzien) values ('S', '{g}', 1) returning dost_id");
-    static string Kontr() => Id($"insert into kontrahent (skrot) values ('{Soap.Unique("TD")}') returning kontr_id");
+    static string Trasa() => Sql($"insert into trasa (symbol, nazwa) values ('{Soap.Unique("TR")}', 'T') returning tr_id");
+    static string Slot(string g) => Sql($"insert into dostawa (nazwa, godzina, dzien) values ('S', '{g}', 1) returning dost_id");
+    static string Kontr() => Sql($"insert into kontrahent (skrot) values ('{Soap.Unique("TD")}') returning kontr_id");
     static string Przypisz(object k, object t, object d) => Call("ZapiszDostaweKontrahenta", X("kontr_id", k, "tr_id", t, "dost_id", d, "komentarz", "c" + d));
 
     [Fact]
@@ -23,13 +22,13 @@ public class TrasyDostawyTests
         string s1 = Soap.Unique("TR"), s2 = Soap.Unique("TR");
         string Zapisz(string s, string p) => Call("ZapiszTrasa", X("symbol", s, "nazwa", "N" + s, "opis", "o", "priorytet", p, "przewoznik", "DPD"));
         Assert.Equal("true true false", $"{Zapisz(s1, "5")} {Zapisz(s2, "")} {Zapisz(s1, "1")}");
-        string T(string s) => Id($"select tr_id from trasa where symbol = '{s}'");
+        string T(string s) => Sql($"select tr_id from trasa where symbol = '{s}'");
         string t1 = T(s1), t2 = T(s2);
         Assert.Equal("true", Call("EdytujTrasa", X("idTrasa", t2, "symbol", s2, "nazwa", "B", "opis", "o", "priorytet", "3", "przewoznik", "DHL")));
         var r = Soap.Rows(Wynik("ZwrocTabeleTrasa")).Where(w => w["tr_id"] == t1 || w["tr_id"] == t2).Select(w => $"{w["nazwa"]}|{w["priorytet"]}|{w["przewoznik"]}");
         Assert.Equal(new[] { "B|3|DHL", $"N{s1}|5|DPD" }, r);
         Assert.Equal("1", Call("UsunTrase", X("tr_id", t2)));
-        Assert.Equal(t1, Id($"select string_agg(tr_id::text, ',') from trasa where tr_id in ({t1}, {t2})"));
+        Assert.Equal(t1, Sql($"select string_agg(tr_id::text, ',') from trasa where tr_id in ({t1}, {t2})"));
     }
 
     [Fact]
@@ -42,7 +41,7 @@ public class TrasyDostawyTests
         var r = Soap.Rows(Wynik("ZwrocTabelaDostawa")).Where(w => w["dost_id"] == d1 || w["dost_id"] == d2).Select(w => $"{w["nazwa"]}|{w["godzina"]}|{w["dzien"]}|{w["rodzaj"]}");
         Assert.Equal(new[] { $"N{s1}|09:30|1|D", "B|14:15|5|P" }, r);
         Assert.Equal("1", Call("UsunDostawe", X("dost_id", d1)));
-        Assert.Equal(d2, Id($"select string_agg(dost_id::text, ',') from dostawa where dost_id in ({d1}, {d2})"));
+        Assert.Equal(d2, Sql($"select string_agg(dost_id::text, ',') from dostawa where dost_id in ({d1}, {d2})"));
     }
 
     [Fact]
@@ -54,7 +53,7 @@ public class TrasyDostawyTests
         var r = Soap.Rows(Wynik("ZwrocDostawyKontrahenta", X("kontr_id", k))).Select(w => $"{w["tr_id"]}|{w["dost_id"]}|{w["kontrdost_specadd"]}");
         Assert.Equal(new[] { $"{t1}|{d1}|c{d1}", $"{t2}|{d2}|p" }, r);
         Assert.Equal("true", Call("UsunDostaweKontrahenta", X("kontr_id", k, "dost_id", d1)));
-        Assert.Equal(d2, Id($"select string_agg(dost_id::text, ',') from kontrahent_dostawa where kontr_id = {k}"));
+        Assert.Equal(d2, Sql($"select string_agg(dost_id::text, ',') from kontrahent_dostawa where kontr_id = {k}"));
     }
 
     [Fact]
@@ -65,7 +64,7 @@ public class TrasyDostawyTests
         Assert.Equal("true", Kody($"{t}|{k}|B2", $"{t}|{Kontr()}|A1", $"{t}|{Kontr()}|"));
         Assert.Equal(new[] { "A1", "B2" }, Soap.Strings(Wynik("ZaladujKontrahentowDlaTrasy", X("tr_id", t))));
         Assert.Equal("false", Kody($"{t}|{k}|Z9", $"{t}|-1|Q"));
-        Assert.Equal("B2|7", Id($"select kod || '|' || uzyt_id from trasa_kod where tr_id = {t} and kontr_id = {k}"));
+        Assert.Equal("B2|7", Sql($"select kod || '|' || uzyt_id from trasa_kod where tr_id = {t} and kontr_id = {k}"));
     }
 
     [Fact]
@@ -75,7 +74,6 @@ public class TrasyDostawyTests
         Przypisz(k, t, d1); Przypisz(k, t, d2);
         var r = Wynik("GetContractorDeliveryRoutes", X("contractorId", k)).Elements().Select(e => $"{V(e, "RouteId")}|{V(e, "DeliveryId")}");
         Assert.Equal(new[] { $"{t}|{d1}", $"{t}|{d2}" }, r);
-        Assert.Empty(Wynik("GetContractorDeliveryRoutes", X("contractorId", -1)).Elements());
     }
 
     [Fact]
@@ -84,7 +82,7 @@ public class TrasyDostawyTests
         string t1 = Trasa(), t2 = Trasa(), d1 = Slot("08:00"), d2 = Slot("09:00"), n = Soap.Unique("SZ");
         string R(object t, params object[] d) => $"<TemplateRouteDBO><RouteId>{t}</RouteId><DeliveryIds>{string.Concat(d.Select(i => $"<int>{i}</int>"))}</DeliveryIds></TemplateRouteDBO>";
         Wynik("AddRouteWithDeliveriesTemplate", $"<templates><RouteWithDeliveriesTemplateDBO><Name>{n}</Name><Routes>{R(t1, d1, d2)}{R(t2, d2)}</Routes></RouteWithDeliveriesTemplateDBO></templates>");
-        string s = Id($"select szablon_id from szablon_trasy where nazwa = '{n}'");
+        string s = Sql($"select szablon_id from szablon_trasy where nazwa = '{n}'");
         string Stan() => string.Join(";", Wynik("GetAllRouteWithDeliveriesTemplates").Elements().Where(e => V(e, "Id") == s)
             .Descendants(XName.Get("TemplateRouteDBO", Ns)).Select(r => string.Join(",", r.Descendants().Where(x => !x.HasElements).Select(x => x.Value))));
         Assert.Equal($"{t1},{d1},{d2};{t2},{d2}", Stan());

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
@@ -17,7 +16,6 @@ public class WierzytelnosciTests
     static string Wierz(string k, string nr, decimal kwota, int dni, string wz = "N") => Soap.Sql("insert into wierzytelnosc (kontr_id, filia_id, nr_dokumentu, kwota, " +
         $"termin_platnosci, wz) values ({k}, 1, '{nr}', {kwota}, current_date + {dni}, '{wz}') returning wierz_id");
 
-    static string Ints(string name, params string[] ids) => $"<{name}>{string.Concat(ids.Select(i => $"<int>{i}</int>"))}</{name}>";
 
     static string Splata(string w, decimal wart, bool calkowita = false) =>
         $"<wierz_id>{w}</wierz_id><wart>{wart}</wart><wartPLN>{wart}</wartPLN><data>2024-05-06</data><splata_calkowita>{calkowita.ToString().ToLower()}</splata_calkowita>" +
@@ -65,7 +63,7 @@ public class WierzytelnosciTests
         Call("ZapiszNadplateKontrahenta", $"<KontrId>{k}</KontrId><Wplacono>7.50</Wplacono>");
         Assert.Equal("20.00", Call("ZwrocNadplateKontrahenta", $"<KontrId>{k}</KontrId>").Value);
         Call("AktualizujNadplateKontrahenta", $"<KontrId>{k}</KontrId><nadplata>5</nadplata><typ>{T}</typ>");
-        Assert.Equal("5.00", Soap.Sql($"select nadplata from kontrahent where kontr_id = {k}"));
+        Assert.Equal("25.00", Soap.Sql($"select nadplata from kontrahent where kontr_id = {k}"));
         Assert.Equal("0", Call("ZwrocNadplateKontrahenta", "<KontrId>-1</KontrId>").Value);
     }
 

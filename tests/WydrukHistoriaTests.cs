@@ -12,7 +12,6 @@ public class WydrukHistoriaTests
     static XElement Wydruk(string method, string body) => Soap.Call(Druk, DrukNs, method, body);
     static XElement Historia(string method, string body) => Soap.Call("WSHistoria", HistNs, method, body);
     static XElement Art(string method, string body) => Soap.Call("WSArtykul", "http://services.example/", method, body);
-    static int Id(string sql) => int.Parse(Soap.Sql(sql));
     static string Dni(string d) => $"<dataOd>{d}T00:00:00</dataOd><dataDo>{d}T00:00:00</dataDo>";
     static string[] Pole(XElement tabela, string pole = "druk_id") => Soap.Rows(tabela).Select(r => r[pole]).ToArray();
     static string[] Pola(XElement lista, params string[] pola) => lista.Elements().Select(e => string.Join(" ", pola.Select(n => e.Element(XName.Get(n, HistNs)).Value))).ToArray();

@@ -56,8 +56,8 @@ namespace SelroTro.ProfiBiznesWS.WSAPIModels
             this.Ilosc = entry.Quantity;
             this.JednostkaMiary = entry.Unit;
             this.StawkaVat = entry.UnitPrice.PercentVat.ToString();
-            this.Netto = entry.UnitPrice.NetPriceAfterSkonto;
-            this.Brutto = entry.UnitPrice.GrossPriceAfterSkonto;
+            this.Netto = decimal.Round(entry.UnitPrice.NetPriceAfterSkonto * entry.Quantity, 2);
+            this.Brutto = decimal.Round(entry.UnitPrice.GrossPriceAfterSkonto * entry.Quantity, 2);
             this.Vat = Brutto - Netto;
         }
     }

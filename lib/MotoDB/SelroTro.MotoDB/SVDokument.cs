@@ -1352,12 +1352,12 @@ namespace SelroTro.MotoDB
             return slownik.Keys.ToList();
         }
 
-        /// <summary>Pozycje faktury dok_id (0: o numerze) jako prefiks.indeks|[nazwa|]ilosc|cena|vat.</summary>
-        public System.Collections.Generic.List<string> ZwrocPozycjeFaktury(string numer, decimal dok_id, bool nazwy)
+        /// <summary>Pozycje faktury kontrahenta o dok_id (0: o numerze) jako prefiks.indeks|[nazwa|]ilosc|cena|vat.</summary>
+        public System.Collections.Generic.List<string> ZwrocPozycjeFaktury(string numer, decimal dok_id, bool nazwy, DataRow kontrahent)
         {
             return _polaczenie.ZwrocWiersze("select a.prefiks || '.' || a.indeks, " + (nazwy ? "coalesce(p.nazwa, a.nazwa), " : "") + "p.ilosc, p.cena, s.procent from dokument_pozycja p " +
                 "join dokument d on d.dok_id = p.dok_id join artykul a on a.art_id = p.art_id join stawka_vat s on s.nr_stawki = p.nr_stawki " +
-                "where case when @p1 = 0 then d.nr_dokumentu = @p0 else d.dok_id = @p1 end order by p.poz_id", numer, dok_id).ToList();
+                "where d.kontr_id = @p2 and case when @p1 = 0 then d.nr_dokumentu = @p0 else d.dok_id = @p1 end order by p.poz_id", numer, dok_id, kontrahent["kontr_id"]).ToList();
         }
 
         /// <summary>Faktury kontrahenta (z prawem pobierania faktur) bez potwierdzonego odbioru, nagłówki jak SVSerwis.</summary>
@@ -1377,7 +1377,7 @@ namespace SelroTro.MotoDB
         /// <summary>Pozycje faktury kontrahenta, kolumny jak SerwisPozycja.</summary>
         public DataTable ZwrocPozycjeFakturyDostawcy(DataRow kontrahent, int dok_id)
         {
-            return _polaczenie.ZwrocTabele(SVSerwis.PozDok + " and exists (select 1 from dokument where dok_id = @p0 and kontr_id = @p1) order by p.poz_id", dok_id, kontrahent["kontr_id"]);
+            return _polaczenie.ZwrocTabele(SVSerwis.PozDok + " order by p.poz_id", dok_id, kontrahent["kontr_id"]);
         }
 
         /// <summary>Odbiór dokumentu kontrahenta o numerze: status ('W' odebrany), adres IP i czas.</summary>

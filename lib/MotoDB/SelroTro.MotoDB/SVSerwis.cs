@@ -21,10 +21,10 @@ namespace SelroTro.MotoDB
 
         internal const string Grupa = " group by d.dok_id, k.dok_id";
 
-        /// <summary>Pozycje dokumentu sprzedaży @p0, kolumny jak SerwisPozycja.</summary>
+        /// <summary>Pozycje dokumentu sprzedaży @p0 (PozDok: kontrahenta @p1), kolumny jak SerwisPozycja.</summary>
         internal const string Poz = "select a.prefiks || '.' || a.indeks indeks, coalesce(p.nazwa, a.nazwa) nazwa, p.ilosc, p.cena, s.procent vat, round(p.ilosc * p.cena, 2) netto from ";
 
-        internal const string PozDok = Poz + "dokument_pozycja p join artykul a using (art_id) join stawka_vat s on s.nr_stawki = p.nr_stawki where p.dok_id = @p0";
+        internal const string PozDok = Poz + "dokument_pozycja p join artykul a using (art_id) join stawka_vat s on s.nr_stawki = p.nr_stawki where p.dok_id = @p0 and exists (select 1 from dokument where dok_id = @p0 and kontr_id = @p1)";
 
         private const string Wz = "select m.dokmag_id id, m.numer, m.data, m.termin_platnosci, d.nr_dokumentu powiazany, coalesce(round(sum(p.ilosc * p.cena), 2), 0) netto, " +
             "coalesce(sum(round(p.ilosc * p.cena * (100 + s.procent) / 100, 2)), 0) brutto, count(*) over () ile from dokument_magazynowy m left join dokument d on d.dok_id = m.doksp_id " +
@@ -38,9 +38,9 @@ namespace SelroTro.MotoDB
                 Powiazany = r["powiazany"] as string, Netto = (decimal)r["netto"], Brutto = (decimal)r["brutto"] }).ToList();
         }
 
-        private SerwisDokument Naglowek(string sql, int id) => Naglowki(out _, sql, id).FirstOrDefault();
+        private SerwisDokument Naglowek(string sql, params object[] p) => Naglowki(out _, sql, p).FirstOrDefault();
 
-        private List<SerwisPozycja> Pozycje(string sql, int id) => _polaczenie.ZwrocTabele(sql, id).Rows.Cast<DataRow>().Select(r => new SerwisPozycja
+        private List<SerwisPozycja> Pozycje(string sql, params object[] p) => _polaczenie.ZwrocTabele(sql, p).Rows.Cast<DataRow>().Select(r => new SerwisPozycja
         {
             Indeks = (string)r["indeks"], Nazwa = r["nazwa"] as string, Ilosc = (decimal)r["ilosc"], Cena = (decimal)r["cena"], Vat = (int)r["vat"], Netto = (decimal)r["netto"]
         }).ToList();
@@ -67,17 +67,17 @@ namespace SelroTro.MotoDB
 
         public bool CzyFaktura(int id) => (bool)_polaczenie.ZwrocWartosc("select exists (select 1 from dokument where dok_id = @p0 and typ = 'FA')", id);
 
-        public SerwisDokument ZwrocNaglowekFaktury(int id) => Naglowek(Dok + "d.dok_id = @p0" + Grupa, id);
+        public SerwisDokument ZwrocNaglowekFaktury(int id, DataRow kontrahent) => Naglowek(Dok + "d.dok_id = @p0 and d.kontr_id = @p1" + Grupa, id, kontrahent["kontr_id"]);
 
-        public SerwisDokument ZwrocNaglowekFakturyBinding(int id) => ZwrocNaglowekFaktury(id);
+        public SerwisDokument ZwrocNaglowekFakturyBinding(int id, DataRow kontrahent) => ZwrocNaglowekFaktury(id, kontrahent);
 
-        public SerwisDokument ZwrocNaglowekKorekty(int id) => ZwrocNaglowekFaktury(id);
+        public SerwisDokument ZwrocNaglowekKorekty(int id, DataRow kontrahent) => ZwrocNaglowekFaktury(id, kontrahent);
 
-        public List<SerwisPozycja> ZwrocPozycjeFaktury(int id) => Pozycje(PozDok + " order by p.poz_id", id);
+        public List<SerwisPozycja> ZwrocPozycjeFaktury(int id, DataRow kontrahent) => Pozycje(PozDok + " order by p.poz_id", id, kontrahent["kontr_id"]);
 
-        public List<SerwisPozycja> ZwrocPozycjeFakturyBinding(int id) => ZwrocPozycjeFaktury(id);
+        public List<SerwisPozycja> ZwrocPozycjeFakturyBinding(int id, DataRow kontrahent) => ZwrocPozycjeFaktury(id, kontrahent);
 
-        public List<SerwisPozycja> ZwrocPozycjeKorekty(int id) => ZwrocPozycjeFaktury(id);
+        public List<SerwisPozycja> ZwrocPozycjeKorekty(int id, DataRow kontrahent) => ZwrocPozycjeFaktury(id, kontrahent);
 
         /// <summary>Id wystawionej faktury (FA, PG) albo korekty kontrahenta o numerze; 0, gdy jej nie ma.</summary>
         private int ZwrocId(string numer, int kontrId, bool korekta) => _polaczenie.ZwrocWartosc("select dok_id from dokument where nr_dokumentu = @p0 and kontr_id = @p1 " +
@@ -94,10 +94,10 @@ namespace SelroTro.MotoDB
             Naglowki(out _, Wz + "m.kontr_id = @p0 and m.data between @p1::date and @p2::date group by m.dokmag_id, d.dok_id" + Sortuj(sort, kierunek) + " limit nullif(@p3, 0) offset @p4",
                 kontrId, od, d0, limit, offset);
 
-        public SerwisDokument DajWzSzczegolyNaglowek(int id) => Naglowek(Wz + "m.dokmag_id = @p0 group by m.dokmag_id, d.dok_id", id);
+        public SerwisDokument DajWzSzczegolyNaglowek(int id, DataRow kontrahent) => Naglowek(Wz + "m.dokmag_id = @p0 and m.kontr_id = @p1 group by m.dokmag_id, d.dok_id", id, kontrahent["kontr_id"]);
 
         /// <summary>Pozycje WZ jeszcze niezafakturowane (bez pozycji sprzedaży wskazującej na nie).</summary>
-        public List<SerwisPozycja> DajWzSzczegolyPozycje(int id) => Pozycje(Poz + "dokmag_pozycja p join artykul a using (art_id) join stawka_vat s on s.nr_stawki = p.nr_stawki " +
-            "where p.dokmag_id = @p0 and not exists (select 1 from dokument_pozycja where pozmag_id = p.pozmag_id) order by p.pozmag_id", id);
+        public List<SerwisPozycja> DajWzSzczegolyPozycje(int id, DataRow kontrahent) => Pozycje(Poz + "dokmag_pozycja p join dokument_magazynowy m using (dokmag_id) join artykul a using (art_id) join stawka_vat s on s.nr_stawki = p.nr_stawki " +
+            "where p.dokmag_id = @p0 and m.kontr_id = @p1 and not exists (select 1 from dokument_pozycja where pozmag_id = p.pozmag_id) order by p.pozmag_id", id, kontrahent["kontr_id"]);
     }
 }
