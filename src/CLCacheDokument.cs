@@ -50,9 +50,9 @@ namespace SelroTro.ProfiBiznesWS
         public decimal Get(string nr_ksiegowy)
         {
             // An unknown number yields 0, so callers cannot tell "not cached" from an id of zero.
-            var cos = 0m;
-            this.dokumentyID.TryGetValue(nr_ksiegowy, out cos);
-            return cos;
+            var id = 0m;
+            this.dokumentyID.TryGetValue(nr_ksiegowy, out id);
+            return id;
         }
 
         /// <summary>

@@ -927,8 +927,7 @@ namespace SelroTro.ProfiBiznesWS
             if (!SprawdzAutoryzacje())
                 return null;
 
-            SVDokument f = new SVDokument();
-            return f.ZaladujFakturySkontowe(bez_korekt);
+            return new SVDokument().ZaladujFakturySkontowe(bez_korekt);
         }
 
         [WebMethod]

@@ -943,10 +943,8 @@ namespace SelroTro.ProfiBiznesWS
                 return;
             }
 
-            // The repository is created per call and used once. The variable name is shared with
-            // the delivery service objects elsewhere but holds a base-price command repository.
-            BasePriceCommandRepository objDostawa = new BasePriceCommandRepository();
-            objDostawa.SetArticleBasePrice(articleId, basePrice);
+            BasePriceCommandRepository repo = new BasePriceCommandRepository();
+            repo.SetArticleBasePrice(articleId, basePrice);
         }
 
         [WebMethod]
@@ -957,8 +955,8 @@ namespace SelroTro.ProfiBiznesWS
                 return;
             }
 
-            BasePriceCommandRepository objDostawa = new BasePriceCommandRepository();
-            objDostawa.SetDeliveryNotePositionBasePrice(deliveryPositionBasePriceDto);
+            BasePriceCommandRepository repo = new BasePriceCommandRepository();
+            repo.SetDeliveryNotePositionBasePrice(deliveryPositionBasePriceDto);
         }
 
         [WebMethod]
@@ -969,8 +967,8 @@ namespace SelroTro.ProfiBiznesWS
                 return;
             }
 
-            BasePriceCommandRepository objDostawa = new BasePriceCommandRepository();
-            objDostawa.SetArticleBasePriceFromDeliveryNotePosition(deliveryNoteId);
+            BasePriceCommandRepository repo = new BasePriceCommandRepository();
+            repo.SetArticleBasePriceFromDeliveryNotePosition(deliveryNoteId);
         }
 
         [WebMethod]
@@ -982,8 +980,8 @@ namespace SelroTro.ProfiBiznesWS
                 return 0;
             }
 
-            BasePriceQueryRepository objDostawa = new BasePriceQueryRepository();
-            return objDostawa.GetBasePrice(articleId);
+            BasePriceQueryRepository repo = new BasePriceQueryRepository();
+            return repo.GetBasePrice(articleId);
         }
 
         [WebMethod]
@@ -995,8 +993,8 @@ namespace SelroTro.ProfiBiznesWS
                 return 0;
             }
 
-            BasePriceQueryRepository objDostawa = new BasePriceQueryRepository();
-            return objDostawa.GetBasePriceFromDeliveryNoteArticle(articleId);
+            BasePriceQueryRepository repo = new BasePriceQueryRepository();
+            return repo.GetBasePriceFromDeliveryNoteArticle(articleId);
         }
 
         [WebMethod]
@@ -1009,10 +1007,10 @@ namespace SelroTro.ProfiBiznesWS
                 return null;
             }
 
-            BasePriceQueryRepository objDostawa = new BasePriceQueryRepository();
+            BasePriceQueryRepository repo = new BasePriceQueryRepository();
             // ToList enumerates the repository result here, inside the request, so the list is
             // fully built before serialisation.
-            return objDostawa.GetAllBasePriceFromDeliveryNote(deliveryNoteId).ToList();
+            return repo.GetAllBasePriceFromDeliveryNote(deliveryNoteId).ToList();
         }
 
         #endregion

@@ -786,8 +786,8 @@ namespace SelroTro.ProfiBiznesWS
             if (!SprawdzAutoryzacje())
                 return null;
 
-            var sV = new SVMagazyn();
-            return sV.ZaladujSlownikLokalizacje(nr_magazynu);
+            var sv = new SVMagazyn();
+            return sv.ZaladujSlownikLokalizacje(nr_magazynu);
         }
 
         [WebMethod]
@@ -796,8 +796,8 @@ namespace SelroTro.ProfiBiznesWS
             if (!SprawdzAutoryzacje())
                 return 0;
 
-            var sVMagazyn = new SVMagazyn();
-            return sVMagazyn.ZwrocStanNaLadzie(art_id, nr_magazynu);
+            var svMagazyn = new SVMagazyn();
+            return svMagazyn.ZwrocStanNaLadzie(art_id, nr_magazynu);
         }
 
         [WebMethod]

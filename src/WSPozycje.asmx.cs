@@ -539,8 +539,8 @@ namespace SelroTro.ProfiBiznesWS
         public int GetPositonForReg(int pozId)
         {
             if (!SprawdzAutoryzacje()) return 0;
-            SVPozycje pzdr = new SVPozycje();
-            return pzdr.GetPositonForReg(pozId);
+            SVPozycje pozycje = new SVPozycje();
+            return pozycje.GetPositonForReg(pozId);
         }
 
         [WebMethod]

@@ -367,8 +367,7 @@ namespace SelroTro.ProfiBiznesWS
         {
             if (!SprawdzAutoryzacje())
                 return null;
-            var z= new EndOfInventoryYearDataGenerator(data).GetDataForReport();
-            return z;
+            return new EndOfInventoryYearDataGenerator(data).GetDataForReport();
         }
 
         /// <summary>
@@ -451,8 +450,8 @@ namespace SelroTro.ProfiBiznesWS
             if (!SprawdzAutoryzacje())
                 return;
 
-            IGenerateInventoryDocuments test = new PartialInventoryService();
-            test.ClosePartialInventory(c);
+            IGenerateInventoryDocuments service = new PartialInventoryService();
+            service.ClosePartialInventory(c);
         }    
 
         [WebMethod]

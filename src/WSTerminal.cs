@@ -496,9 +496,9 @@ namespace SelroTro.ProfiBiznesWS
                 return new Ogolne.Dto.Generics.Result<decimal>() { Data = wydanieTowarDoRozchodu };
 
             }
-            catch (Ogolne.Exceptions.BusinessLogicException businessLogicExcpetion)
+            catch (Ogolne.Exceptions.BusinessLogicException businessLogicException)
             {
-                return new Ogolne.Dto.Generics.Result<decimal>() { Error = businessLogicExcpetion.Message, HasError = true };
+                return new Ogolne.Dto.Generics.Result<decimal>() { Error = businessLogicException.Message, HasError = true };
             }
             catch (Exception ex)
             {
@@ -585,9 +585,9 @@ namespace SelroTro.ProfiBiznesWS
                 var wydanieTowarDoRozchodu = _svDostawa.PrzypiszDostaweKomis(magId, lokalizacjaId, pozId, iloscSkan, uzytId);
                 return new Ogolne.Dto.Generics.Result<decimal>() { Data = wydanieTowarDoRozchodu };
             }
-            catch (Ogolne.Exceptions.BusinessLogicException businessLogicExcpetion)
+            catch (Ogolne.Exceptions.BusinessLogicException businessLogicException)
             {
-                return new Ogolne.Dto.Generics.Result<decimal>() { Error = businessLogicExcpetion.Message, HasError = true };
+                return new Ogolne.Dto.Generics.Result<decimal>() { Error = businessLogicException.Message, HasError = true };
             }
             catch (Exception ex)
             {
@@ -722,8 +722,7 @@ namespace SelroTro.ProfiBiznesWS
         public string CheckIfCanBeStartedPartialInventory(int localisationId, int userId)
         {
             IGenerateInventoryDocuments _partialInventoryService = new PartialInventoryService();
-            var wynik = _partialInventoryService.CheckIfPartialRemanentCanBeStarted(localisationId, userId);
-            return wynik;
+            return _partialInventoryService.CheckIfPartialRemanentCanBeStarted(localisationId, userId);
         }
 
         [WebMethod]
@@ -773,8 +772,7 @@ namespace SelroTro.ProfiBiznesWS
         public decimal GetAmountOfArticlePartialInventory(int artId, int localizationId, int userId)
         {
             IGenerateInventoryDocuments _partialInventoryService = new PartialInventoryService();
-            var amountOfArticles = _partialInventoryService.GetAmountOfArticles(ref artId, ref localizationId, ref userId);
-            return amountOfArticles;          
+            return _partialInventoryService.GetAmountOfArticles(ref artId, ref localizationId, ref userId);
         }
 
         [WebMethod]
@@ -822,9 +820,9 @@ namespace SelroTro.ProfiBiznesWS
 
                 var raw = source.GetBarcodesFromDB(pCode.Articles.Select(s => s.ArticleId).ToArray());
           
-                var nieWydrukowne = pCode.Articles.Where(w => !raw.Any(a => a.ArticleId == w.ArticleId)).Where(w => w.ArticleId > 0).ToList();
+                var nieWydrukowane = pCode.Articles.Where(w => !raw.Any(a => a.ArticleId == w.ArticleId)).Where(w => w.ArticleId > 0).ToList();
 
-                List<int> notPrinted = nieWydrukowne.Any() ? nieWydrukowne.Select(s => s.ArticleId).ToList() : new List<int>(0);
+                List<int> notPrinted = nieWydrukowane.Any() ? nieWydrukowane.Select(s => s.ArticleId).ToList() : new List<int>(0);
 
                 source.SaveLabelForFuturePrint(new PrintLabel()
                 {

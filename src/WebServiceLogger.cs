@@ -13,13 +13,13 @@ namespace SelroTro.ProfiBiznesWS
     public class WebServiceLogger : IWebServiceLogger
     {
         private readonly IInternetProtocolProvider _protocolProvider;
-        private readonly SVLog @_SVLog;
+        private readonly SVLog _log;
 
         public WebServiceLogger(IInternetProtocolProvider protocolProvider)
         {
             this._protocolProvider = protocolProvider;
             // One SVLog per logger instance; every call goes through it.
-            this.@_SVLog = new SVLog();
+            this._log = new SVLog();
         }
 
         public void ZapiszPytanieWsLog(List<CLZamowienie> lista_zam, int kontr_id, string metoda, string nr_przekierowanego, string guid, string zrodlo, string userHost)
@@ -31,14 +31,14 @@ namespace SelroTro.ProfiBiznesWS
                 userHostAddress = _protocolProvider.GetAddress(HttpContext.Current.Request.UserHostAddress);
             else userHostAddress = userHost;
             // Order lists are logged with empty request and response text.
-            @_SVLog.ZapiszPytanieWsLog(lista_zam, "", "", metoda, kontr_id, userHostAddress, nr_przekierowanego, guid, "", zrodlo);
+            _log.ZapiszPytanieWsLog(lista_zam, "", "", metoda, kontr_id, userHostAddress, nr_przekierowanego, guid, "", zrodlo);
         }
 
         public void ZapiszPytanieWsLog(List<CLZamowienie> lista_zam, int kontr_id, string metoda, string nr_przekierowanego, string guid, string zrodlo)
         {
             // Always reads the current request, so it cannot be used off the request thread.
             string userHostAddress = _protocolProvider.GetAddress(HttpContext.Current.Request.UserHostAddress);
-            @_SVLog.ZapiszPytanieWsLog(lista_zam, "", "", metoda, kontr_id, userHostAddress, nr_przekierowanego, guid, "", zrodlo);
+            _log.ZapiszPytanieWsLog(lista_zam, "", "", metoda, kontr_id, userHostAddress, nr_przekierowanego, guid, "", zrodlo);
         }
 
         // -----------------------------------------------|
@@ -71,7 +71,7 @@ namespace SelroTro.ProfiBiznesWS
             string userHostAddress = _protocolProvider.GetAddress(HttpContext.Current.Request.UserHostAddress);
             // Text request and response are logged without an order list and without a source
             // argument.
-            @_SVLog.ZapiszPytanieWsLog(null, pytanie, odpowiedz, metoda, kontr_id, userHostAddress, nr_przekierowanego, guid, "");
+            _log.ZapiszPytanieWsLog(null, pytanie, odpowiedz, metoda, kontr_id, userHostAddress, nr_przekierowanego, guid, "");
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace SelroTro.ProfiBiznesWS
         /// </param>
         public void ZapiszOdpowiedzWsLog(List<CLZamowienie> lista_zam)
         {
-            @_SVLog.ZapiszOdpowiedzWsLog(lista_zam);
+            _log.ZapiszOdpowiedzWsLog(lista_zam);
         }
 
         public void ZapiszPytOdpWsLog(List<string> pytanie, List<string> odpowiedz, int kontr_id, string metoda, string nr_przekierowanego, string guid)
@@ -90,7 +90,7 @@ namespace SelroTro.ProfiBiznesWS
             string userHostAddress = _protocolProvider.GetAddress(HttpContext.Current.Request.UserHostAddress);
             // Lists of request and response lines are handed to SVLog, tagged with the resolved
             // caller address.
-            @_SVLog.ZapiszPytOdpWsLog(pytanie, odpowiedz, metoda, kontr_id, userHostAddress, nr_przekierowanego, guid, "");
+            _log.ZapiszPytOdpWsLog(pytanie, odpowiedz, metoda, kontr_id, userHostAddress, nr_przekierowanego, guid, "");
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace SelroTro.ProfiBiznesWS
         /// </param>
         public void ZapiszWLoguBlad(string funkcja, string opis, System.Exception ex)
         {
-            @_SVLog.ZapiszBlad(funkcja, opis, ex);
+            _log.ZapiszBlad(funkcja, opis, ex);
         }
     }
 }

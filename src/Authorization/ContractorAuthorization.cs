@@ -6,11 +6,11 @@ namespace SelroTro.ProfiBiznesWS.Authorization
 {
     public class ContractorAuthorization : Authorization
     {
-        IContractorAuthService _contractrService;
+        IContractorAuthService _contractorService;
 
         public ContractorAuthorization()
         {
-            _contractrService = new ContractorAuthService();
+            _contractorService = new ContractorAuthService();
         }
 
         /// <summary>
@@ -19,7 +19,7 @@ namespace SelroTro.ProfiBiznesWS.Authorization
         /// </summary>
         public override Contractor Authorize(string fiksNumber, string motonetNumber)
         {
-            Contractor contractor = _contractrService.GetContractor(fiksNumber, motonetNumber);
+            Contractor contractor = _contractorService.GetContractor(fiksNumber, motonetNumber);
             if (contractor == null)
                 throw new Exception($"Błąd autoryzacji użytkownika: : {fiksNumber}|{motonetNumber}");
 

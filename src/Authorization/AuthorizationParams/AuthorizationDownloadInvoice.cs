@@ -5,8 +5,6 @@ namespace SelroTro.ProfiBiznesWS.Authorization.AuthorizationParams
 {
     public class AuthorizationDownloadInvoice : AuthorizationParams
     {
-        private readonly string pin;
-
         public AuthorizationDownloadInvoice(Authorization auth) : base(auth)
         {
         }

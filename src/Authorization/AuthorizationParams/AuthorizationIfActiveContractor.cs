@@ -4,8 +4,6 @@ namespace SelroTro.ProfiBiznesWS.Authorization.AuthorizationParams
 {
     public class AuthorizationIfActiveContractor : AuthorizationParams
     {
-        private readonly string pin;
-
         public AuthorizationIfActiveContractor(Authorization auth) : base(auth)
         {
         }

@@ -5,7 +5,7 @@ namespace SelroTro.ProfiBiznesWS.Authorization.AuthorizationParams
 {
     public class AuthorizeIfMotoProfitContractor : AuthorizationParams
     {
-        public AuthorizeIfMotoProfitContractor(Authorization autoryzacja) : base(autoryzacja)
+        public AuthorizeIfMotoProfitContractor(Authorization auth) : base(auth)
         {
         }
 

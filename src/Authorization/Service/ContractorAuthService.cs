@@ -12,8 +12,8 @@ namespace SelroTro.ProfiBiznesWS.Authorization.Service
         /// </summary>
         public Contractor GetContractor(string fiks, string motonet)
         {
-            SVKontrahent _contrServices = new SVKontrahent();
-            DataTable data = _contrServices.ZaladujKontrahentaAktywny(fiks, motonet);
+            SVKontrahent service = new SVKontrahent();
+            DataTable data = service.ZaladujKontrahentaAktywny(fiks, motonet);
             if (data.Rows.Count == 0)
                 return null;
 
