@@ -891,9 +891,7 @@ namespace SelroTro.ProfiBiznesWS
                 return null;
 
             var artyk = new SVArtykul();
-            var numerMotonet = artyk.ZwrocPrefiksIndeks(artId);
-
-            return numerMotonet;
+            return artyk.ZwrocPrefiksIndeks(artId);
         }
         [WebMethod]
         public bool ResetTotalState(int locationID, int userID, bool komis_domyslna)

@@ -721,7 +721,7 @@ namespace SelroTro.ProfiBiznesWS
                     throw new Exception("Błąd autoryzacji użytkownika");
                 }
 
-                decimal id_do = (decimal)id_dokumentu;
+                decimal id_do = id_dokumentu;
                 if (id_dokumentu == 0)
                 {
                     Application.Lock();
@@ -920,13 +920,13 @@ namespace SelroTro.ProfiBiznesWS
 
             var serwis = new SVSerwis();
 
-            int barter;
-            var faktury = serwis.ZwrocFaktury(zadanie.DataOd, zadanie.DataDo, kontrahentId, zadanie.Status, zadanie.Offset, zadanie.Limit, zadanie.SortNazwa, zadanie.SortKierunek, out barter);
+            int iloscFa;
+            var faktury = serwis.ZwrocFaktury(zadanie.DataOd, zadanie.DataDo, kontrahentId, zadanie.Status, zadanie.Offset, zadanie.Limit, zadanie.SortNazwa, zadanie.SortKierunek, out iloscFa);
             faktury.AddRange(serwis.ZwrocFakturyBinding(zadanie.DataOd, zadanie.DataDo, kontrahentId, zadanie.Status, zadanie.Offset, zadanie.Limit, zadanie.SortNazwa, zadanie.SortKierunek, out iloscFaktur));
 
             return new MotoDB.Serwis.Faktury.DajFakturyOdpowiedz
             {
-                IloscFaktur = barter + iloscFaktur,
+                IloscFaktur = iloscFa + iloscFaktur,
                 Faktury = faktury.ToArray()
             };
         }
@@ -1123,9 +1123,9 @@ namespace SelroTro.ProfiBiznesWS
 
         private DataRow UwierzytelnijKontrahenta(MotoDB.Serwis.UwierzytelnienieZadanie zadanie)
         {
-            var kontrahent = new SVKontrahent();
+            var svKontr = new SVKontrahent();
 
-            var dtKontrahent = kontrahent.ZaladujKontrahentaAktywny(zadanie.Fiks, zadanie.NrMotonet);
+            var dtKontrahent = svKontr.ZaladujKontrahentaAktywny(zadanie.Fiks, zadanie.NrMotonet);
             if (dtKontrahent.Rows.Count == 0)
                 return null;
 
@@ -1136,8 +1136,7 @@ namespace SelroTro.ProfiBiznesWS
         {
             bool blokowac = false;
             SVKontrahent svk = new SVKontrahent();
-            string blad = svk.ZwrocBlokadeKontrahentaPH(dr, ref blokowac);
-            return blad;
+            return svk.ZwrocBlokadeKontrahentaPH(dr, ref blokowac);
         }
 
         [WebMethod]
@@ -1149,7 +1148,7 @@ namespace SelroTro.ProfiBiznesWS
 
                 InvoiceWSAPIService invoiceWSAPIService = new InvoiceWSAPIService();
                 var faktury = invoiceWSAPIService.GetInvoice(kontr.ID, Context.Request.UserHostAddress);
-                return WSAPIModels.WSAPIMapper.MappToWSAPIModel(faktury);
+                return WSAPIModels.WSAPIMapper.MapToWSAPIModel(faktury);
             }
             catch (Exception ex)
             {
@@ -1166,7 +1165,7 @@ namespace SelroTro.ProfiBiznesWS
 
                 InvoiceCorrectionWSAPIService invoiceCorrectionWSAPIService = new InvoiceCorrectionWSAPIService();
                 var korekty = invoiceCorrectionWSAPIService.GetInvoiceCorrection(kontr.ID, Context.Request.UserHostAddress);
-                return WSAPIModels.WSAPIMapper.MappToWSAPIModel(korekty);
+                return WSAPIModels.WSAPIMapper.MapToWSAPIModel(korekty);
             }
             catch (Exception ex)
             {
@@ -1183,7 +1182,7 @@ namespace SelroTro.ProfiBiznesWS
 
                 GoodsIssueWSAPIService goodsIssueWSAPIService= new GoodsIssueWSAPIService();
                 var wydanieMag = goodsIssueWSAPIService.GetGoodsIssue(kontr.ID, Context.Request.UserHostAddress, aktualizujStatusPobrania);
-                return WSAPIModels.WSAPIMapper.MappToWSAPIModel(wydanieMag);
+                return WSAPIModels.WSAPIMapper.MapToWSAPIModel(wydanieMag);
             }
             catch (Exception ex)
             {
@@ -1259,12 +1258,12 @@ namespace SelroTro.ProfiBiznesWS
                 var contractor = new MotoDB.LogisticMinimum.Service.MLContractorHandler().GetContractor(kontr.ID);
                 var mlMinimumValue = contractor.MinLogicDictionary[0]; 
                 var rezerwacje = new MotoDB.LogisticMinimum.Service.MLDocumentsHandler().GetUnshippedDocuments(kontr.ID, mlMinimumValue.CreateDate);
-                var toWmajacaSieDoLogistycznej = rezerwacje.Sum(s => s.NetValue);
+                var sumaRezerwacji = rezerwacje.Sum(s => s.NetValue);
 
                 
                 var statusResponse = WSAPIModels.Status.NoContent;
                 
-                if (mlMinimumValue.Value > toWmajacaSieDoLogistycznej)
+                if (mlMinimumValue.Value > sumaRezerwacji)
                     statusResponse = WSAPIModels.Status.Ok;
 
                 return new WSAPIModels.KwotaMinimalnaResponse()
@@ -1272,7 +1271,7 @@ namespace SelroTro.ProfiBiznesWS
                     KwotaMinimalnaWartosc = new WSAPIModels.KwotaMinimalna()
                     {
                         KwotaMinimalnaKlienta = mlMinimumValue.Value,
-                        KwotaRezerwacji = toWmajacaSieDoLogistycznej
+                        KwotaRezerwacji = sumaRezerwacji
                     },
                     status = statusResponse,        
                 };
@@ -1313,12 +1312,10 @@ namespace SelroTro.ProfiBiznesWS
             {
                 var document = new Prints.DocumentReader();
 
-                Responses.GetDocumentByIDResponse response = new Responses.GetDocumentByIDResponse
+                return new Responses.GetDocumentByIDResponse
                 { 
                     Document = document.GetDocumentByID(kontr.ID, id) 
                 };
-
-                return response;
             }
 
             return null;
@@ -1333,12 +1330,10 @@ namespace SelroTro.ProfiBiznesWS
             {
                 var document = new Prints.DocumentReader();
 
-                Responses.GetDocumentsHeadersResponse response = new Responses.GetDocumentsHeadersResponse
+                return new Responses.GetDocumentsHeadersResponse
                 {
                     DocumentsHeaders = document.GetDocumentsHeaders(kontr.ID, type, month, year)
                 };
-
-                return response;
             }
 
             return null;
@@ -1352,9 +1347,7 @@ namespace SelroTro.ProfiBiznesWS
 
             var importPayments = new SVWierzytelnosc();
 
-            var response = importPayments.ImportPayments(payments);
-
-            return response;
+            return importPayments.ImportPayments(payments);
         }
 
         [WebMethod]
@@ -1364,9 +1357,7 @@ namespace SelroTro.ProfiBiznesWS
                 return null;
 
             var service = new OptiSyncService();
-            var response = service.ImportLog(log);
-
-            return response;
+            return service.ImportLog(log);
         }
     }
 }

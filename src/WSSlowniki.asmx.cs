@@ -893,8 +893,8 @@ namespace SelroTro.ProfiBiznesWS
             var dictionaryDiscoutGroupHandler = new DictionaryDiscoutGroupHandler(new SimpleConnectionHandler());
             var dictionarySource = new DictionaryDiscoutGroupSource(new SimpleConnectionHandler());
 
-            ISynchronized synchronizationHanlder = new DictionarySynchronizationDBHanlder(dictionaryDiscoutGroupHandler, new SimpleConnectionHandler(), dictionarySource);
-            return synchronizationHanlder.IsSynchronized();
+            ISynchronized synchronizationHandler = new DictionarySynchronizationDBHanlder(dictionaryDiscoutGroupHandler, new SimpleConnectionHandler(), dictionarySource);
+            return synchronizationHandler.IsSynchronized();
         }
 
         /// <summary>
@@ -910,8 +910,8 @@ namespace SelroTro.ProfiBiznesWS
             // method is the way to confirm the result.
             var dictionaryDiscoutGroupHandler = new DictionaryDiscoutGroupHandler(new SimpleConnectionHandler());
             var dictionarySource = new DictionaryDiscoutGroupSource(new SimpleConnectionHandler());
-            ISynchronized synchronizationHanlder = new DictionarySynchronizationDBHanlder(dictionaryDiscoutGroupHandler, new SimpleConnectionHandler(), dictionarySource);
-            synchronizationHanlder.Synchronize();
+            ISynchronized synchronizationHandler = new DictionarySynchronizationDBHanlder(dictionaryDiscoutGroupHandler, new SimpleConnectionHandler(), dictionarySource);
+            synchronizationHandler.Synchronize();
         }
 
         [WebMethod]
@@ -949,7 +949,7 @@ namespace SelroTro.ProfiBiznesWS
 
             // The out parameter carries the position type and travels alongside the list.
             int type;
-            var result = ((IDictionaryDiscoutGroupHandler)new DictionaryDiscoutGroupHandler(new SimpleConnectionHandler())).GetPositionByDiscoutName(discoutName, out type);
+            var result = new DictionaryDiscoutGroupHandler(new SimpleConnectionHandler()).GetPositionByDiscoutName(discoutName, out type);
 
             // Newtonsoft writes a KeyValuePair as {"Key":type,"Value":[...]}, so the client reads
             // the type from Key and the positions from Value.
@@ -1165,8 +1165,8 @@ namespace SelroTro.ProfiBiznesWS
             // discoutPosition must be the JSON form of DiscoutGroupPosition. Malformed JSON throws
             // before the handler is created.
             var discoutGroupPosition = JsonConvert.DeserializeObject<DiscoutGroupsUnit.DiscoutGroupPosition>(discoutPosition);
-            var discoutGroupsHanlder = new DiscoutGroupHandler(new SimpleConnectionHandler());
-            discoutGroupsHanlder.RemoveContractorDiscoutGroup(contractorId, discoutGroupPosition);
+            var discoutGroupsHandler = new DiscoutGroupHandler(new SimpleConnectionHandler());
+            discoutGroupsHandler.RemoveContractorDiscoutGroup(contractorId, discoutGroupPosition);
         }
 
         [WebMethod]

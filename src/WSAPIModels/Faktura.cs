@@ -50,9 +50,9 @@ namespace SelroTro.ProfiBiznesWS.WSAPIModels
         private string ZwrocSposobPlatnosci(int paymentTypeId)
         {
             string zwroc = "PRZELEW";
-            SVKontrahent sVKontrahent = new SVKontrahent();
+            SVKontrahent svKontrahent = new SVKontrahent();
             List<CLSposobPlatnosci> lista = new List<CLSposobPlatnosci>();
-            foreach (DataRow dr in sVKontrahent.ZaladujSlownikSposobPlatnosci().Rows)
+            foreach (DataRow dr in svKontrahent.ZaladujSlownikSposobPlatnosci().Rows)
             {
                 lista.Add(new CLSposobPlatnosci(dr));
             }
@@ -72,7 +72,7 @@ namespace SelroTro.ProfiBiznesWS.WSAPIModels
                 zwroc = "GOTOWKA";
             }
 
-            return zwroc.ToString();
+            return zwroc;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace SelroTro.ProfiBiznesWS.WSAPIModels
         /// Builds one Faktura per invoice and copies every entry into its Pozycje. An empty list
         /// gives an empty array; a null list throws.
         /// </summary>
-        internal static Faktura[] MappToWSAPIModel(IList<Invioce> list)
+        internal static Faktura[] MapToWSAPIModel(IList<Invioce> list)
         {
             List<Faktura> listFaktury = new List<Faktura>();
             foreach (var fv in list)
@@ -30,7 +30,7 @@ namespace SelroTro.ProfiBiznesWS.WSAPIModels
         /// Same shape as the invoice mapping: header from the goods issue, then one line per entry,
         /// in source order.
         /// </summary>
-        internal static WydanieMagazynowe[] MappToWSAPIModel(IList<GoodsIssue> list)
+        internal static WydanieMagazynowe[] MapToWSAPIModel(IList<GoodsIssue> list)
         {
             List<WydanieMagazynowe> listaWydan = new List<WydanieMagazynowe>();
             foreach (var wydanie in list)
@@ -49,19 +49,19 @@ namespace SelroTro.ProfiBiznesWS.WSAPIModels
         /// Correction mapping; relies on the Korekta constructor creating Pozycje, since lines are
         /// added straight to it.
         /// </summary>
-        internal static Korekta[] MappToWSAPIModel(IList<InvoiceCorrection> list)
+        internal static Korekta[] MapToWSAPIModel(IList<InvoiceCorrection> list)
         {
-            List<Korekta> listaWydan = new List<Korekta>();
-            foreach (var wydanie in list)
+            List<Korekta> listaKorekt = new List<Korekta>();
+            foreach (var korekta in list)
             {
-                Korekta WM = new Korekta(wydanie);
-                foreach (var pozycja in wydanie.Entries)
+                Korekta k = new Korekta(korekta);
+                foreach (var pozycja in korekta.Entries)
                 {
-                    WM.Pozycje.Add(new KorektaPozycja(pozycja));
+                    k.Pozycje.Add(new KorektaPozycja(pozycja));
                 }
-                listaWydan.Add(WM);
+                listaKorekt.Add(k);
             }
-            return listaWydan.ToArray();
+            return listaKorekt.ToArray();
         }
 
     }
