@@ -476,29 +476,29 @@ namespace SelroTro.ProfiBiznesWS
                 var invoicesQueryHandler = new JpkInvoiceQueryHandler(new JpkInvoiceRepository(connection),
                     new FakturaJpkFactory(mapper));
 
-                object jpk = getJpkShemaVersion(query, connection, invoicesQueryHandler);
+                object jpk = getJpkSchemaVersion(query, connection, invoicesQueryHandler);
 
                 return new JpkXmlSerializer().Serialize(jpk);
             }
         }
 
-        private object getJpkShemaVersion(ExportJpkFaQuery query,
-            IDbConnection dbConnection, JpkInvoiceQueryHandler invoiceRepository)
+        private object getJpkSchemaVersion(ExportJpkFaQuery query,
+            IDbConnection dbConnection, JpkInvoiceQueryHandler invoiceHandler)
         {
             if (query.ExportVersion == "v1")
-                return new JpkFaExportQueryHandler_v1(new MainBranchRepository(dbConnection), invoiceRepository,
+                return new JpkFaExportQueryHandler_v1(new MainBranchRepository(dbConnection), invoiceHandler,
                     Mapper.Instance).Handle(query);
 
             if (query.ExportVersion == "v2")
                 return new JpkFaExportQueryHandler_v2(new MainBranchRepository(dbConnection),
-                    invoiceRepository, Mapper.Instance).Handle(query);
+                    invoiceHandler, Mapper.Instance).Handle(query);
 
             if (query.ExportVersion == "v3")
-                return new JpkFaExportQueryHandler_v3(new MainBranchRepository(dbConnection), invoiceRepository,
+                return new JpkFaExportQueryHandler_v3(new MainBranchRepository(dbConnection), invoiceHandler,
                     Mapper.Instance).Handle(query);
 
             if (query.ExportVersion == "v4")
-                return new JpkFaExportQueryHandler_v4(new MainBranchRepository(dbConnection), invoiceRepository,
+                return new JpkFaExportQueryHandler_v4(new MainBranchRepository(dbConnection), invoiceHandler,
                     Mapper.Instance).Handle(query);
 
             return null;

@@ -487,11 +487,11 @@ namespace SelroTro.ProfiBiznesWS
             }
             MotoDB.KsztaltowanieCeny.Services.SettingsSource ss = new MotoDB.KsztaltowanieCeny.Services.SettingsSource();
             decimal priceModifier = ss.GetPriceModifier();
-            Ogolne.Dto.KsztaltowanieCeny.FiltersDTO _filter = new Ogolne.Dto.KsztaltowanieCeny.FiltersDTO();
-            _filter.Prefix = prefiks;
-            _filter.PriceModifier = priceModifier;
+            Ogolne.Dto.KsztaltowanieCeny.FiltersDTO filter = new Ogolne.Dto.KsztaltowanieCeny.FiltersDTO();
+            filter.Prefix = prefiks;
+            filter.PriceModifier = priceModifier;
             PriceChangeSource ps = new PriceChangeSource();
-            ps.SaveNewPrices(_filter);
+            ps.SaveNewPrices(filter);
 
             return true;
         }
@@ -1186,11 +1186,11 @@ namespace SelroTro.ProfiBiznesWS
 
             foreach (var item in alreadySavedInDB)
             {
-                var _r = result.Where(w => w.ArticleID == item.ArticleID).SingleOrDefault();
+                var found = result.Where(w => w.ArticleID == item.ArticleID).SingleOrDefault();
 
-                if (_r != null)
+                if (found != null)
                 {
-                    result.Remove(_r);
+                    result.Remove(found);
                     continue;
                 }
             }

@@ -78,9 +78,9 @@ namespace SelroTro.ProfiBiznesWS
         #region MethodsProtected
         protected void ZapiszWLoguBlad(string funkcja, string opis, Exception ex)
         {
-            SVLog remLog = new SVLog();
+            SVLog log = new SVLog();
 
-            remLog.ZapiszBlad(funkcja, opis, ex);
+            log.ZapiszBlad(funkcja, opis, ex);
         }
         #endregion
     }

@@ -520,9 +520,7 @@ namespace SelroTro.ProfiBiznesWS
             }
 
             SelroTro.Ogolne.CLOgolne.AktualnieWybranaFilia = idFilia;
-            bool podczas = (new SVKomis().PrzygotoawnieKomisu(idFilia));
-
-            return podczas;
+            return new SVKomis().PrzygotoawnieKomisu(idFilia);
         }
 
         [WebMethod]
@@ -533,9 +531,7 @@ namespace SelroTro.ProfiBiznesWS
                 return false;
             }
 
-            bool podczas = (new SVKomis().PrzyjmijDostawyKomisoweAdmin());
-
-            return podczas;
+            return new SVKomis().PrzyjmijDostawyKomisoweAdmin();
         }
 
         [WebMethod]
