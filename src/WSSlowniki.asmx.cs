@@ -628,10 +628,10 @@ namespace SelroTro.ProfiBiznesWS
                 return ' ';
             // A new annotation passes false for the name-check flag and -1 for both the annotation
             // id and the user id. Only AktualizujAdnotacje supplies real values for those.
-            DocAnnotation _docAnnotation = new DocAnnotation(aktywna, nazwa, tekst, naFV, naWZ, naFAEx, NaFP, nrWaluty,
+            DocAnnotation docAnnotation = new DocAnnotation(aktywna, nazwa, tekst, naFV, naWZ, naFAEx, NaFP, nrWaluty,
                                                              false, skonterm, -1, kontr_id, -1, przedprocesowe, przypomnienie,
                                                              taxfreeStopka, splitPaymentValue, splitPaymentCurrency, splitPaymentPLN);
-            return (new SVDokument()).ZapiszAdnotacje(_docAnnotation);
+            return (new SVDokument()).ZapiszAdnotacje(docAnnotation);
         }
 
         [WebMethod]
@@ -644,10 +644,10 @@ namespace SelroTro.ProfiBiznesWS
                 return ' ';
             // Unlike ZapiszAdnotacje, the caller's sprawdz_nazwe, adn_id and uzytId are passed
             // through. The constructor argument order must match the one used above.
-            DocAnnotation _docAnnotation = new DocAnnotation(aktywna, nazwa, tekst, naFV, naWZ, naFAEx, NaFP, nrWaluty,
+            DocAnnotation docAnnotation = new DocAnnotation(aktywna, nazwa, tekst, naFV, naWZ, naFAEx, NaFP, nrWaluty,
                                                              sprawdz_nazwe, skonterm, adn_id, kontr_id, uzytId, przedprocesowe, przypomnienie,
                                                              taxfreeStopka, splitPaymentValue, splitPaymentCurrency, splitPaymentPLN);
-            return (new SVDokument()).AktualizujAdnotacje(_docAnnotation);
+            return (new SVDokument()).AktualizujAdnotacje(docAnnotation);
 
         }
 
